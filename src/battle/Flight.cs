@@ -1,18 +1,6 @@
-using bririlin.unity.m3d4.math;
-using bririlin.unity.m3d4.easing;
-using bririlin.unity.m3d4.effect;
-using bririlin.unity.m3d4.window;
-using bririlin.unity.m3d4.scene;
 using bririlin.unity.m3d4.util3d;
-using bririlin.common.data;
-using scene;
-using flag;
-using envir;
 using main;
-using gscene.village;
-using sound;
 using UnityEngine;
-using coordinate;
 
 namespace battle{
 	public class Flight {			//	飛んでいる物(弾、擬人化など)

@@ -1,7 +1,5 @@
 using UnityEngine;
 using bririlin.common.cfg;
-using bririlin.common.localize;					// ローカライズ
-using cfg.server;							// サーバコントローラのクラス
 
 namespace cfg{
 	// 設定ファイル

@@ -1,7 +1,7 @@
 using System;
 
 using bririlin.unity;
-using bririlin.common.cfg;
+using Config = cfg.MyConfig;
 using bririlin.unity.form;
 using bririlin.unity.ui;
 

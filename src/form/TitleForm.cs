@@ -5,13 +5,13 @@ namespace form
 		private string[] title = new string[2]
 		{
 			"スタート",
-			(!bririlin.common.cfg.Config.TRIAL_VERSION) ? "ハイスコア" : "正式版へ"
+			(!cfg.MyConfig.TRIAL_VERSION) ? "ハイスコア" : "正式版へ"
 		};
 
 		private string[] title_ad = new string[3]
 		{
 			"スタート",
-			(!bririlin.common.cfg.Config.TRIAL_VERSION) ? "ハイスコア" : "正式版へ",
+			(!cfg.MyConfig.TRIAL_VERSION) ? "ハイスコア" : "正式版へ",
 			"去广告"
 		};
 
@@ -236,7 +236,7 @@ namespace form
 			}
 			bririlin.unity.ui.IApplication currentApp = bririlin.unity.ui.IApplication.GetCurrentApp();
 			canvas_.SetLinearFilterEnable((currentApp.GetWidth() <= 480 || currentApp.GetHeight() <= 480) ? true : false);
-			if (bririlin.common.cfg.Config.TRIAL_VERSION && GameDefines.ADMOB_ENABLE)
+			if (cfg.MyConfig.TRIAL_VERSION && GameDefines.ADMOB_ENABLE)
 			{
 				int num6 = app_.GetOrientation();
 				if (app_.GetWidth() > app_.GetHeight())
@@ -292,7 +292,7 @@ namespace form
 				catch (System.Exception ex2)
 				{
 					apdat_.save_ = null;
-					if (bririlin.common.cfg.Config.PRINT)
+					if (cfg.MyConfig.PRINT)
 					{
 						bririlin.unity.util.Log.Info(ex2);
 					}
@@ -345,7 +345,7 @@ namespace form
 			}
 			if (state_ == 0)
 			{
-				if (bririlin.common.cfg.Config.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && 0 < pOUND_PRESS_CNT && pOUND_PRESS_CNT < 20 && !bririlin.common.cfg.Config.PTW)
+				if (cfg.MyConfig.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && 0 < pOUND_PRESS_CNT && pOUND_PRESS_CNT < 20 && !cfg.MyConfig.PTW)
 				{
 					apdat_.sysSave_.ints[1] = bririlin.unity.util.BitUtil.Off(apdat_.sysSave_.ints[1], 1);
 					apdat_.sysSave_.ints[2] = 0;
@@ -358,7 +358,7 @@ namespace form
 					}
 					catch (System.Exception ex3)
 					{
-						if (bririlin.common.cfg.Config.PRINT)
+						if (cfg.MyConfig.PRINT)
 						{
 							bririlin.unity.util.Log.Info(ex3);
 						}
@@ -447,7 +447,7 @@ namespace form
 					}
 					else if (selMenu_ == 1) {
 					
-						if (bririlin.common.cfg.Config.TRIAL_VERSION) {
+						if (cfg.MyConfig.TRIAL_VERSION) {
 
 							string packageName = bririlin.unity.ui.IApplication.GetCurrentApp().GetPackageName();
 							packageName = java.lang.StringEx.SubstringJ(packageName, 0, java.lang.StringEx.Length(packageName) - 1);
@@ -546,7 +546,7 @@ namespace form
 				catch (System.Exception ex2)
 				{
 					apdat_.save_ = null;
-					if (bririlin.common.cfg.Config.PRINT)
+					if (cfg.MyConfig.PRINT)
 					{
 						bririlin.unity.util.Log.Info(ex2);
 					}
@@ -695,8 +695,8 @@ namespace form
 						surface.GameView.AddTouch(g, 0, num12 - 40, num13 - 13, 80, 26, num11);
 					}
 				}
-				if (bririlin.common.cfg.Config.DEBUG && bririlin.common.cfg.Config.SHOW_DEBUG) {
-					if (!bririlin.common.cfg.Config.PTW)
+				if (cfg.MyConfig.DEBUG && cfg.MyConfig.SHOW_DEBUG) {
+					if (!cfg.MyConfig.PTW)
 					{
 						if (!formMan_.IsPause())
 						{
@@ -803,7 +803,7 @@ namespace form
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(125, 158, 116));
 				g.DrawString("データを選択してください", 120f, num15, 2);
 			}
-			if (bririlin.common.cfg.Config.TRIAL_VERSION) {
+			if (cfg.MyConfig.TRIAL_VERSION) {
 			
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
 				g.DrawStringBold("Lite版", 235f, 5f, bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0), 4);

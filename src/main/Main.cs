@@ -1,0 +1,34 @@
+using UnityEngine;
+using form;
+
+namespace main
+{
+	// What Unity starts: it sets up the app, AppData and the form manager, shows the boot form
+	// (which leads to the title), then runs one frame of the framework each Update.
+	public class Main : MonoBehaviour
+	{
+		public static bool QRCode;			//	QRコードを表示中
+
+		private void Start()
+		{
+			AppData.Reset();
+			bririlin.unity.ui.Canvas.Reset();
+			AppData apdat = AppData.GetInstance();
+			apdat.Load();
+			FormManager formMan = FormManager.GetInstance();
+			formMan.Restart();
+			apdat.frmBoot_ = new BootForm();
+			apdat.frmTitle_ = new TitleForm();
+			formMan.ChangeCurrentForm(apdat.frmBoot_, false);
+		}
+
+		private void Update()
+		{
+			FormManager formMan = FormManager.GetInstance();
+			formMan.Frame();
+			if (formMan.IsTerminated()) {
+				Application.Quit();
+			}
+		}
+	}
+}

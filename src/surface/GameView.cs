@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using bririlin.unity.form;
+using bririlin.unity.surface;
+using bririlin.unity.ui;
+
+namespace surface
+{
+	// The game's view: its logical size, and the touch areas each frame registers.
+	// A tap on an area of kind 1 presses the key it names; on any other area it selects the area's
+	// value through the top form (GetTouchValue/SetTouchValue), and a tap on the value already held acts as SELECT.
+	public class GameView
+	{
+		public const int TAG_TITLE_MENU = 0x30000;
+		private static GameView instance_;
+		private List<int[]> areas_ = new List<int[]>();
+		private List<int[]> drawing_ = new List<int[]>();
+		private int touchedKind_ = -1;
+
+		public static GameView GetInstance()
+		{
+			if (instance_ == null) {
+				instance_ = new GameView();
+				Canvas.touchDispatcher_ = instance_.Dispatch;
+				Canvas.frameDrawn_ = instance_.FrameDrawn;
+			}
+			return instance_;
+		}
+
+		public int GetGameWidth()
+		{
+			return 240;
+		}
+
+		public int GetGameHeight()
+		{
+			return IApplication.GetCurrentApp().GetHeight() * 240 / IApplication.GetCurrentApp().GetWidth();
+		}
+
+		// Whether this frame's tap fell on an area of the kind.
+		public bool CheckTouch(int kind)
+		{
+			return touchedKind_ == kind;
+		}
+
+		public static void AddTouch(Graphics g, int kind, int x, int y, int w, int h, int value)
+		{
+			AddTouch(g, kind, x, y, w, h, value, null);
+		}
+
+		public static void AddTouch(Graphics g, int kind, int x, int y, int w, int h, int value, TouchOption option)
+		{
+			int[] m = option == null ? new int[4] : option.margin_;
+			int form = Canvas.drawingForm_ == null ? 0 : Canvas.drawingForm_.GetHashCode();
+			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form });
+		}
+
+		public static void AddTouch(Graphics g, int kind, int x, int y, SebData seb, int frame, int value)
+		{
+			AddTouch(g, kind, x, y, seb, frame, value, null);
+		}
+
+		public static void AddTouch(Graphics g, int kind, int x, int y, SebData seb, int frame, int value, TouchOption option)
+		{
+			int w = seb.GetWidth(frame);
+			int h = seb.GetHeight(frame);
+			AddTouch(g, kind, x - w / 2, y - h / 2, w, h, value, option);
+		}
+
+		private void FrameDrawn()
+		{
+			areas_ = drawing_;
+			drawing_ = new List<int[]>();
+		}
+
+		private void Dispatch(FormBase form, TouchEvent e)
+		{
+			touchedKind_ = -1;
+			for (int i = areas_.Count - 1; i >= 0; i--) {
+				int[] a = areas_[i];
+				if (a[6] != form.GetHashCode() || e.x_ < a[1] || e.y_ < a[2] || e.x_ >= a[1] + a[3] || e.y_ >= a[2] + a[4]) continue;
+				touchedKind_ = a[0];
+				int value = a[5];
+				if (a[0] == 1) {
+					Canvas.GetInstance().InjectKey(1 << value);
+					return;
+				}
+				if (a[0] == 0) value |= TAG_TITLE_MENU;
+				int index = value & 0xFFFF;
+				if (form.GetTouchValue(value, index) == index) {
+					Canvas.GetInstance().InjectKey(Key.SELECT);
+				} else {
+					form.SetTouchValue(value, index);
+				}
+				return;
+			}
+		}
+	}
+
+	public class GamePad
+	{
+		public static bool versionVisible_;		//	バージョン表示
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace tests
+{
+	// Plays the game through the host, as a player would: the input lines in, what the host printed out.
+	public static class Play
+	{
+		// A fresh save folder for each play, unless one is given.
+		public static string Run(string input, string saveDir = null, bool fastClock = true)
+		{
+			Environment.SetEnvironmentVariable("NINJA_SAVE_DIR", saveDir ?? NewSaveDir());
+			UnityEngine.PlayerPrefs.Reload();
+			UnityEngine.Application.isQuitting = false;
+			long t = 0;
+			java.lang.JSystem.clock_ = fastClock ? () => t++ : (Func<long>)(() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+			StringWriter output = new StringWriter();
+			new host.Host(input.Split('\n'), output).Run();
+			return output.ToString();
+		}
+
+		public static string NewSaveDir()
+		{
+			return Path.Combine(Path.GetTempPath(), "ninja-test-" + Guid.NewGuid().ToString("N"));
+		}
+
+		// The last screen the output printed.
+		public static string LastScreen(string output)
+		{
+			int i = output.LastIndexOf("--- screen", StringComparison.Ordinal);
+			return i < 0 ? "" : output.Substring(i);
+		}
+	}
+}
