@@ -42,6 +42,32 @@ namespace tests
 		}
 
 		[Fact]
+		public void ExitAsksAndEndsOnlyOnYes()
+		{
+			string output = Play.Run("key SOFT2\nscreen\nkey SELECT\nwait 1\nscreen");
+			string[] screens = output.Split("--- screen").Skip(1).ToArray();
+			Assert.Contains("ゲームを終了します", screens[0]);
+			Assert.Contains("はい", screens[0]);
+			Assert.Contains("いいえ", screens[0]);
+			// いいえ is chosen at first: the title stays, with its soft labels
+			Assert.DoesNotContain("ゲームを終了します", screens[1]);
+			Assert.Contains("[soft] サイト | 終了", screens[1]);
+			Assert.Contains("[host] end of input", output);
+			Assert.Contains("[host] the game has ended", Play.Run("key SOFT2\nkey LEFT\nkey SELECT\nwait 1\nscreen"));
+		}
+
+		[Fact]
+		public void BackKeyRunsTheTerminationDialog()
+		{
+			UnityEngine.Debug.lines.Clear();
+			string output = Play.Run("key BACK\nanswer NO\nscreen");
+			Assert.Contains("DoTerminationDialog", UnityEngine.Debug.lines.Last(l => l.Contains("DoTermination")));
+			Assert.Contains("[dialog] 終了確認", output);
+			Assert.Contains("スタート", Play.LastScreen(output));
+			Assert.Contains("[host] the game has ended", Play.Run("key BACK\nanswer YES"));
+		}
+
+		[Fact]
 		public void SiteSoftKeyOpensTheSiteInTheBrowser()
 		{
 			Canvas.browserLog_.Clear();

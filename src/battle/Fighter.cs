@@ -33,6 +33,11 @@ namespace battle
 		public int frame_;
 		public int dir_ = 1;			//	1=右,-1=左
 		public int appear_;				//	出現の煙の残りフレーム
+		public int flagNo_;				//	旗の番号
+		public Fighter partner_;		//	乗っている動物、乗り手
+		public int posture_;			//	2=騎乗
+		public int soldierType_;
+		public bool warMode_;
 		public int paintNum_;
 		public int[][] paintInfo_;
 		private readonly List<int[]> commands_ = new List<int[]>();
@@ -42,10 +47,16 @@ namespace battle
 			side_ = side;
 			charaIndex_ = charaIndex;
 			chara_ = main.AppData.GetInstance().characters_[charaIndex];
+			soldierType_ = chara_.GetSoldierType();
 			paintInfo_ = new int[PAINT_MAX][];
 			for (int i = 0; i < PAINT_MAX; i++) {
 				paintInfo_[i] = new int[9];
 			}
+		}
+
+		public data.Character GetCharacter()
+		{
+			return chara_;
 		}
 
 		public void ChangeState(int state)

@@ -8,6 +8,13 @@ namespace form
 		{
 		}
 
+		public data.LordData lord_;
+
+		public void Retire()
+		{
+			// TODO(#7): the retreat
+		}
+
 		// Whether this battle frame may skip drawing (the low fps setting).
 		public bool CheckFrameSkip()
 		{

@@ -10,7 +10,12 @@ namespace form
 		public const int WNDRET_BOX_TOP = 1;
 		public const int WNDRET_BOX_RIGHT = 2;
 		public const int WNDRET_BOX_BOTTOM = 3;
+		public const int WNDRET_LEFT = 4;
+		public const int WNDRET_WIDTH = 5;
+		public const int WNDRET_BOX_WIDTH = 6;
 		public const int WNDFLAG_BOX = 1;
+		public const int WNDFLAG_LEFT_ARW = 2;
+		public const int WNDFLAG_RIGHT_ARW = 4;
 
 		public main.AppData apdat_;
 		public Canvas canvas_;
@@ -18,6 +23,7 @@ namespace form
 		public surface.GameView view_;
 		public FormManager formMan_;
 		public SubForm dialog_;
+		private string[] softLabels_;
 
 		public MyFormBase(int formId)
 			: base(formId)
@@ -45,6 +51,15 @@ namespace form
 			return base.Init();
 		}
 
+		public override bool Resume()
+		{
+			if (softLabels_ != null) {
+				canvas_.SetSoftLabel(softLabels_[0], softLabels_[1], null, null);
+				canvas_.UpdateSoftLabel();
+			}
+			return base.Resume();
+		}
+
 		public bool Push(FormBase form)
 		{
 			return formMan_.Push(form);
@@ -61,8 +76,11 @@ namespace form
 			return formMan_.GetTopForm() == this && !formMan_.IsPause();
 		}
 
+		// The form's own soft labels: shown while it is the top form.
 		public void SetSoftLabel(string left, string right, object leftIcon, object rightIcon)
 		{
+			softLabels_ = new string[] { left, right };
+			if (formMan_.GetTopForm() != this) return;
 			canvas_.SetSoftLabel(left, right, leftIcon, rightIcon);
 			canvas_.UpdateSoftLabel();
 		}

@@ -1,5 +1,6 @@
 using bririlin.unity.form;
 using bririlin.unity.ui;
+using bririlin.unity.util;
 
 namespace form
 {
@@ -8,23 +9,105 @@ namespace form
 	{
 		public const string BUTTONSTR_HAI_IIE = "はい\tいいえ";
 
+		public const int TYPE_TAKECHARA = 37;			//	コピーする村人を選択
+		public const int TYPE_FORMATION = 38;			//	部隊配置
+		public const int TYPE_EQUIP = 39;				//	装備の変更
+		public const int TYPE_UPKEEP = 40;				//	維持費の詳細
+		public const int TYPE_VILLAGE = 41;				//	里の情報
+		public const int TYPE_FACILITY_LIST = 42;		//	施設の一覧（種類別）
+		public const int TYPE_REPORT = 43;				//	収支報告
+		public const int TYPE_FACILITY_GROUP_LIST = 44;	//	施設の種類
+		public const int TYPE_REMOVE_AD = 45;			//	去广告
+		public const int TYPE_SORT_MENU = 46;			//	並び替え
+		public const int TYPE_ANIMAL = 47;				//	動物の情報
+		public const int TYPE_TRAVELER = 48;			//	旅人の情報
+		public const int TYPE_DIALOG2 = 49;				//	ボタンの会話
+
+		public const int GAMEMIN = 60;					//	ゲーム内の1分（秒）
+
+		//	メニューの項目（メニュー番号）
+		public static readonly string[] MENU_STR = {
+			"システム", "セーブ", "設定", "説明書", "ハイスコア", "ゲーム終了", "続きから", "上書きして始める", "削除", "タイトルへ",
+			"情報", "建設", "村人", "村人の一覧", "装備の一覧", "能力の一覧", "地図", "人材の登用", "お店", "研究",
+			"材料の販売", "里の情報", "退却", "施設の一覧", "収支報告", "兵力の増強", "レベル", "攻撃", "防御", "体力",
+			"忍術", "体術", "知力", "兵種", "特技", "動物", "去广告",
+		};
+		public static readonly int[] MENU_WIDTH = { 100, 100, 80 };
+
+		//	設定
+		public static readonly string[] CONFIG_NAMES = { "BGM", "効果音", "画面の向き", "ゲーム速度" };
+		public static readonly int[] CONFIG_VALUES = { 0x200000, 0x210000, 0x220000, 0x230000 };
+		public static readonly bool[] CONFIG_VALUE_REVERSE = { false, false, false, false };
+		public static readonly int[] CONFIG_VALUE_MAX = { 6, 6, 2, 3 };
+		public const int CONFIG_ORIENTATION = 2;
+		public const int CONFIG_SPEED = 3;
+
+		//	エンディングの得点
+		public static readonly int[] POINT_PAGE = { 5, 11 };
+		public static readonly long[] POINT_ADD = { 1, 1, 1, 1, 100, 1, 1, 1, 1, 100, 1000 };
+
+		//	ソフトキー（タイプ別、softLabels_の番号）
+		public static readonly int[][] configData_ = MakeConfigData();
+
 		public int type_;
 		public int x_;
 		public int y_;
 		public int frame_;
+		public int frame2_;
 		public int loopCounter_;
+		public int mode_;
+		public int page_;
+		public int pagesNum_;
+		public int tab_;
+		public int[] tabs_;
 		public int result_ = -1;
 		public int select_;
+		public int scrollValue_;
 		public int value1_;
+		public int value2_;
 		public int arg1_;
+		public int arg2_;
 		public int dialogId_;
 		public int humanCharaIndex_ = -1;
 		public int wait_;
+		public int jingle_ = -1;
+		public bool untilActiveHide_;
 		public long touchInvalidTime_;
 		public string message_;
+		public string text_;
 		public string[] textAry_;
+		public int textIdx_;
+		public TextLayout textLay_;
+		public int talkType_;
+		public string talkArg_;
+		public int nextIndex_ = -1;
 		public string[] selectButtons_;
 		public int[] list1_;
+		public int[] list2_;
+		public bool[] selectList_;
+		public int[][] qlist1_;
+		public java.util.Vector[] qary1_;
+		public java.util.Vector ary1_;
+		public int saveState_;
+		public int[] eventIds_;
+		public ResourceManager[] resEvents_;
+		public long[] edPoints_;
+		public long[] edEffectPoints_;
+		public int[][][] buildList_;
+		public int buildCategory_;
+		public int[][] menus_;
+		public int menuHeight_ = 24;
+		public float menuFrameDecimal_;
+		public game.Building building_;
+		public game.MapChip mapchip_;
+		public game.Human human_;
+		public data.ChipModel chipModel_;
+		public data.Character chara_;
+		public data.ItemData itemData_;
+		public data.LordData lordData_;
+		public data.TerritoryData territoryData_;
+		public data.SkillData skillData_;
+		private int fontSizeBak_;
 
 		public SubForm(int type)
 			: base(5)
@@ -37,6 +120,26 @@ namespace form
 		{
 			x_ = x;
 			y_ = y;
+		}
+
+		private static int[][] MakeConfigData()
+		{
+			int[][] data = new int[50][];
+			for (int i = 0; i < data.Length; i++) {
+				data[i] = new int[] { 0, 2 };
+			}
+			data[1] = new int[] { 0, 0 };
+			data[0] = new int[] { 0, 0 };
+			data[2] = new int[] { 0, 3 };
+			data[4] = new int[] { 5, 2 };
+			data[17] = new int[] { 7, 2 };
+			data[18] = new int[] { 9, 2 };
+			data[21] = new int[] { 8, 2 };
+			data[22] = new int[] { 16, 2 };
+			data[31] = new int[] { 16, 14 };
+			data[TYPE_EQUIP] = new int[] { 7, 2 };
+			data[TYPE_REMOVE_AD] = new int[] { 0, 0 };
+			return data;
 		}
 
 		// A message with an OK button.
@@ -55,21 +158,140 @@ namespace form
 			return f;
 		}
 
+		// A talk by the character (index into characters_): its pages split at tabs, <0>… filled from arg.
+		public static SubForm MakeTalkForm(int charaIndex, string text, string arg)
+		{
+			SubForm f = new SubForm(0);
+			f.humanCharaIndex_ = charaIndex;
+			f.talkArg_ = arg;
+			if (arg != null && arg.Length > 0) text = main.AppData.GetInstance().Replace(text, arg);
+			f.textAry_ = text.Split('\t');
+			return f;
+		}
+
+		// A menu of the kind beside its parent menu.
+		public SubForm MakeSubMenu(int kind, int x, int y, int parentSelect)
+		{
+			return new SubForm(kind, x, y + parentSelect * (menuHeight_ - 1));
+		}
+
+		// A dialog with OK.
+		public bool Push(string message)
+		{
+			return Push(MakeDialog(message));
+		}
+
+		// A dialog with its buttons; its result is read back through dialog_.
+		public bool Push(string message, string buttons)
+		{
+			dialog_ = MakeDialog(message, buttons, 1);
+			return Push(dialog_);
+		}
+
+		public bool Pop(int result)
+		{
+			result_ = result;
+			return Pop();
+		}
+
 		public override bool Init()
 		{
 			base.Init();
 			frame_ = 0;
 			result_ = -1;
+			if (type_ == 0) {
+				textLay_ = new TextLayout();
+				textIdx_ = 0;
+				textLay_.SetText(textAry_[0]);
+			}
+			InitMenu();
+			SetSoftlabel();
 			return true;
+		}
+
+		public override bool Resume()
+		{
+			base.Resume();
+			SetSoftlabel();
+			return true;
+		}
+
+		// The soft labels of the type.
+		public void SetSoftlabel()
+		{
+			int[] labels = configData_[type_ < configData_.Length ? type_ : 0];
+			SetSoftLabel(main.AppData.softLabels_[labels[0]], main.AppData.softLabels_[labels[1]]);
+		}
+
+		// The items of the menu types.
+		private void InitMenu()
+		{
+			menus_ = null;
+			switch (type_) {
+			case 2:
+				menuHeight_ = 26;
+				AddMenu(11, 1);
+				AddMenu(12, 1);
+				AddMenu(16, 1);
+				AddMenu(18, 1);
+				AddMenu(19, 1);
+				AddMenu(25, 1);
+				AddMenu(10, 1);
+				AddMenu(0, 1);
+				if (GameDefines.ADMOB_ENABLE) AddMenu(36, 1);
+				break;
+			case 3:
+				AddMenu(21, 1);
+				AddMenu(23, 1);
+				AddMenu(24, 1);
+				AddMenu(20, 1);
+				AddMenu(35, 1);
+				break;
+			case 4:
+				AddMenu(1, 1);
+				AddMenu(2, 1);
+				AddMenu(3, 1);
+				AddMenu(4, 1);
+				AddMenu(9, 1);
+				AddMenu(5, 1);
+				break;
+			case 5:
+				AddMenu(13, 1);
+				AddMenu(14, 1);
+				AddMenu(15, 1);
+				AddMenu(17, 1);
+				break;
+			case 6:
+				AddMenu(2, 1);
+				AddMenu(3, 1);
+				AddMenu(22, 1);
+				break;
+			case 16:
+				AddMenu(6, 1);
+				AddMenu(7, 1);
+				AddMenu(8, 1);
+				break;
+			case TYPE_SORT_MENU:
+				for (int i = 26; i <= 34; i++) AddMenu(i, 1);
+				break;
+			}
 		}
 
 		public override void Draw(Graphics g)
 		{
 			base.Draw(g);
-			frame_++;
-			if (type_ == 1) {
+			if (type_ == 1 || type_ == 15 || type_ == TYPE_DIALOG2) {
 				DrawDialog(g);
+			} else if (IsMenu()) {
+				g.SetOrigin(x_, y_);
+				DrawMenu(g, type_ == 2 ? 0 : (type_ == TYPE_SORT_MENU ? 2 : 1));
+				g.SetOrigin(0, 0);
+			} else if (type_ == 0) {
+				DrawTalk(g);
+			} else if (type_ >= 20 && type_ != TYPE_REMOVE_AD && type_ != TYPE_DIALOG2) {
+				_draw2(g);
 			}
+			// TODO(#5): the types 2–19 and TYPE_REMOVE_AD that are not drawn yet
 		}
 
 		// The message and its buttons, the chosen one highlighted.
@@ -89,7 +311,7 @@ namespace form
 			for (int i = 0; i < selectButtons_.Length; i++) {
 				int cx = wnd[WNDRET_BOX_LEFT] + w * i + w / 2;
 				if (i == select_) {
-					g.SetColor(main.AppData.SELECT_TEXT);
+					g.SetColor(apdat_.COLOR_SELECT_TEXT);
 				} else {
 					g.SetColor(0, 0, 0);
 				}
@@ -98,22 +320,180 @@ namespace form
 			}
 		}
 
+		// The talk window: the speaker's name and the page shown so far.
+		private void DrawTalk(Graphics g)
+		{
+			int[] wnd = apdat_.DrawWindow(g, 220, 70, 80, null);
+			if (humanCharaIndex_ >= 0 && humanCharaIndex_ < apdat_.characters_.Length) {
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), apdat_.characters_[humanCharaIndex_].name_, wnd[WNDRET_BOX_LEFT] + 8, wnd[WNDRET_BOX_TOP] + 4);
+			}
+			g.SetColor(30, 30, 30);
+			textLay_.Draw(g, wnd[WNDRET_BOX_LEFT] + 8, wnd[WNDRET_BOX_TOP] + 20);
+			surface.GameView.AddTouch(g, 1, 0, 0, 240, 400, 20);
+		}
+
 		// Menus and popups: forms that a menu's choice closes together.
 		public bool IsMenu()
 		{
-			return type_ == 2 || type_ == 3 || type_ == 4 || type_ == 5 || type_ == 6 || type_ == 16;
+			return type_ == 2 || type_ == 3 || type_ == 4 || type_ == 5 || type_ == 6 || type_ == 16 || type_ == TYPE_SORT_MENU;
 		}
 
+		//------------------------------------------------------------------
+		//	窓
+		public int[] DrawWindow(Graphics g, int w, int h, string title, int sidePad, int headerH, int footerH, int flags)
+		{
+			return DrawWindow(g, w, h, title, sidePad, headerH, footerH, flags, -1, 0, 0);
+		}
+
+		public int[] DrawWindow(Graphics g, int w, int h, string title, int sidePad, int headerH, int footerH, int flags, int page, int pageNum)
+		{
+			return DrawWindow(g, w, h, title, sidePad, headerH, footerH, flags, page, pageNum, 0x100000);
+		}
+
+		// A window with its title, a header line, the box and a footer line; with pages, the page and its arrows.
+		public int[] DrawWindow(Graphics g, int w, int h, string title, int sidePad, int headerH, int footerH, int flags, int page, int pageNum, int touchType)
+		{
+			if (pageNum > 1) title = title + " " + (page + 1) + "/" + pageNum;
+			int[] outer = apdat_.DrawWindow(g, w, h, 0, title);
+			int[] ret = new int[7];
+			ret[WNDRET_LEFT] = outer[0];
+			ret[WNDRET_WIDTH] = w;
+			ret[WNDRET_BOX_LEFT] = outer[0] + sidePad;
+			ret[WNDRET_BOX_TOP] = outer[1] + headerH;
+			ret[WNDRET_BOX_RIGHT] = outer[2] - sidePad;
+			ret[WNDRET_BOX_BOTTOM] = outer[3] - footerH;
+			ret[WNDRET_BOX_WIDTH] = ret[WNDRET_BOX_RIGHT] - ret[WNDRET_BOX_LEFT];
+			if ((flags & WNDFLAG_BOX) != 0) {
+				apdat_.DrawBox(g, ret[WNDRET_BOX_LEFT], ret[WNDRET_BOX_TOP], ret[WNDRET_BOX_RIGHT], ret[WNDRET_BOX_BOTTOM]);
+			}
+			if (pageNum > 1) {
+				surface.GameView.AddTouch(g, 1, outer[0] - 8, outer[1] - 8, 16, 16, 16);
+				surface.GameView.AddTouch(g, 1, outer[2] - 8, outer[1] - 8, 16, 16, 18);
+			}
+			return ret;
+		}
+
+		public int GetBoxHeaderY(int boxTop)
+		{
+			return boxTop - 14;
+		}
+
+		public int GetBoxFooterY(int boxBottom)
+		{
+			return boxBottom + 4;
+		}
+
+		// A button; returns its area {x, y, w, h}.
+		public int[] DrawCommand(FontSpec font, Graphics g, string s, int x, int y, int anchor, bool selected, int pad, bool hilite)
+		{
+			int w = g.StringWidth(font, s) + pad * 2;
+			int left = anchor == Graphics.HALIGN_CENTER ? x - w / 2 : (anchor == Graphics.HALIGN_RIGHT ? x - w : x);
+			if (hilite) {
+				g.SetColor(apdat_.COLOR_SELECT_BG);
+				g.FillRect(left, y - 1, w, 14);
+			}
+			g.SetColor(selected ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
+			g.DrawString(font, s, left + w / 2, y, Graphics.HALIGN_CENTER);
+			return new int[] { left, y - 2, w, 16 };
+		}
+
+		public int[] DrawCommand(FontSpec font, Graphics g, string s, int x, int y, int anchor, bool selected, bool hilite)
+		{
+			return DrawCommand(font, g, s, x, y, anchor, selected, 2, hilite);
+		}
+
+		public int[] DrawCommand(Graphics g, string s, int x, int y, int anchor, bool selected, int pad, bool hilite)
+		{
+			return DrawCommand(LF("10,,+1"), g, s, x, y, anchor, selected, pad, hilite);
+		}
+
+		public int[] DrawCommand(Graphics g, string s, int x, int y, int width, int anchor, bool selected, bool hilite)
+		{
+			int[] area = DrawCommand(LF("10,,+1"), g, s, x + (anchor == Graphics.HALIGN_CENTER ? width / 2 : 0), y, anchor, selected, 2, hilite);
+			return area;
+		}
+
+		public void PushFontSize(Graphics g, int size, int mode)
+		{
+			fontSizeBak_ = g.GetFont().size_;
+			g.SetFont(new FontSpec(size, 0, 0));
+		}
+
+		public void BackFontSize(Graphics g)
+		{
+			g.SetFont(new FontSpec(fontSizeBak_, 0, 0));
+		}
+
+		private void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand)
+		{
+			DrawScroll(g, wnd, num, showMax, expand, 0x20000);
+		}
+
+		// An equipment's stats on one line.
+		public void DrawEquipItemSpeck(Graphics g, int[] wnd, int y, data.ItemData item)
+		{
+			if (item == null) return;
+			g.SetColor(30, 30, 30);
+			string s = "";
+			for (int i = 0; i < item.equipStatus_.Length; i++) {
+				if (item.equipStatus_[i] != 0) s += data.Character.STATUSNAME_2CHARA[i] + "+" + item.equipStatus_[i] + " ";
+			}
+			g.DrawString(LF("10,,+1"), s.Trim(), 120, y, Graphics.HALIGN_CENTER);
+		}
+
+		private void DrawCharaList(Graphics g, int[] wnd, int pageId, int[] list, int showMax, bool[] checks)
+		{
+			// TODO(#5): the villager rows of a list tab
+		}
+
+		// The scenery of a battle field in z-list 0, for a preview.
+		private void MakeZStageObject(data.StageData stage, int x, int z, int w, int depth, int objMax, int zlist)
+		{
+			// TODO(#7): the field's objects
+		}
+
+		public void SetEvent(int page)
+		{
+			// TODO(#4): the event's picture
+		}
+
+		public void WarReady(data.LordData enemy, int[] charaIds)
+		{
+			// TODO(#7): the party joins, the march begins
+		}
+
+		//------------------------------------------------------------------
+		//	タッチ
 		public override int GetTouchValue(int tag, int index)
 		{
-			if ((tag & 0xFFFF0000) == 0x20000) return select_;
+			switch (tag & unchecked((int)0xFFFF0000)) {
+			case 0x20000:
+				return select_;
+			case 0x40000:
+				return scrollValue_;
+			case 0x100000:
+				return tab_;
+			case 0x170000:
+				return page_;
+			}
 			return base.GetTouchValue(tag, index);
 		}
 
 		public override void SetTouchValue(int tag, int value)
 		{
-			if ((tag & 0xFFFF0000) == 0x20000) {
+			switch (tag & unchecked((int)0xFFFF0000)) {
+			case 0x20000:
 				select_ = value;
+				return;
+			case 0x40000:
+				scrollValue_ = value;
+				return;
+			case 0x100000:
+				tab_ = value;
+				return;
+			case 0x170000:
+				page_ = value;
 				return;
 			}
 			base.SetTouchValue(tag, value);

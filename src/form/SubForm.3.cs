@@ -1,5 +1,4 @@
 using surface;
-using apdat;
 using java.lang;
 using System;
 using bririlin.unity.ui;

@@ -1,5 +1,7 @@
+using panel = kfw.panel;
+using dalviren = kfw;
 using System;
-using bririlin.common.cfg;
+using Config = cfg.MyConfig;
 using bririlin.unity.ui;
 
 namespace form

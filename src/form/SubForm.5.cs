@@ -8,7 +8,6 @@ using surface;
 using game;
 using data;
 using bririlin.unity.ui;
-using common;
 using java.util;
 using java.lang;
 

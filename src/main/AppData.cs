@@ -205,6 +205,11 @@ namespace main
 			zsort_[list].Clear();
 		}
 
+		public void InsertGameObject(int list, int type, int id, int depth, int seb, int frame, int x, int y)
+		{
+			InsertGameObject(list, type, id, depth, seb, frame, x, y, 0, 0, 255);
+		}
+
 		public void InsertGameObject(int list, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int image)
 		{
 			InsertGameObject(list, type, id, depth, seb, frame, x, y, flag, image, 255);
@@ -332,11 +337,37 @@ namespace main
 			return v > max ? max : v;
 		}
 
+		public static long ClampMax(long v, long max)
+		{
+			return v > max ? max : v;
+		}
+
 		public static void ArrayChange(int[] a, int i, int j)
 		{
 			int t = a[i];
 			a[i] = a[j];
 			a[j] = t;
+		}
+
+		public static void ArrayChange(bool[] a, int i, int j)
+		{
+			bool t = a[i];
+			a[i] = a[j];
+			a[j] = t;
+		}
+
+		public static void ArrayChange(FastVector v, int i, int j)
+		{
+			object t = v.elementData[i];
+			v.elementData[i] = v.elementData[j];
+			v.elementData[j] = t;
+		}
+
+		public static void ArrayChange(java.util.Vector v, int i, int j)
+		{
+			object t = v.ElementAt(i);
+			v.SetElementAt(v.ElementAt(j), i);
+			v.SetElementAt(t, j);
 		}
 
 		// Every int of a nested int array set to v.

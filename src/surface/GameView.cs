@@ -11,6 +11,7 @@ namespace surface
 	public class GameView
 	{
 		public const int TAG_TITLE_MENU = 0x30000;
+		public const int VALUE_SELECT = -1;
 		private static GameView instance_;
 		private List<int[]> areas_ = new List<int[]>();
 		private List<int[]> drawing_ = new List<int[]>();
@@ -40,6 +41,17 @@ namespace surface
 		public bool CheckTouch(int kind)
 		{
 			return touchedKind_ == kind;
+		}
+
+		// An area that presses SELECT: the whole screen, or a button.
+		public static void AddTouch(int kind)
+		{
+			AddTouch(new Graphics(), kind, 0, 0, 240, 480, VALUE_SELECT, null);
+		}
+
+		public static void AddTouch(Graphics g, int kind, int x, int y, int w, int h)
+		{
+			AddTouch(g, kind, x, y, w, h, VALUE_SELECT, null);
 		}
 
 		public static void AddTouch(Graphics g, int kind, int x, int y, int w, int h, int value)
@@ -80,8 +92,8 @@ namespace surface
 				if (a[6] != form.GetHashCode() || e.x_ < a[1] || e.y_ < a[2] || e.x_ >= a[1] + a[3] || e.y_ >= a[2] + a[4]) continue;
 				touchedKind_ = a[0];
 				int value = a[5];
-				if (a[0] == 1) {
-					Canvas.GetInstance().InjectKey(1 << value);
+				if (a[0] == 1 || value == VALUE_SELECT) {
+					Canvas.GetInstance().InjectKey(value == VALUE_SELECT ? Key.SELECT : 1 << value);
 					return;
 				}
 				if (a[0] == 0) value |= TAG_TITLE_MENU;

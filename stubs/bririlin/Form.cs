@@ -210,11 +210,11 @@ namespace bririlin.unity.form
 				PreUpdate();
 				GetTopForm().Update();
 			}
-			Updated();
 			if (terminated_ || forms_.Count == 0) {
 				terminated_ = true;
 				return;
 			}
+			Updated();
 			DrawAllForms();
 			canvas.EndFrame();
 		}

@@ -6,6 +6,20 @@ using System.Collections.Generic;
 using bririlin.unity.form;
 using bririlin.unity.surface;
 
+namespace bririlin.unity
+{
+	// The device's language.
+	public static class Language
+	{
+		public static string code_ = "ja-JP";
+
+		public static string GetLanguageCode()
+		{
+			return code_;
+		}
+	}
+}
+
 namespace bririlin.unity.ui
 {
 	// Key masks: a DoJa key index n is the mask 1 << n.
@@ -98,6 +112,11 @@ namespace bririlin.unity.ui
 			return font_;
 		}
 
+		public Font GetFont(object face)
+		{
+			return new Font();
+		}
+
 		public void SetFont(FontSpec font)
 		{
 			font_ = font;
@@ -131,6 +150,14 @@ namespace bririlin.unity.ui
 		{
 		}
 
+		public void DrawLine(float x1, float y1, float x2, float y2)
+		{
+		}
+
+		public void DrawRect2(float x, float y, float w, float h)
+		{
+		}
+
 		public void SetClip(float x, float y, float w, float h)
 		{
 		}
@@ -139,11 +166,19 @@ namespace bririlin.unity.ui
 		{
 		}
 
+		public void ClipRect(float x, float y, float w, float h, bool intersect)
+		{
+		}
+
 		public void ClearClip()
 		{
 		}
 
 		public void SetRenderMode(int mode, int alpha)
+		{
+		}
+
+		public void SetRenderMode(int mode, int alpha, int alpha2)
 		{
 		}
 
@@ -161,6 +196,29 @@ namespace bririlin.unity.ui
 
 		public void DrawScaledImage(Image img, float x, float y, float w, float h, int sx, int sy, int sw, int sh)
 		{
+		}
+
+		public void DrawString(FontSpec font, long v, float x, float y, int align)
+		{
+			DrawString(font, v.ToString(), x, y, align);
+		}
+
+		public void DrawString(long v, float x, float y, int align)
+		{
+			DrawString(v.ToString(), x, y, align);
+		}
+
+		// Rich text: <co=…>…</co> colours it, <br> breaks the line; recorded without its tags.
+		public void DrawString2(string s, float x, float y, int align)
+		{
+			DrawString2(null, s, x, y, align);
+		}
+
+		public void DrawString2(FontSpec font, string s, float x, float y, int align)
+		{
+			if (s == null) return;
+			string[] lines = System.Text.RegularExpressions.Regex.Replace(s, "<co=[^>]*>|</co>", "").Replace("<br>", "\n").Split('\n');
+			for (int i = 0; i < lines.Length; i++) DrawString(font, lines[i], x, y + i * 14, align);
 		}
 
 		public void DrawString(string s, float x, float y)
@@ -201,6 +259,14 @@ namespace bririlin.unity.ui
 			int w = 0;
 			foreach (char c in s ?? "") w += c < 128 ? size / 2 : size;
 			return w;
+		}
+	}
+
+	public class Font
+	{
+		public int StringWidth(FontSpec font, string s)
+		{
+			return new Graphics().StringWidth(font, s);
 		}
 	}
 
@@ -252,6 +318,17 @@ namespace bririlin.unity.ui
 		public int GetHeight(int frame)
 		{
 			return 16;
+		}
+
+		public void SetCurFrame(int frame)
+		{
+			frame_ = frame % maxFrame_;
+		}
+
+		// A part of a frame: {x, y, image, flags, width, height}.
+		public int[] GetSprite(int frame, int part)
+		{
+			return new int[] { 0, 0, 0, 0, 16, 16 };
 		}
 
 		public void Draw(Graphics g, float x, float y, Image[] img, int frame)
@@ -306,6 +383,10 @@ namespace bririlin.unity.ui
 		{
 		}
 
+		public void DrawSebAnchor(Graphics g, float x, float y, int seb, int anchor)
+		{
+		}
+
 		public bool IsDisposed()
 		{
 			return disposed_;
@@ -317,23 +398,63 @@ namespace bririlin.unity.ui
 		}
 	}
 
+	// Text in a box, drawn at once (static Draw), or shown a few characters a frame (an instance).
 	public class TextLayout
 	{
-		// Text fitted in a box: the stand-in records it at the box's anchor.
+		private string text_ = "";
+		private int shown_;
+
 		public static void Draw(Graphics g, string text, float x, float y, float w, float h, int color)
 		{
-			Draw(g, text, x, y, w, h, color, 0, Graphics.HALIGN_LEFT);
+			Draw(null, g, text, x, y, w, h, color, 0, Graphics.HALIGN_LEFT);
 		}
 
 		public static void Draw(Graphics g, string text, float x, float y, float w, float h, int color, int flags)
 		{
-			Draw(g, text, x, y, w, h, color, flags, Graphics.HALIGN_LEFT);
+			Draw(null, g, text, x, y, w, h, color, flags, Graphics.HALIGN_LEFT);
 		}
 
 		public static void Draw(Graphics g, string text, float x, float y, float w, float h, int color, int flags, int align)
 		{
+			Draw(null, g, text, x, y, w, h, color, flags, align);
+		}
+
+		public static void Draw(FontSpec font, Graphics g, string text, float x, float y, float w, float h, int color, int flags, int align)
+		{
 			g.SetColor(color);
-			g.DrawString(text, x, y, align);
+			g.DrawString2(font, text, x, y, align);
+		}
+
+		public void SetText(string text)
+		{
+			text_ = text ?? "";
+			shown_ = 0;
+		}
+
+		public string GetText()
+		{
+			return text_;
+		}
+
+		// Two more characters.
+		public void Frame()
+		{
+			shown_ = Math.Min(shown_ + 2, text_.Length);
+		}
+
+		public bool IsEnd()
+		{
+			return shown_ >= text_.Length;
+		}
+
+		public void Flush()
+		{
+			shown_ = text_.Length;
+		}
+
+		public void Draw(Graphics g, float x, float y)
+		{
+			g.DrawString2(text_.Substring(0, shown_), x, y, Graphics.HALIGN_LEFT);
 		}
 	}
 

@@ -313,6 +313,11 @@ namespace bririlin.unity.graph
 	public static class Graph
 	{
 		// From a to b over frames steps at step t (clamped); power > 0 eases out, < 0 eases in, 0 is linear.
+		public static int Easing(int a, int b, int frames, int t)
+		{
+			return Easing(a, b, frames, t, 0);
+		}
+
 		public static int Easing(int a, int b, int frames, int t, int power)
 		{
 			if (frames <= 0 || t >= frames) return b;

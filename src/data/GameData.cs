@@ -1,0 +1,204 @@
+using java.util;
+
+namespace data
+{
+	// An item: materials, products, equipment and animals (res/items.txt).
+	public partial class ItemData : BaseData
+	{
+		public static readonly string[] CATEGORYNAMES = { "武器", "防具", "装飾", "お守り", "動物", "書物", "薬", "商品" };
+
+		public string name_;
+		public string explain_;
+		public int icon_;
+		public int category_;			//	4=動物,7=商品
+		public int state_;				//	1=研究可,2=研究中,3=入手済み
+		public int price_;
+		public int basePrice_;
+		public int buyNum_;
+		public int stock_;
+		public int saleNum_;
+		public bool infinitySale_;
+		public bool new_;
+		public int labCost_;
+		public int labTimeMax_ = -1;
+		public int[] equipStatus_ = new int[Character.STATUS_MAX];
+		public int[] equipSpecial_ = new int[2];
+		public int[][] productMaterial_ = new int[0][];
+		public int[] saleFacility_ = new int[0];
+		public int[][] purchaseScript_;
+		public int[][] labScript_;
+	}
+
+	// A kind of map chip: ground, road, water and each kind of building (res/chipmodels.txt).
+	public partial class ChipModel : BaseData
+	{
+		public static readonly string[] SPECEFFNAMES_LONG = { "集客力", "生産力", "防御力", "癒し" };
+
+		public string name_;
+		public int type_;				//	1=家,3=店,5=材料,7=引継ぎ
+		public int state_;
+		public int seb_;
+		public int frame_;
+		public int price_;
+		public int haveNum_;
+		public bool new_;
+		public int lastMonthProfit_ = -1;
+	}
+
+	// A lord of the world map (res/lords.txt): [0] is the shogunate, the player's side.
+	public partial class LordData : BaseData
+	{
+		public static readonly string[] SOLDIERTYPENAMES = { "鉄砲", "弓", "足軽", "騎馬" };
+		public static readonly string[] SOLDIERTYPENAMES_LONG = { "鉄砲隊", "弓隊", "足軽隊", "騎馬隊" };
+
+		public string name_;
+		public string fname_;
+		public int kamon_ = -1;
+		public int type_;				//	1=大名,2=山賊,3=鍛錬,4=一揆,5=徳川
+		public int state_;				//	1=攻略可,2=攻略済み
+		public int field_;
+		public int flagNo_;
+		public int[][] winItems_ = new int[0][];
+		public int[] soldiersChara_ = new int[4];
+		public int[] soldierAddition_ = new int[4];
+		public int[] soldierUpCount_ = new int[4];
+		public int[][] joinCharacters_ = new int[0][];
+	}
+
+	// A territory of the world map (res/territories.txt).
+	public partial class TerritoryData : BaseData
+	{
+		public string name_;
+		public int area_;
+		public int ruler_;
+		public int lord_;
+		public int cost_;
+		public bool capture_;
+	}
+
+	// A skill of a character (res/skills.txt).
+	public partial class SkillData : BaseData
+	{
+		public string name_;
+		public string explain_;
+		public int icon_;
+	}
+
+	// A battle field (res/stages.txt).
+	public partial class StageData : BaseData
+	{
+		public string name_;
+		public int lines_;
+	}
+}
+
+namespace data
+{
+	public partial class ItemData
+	{
+		public int equipTerm_;			//	4=男,8=女
+
+		public int GetIcon()
+		{
+			return icon_;
+		}
+
+		public void ChangeState(int state)
+		{
+			state_ = state;
+		}
+
+		// The equipment slot the item goes in, -1 when it is not worn.
+		public int GetEquipPosition()
+		{
+			switch (category_) {
+			case 0:
+				return 0;
+			case 1:
+				return 1;
+			case 2:
+				return 2;
+			case 4:
+				return 3;
+			}
+			return -1;
+		}
+
+		public bool CheckEquip()
+		{
+			return GetEquipPosition() >= 0;
+		}
+
+		public bool CheckEquipTerm(int bit)
+		{
+			return (equipTerm_ & bit) != 0;
+		}
+
+		// Each one bought makes the next dearer by a tenth of its first price.
+		public void RaisePrice()
+		{
+			price_ += System.Math.Max(1, basePrice_ / 10);
+		}
+	}
+
+	public partial class ChipModel
+	{
+		public int[] spec_ = { -1, 0 };
+		public int width_ = 1;
+		public int height_ = 1;
+
+		public int GetSpec(int i)
+		{
+			return spec_[i];
+		}
+
+		public int GetWidthNum(int frame)
+		{
+			return width_;
+		}
+
+		public int GetHeightNum(int frame)
+		{
+			return height_;
+		}
+	}
+
+	public partial class LordData
+	{
+		public int[] soldierPower_ = new int[4];
+		public int marchCost_;
+
+		public int GetSoldierPowerMax(int type)
+		{
+			return soldierPower_[type];
+		}
+
+		public int GetSoldierPowerMaxLimit()
+		{
+			return 9999;	// TODO(#6): the limit of the troops
+		}
+
+		public int GetSoldierUpCost(int type)
+		{
+			return 100 * (soldierUpCount_[type] + 1);	// TODO(#6): the cost of strengthening
+		}
+
+		public bool CheckCorpsBattle()
+		{
+			return type_ == 5;
+		}
+
+		public int GetMarchCost()
+		{
+			return marchCost_;
+		}
+
+		public int GetMarchCost(int[] charaIds)
+		{
+			int cost = marchCost_;
+			main.AppData apdat = main.AppData.GetInstance();
+			foreach (int id in charaIds) cost += apdat.characters_[id].GetMarchCost(this);
+			return cost;
+		}
+	}
+}

@@ -1,0 +1,257 @@
+using System;
+using bririlin.unity.form;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using form;
+
+namespace main
+{
+	// The game's state behind the village, the world and the dialogs.
+	public partial class AppData
+	{
+		public static readonly string[] REPORTTEXT = { "施設の売上", "旅人の宿泊", "お店", "村人", "維持費", "合戦", "研究", "その他" };
+		public static readonly int[] REPORTFLAGS = { 1, 1, 2, 2, 2, 3, 2, 3 };	//	1=収入,2=支出
+		public static readonly string[] TECKNAME = { "建築", "農業", "商業", "武術", "忍術", "医術" };
+		public static readonly int[] TECKORDER = { 0, 1, 2, 3, 4, 5 };
+
+		public static string[] talks_ = new string[0];		//	会話 "話者\t次\t文…"
+
+		public int COLOR_FONT_BLACK = Graphics.GetColorOfRGB(30, 30, 30);
+		public int COLOR_RULED_LINE = Graphics.GetColorOfRGB(200, 190, 160);
+		public int COLOR_SELECT_BG = Graphics.GetColorOfRGB(200, 200, 255);
+
+		public data.ItemData[] itemData_ = new data.ItemData[0];
+		public data.ChipModel[] chipModels_ = new data.ChipModel[0];
+		public data.LordData[] lordData_ = new data.LordData[0];
+		public data.LordData lordGeneral_;
+		public data.SkillData[] skillData_ = new data.SkillData[0];
+		public data.StageData[] stageData_ = new data.StageData[0];
+		public data.TerritoryData[] territoryData_ = new data.TerritoryData[0];
+		public string[] manualTexts_ = new string[0];
+		public bool[] takeChips_ = new bool[0];
+		public int[] eventNum_ = new int[256];
+		public int[] technology_ = new int[6];
+		public int[] technologyMax_ = new int[6];
+		public int[] technologyIcon_ = new int[6];
+		public long[][][] recordReports_ = { new long[][] { new long[8], new long[8] }, new long[][] { new long[8], new long[8] } };
+		public game.Map map_;
+		public ResourceManager[] resChip_ = { new ResourceManager(null, null, null, null, null, null, null) };
+		public FastVector viewFighters_ = new FastVector();
+		public int warLord_ = -1;
+		public int warMarchTime_;
+		public int warMarchTimeMax_ = -1;
+		public string saveLine_ = "";
+
+		//------------------------------------------------------------------
+		//	お金
+		public bool CheckMoney(long cost)
+		{
+			return save_.lngs[0] >= cost;
+		}
+
+		// Pays: the money goes down and the report's row (category) goes up.
+		public void SubMoney(long cost, int category)
+		{
+			save_.lngs[0] -= cost;
+			recordReports_[0][1][category] += cost;
+			recordReports_[1][1][category] += cost;
+		}
+
+		public int GetUpkeep()
+		{
+			return 0;	// TODO(#5): the monthly upkeep of facilities and villagers
+		}
+
+		//------------------------------------------------------------------
+		//	フォーム
+		// Pops every menu on top of the stack.
+		public bool RemoveAllMenuForms()
+		{
+			FormManager formMan = FormManager.GetInstance();
+			while (formMan.GetTopForm() is SubForm && ((SubForm)formMan.GetTopForm()).IsMenu()) {
+				formMan.Pop();
+			}
+			return true;
+		}
+
+		public bool IsPushSoftLabel(int labelId, int key)
+		{
+			return IsPushSoftLabel(labelId) || Canvas.GetInstance().CheckKeyPulse(key);
+		}
+
+		// <0>, <1>… in text filled from the tab-separated args.
+		public string Replace(string text, string args)
+		{
+			return MyFormBase.LT(text, args);
+		}
+
+		//------------------------------------------------------------------
+		//	イベント
+		public void ExecEvent(int id)
+		{
+			ExecEvent(id, null, null);
+		}
+
+		public void ExecEvent(int id, string args)
+		{
+			ExecEvent(id, args, null);
+		}
+
+		public void ExecEvent(int id, string args, int[] iargs)
+		{
+			eventNum_[id]++;
+			// TODO(#4): the event's talk
+		}
+
+		public bool CheckAlreadyEvent(int id)
+		{
+			return eventNum_[id] > 0;
+		}
+
+		public SubForm ExecuteScript(int[][] script, bool now)
+		{
+			return ExecuteScript(script, now, null, null, 0);
+		}
+
+		public SubForm ExecuteScript(int[][] script, bool now, string args, int[] iargs)
+		{
+			return ExecuteScript(script, now, args, iargs, 0);
+		}
+
+		public SubForm ExecuteScript(int[][] script, bool now, string args, int[] iargs, int start)
+		{
+			return null;	// TODO(#4): the script's commands
+		}
+
+		public void AddPopupMessage(int type, string text)
+		{
+			AddPopupMessage(type, text, -1, 0, 0, 0);
+		}
+
+		public void AddPopupMessage(int type, string text, int id, int a, int b, int c)
+		{
+			// TODO(#4): the popups over the village
+		}
+
+		public void RemovePopupMessages(int id)
+		{
+			// TODO(#4): the popups over the village
+		}
+
+		//------------------------------------------------------------------
+		//	セーブ
+		public void SaveGame()
+		{
+			throw new NotImplementedException("TODO(#3): save the game");
+		}
+
+		public void SaveTakeData()
+		{
+			// TODO(#3): the carried-over characters and chips
+		}
+
+		//------------------------------------------------------------------
+		//	村と合戦
+		public game.Human SearchHuman(int charaId)
+		{
+			return null;	// TODO(#4): the resident on the map
+		}
+
+		public int GetBattleForceMax(data.LordData lord)
+		{
+			return -1;	// TODO(#7): the members a war party may have
+		}
+
+		public int GetBattleForceTalker()
+		{
+			return 0;	// TODO(#7): who speaks for the war party
+		}
+
+		public int GetConquestTotal()
+		{
+			return 0;	// TODO(#6): the provinces taken
+		}
+
+		public long GetImperialBonus()
+		{
+			return 0;	// TODO(#6): the shogunate's reward
+		}
+
+		//------------------------------------------------------------------
+		//	描画
+		public int GetEquipSeb(data.Character chara, int defaultSeb)
+		{
+			return defaultSeb;
+		}
+
+		public int GetBodyFrame(int motion, int counter)
+		{
+			return motion * 4 + counter / 4 % 4;
+		}
+
+		public int GetBodyFrame(data.Character chara, int motion, int counter, bool turn, int n)
+		{
+			return (turn ? 100 : 0) + motion * 4 + counter / 4 % 4;
+		}
+
+		public void DrawHuman(Graphics g, int x, int y, int equipSeb, int bodyFrame, int charaId, int a, int b, int c)
+		{
+			DrawHuman(g, x, y, equipSeb, bodyFrame, charaId);
+		}
+
+		public void DrawSeb(Graphics g, int x, int y, SebData seb, Image[] img, int frame, int sx, int sy, int opt, int h)
+		{
+			seb.Draw(g, x, y, img, frame);
+		}
+
+		public void DrawIcon(Graphics g, int x, int y, int icon)
+		{
+			resCom_.DrawSeb(g, x, y, 20, icon);
+		}
+
+		public void DrawChipModel(Graphics g, data.ChipModel model, int x, int y, bool turn, int frame, bool shadow)
+		{
+			resChip_[model.seb_ / 1000].DrawSeb(g, x, y, model.seb_ % 1000, frame);
+		}
+
+		public void DrawFukidashi(Graphics g, int x, int y, int kind, int frame)
+		{
+			resCom_.DrawSeb(g, x, y, 14, kind);
+		}
+
+		public void DrawForceNum(Graphics g, long v, int x, int y, int anchor)
+		{
+			g.DrawString(CommaSeparate(v), x, y, anchor);
+		}
+
+		public void DrawNumImage(Graphics g, int set, long v, int x, int y, int pad, int anchor)
+		{
+			DrawNumImage(g, set, "", v, "", x, y, pad, anchor);
+		}
+
+		public void DrawNumImage(Graphics g, int set, string pre, long v, string suf, int x, int y, int anchor)
+		{
+			DrawNumImage(g, set, pre, v, suf, x, y, 0, anchor);
+		}
+
+		// A number in a digit-image set: recorded as its text.
+		public void DrawNumImage(Graphics g, int set, string pre, long v, string suf, int x, int y, int pad, int anchor)
+		{
+			g.DrawString(pre.Replace(";", "+") + v + suf, x, y, anchor);
+		}
+
+		public void DrawRankingGauge(Graphics g, int x, int y, int w, int value, int max, int style)
+		{
+			g.SetColor(60, 100, 200);
+			g.FillRect(x, y, max <= 0 ? 0 : w * Clamp(value, 0, max) / max, 4);
+		}
+
+		// The part index of count equal parts between left and right, gap apart: {from, to}.
+		public int[] GetEvenlyDivisionArea(int left, int right, int gap, int index, int count)
+		{
+			int w = (right - left - gap * (count - 1)) / count;
+			int from = left + (w + gap) * index;
+			return new int[] { from, from + w };
+		}
+	}
+}
