@@ -52,6 +52,8 @@ namespace data
 		public bool join_;				//	合戦に参加
 		public int formation_;
 		public int appearBase_;			//	旅人の来る間隔
+		public int appearTime_;
+		public int shadow_;
 		public int[] status_ = new int[STATUS_MAX];
 		public int[] baseStatus_ = new int[STATUS_MAX];
 		public int[] equip_ = new int[EQUIP_MAX];
@@ -103,6 +105,11 @@ namespace data
 				if (equip_[i] >= 0) v += apdat_.itemData_[equip_[i]].equipStatus_[s];
 			}
 			return main.AppData.Clamp(v, 0, STATUSMAX[s]);
+		}
+
+		public void ChangeState(int state)
+		{
+			state_ = state;
 		}
 
 		public void SetEquip(int slot, int itemId)

@@ -1,4 +1,5 @@
 using java.util;
+using bririlin.unity.ui;
 
 namespace data
 {
@@ -43,6 +44,20 @@ namespace data
 		public int haveNum_;
 		public bool new_;
 		public int lastMonthProfit_ = -1;
+		public int height_;
+		public int execItem_ = -1;
+		public int[] data_ = new int[1];
+		public int[][][] depthLayers_ = new int[0][][];
+
+		public void ChangeState(int state)
+		{
+			state_ = state;
+		}
+
+		public Seb GetSeb()
+		{
+			return main.AppData.GetInstance().resChip_[seb_ / 1000].seb[seb_ % 1000];
+		}
 	}
 
 	// A lord of the world map (res/lords.txt): [0] is the shogunate, the player's side.
@@ -63,6 +78,40 @@ namespace data
 		public int[] soldierAddition_ = new int[4];
 		public int[] soldierUpCount_ = new int[4];
 		public int[][] joinCharacters_ = new int[0][];
+		public int[] position_ = new int[2];
+		public int[] lordlessChara_ = new int[0];
+		public int customer_ = -1;
+		public int talker_;
+		public int rewardMoney_;
+		public int worldChip_;
+		public int[][] winScript_ = new int[0][];
+		public bool[] winItemGot_ = new bool[0];
+
+		public int GetWorldChip()
+		{
+			return worldChip_;
+		}
+
+		public int GetRewardMoney()
+		{
+			return rewardMoney_;
+		}
+
+		public int[][] GetWinScript()
+		{
+			return winScript_;
+		}
+
+		// Whether the win item i is given (not yet had).
+		public bool CheckGetWinItem(int i)
+		{
+			return i < winItemGot_.Length && !winItemGot_[i];
+		}
+
+		public void UpdatePower()
+		{
+			// TODO(#6): the lord's soldiers grow
+		}
 	}
 
 	// A territory of the world map (res/territories.txt).
@@ -74,6 +123,17 @@ namespace data
 		public int lord_;
 		public int cost_;
 		public bool capture_;
+		public int state_;				//	0=見えない,1=見える,2=里の土地
+		public int[] center_ = new int[2];
+		public int[] rect_ = new int[4];
+		public Vector mapchips_ = new Vector();
+		public int[][] outlines_ = new int[0][];
+		public int[][] execsScript_ = new int[0][];
+
+		public bool CheckVisible()
+		{
+			return state_ != 0;
+		}
 	}
 
 	// A skill of a character (res/skills.txt).
@@ -145,7 +205,7 @@ namespace data
 	{
 		public int[] spec_ = { -1, 0 };
 		public int width_ = 1;
-		public int height_ = 1;
+		public int depth_ = 1;
 
 		public int GetSpec(int i)
 		{
@@ -159,7 +219,7 @@ namespace data
 
 		public int GetHeightNum(int frame)
 		{
-			return height_;
+			return depth_;
 		}
 	}
 

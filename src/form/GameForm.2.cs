@@ -5,10 +5,8 @@ namespace form
 	using java.lang;
 	using java.util;
 	using bririlin.common;
-	using bririlin.common.cfg;
-	using bririlin.common.input;
+	using Config = cfg.MyConfig;
 	using bririlin.unity.graph;
-	using bririlin.unity.task;
 	using bririlin.unity.util;
 	using data;
 	using game;
@@ -222,8 +220,8 @@ namespace form
 						{
 							if (mapchip.Check(262144))
 							{
-								int x = mapchip.xi_;
-								int y = mapchip.yi_;
+								x = mapchip.xi_;
+								y = mapchip.yi_;
 								apdat_.map_.Destruct(mapchip);
 								apdat_.map_.Build(105, x, y, true);
 							}

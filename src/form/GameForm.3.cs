@@ -17,8 +17,8 @@ namespace form {
 			int mapTop = this.camY_ - map.worldView_[1];
 			int xiBegin = main.AppData.Clamp(mapLeft / 60, 0, map.bspList_[0].Length - 1);
 			int yiBegin = main.AppData.Clamp(mapTop / 45, 0, map.bspList_.Length - 1);
-			int xiEnd = main.AppData.Clamp((mapLeft + GameForm.VIEW_W) / 60, 0, map.bspList_[0].Length - 1);
-			int yiEnd = main.AppData.Clamp((mapTop + GameForm.VIEW_H) / 45, 0, map.bspList_.Length - 1);
+			int xiEnd = main.AppData.Clamp((mapLeft + this.VIEW_W) / 60, 0, map.bspList_[0].Length - 1);
+			int yiEnd = main.AppData.Clamp((mapTop + this.VIEW_H) / 45, 0, map.bspList_.Length - 1);
 			if (formMan_.IsCapturing()) {
 				xiBegin = main.AppData.Clamp(xiBegin - 3, 0, apdat_.map_.bspList_[0].Length - 1);
 				yiBegin = main.AppData.Clamp(yiBegin - 3, 0, apdat_.map_.bspList_.Length - 1);

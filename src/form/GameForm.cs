@@ -98,7 +98,7 @@ namespace form {
 							}
 						}
 					} catch (Exception e) {
-						if (bririlin.common.cfg.Config.PRINT) {
+						if (cfg.MyConfig.PRINT) {
 							bririlin.unity.util.Log.Info(e);
 						}
 					}
@@ -119,7 +119,7 @@ namespace form {
 					this.i4_[1] = this.camY_;
 					this.i4_[2] = this.VIEW_W;
 					this.i4_[3] = this.VIEW_H;
-					MakeZMapChips_();
+					MakeZMapChips(this.i4_);
 					MakeZObjects(this.i4_);
 
 					bool captureEnable = curMapChip != null;

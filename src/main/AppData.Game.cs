@@ -113,6 +113,11 @@ namespace main
 			return ExecuteScript(script, now, null, null, 0);
 		}
 
+		public SubForm ExecuteScript(int[] command, bool now, string args, int[] iargs)
+		{
+			return ExecuteScript(new int[][] { command }, now, args, iargs, 0);
+		}
+
 		public SubForm ExecuteScript(int[][] script, bool now, string args, int[] iargs)
 		{
 			return ExecuteScript(script, now, args, iargs, 0);
@@ -199,7 +204,7 @@ namespace main
 			DrawHuman(g, x, y, equipSeb, bodyFrame, charaId);
 		}
 
-		public void DrawSeb(Graphics g, int x, int y, SebData seb, Image[] img, int frame, int sx, int sy, int opt, int h)
+		public void DrawSeb(Graphics g, int x, int y, Seb seb, Image[] img, int frame, int sx, int sy, int opt, int h)
 		{
 			seb.Draw(g, x, y, img, frame);
 		}
@@ -209,7 +214,12 @@ namespace main
 			resCom_.DrawSeb(g, x, y, 20, icon);
 		}
 
-		public void DrawChipModel(Graphics g, data.ChipModel model, int x, int y, bool turn, int frame, bool shadow)
+		public void DrawChipModel(Graphics g, data.ChipModel model, int x, int y, bool turn, int frame, bool animate, data.Character chara, game.Human human, int counter)
+		{
+			DrawChipModel(g, model, x, y, turn, frame, animate);
+		}
+
+		public void DrawChipModel(Graphics g, data.ChipModel model, int x, int y, bool turn, int frame, bool animate)
 		{
 			resChip_[model.seb_ / 1000].DrawSeb(g, x, y, model.seb_ % 1000, frame);
 		}

@@ -200,6 +200,11 @@ namespace main
 
 		//------------------------------------------------------------------
 		//	Zソート描画
+		public void ClearZSortObjects()
+		{
+			for (int i = 0; i < zsort_.Length; i++) ClearZSortObjects(i);
+		}
+
 		public void ClearZSortObjects(int list)
 		{
 			zsort_[list].Clear();
@@ -208,6 +213,11 @@ namespace main
 		public void InsertGameObject(int list, int type, int id, int depth, int seb, int frame, int x, int y)
 		{
 			InsertGameObject(list, type, id, depth, seb, frame, x, y, 0, 0, 255);
+		}
+
+		public void InsertGameObject(int list, int type, int id, int depth, int seb, int frame, int x, int y, int flag)
+		{
+			InsertGameObject(list, type, id, depth, seb, frame, x, y, flag, 0, 255);
 		}
 
 		public void InsertGameObject(int list, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int image)
@@ -239,9 +249,21 @@ namespace main
 
 		public void DrawZSortObjects(Graphics g, int list)
 		{
+			DrawZSortObjects(g, list, -1);
+		}
+
+		// The objects of the list whose group (bit 1 bars and balloons, bit 2 see-through) is in the mask.
+		public void DrawZSortObjects(Graphics g, int list, int groupMask)
+		{
 			foreach (int[] o in zsort_[list]) {
+				if (groupMask != -1 && (GetTypeGroup(o[0]) & groupMask) == 0) continue;
 				GetTypeResource(o[0]).DrawSeb(g, o[5], o[6], o[3], o[4]);
 			}
+		}
+
+		private static int GetTypeGroup(int type)
+		{
+			return type == 0 || type == 6 ? 1 : 2;
 		}
 
 		// The sprite bank an object type draws from.

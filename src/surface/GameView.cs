@@ -66,12 +66,12 @@ namespace surface
 			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form });
 		}
 
-		public static void AddTouch(Graphics g, int kind, int x, int y, SebData seb, int frame, int value)
+		public static void AddTouch(Graphics g, int kind, int x, int y, Seb seb, int frame, int value)
 		{
 			AddTouch(g, kind, x, y, seb, frame, value, null);
 		}
 
-		public static void AddTouch(Graphics g, int kind, int x, int y, SebData seb, int frame, int value, TouchOption option)
+		public static void AddTouch(Graphics g, int kind, int x, int y, Seb seb, int frame, int value, TouchOption option)
 		{
 			int w = seb.GetWidth(frame);
 			int h = seb.GetHeight(frame);

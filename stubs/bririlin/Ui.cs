@@ -285,12 +285,12 @@ namespace bririlin.unity.ui
 	}
 
 	// A sprite bank entry: frames that draw nothing, with a frame count and a small fixed size.
-	public class SebData
+	public class Seb
 	{
 		private readonly int maxFrame_;
 		private int frame_;
 
-		public SebData(int maxFrame)
+		public Seb(int maxFrame)
 		{
 			maxFrame_ = maxFrame;
 		}
@@ -338,6 +338,10 @@ namespace bririlin.unity.ui
 		public void DrawFrame(Graphics g, float x, float y, Image[] img, int frame)
 		{
 		}
+
+		public void DrawFrame(Graphics g, float x, float y, Image[] img, int frame, int line)
+		{
+		}
 	}
 
 	// The sprite banks of one resource: blank placeholders (the art is not part of this source).
@@ -345,14 +349,14 @@ namespace bririlin.unity.ui
 	{
 		public const int SEB_COUNT = 128;
 		public const int FRAME_COUNT = 256;
-		public SebData[] seb;
+		public Seb[] seb;
 		public Image[] img;
 		private bool disposed_;
 
 		public ResourceManager(object a, object b, object c, object d, object e, object f, object h)
 		{
-			seb = new SebData[SEB_COUNT];
-			for (int i = 0; i < seb.Length; i++) seb[i] = new SebData(FRAME_COUNT);
+			seb = new Seb[SEB_COUNT];
+			for (int i = 0; i < seb.Length; i++) seb[i] = new Seb(FRAME_COUNT);
 			img = new Image[64];
 			for (int i = 0; i < img.Length; i++) img[i] = new Image();
 		}
@@ -762,6 +766,82 @@ namespace bririlin.unity.ui
 			lastFrame_ = graphics_;
 			drawingForm_ = null;
 			if (frameDrawn_ != null) frameDrawn_();
+		}
+	}
+}
+
+namespace bririlin.unity.graphics
+{
+	using bririlin.unity.ui;
+
+	// An offscreen layer of the renderer: the game's render method draws into it, statics once, dynamics every frame.
+	// The stand-in draws straight through to the frame's graphics.
+	public class Offscreen
+	{
+		public delegate bool RenderMethod(Graphics g, Offscreen offscreen);
+		public delegate int[] GetLayoutMethod();
+
+		private readonly RenderMethod render_;
+		private readonly GetLayoutMethod layout_;
+		private bool empty_ = true;
+		private bool disposed_;
+
+		private Offscreen(RenderMethod render, GetLayoutMethod layout)
+		{
+			render_ = render;
+			layout_ = layout;
+		}
+
+		public static Offscreen CreateOffscreen(RenderMethod render, object parent, GetLayoutMethod layout, int flags)
+		{
+			return new Offscreen(render, layout);
+		}
+
+		// Nothing has been rendered into it yet.
+		public bool IsEmpty
+		{
+			get { return empty_; }
+		}
+
+		public bool IsDisposed()
+		{
+			return disposed_;
+		}
+
+		// Runs the render method into g.
+		public bool Draw(Graphics g)
+		{
+			if (disposed_) return false;
+			bool drawn = render_(g, this);
+			empty_ = false;
+			return drawn;
+		}
+
+		public int[] GetLayout()
+		{
+			return layout_ == null ? null : layout_();
+		}
+
+		public void RenderStatics()
+		{
+		}
+
+		public void SetStaticsTransform(float x, float y, float rotation, float scaleX, float scaleY)
+		{
+		}
+
+		public void SetDynamicsTransform(float x, float y, float rotation, float scaleX, float scaleY)
+		{
+		}
+
+		public void Clear(int r, int g, int b, int a)
+		{
+			empty_ = true;
+		}
+
+		public void Dispose()
+		{
+			disposed_ = true;
 		}
 	}
 }
