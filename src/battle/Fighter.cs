@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using bririlin.unity.util;
 
 namespace battle
 {
@@ -9,45 +9,80 @@ namespace battle
 		public const int STATE_RUN = 1;
 		public const int STATE_HIDE = 2;
 
-		public const int CMD_WAIT = 0;
+		//	コマンド
+		public const int CMD_MOVE = 0;
 		public const int CMD_STATE = 1;
 		public const int CMD_APPEAR = 2;
-		public const int CMD_MOVE = 3;
+		public const int CMD_ROTATE = 3;
+		public const int CMD_WAIT = 4;
+		public const int CMD_DROW = 5;
+		public const int CMD_PUT = 6;
+		public const int CMD_ATTACK = 7;
+		public const int CMD_RELOAD = 8;
+		public const int CMD_DAMAGE = 9;
+		public const int CMD_GUARD = 10;
+		public const int CMD_CHANT = 11;
+		public const int CMD_HEAL = 12;
+		public const int CMD_CHARGE = 20;
+
+		public const int DIR_RIGHT = 1;
+		public const int DIR_LEFT = 3;
 
 		public const int PAINT_MAX = 4;
 		public const int SEB_BODY = 4;
 		public const int SEB_SHADOW = 2;
 		public const int SEB_SMOKE = 12;
 
-		public int side_;				//	0=味方,1=敵,2=ペット
-		public int charaIndex_;
-		public data.Character chara_;
+		public int type_;				//	0=味方,1=敵,2=ペット・馬
+		public int id_;
+		public int chara_;				//	キャラの番号
 		public float x_;
 		public float z_;
 		public float h_;
+		public float vx_;
+		public float vh_;
 		public float maxSpeed_ = 4f;
 		public float speed_ = 1f;
 		public float moveSpeed_;
-		public int flag_;
+		public int flag_;				//	1=構え,2=参戦,8=タイトル
 		public int state_;
 		public int frame_;
-		public int dir_ = 1;			//	1=右,-1=左
+		public int dir_ = DIR_RIGHT;
 		public int appear_;				//	出現の煙の残りフレーム
+		public int hp_;
+		public int gridXi_;
+		public int gridYi_;
+		public int soldierType_;
+		public int specialEquipNum_;
+		public int posture_;			//	0=立ち,1=構え,2=騎乗
+		public bool counterAttack_;
+		public int actType_ = -1;
+		public int actSkill_ = -1;
+		public int actTarget_ = -1;
+		public bool check_;
+		public bool skillUsing_;
+		public int warOffense_;
+		public int warOffenseMax_;
+		public float battleX_;
+		public float battleZ_;
+		public bool draw_ = true;
+		public bool warMode_;
 		public int flagNo_;				//	旗の番号
 		public Fighter partner_;		//	乗っている動物、乗り手
-		public int posture_;			//	2=騎乗
-		public int soldierType_;
-		public bool warMode_;
+		public int fukidashiNo_ = -1;
+		public int fukidashiTime_;
+		public int fukidashiDelay_;
+		public int paintX_;
+		public int paintY_;
 		public int paintNum_;
 		public int[][] paintInfo_;
-		private readonly List<int[]> commands_ = new List<int[]>();
+		public FastVector script_ = new FastVector();
 
-		public Fighter(int side, int charaIndex)
+		public Fighter(int type, int charaIndex)
 		{
-			side_ = side;
-			charaIndex_ = charaIndex;
-			chara_ = main.AppData.GetInstance().characters_[charaIndex];
-			soldierType_ = chara_.GetSoldierType();
+			type_ = type;
+			chara_ = charaIndex;
+			soldierType_ = GetCharacter().GetSoldierType();
 			paintInfo_ = new int[PAINT_MAX][];
 			for (int i = 0; i < PAINT_MAX; i++) {
 				paintInfo_[i] = new int[9];
@@ -56,7 +91,12 @@ namespace battle
 
 		public data.Character GetCharacter()
 		{
-			return chara_;
+			return main.AppData.GetInstance().characters_[chara_];
+		}
+
+		public bool Check(int bit)
+		{
+			return (flag_ & bit) != 0;
 		}
 
 		public void ChangeState(int state)
@@ -65,41 +105,68 @@ namespace battle
 			frame_ = 0;
 		}
 
+		//------------------------------------------------------------------
+		//	コマンド
+		private void AddCommand(params int[] command)
+		{
+			script_.AddElement(command);
+		}
+
 		public void AddCommandWait(int frames)
 		{
-			commands_.Add(new int[] { CMD_WAIT, frames });
+			AddCommand(CMD_WAIT, frames);
 		}
 
 		public void AddCommandState(int state)
 		{
-			commands_.Add(new int[] { CMD_STATE, state });
+			AddCommand(CMD_STATE, state);
 		}
 
 		public void AddCommandAppear()
 		{
-			commands_.Add(new int[] { CMD_APPEAR });
+			AddCommand(CMD_APPEAR);
 		}
 
 		public void AddCommandMove(int x, int z)
 		{
-			commands_.Add(new int[] { CMD_MOVE, x, z });
+			AddCommandMove(x, z, 0);
 		}
 
-		public int GetCommandCount()
+		public void AddCommandMove(int x, int z, int mode)
 		{
-			return commands_.Count;
+			AddCommand(CMD_MOVE, x, z, mode);
+		}
+
+		public int[] GetFirstScript()
+		{
+			return script_.elementCount == 0 ? null : (int[])script_.elementData[0];
+		}
+
+		// The index of the first command with the code, -1 when there is none.
+		public int SearchScript(int code)
+		{
+			for (int i = 0; i < script_.elementCount; i++) {
+				if (((int[])script_.elementData[i])[0] == code) return i;
+			}
+			return -1;
+		}
+
+		public void ClearScript()
+		{
+			script_.RemoveAllElements();
 		}
 
 		// Runs the commands at the head of the queue that finish at once, and counts down a wait.
-		public void Update()
+		// False when the fighter is gone.
+		public bool Update()
 		{
 			frame_++;
 			if (appear_ > 0) appear_--;
-			while (commands_.Count > 0) {
-				int[] c = commands_[0];
+			while (script_.elementCount > 0) {
+				int[] c = (int[])script_.elementData[0];
 				switch (c[0]) {
 				case CMD_WAIT:
-					if (--c[1] > 0) return;
+					if (--c[1] > 0) return true;
 					break;
 				case CMD_STATE:
 					ChangeState(c[1]);
@@ -110,34 +177,42 @@ namespace battle
 					break;
 				case CMD_MOVE:
 					if (state_ != STATE_RUN) ChangeState(STATE_RUN);
-					return;
+					return true;
+				default:
+					if (!UpdateCommand(c)) return true;
+					break;
 				}
-				commands_.RemoveAt(0);
+				script_.RemoveElementAt(0);
 			}
+			return true;
 		}
 
 		// Steps toward the target of a move command: speeding up by speed_ a frame up to maxSpeed_.
-		public void Move()
+		public bool Move()
 		{
-			if (commands_.Count == 0 || commands_[0][0] != CMD_MOVE) {
+			int[] c = GetFirstScript();
+			if (c == null || c[0] != CMD_MOVE) {
 				moveSpeed_ = 0;
-				return;
+				vx_ = 0;
+				return true;
 			}
-			int[] c = commands_[0];
 			float dx = c[1] - x_;
 			float dz = c[2] - z_;
 			float r = (float)System.Math.Sqrt(dx * dx + dz * dz);
 			moveSpeed_ = System.Math.Min(moveSpeed_ + speed_, maxSpeed_);
-			if (dx != 0) dir_ = dx > 0 ? 1 : -1;
+			if (dx != 0) dir_ = dx > 0 ? DIR_RIGHT : DIR_LEFT;
 			if (r <= moveSpeed_) {
+				vx_ = dx;
 				x_ = c[1];
 				z_ = c[2];
-				commands_.RemoveAt(0);
+				script_.RemoveElementAt(0);
 				ChangeState(STATE_STAND);
-				return;
+				return true;
 			}
-			x_ += dx / r * moveSpeed_;
+			vx_ = dx / r * moveSpeed_;
+			x_ += vx_;
 			z_ += dz / r * moveSpeed_;
+			return true;
 		}
 
 		// What to draw, moved by (offX, offY): [type, id (-1 = auto), depth, seb, frame, x, y, 0, image].
@@ -147,10 +222,12 @@ namespace battle
 			if (state_ == STATE_HIDE) return;
 			int sx = (int)x_ + offX;
 			int sy = offY - (int)z_;
+			paintX_ = (int)x_;
+			paintY_ = -(int)z_ - (int)h_;
 			int depth = (int)(-z_ * 10);
 			SetPaint(0, depth - 1, SEB_SHADOW, 0, sx, sy);
 			int bodyFrame = state_ == STATE_RUN ? 2 + frame_ / 2 % 4 : frame_ / 8 % 2;
-			SetPaint(0, depth, SEB_BODY, (dir_ == 1 ? 0 : 8) + bodyFrame, sx, sy - (int)h_);
+			SetPaint(0, depth, SEB_BODY, (dir_ == DIR_RIGHT ? 0 : 8) + bodyFrame, sx, sy - (int)h_);
 			if (appear_ > 0) SetPaint(1, depth + 1, SEB_SMOKE, 8 - appear_, sx, sy - 8);
 		}
 
@@ -165,12 +242,12 @@ namespace battle
 			p[5] = x;
 			p[6] = y;
 			p[7] = 0;
-			p[8] = charaIndex_;
+			p[8] = chara_;
 		}
 
 		public void Dispose()
 		{
-			commands_.Clear();
+			ClearScript();
 			paintNum_ = 0;
 		}
 	}

@@ -112,6 +112,13 @@ namespace data
 			state_ = state;
 		}
 
+		public int firstFormation_ = -1;
+
+		public ItemData GetEquip(int slot)
+		{
+			return equip_[slot] < 0 ? null : apdat_.itemData_[equip_[slot]];
+		}
+
 		public void SetEquip(int slot, int itemId)
 		{
 			equip_[slot] = itemId;
@@ -190,6 +197,15 @@ namespace data
 		public string name_;
 		public int type_;			//	0=弾(着地),4=跳ねる
 		public float speed_;
+		public int sebL_;
+		public int sebR_;
+		public int image_;
+
+		// Whether it bursts where it lands.
+		public bool CheckExplosion()
+		{
+			return Check(16);
+		}
 
 		public void Load(string[] row)
 		{

@@ -28,6 +28,7 @@ namespace data
 		public int[] saleFacility_ = new int[0];
 		public int[][] purchaseScript_;
 		public int[][] labScript_;
+		public int shot_;				//	飛ばす物
 	}
 
 	// A kind of map chip: ground, road, water and each kind of building (res/chipmodels.txt).
@@ -139,6 +140,8 @@ namespace data
 	// A skill of a character (res/skills.txt).
 	public partial class SkillData : BaseData
 	{
+		public int type_;
+		public int[] data_ = new int[1];
 		public string name_;
 		public string explain_;
 		public int icon_;
@@ -149,6 +152,24 @@ namespace data
 	{
 		public string name_;
 		public int lines_;
+		public int distance_;
+		public int[][] roadList_ = new int[0][];				//	{地面のID, 始まりのx, 長さ}
+		public int[][][] objects_ = new int[0][][];			//	[層][道]
+		public int[][][] referTable_ = new int[0][][];
+	}
+
+	// An object of a battle field's scenery (res/stageobjects.txt).
+	public partial class StageObjectData : BaseData
+	{
+		public int type_;
+		public int width_;
+		public int scroll_ = 1;
+		public int altitude_;
+		public int slopeUp_ = -1;
+		public int slopeDown_ = -1;
+		public int[] coord_ = new int[2];
+		public int[] brect_ = new int[4];
+		public int[] image_ = { 0, -1, -1 };
 	}
 }
 
@@ -226,6 +247,19 @@ namespace data
 	public partial class LordData
 	{
 		public int[] soldierPower_ = new int[4];
+		public int soldierMax_ = 20;
+		public int[][] execScript_ = new int[0][];
+		public int[][] loseScript_ = new int[0][];
+
+		public int[][] GetExecScript()
+		{
+			return execScript_;
+		}
+
+		public int[][] GetJoinCharacters()
+		{
+			return joinCharacters_;
+		}
 		public int marchCost_;
 
 		public int GetSoldierPowerMax(int type)

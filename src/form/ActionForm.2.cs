@@ -10,7 +10,7 @@ using bririlin.unity.util;
 using bririlin.unity.graph;
 using bririlin.unity.math;
 using bririlin.unity.m3d4.util3d;
-using bririlin.common.cfg;
+using Config = cfg.MyConfig;
 
 namespace form
 {

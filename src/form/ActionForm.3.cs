@@ -1,15 +1,16 @@
 using main;
 using data;
 using battle;
-using kairo.unity.ui;
-using kairo.unity.math;
-using kairo.unity.util;
-using kairo.unity.graph;
-using kairo.unity.m3d4.util3d;
+using bririlin.unity.ui;
+using bririlin.unity.math;
+using bririlin.unity.util;
+using bririlin.unity.graph;
+using bririlin.unity.m3d4.util3d;
+using KairoMath = bririlin.unity.math.BririlinMath;
 
 namespace form
 {
-	using Graphics = kairo.unity.ui.Graphics;
+	using Graphics = bririlin.unity.ui.Graphics;
 
 	public partial class ActionForm : MyFormBase
 	{

@@ -28,6 +28,7 @@ namespace form
 		public const int FADE_NONE = -1;
 
 		public int state_;
+		public int initState_ = -1;		//	戻ってきた時の状態
 		public int frame_;
 		public int loopCounter_;
 		public int errLine_;

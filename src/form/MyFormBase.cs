@@ -85,6 +85,11 @@ namespace form
 			canvas_.UpdateSoftLabel();
 		}
 
+		public void SetSoftLabel(int leftLabel, int rightLabel)
+		{
+			SetSoftLabel(main.AppData.softLabels_[leftLabel], main.AppData.softLabels_[rightLabel]);
+		}
+
 		public void SetSoftLabel(string left, string right)
 		{
 			SetSoftLabel(left, right, null, null);

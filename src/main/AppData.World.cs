@@ -48,6 +48,14 @@ namespace main
 		public int scriptArgVisitMoney_ = -1;
 		public int scriptArgVisitSatisfaction_ = -1;
 
+		//	合戦
+		public data.LordData lordVillage_;
+		public int[] warBattleForce_ = new int[0];
+		public int warResult_;
+		public int warResultLord_ = -1;
+		public data.StageObjectData[] stageObjectData_ = new data.StageObjectData[0];
+		public FastVector objects_ = new FastVector();
+
 		public int[][][] worldMap_ = new int[0][][];
 		public int[][] worldMapLord_ = new int[0][];
 		public int[][][] worldMapMarchRoute_ = new int[0][][];

@@ -325,6 +325,15 @@ namespace main
 
 		//------------------------------------------------------------------
 		//	汎用
+		public int[] IntegerVectorToIntAry(FastVector v)
+		{
+			int[] a = new int[v.elementCount];
+			for (int i = 0; i < a.Length; i++) {
+				a[i] = ((java.lang.JInteger)v.elementData[i]).IntValue();
+			}
+			return a;
+		}
+
 		public int[] IntegerVectorToIntAry(java.util.Vector v)
 		{
 			int[] a = new int[v.Size()];
@@ -402,6 +411,33 @@ namespace main
 				int[] ints = (int[])a;
 				for (int i = 0; i < ints.Length; i++) ints[i] = v;
 			}
+		}
+
+		public static int Sum(int[] a)
+		{
+			int sum = 0;
+			foreach (int v in a) sum += v;
+			return sum;
+		}
+
+		public static int[][] ArrayCopy(int[][] a)
+		{
+			int[][] b = new int[a.Length][];
+			for (int i = 0; i < a.Length; i++) b[i] = (int[])a[i].Clone();
+			return b;
+		}
+
+		// An index drawn with the weights' odds; -1 when they are all 0.
+		public static int RandomChoice(int[] weights)
+		{
+			int total = Sum(weights);
+			if (total <= 0) return -1;
+			int r = Random(total);
+			for (int i = 0; i < weights.Length; i++) {
+				if (r < weights[i]) return i;
+				r -= weights[i];
+			}
+			return -1;
 		}
 
 		public static int Search(int[] a, int v)

@@ -320,6 +320,11 @@ namespace bririlin.unity.ui
 			return 16;
 		}
 
+		public short[] GetBoundingRect(int frame)
+		{
+			return new short[] { -8, -16, 16, 16 };
+		}
+
 		public void SetCurFrame(int frame)
 		{
 			frame_ = frame % maxFrame_;

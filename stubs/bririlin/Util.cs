@@ -81,6 +81,12 @@ namespace bririlin.unity.util
 			Array.Clear(elementData, 0, elementCount);
 			elementCount = 0;
 		}
+
+		// Empties it, keeping its buffer as it is.
+		public void RemoveAllElementsKeep()
+		{
+			elementCount = 0;
+		}
 	}
 
 	public static class Log
@@ -296,14 +302,15 @@ namespace bririlin.unity.m3d4.util3d
 			return (float)Math.Sqrt(v);
 		}
 
-		public static float Sin(float rad)
+		// In degrees.
+		public static float Sin(float deg)
 		{
-			return (float)Math.Sin(rad);
+			return (float)Math.Sin(deg * Math.PI / 180);
 		}
 
-		public static float Cos(float rad)
+		public static float Cos(float deg)
 		{
-			return (float)Math.Cos(rad);
+			return (float)Math.Cos(deg * Math.PI / 180);
 		}
 	}
 }
