@@ -55,18 +55,31 @@ namespace host
 
 		public int Run()
 		{
+			Start();
+			while (input_.Count > 0 && !Application.isQuitting) {
+				Command(input_.Dequeue().Trim());
+			}
+			Finish();
+			return 0;
+		}
+
+		// The scene's objects start, and the first frame runs.
+		public void Start()
+		{
+			Application.isQuitting = false;
 			Dialog.answer_ = Answer;
 			CreateScene();
 			foreach (GameObject o in scene_) o.SendMessage("Start");
 			Frame();
-			while (input_.Count > 0 && !Application.isQuitting) {
-				Command(input_.Dequeue().Trim());
-			}
+		}
+
+		// The end of input: the player leaves the app, as on a phone.
+		public void Finish()
+		{
 			if (!Application.isQuitting) {
 				foreach (GameObject o in scene_) o.SendMessage("OnApplicationPause", true);
 			}
 			out_.WriteLine(Application.isQuitting ? "[host] the game has ended" : "[host] end of input");
-			return 0;
 		}
 
 		private void Frame()
@@ -76,7 +89,8 @@ namespace host
 			}
 		}
 
-		private void Command(string line)
+		// One command of the player's input.
+		public void Command(string line)
 		{
 			if (line.Length == 0 || line.StartsWith("#")) return;
 			string[] a = line.Split(new char[] { ' ' }, 2);

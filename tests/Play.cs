@@ -12,14 +12,19 @@ namespace tests
 		// A fresh save folder for each play, unless one is given.
 		public static string Run(string input, string saveDir = null, bool fastClock = true)
 		{
+			StringWriter output = new StringWriter();
+			Host(input, output, saveDir, fastClock).Run();
+			return output.ToString();
+		}
+
+		// A host to drive command by command (Start, Command…, Finish).
+		public static host.Host Host(string input, StringWriter output, string saveDir = null, bool fastClock = true)
+		{
 			Environment.SetEnvironmentVariable("NINJA_SAVE_DIR", saveDir ?? NewSaveDir());
 			UnityEngine.PlayerPrefs.Reload();
-			UnityEngine.Application.isQuitting = false;
 			long t = 0;
 			java.lang.JSystem.clock_ = fastClock ? () => t++ : (Func<long>)(() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
-			StringWriter output = new StringWriter();
-			new host.Host(input.Split('\n'), output).Run();
-			return output.ToString();
+			return new host.Host(input.Split('\n'), output);
 		}
 
 		public static string NewSaveDir()

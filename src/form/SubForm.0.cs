@@ -288,10 +288,12 @@ namespace form
 				g.SetOrigin(0, 0);
 			} else if (type_ == 0) {
 				DrawTalk(g);
-			} else if (type_ >= 20 && type_ != TYPE_REMOVE_AD && type_ != TYPE_DIALOG2) {
+			} else if (type_ == TYPE_REMOVE_AD) {
+				DrawRemoveAd(g);
+			} else if (type_ >= 20 && type_ != TYPE_DIALOG2) {
 				_draw2(g);
 			}
-			// TODO(#5): the types 2–19 and TYPE_REMOVE_AD that are not drawn yet
+			// TODO(#5): the types 2–19 that are not drawn yet
 		}
 
 		// The message and its buttons, the chosen one highlighted.
@@ -318,6 +320,17 @@ namespace form
 				g.DrawString(LF("10,,+1"), selectButtons_[i], cx, y, Graphics.HALIGN_CENTER);
 				surface.GameView.AddTouch(g, 2, cx - w / 2, y - 4, w, 20, 0x20000 | i);
 			}
+		}
+
+		// The connecting overlay while the remove-ads purchase runs; it goes once the purchase has ended.
+		private void DrawRemoveAd(Graphics g)
+		{
+			if (GameDefines.PAYSTATE > 0) {
+				system.form.ConnectForm.DrawConnect(g);
+				return;
+			}
+			GameDefines.cancleConnecting = false;
+			formMan_.Remove(this);
 		}
 
 		// The talk window: the speaker's name and the page shown so far.

@@ -64,12 +64,13 @@ namespace main
 
 		//------------------------------------------------------------------
 		//	フォーム
-		// Pops every menu on top of the stack.
+		// Takes every menu off the stack, wherever it stands (a form pushed from a menu stays).
 		public bool RemoveAllMenuForms()
 		{
 			FormManager formMan = FormManager.GetInstance();
-			while (formMan.GetTopForm() is SubForm && ((SubForm)formMan.GetTopForm()).IsMenu()) {
-				formMan.Pop();
+			for (int i = formMan.GetFormCount() - 1; i >= 0; i--) {
+				FormBase f = formMan.GetForm(i);
+				if (f is SubForm && ((SubForm)f).IsMenu()) formMan.Remove(f);
 			}
 			return true;
 		}

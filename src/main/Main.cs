@@ -15,6 +15,11 @@ namespace main
 			bririlin.unity.ui.Canvas.Reset();
 			AppData apdat = AppData.GetInstance();
 			apdat.Load();
+			// The ads stay removed once paid for: in the system save, and in the preferences.
+			bool removed = apdat.sysSave_.ints[16] == 1 || PlayerPrefs.GetInt("AD_OFF", 0) == 1;
+			GameDefines.PaySuccess_removeAD = removed;
+			GameDefines.ADMOB_ENABLE = !removed;
+			AppData.m_IsPaySuccess_removeAD = removed ? 1 : 0;
 			FormManager formMan = FormManager.GetInstance();
 			formMan.Restart();
 			apdat.frmBoot_ = new BootForm();
