@@ -1,7 +1,7 @@
 namespace data
 {
 	// A character of the game (res/characters.txt): villagers, fighters, animals.
-	public class Character : BaseData
+	public partial class Character : BaseData
 	{
 		//	表の列
 		public const int COL_ID = 0;

@@ -6,7 +6,7 @@ namespace data
 	// An item: materials, products, equipment and animals (res/items.txt).
 	public partial class ItemData : BaseData
 	{
-		public static readonly string[] CATEGORYNAMES = { "武器", "防具", "装飾", "お守り", "動物", "書物", "薬", "商品" };
+		public static readonly string[] CATEGORYNAMES = { "武器", "装飾", "防具", "お守り", "動物", "書物", "薬", "商品" };
 
 		public string name_;
 		public string explain_;

@@ -104,6 +104,9 @@ namespace form
 		//	スクリプト（フェード、フォーム切り替え）
 		public FastVector script_ = new FastVector();
 
+		public const int SOFT_MENU = 10;		//	softLabels_ 「メニュー」
+		public const int BAR_H = 20;			//	日付と資金の帯
+
 		public GameForm()
 			: base(2)
 		{
@@ -119,10 +122,101 @@ namespace form
 			return view_.GetGameHeight();
 		}
 
+		public override bool Init()
+		{
+			base.Init();
+			VIEW_Y = BAR_H;
+			VIEW_W = GetGameWidth() - VIEW_X;
+			VIEW_H = GetGameHeight() - VIEW_Y;
+			if (apdat_.offGameScreen_ != null) apdat_.offGameScreen_.Dispose();
+			apdat_.offGameScreen_ = bririlin.unity.graphics.Offscreen.CreateOffscreen(RenderGameScreen, null, GameScreenLayout, 0);
+			MapChip start = apdat_.map_.GetEntrance();
+			foreach (Building b in apdat_.map_.Buildings(data.ChipModel.TYPE_HOUSE)) start = b.mapchip_;
+			SetCursor(start.GetDrawX() + MapChip.W / 2, start.GetDrawY() + MapChip.H / 2);
+			ChangeState(initState_ == -1 ? STATE_NORMAL : initState_);
+			initState_ = -1;
+			ResetOffscreen();
+			apdat_.PlayBgm(1);
+			return true;
+		}
+
+		public override bool Resume()
+		{
+			base.Resume();
+			if (initState_ != -1) {
+				ChangeState(initState_);
+				initState_ = -1;
+			}
+			ResetOffscreen();
+			return true;
+		}
+
+		// The offscreen's place on the screen: {x, y, w, h}.
+		public int[] GameScreenLayout()
+		{
+			return new int[] { VIEW_X, VIEW_Y, VIEW_W, VIEW_H };
+		}
+
+		// One displayed frame: a step of the village, or several at the fast speed.
+		public override bool Update()
+		{
+			base.Update();
+			OfflinePay.PayForRemoveAD();
+			if (dialog_ != null) {
+				if (dialog_.dialogId_ == DLGID_TESTLIMIT) {
+					dialog_ = null;
+					bririlin.unity.ui.Canvas.OpenBrowser(GameDefines.URL_SITE);
+					return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
+				}
+				dialog_ = null;
+			}
+			loopCounter_++;
+			int steps = apdat_.save_.ints[4] == 1 && apdat_.save_.ints[3] == 0 ? 2 : 1;
+			bool ret = true;
+			for (int i = 0; i < steps; i++) {
+				ret = _update(i, i < steps - 1);
+				if (!ret) break;
+			}
+			return ret;
+		}
+
+		public override void Draw(Graphics g)
+		{
+			base.Draw(g);
+			apdat_.offGameScreen_.Draw(g);
+			if (CheckWorldMode() || sceneMode_) return;
+			g.SetColor(0, 0, 0);
+			g.FillRect(0, 0, GetGameWidth(), BAR_H);
+			g.SetColor(255, 255, 255);
+			int[] d = apdat_.save_.ints;
+			g.DrawString(LF("10,,+1"), LT("<0>年<1>月<2>週", (d[5] + 1) + "\t" + (d[6] + 1) + "\t" + (d[7] + 1)), 4, 4);
+			g.DrawString(LF("10,,+1"), YEN(apdat_.save_.lngs[0]), GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
+		}
+
 		public void ChangeState(int state)
 		{
 			state_ = state;
-			frame_ = 0;	// TODO(#4): what each state sets up
+			frame_ = 0;
+			cursorHideWait_ = 40;
+			switch (state) {
+			case STATE_NORMAL:
+			case STATE_WORLD:
+				buildNo_ = -1;
+				replaceFromX_ = -1;
+				buildRoadStartX_ = -1;
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[SOFT_MENU]);
+				break;
+			case STATE_BUILD:
+			case STATE_ROAD:
+			case STATE_DESTRUCT:
+			case STATE_REPLACE:
+				MakeBuildPermissions();
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[2]);
+				break;
+			default:
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[0]);
+				break;
+			}
 		}
 
 		// The world map's states.
@@ -147,12 +241,12 @@ namespace form
 
 		public int GetScaleMin()
 		{
-			return 100;	// TODO(#4): the zoom
+			return 100;
 		}
 
 		public int GetScaleMax()
 		{
-			return 100;	// TODO(#4): the zoom
+			return 100;
 		}
 
 		public void SetScale(int scale)
@@ -160,14 +254,22 @@ namespace form
 			scale_ = scale;
 		}
 
+		//------------------------------------------------------------------
+		//	カーソル
+		// The cursor at the map pixel (x, y); the camera keeps it in the view.
 		public void SetCursor(int x, int y)
 		{
-			// TODO(#4): the cursor
+			apdat_.save_.ints[9] = x;
+			apdat_.save_.ints[10] = y;
+			camX_ = x - VIEW_W / 2;
+			camY_ = y - VIEW_H / 2;
 		}
 
+		// The chip under the cursor, null outside the map.
 		public MapChip GetCursorChip()
 		{
-			return null;	// TODO(#4): the chip under the cursor
+			int[] cell = GetCurCellLocation();
+			return apdat_.map_.CheckDataRange(cell[0], cell[1]) ? apdat_.map_.mapchips_[cell[1]][cell[0]] : null;
 		}
 
 		public int[] GetCurCellLocation()
@@ -175,84 +277,343 @@ namespace form
 			return apdat_.map_.GetCellLocation(apdat_.save_.ints[9], apdat_.save_.ints[10]);
 		}
 
+		private void MoveCursor(int dxi, int dyi)
+		{
+			int[] cell = GetCurCellLocation();
+			int xi = main.AppData.Clamp(cell[0] + dxi, 0, apdat_.map_.width_ - 1);
+			int yi = main.AppData.Clamp(cell[1] + dyi, 0, apdat_.map_.height_ - 1);
+			MapChip chip = apdat_.map_.mapchips_[yi][xi];
+			SetCursor(chip.GetDrawX() + MapChip.W / 2, chip.GetDrawY() + MapChip.H / 2);
+			cursorHideWait_ = 40;
+		}
+
+		// A tap on the view: the cursor goes there; a tap on the chip under the cursor selects it.
+		public override bool OnTouchEvent(bririlin.unity.surface.TouchEvent e)
+		{
+			if (CheckWorldMode() || e.y_ < VIEW_Y) return true;
+			int x = e.x_ - VIEW_X + camX_;
+			int y = e.y_ - VIEW_Y + camY_;
+			int[] cell = apdat_.map_.GetCellLocation(x, y);
+			if (!apdat_.map_.CheckDataRange(cell[0], cell[1])) return false;
+			int[] cur = GetCurCellLocation();
+			if (cell[0] == cur[0] && cell[1] == cur[1]) {
+				canvas_.InjectKey(bririlin.unity.ui.Key.SELECT);
+			} else {
+				MoveCursor(cell[0] - cur[0], cell[1] - cur[1]);
+			}
+			return false;
+		}
+
 		public MapChip GetBuildRoadLast()
 		{
-			return null;	// TODO(#4): the road being laid
+			return GetCursorChip();
 		}
 
+		// The cells of the road being laid: {xi, yi} from where it started to the cursor, straight.
 		public java.util.Vector GetBuildRoadList()
 		{
-			return new java.util.Vector();	// TODO(#4): the road being laid
+			java.util.Vector list = new java.util.Vector();
+			MapChip last = GetCursorChip();
+			if (last == null) return list;
+			int x0 = buildRoadStartX_ == -1 ? last.xi_ : buildRoadStartX_;
+			int y0 = buildRoadStartX_ == -1 ? last.yi_ : buildRoadStartY_;
+			bool alongX = System.Math.Abs(last.xi_ - x0) >= System.Math.Abs(last.yi_ - y0);
+			int n = alongX ? System.Math.Abs(last.xi_ - x0) : System.Math.Abs(last.yi_ - y0);
+			int sx = alongX ? System.Math.Sign(last.xi_ - x0) : 0;
+			int sy = alongX ? 0 : System.Math.Sign(last.yi_ - y0);
+			for (int i = 0; i <= n; i++) list.AddElement(new int[] { x0 + sx * i, y0 + sy * i });
+			return list;
 		}
 
+		//------------------------------------------------------------------
+		//	建設
+		// Where the action of the state may act: build on empty land, demolish or move a building.
+		private void MakeBuildPermissions()
+		{
+			game.Map map = apdat_.map_;
+			buildPermissions_ = new bool[map.height_][];
+			buildAreaPermissions_ = new bool[map.height_][];
+			for (int yi = 0; yi < map.height_; yi++) {
+				buildPermissions_[yi] = new bool[map.width_];
+				buildAreaPermissions_[yi] = new bool[map.width_];
+				for (int xi = 0; xi < map.width_; xi++) {
+					MapChip chip = map.mapchips_[yi][xi];
+					bool ok;
+					if (state_ == STATE_DESTRUCT) {
+						ok = chip.IsOwned() && (chip.GetBuilding() != null || chip.IsRoad());
+					} else if (state_ == STATE_REPLACE && replaceFromX_ == -1) {
+						ok = chip.IsOwned() && chip.GetBuilding() != null;
+					} else {
+						ok = map.CheckBuild(buildNo_, xi, yi);
+					}
+					buildPermissions_[yi][xi] = ok;
+					buildAreaPermissions_[yi][xi] = ok;
+				}
+			}
+		}
+
+		// Placing the model: the road model lays roads (state 2), any other a building (state 1).
 		public bool BuildMode(int modelId, bool fromMenu)
 		{
-			return false;	// TODO(#4): placing a facility
+			buildNo_ = modelId;
+			buildFrame_ = 0;
+			buildRoadStartX_ = -1;
+			ChangeState(apdat_.chipModels_[modelId].type_ == data.ChipModel.TYPE_ROAD ? STATE_ROAD : STATE_BUILD);
+			return true;
 		}
 
 		public bool DestructMode()
 		{
-			return false;	// TODO(#4): demolishing
+			buildNo_ = -1;
+			ChangeState(STATE_DESTRUCT);
+			return true;
 		}
 
+		// Moving a building: first pick it, then where it goes.
 		public bool ReplaceMode(Building building)
 		{
-			return false;	// TODO(#4): moving a building
+			replaceFromX_ = -1;
+			if (building != null) {
+				replaceFromX_ = building.mapchip_.xi_;
+				buildRoadStartY_ = building.mapchip_.yi_;
+				buildNo_ = building.model_.id_;
+			}
+			ChangeState(STATE_REPLACE);
+			return true;
 		}
 
+		// SELECT in a build state: the action at the cursor, if the chip allows it.
+		private bool BuildAtCursor()
+		{
+			MapChip chip = GetCursorChip();
+			game.Map map = apdat_.map_;
+			if (chip == null || !buildPermissions_[chip.yi_][chip.xi_]) {
+				apdat_.PlaySe(3);
+				return true;
+			}
+			switch (state_) {
+			case STATE_BUILD:
+				data.ChipModel model = apdat_.chipModels_[buildNo_];
+				if (!apdat_.CheckMoney(model.price_)) return Push(SubForm.MakeDialog("資金が足りません"));
+				apdat_.SubMoney(model.price_, 7);
+				map.Build(buildNo_, chip.xi_, chip.yi_, false);
+				buildEffectWait_ = 10;
+				ChangeState(STATE_NORMAL);
+				break;
+			case STATE_ROAD:
+				if (buildRoadStartX_ == -1) {
+					buildRoadStartX_ = chip.xi_;
+					buildRoadStartY_ = chip.yi_;
+					return true;
+				}
+				java.util.Vector cells = GetBuildRoadList();
+				int price = apdat_.chipModels_[buildNo_].price_;
+				for (int i = 0; i < cells.Size(); i++) {
+					int[] c = (int[])cells.ElementAt(i);
+					if (!map.CheckLot(c[0], c[1])) continue;
+					if (!apdat_.CheckMoney(price)) break;
+					apdat_.SubMoney(price, 7);
+					map.Build(buildNo_, c[0], c[1], true);
+				}
+				ChangeState(STATE_NORMAL);
+				break;
+			case STATE_DESTRUCT:
+				map.Destruct(chip);
+				ChangeState(STATE_NORMAL);
+				break;
+			case STATE_REPLACE:
+				if (replaceFromX_ == -1) {
+					ReplaceMode(chip.GetBuilding());
+					return true;
+				}
+				MapChip from = map.mapchips_[buildRoadStartY_][replaceFromX_];
+				Building moved = from.GetBuilding();
+				map.Destruct(from);
+				map.Build(buildNo_, chip.xi_, chip.yi_, true);
+				Building placed = chip.GetBuilding();
+				placed.name_ = moved.name_;
+				placed.human_ = moved.human_;
+				if (placed.human_ != null && placed.human_.house_ == moved) placed.human_.house_ = placed;
+				ChangeState(STATE_NORMAL);
+				break;
+			}
+			ResetOffscreen();
+			return true;
+		}
+
+		//------------------------------------------------------------------
+		//	スクリプト（フェード、フォーム切り替え）
 		public void AddCommandFade(int fade)
 		{
-			// TODO(#4): the village's script
+			script_.AddElement(new int[] { 0, fade });
 		}
 
 		public void AddCommandChangeForm(int formId)
 		{
-			// TODO(#4): the village's script
+			script_.AddElement(new int[] { 1, formId });
 		}
 
+		// The queued commands: a fade, then the change to another form (3 = the battle).
 		private bool Script()
 		{
-			return true;	// TODO(#4): the village's script
+			int[] command = (int[])script_.elementData[0];
+			script_.RemoveElementAt(0);
+			if (command[0] == 0) {
+				fadeType_ = command[1];
+				return true;
+			}
+			fadeType_ = FADE_NONE;
+			if (command[1] == 3) {
+				apdat_.frmAction_ = new ActionForm();
+				return formMan_.ChangeCurrentForm(apdat_.frmAction_, false);
+			}
+			return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
 		}
 
+		// The player's input on the village: the cursor, SELECT on a chip, the menu, the build states.
 		private bool Key()
 		{
-			return true;	// TODO(#4): the cursor, the menu and the build states
+			if (cursorHideWait_ > 0) cursorHideWait_--;
+			if (buildEffectWait_ > 0) buildEffectWait_--;
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.LEFT)) MoveCursor(-1, 0);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.RIGHT)) MoveCursor(1, 0);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.UP)) MoveCursor(0, -1);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.DOWN)) MoveCursor(0, 1);
+			switch (state_) {
+			case STATE_NORMAL:
+				if (apdat_.IsPushSoftLabel(SOFT_MENU)) {
+					return Push(new SubForm(2, 10, 30));
+				}
+				if (canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) {
+					return SelectChip(GetCursorChip());
+				}
+				break;
+			case STATE_BUILD:
+			case STATE_ROAD:
+			case STATE_DESTRUCT:
+			case STATE_REPLACE:
+				if (apdat_.IsPushSoftLabel(2)) {
+					ChangeState(STATE_NORMAL);
+					return true;
+				}
+				if (canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) {
+					return BuildAtCursor();
+				}
+				break;
+			case STATE_CASKET:
+				if (casketMode_ == 1 && frame_ >= 17 && canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) frame_ = 19;
+				break;
+			}
+			return true;
 		}
 
+		// SELECT on a chip: a building's info, or the info of a territory not yet the village's.
+		private bool SelectChip(MapChip chip)
+		{
+			if (chip == null) return true;
+			Building b = chip.GetBuilding();
+			if (b != null && chip.GetModelType() == data.ChipModel.TYPE_CASKET && chip.IsOwned()) {
+				casket_ = chip.GetParent();
+				casketMode_ = 0;
+				ChangeState(STATE_CASKET);
+				return true;
+			}
+			if (b != null) {
+				SubForm info = new SubForm(18);
+				info.building_ = b;
+				info.chipModel_ = b.model_;
+				info.mapchip_ = chip.GetParent();
+				return Push(info);
+			}
+			if (chip.GetTerritoryData().state_ == 1) {
+				SubForm info = new SubForm(20);
+				info.territoryData_ = chip.GetTerritoryData();
+				return Push(info);
+			}
+			return true;
+		}
+
+		//------------------------------------------------------------------
+		//	時間
+		// The clock: seconds of the day (ints[8]), the week (ints[7]), the month (ints[6]) and the year (ints[5]).
+		// At each new month the upkeep is paid and the month's profits are counted.
 		private void ProgressTime(int seconds, int frameCount)
 		{
-			// TODO(#4): the clock, income and upkeep
+			int[] d = apdat_.save_.ints;
+			d[8] += seconds;
+			if (d[8] < 86400) return;
+			d[8] -= 86400;
+			if (++d[7] < 4) return;
+			d[7] = 0;
+			apdat_.NewMonth();
+			if (++d[6] < 12) return;
+			d[6] = 0;
+			d[5]++;
+			apdat_.NewYear();
 		}
 
+		// Travellers come in from the entrance while the village has somewhere to visit.
 		private void AppearTraveler()
 		{
-			// TODO(#4): travellers walk in
+			if (frame_ % 60 != 0 || apdat_.humans_[1].elementCount >= 4) return;
+			if (apdat_.map_.ChooseVisit(apdat_.map_.GetEntrance()) == null) return;
+			java.util.Vector travelers = new java.util.Vector();
+			for (int i = 0; i < apdat_.characters_.Length; i++) {
+				if (apdat_.characters_[i].type_ == 2) travelers.AddElement(new java.lang.JInteger(i));
+			}
+			if (travelers.Size() == 0) return;
+			int chara = ((java.lang.JInteger)travelers.ElementAt(main.AppData.Random(travelers.Size()))).IntValue();
+			Human human = new Human(chara, Human.KIND_TRAVELER);
+			human.PlaceAt(apdat_.map_.GetEntrance());
+			apdat_.allHumans_.AddElement(human);
+			apdat_.humans_[1].AddElement(human);
 		}
 
 		public void OpenTerritory(int territoryId)
 		{
-			// TODO(#6): a territory joins the village
+			territory_ = apdat_.territoryData_[territoryId];
+			ChangeState(STATE_TERRITORY);	// TODO(#6): what developing a territory brings
 		}
 
+		// A new villager walks in from the entrance.
 		public void AppearNewVillager(data.Character chara)
 		{
-			// TODO(#4): a villager walks in
+			apdat_.JoinVillage(chara);
 		}
 
 		public void StartCatch(Human human)
 		{
-			// TODO(#4): the camera follows
+			catchHuman_ = human;
+			catchMapChip_ = null;
+			StartCatch();
 		}
 
 		public void StartCatch(MapChip chip)
 		{
-			// TODO(#4): the camera goes to the chip
+			catchHuman_ = null;
+			catchMapChip_ = chip;
+			StartCatch();
 		}
 
+		private void StartCatch()
+		{
+			catchStartCursorX_ = apdat_.save_.ints[9];
+			catchStartCursorY_ = apdat_.save_.ints[10];
+			catchFrame_ = 0;
+			ChangeState(STATE_CATCH);
+		}
+
+		// The people in the z-lists.
 		private void MakeZObjects(int[] rect)
 		{
-			// TODO(#4): the people and the effects in the z-lists
+			for (int i = 0; i < apdat_.allHumans_.elementCount; i++) {
+				Human human = (Human)apdat_.allHumans_.elementData[i];
+				human.UpdatePaintInfo(0, 0);
+				for (int p = 0; p < human.paintNum_; p++) {
+					int[] a = human.paintInfo_[p];
+					apdat_.InsertGameObject(0, a[0], 2000 + i, a[2], a[3], a[4], a[5], a[6], 0, a[8]);
+				}
+			}
 		}
 
 		public void InsertGameObject(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int alpha)
@@ -260,9 +621,12 @@ namespace form
 			InsertGameObjectLayer(zlistBits, type, id, depth, seb, frame, x, y, flag, -1, alpha);
 		}
 
+		// The goods piled at a building: one sprite a unit, up to a few.
 		private void InsertStockObject(MapChip mc, int x, int y, int count, int[] frontClips, int alpha)
 		{
-			// TODO(#4): the goods piled at a building
+			for (int i = 0; i < System.Math.Min(count, 4); i++) {
+				InsertGameObject(1, 3, -1, mc.GetDepth(2 + i), 30, 0, x + 10 + i * 4, y + 20 - i * 3, 0, alpha);
+			}
 		}
 
 		private void DrawLayout(MapChip chip, ResourceManager res, int zlistBits, int x, int y, int seb, int frame, int flag, int layer, int alpha)

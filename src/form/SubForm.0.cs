@@ -44,7 +44,8 @@ namespace form
 
 		//	エンディングの得点
 		public static readonly int[] POINT_PAGE = { 5, 11 };
-		public static readonly long[] POINT_ADD = { 1, 1, 1, 1, 100, 1, 1, 1, 1, 100, 1000 };
+		public static readonly long[] POINT_ADD = { 1000, 100, 100, 100, 100, 100, 100, 100, 100, 100, 1000 };
+		public static readonly string[] POINT_NAMES = { "資金", "村人", "施設", "領地", "攻略した勢力", "道具", "動物", "研究", "旅人", "年数", "合計" };
 
 		//	ソフトキー（タイプ別、softLabels_の番号）
 		public static readonly int[][] configData_ = MakeConfigData();
@@ -205,6 +206,18 @@ namespace form
 				textLay_.SetText(textAry_[0]);
 			}
 			InitMenu();
+			if (type_ == 13) MakeEndingPoints();
+			if (type_ == 18) {
+				tabs_ = building_ == null ? new int[] { 0 } : new int[] { 0, 1 };
+				ary1_ = building_ == null ? new java.util.Vector() : building_.log_;
+			}
+			if (type_ == 19) {
+				java.util.Vector items = new java.util.Vector();
+				foreach (data.ItemData item in apdat_.itemData_) {
+					if (item.category_ == 7 && item.state_ == 3) items.AddElement(new java.lang.JInteger(item.id_));
+				}
+				list1_ = apdat_.IntegerVectorToIntAry(items);
+			}
 			SetSoftlabel();
 			return true;
 		}
@@ -288,6 +301,14 @@ namespace form
 				g.SetOrigin(0, 0);
 			} else if (type_ == 0) {
 				DrawTalk(g);
+			} else if (type_ == 10) {
+				DrawSave(g);
+			} else if (type_ == 13) {
+				DrawEnding(g);
+			} else if (type_ == 18) {
+				DrawFacility(g);
+			} else if (type_ == 19) {
+				DrawSaleItems(g);
 			} else if (type_ == TYPE_REMOVE_AD) {
 				DrawRemoveAd(g);
 			} else if (type_ >= 20 && type_ != TYPE_DIALOG2) {
@@ -320,6 +341,108 @@ namespace form
 				g.DrawString(LF("10,,+1"), selectButtons_[i], cx, y, Graphics.HALIGN_CENTER);
 				surface.GameView.AddTouch(g, 2, cx - w / 2, y - 4, w, 20, 0x20000 | i);
 			}
+		}
+
+		// The tally at the end of a game: rows 0–9 and their total (row 10).
+		private void MakeEndingPoints()
+		{
+			long[] p = new long[11];
+			p[0] = apdat_.save_.lngs[0] / 10;
+			foreach (data.Character c in apdat_.characters_) {
+				if (c.CheckVillage()) p[c.type_ == 3 ? 6 : 1] += 1000 + c.level_ * 100;
+			}
+			p[2] = apdat_.map_.buildings_.Size() * 500L;
+			foreach (data.TerritoryData t in apdat_.territoryData_) {
+				if (t.state_ == 2) p[3] += 3000;
+			}
+			foreach (data.LordData l in apdat_.lordData_) {
+				if (l.state_ == 2) p[4] += 5000;
+			}
+			foreach (data.ItemData item in apdat_.itemData_) {
+				p[5] += item.stock_ * 10L;
+				if (item.state_ == 3 && item.labTimeMax_ != -1) p[7] += 1000;
+			}
+			p[8] = apdat_.recordReports_[1][0][0] / 10;
+			p[9] = (apdat_.save_.ints[5] + 1) * 1000L;
+			for (int i = 0; i < 10; i++) p[10] += p[i];
+			edPoints_ = p;
+			edEffectPoints_ = new long[p.Length];
+			page_ = 0;
+			select_ = 0;
+		}
+
+		// The tally, row by row as it counts up.
+		private void DrawEnding(Graphics g)
+		{
+			int[] wnd = apdat_.DrawWindow(g, 210, 200, 0, LT("<0>の記録", apdat_.save_.strs[0]));
+			int from = page_ == 0 ? 0 : POINT_PAGE[0];
+			int to = POINT_PAGE[System.Math.Min(page_, 1)];
+			for (int i = from; i < to && i < select_ + 1 && i < edPoints_.Length; i++) {
+				int y = wnd[WNDRET_BOX_TOP] + 24 + (i - from) * 22;
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), POINT_NAMES[i], wnd[WNDRET_BOX_LEFT] + 14, y);
+				g.SetColor(30, 30, 30);
+				g.DrawString(LF("10,,+1"), LT("<0>点", main.AppData.CommaSeparate(edEffectPoints_[i])), wnd[WNDRET_BOX_RIGHT] - 14, y, Graphics.HALIGN_RIGHT);
+			}
+			surface.GameView.AddTouch(g, 2, wnd[0], wnd[1], 210, 200);
+		}
+
+		// A facility's info: its name, kind, visitors, profit and upkeep (tab 0), and who came (tab 1).
+		private void DrawFacility(Graphics g)
+		{
+			int[] wnd = DrawWindow(g, 218, 170, building_ == null ? chipModel_.name_ : building_.name_, 8, 24, 21, WNDFLAG_BOX, page_, tabs_.Length);
+			int x = wnd[WNDRET_BOX_LEFT] + 10;
+			int right = wnd[WNDRET_BOX_RIGHT] - 10;
+			int y = wnd[WNDRET_BOX_TOP] + 8;
+			if (tabs_[page_] == 1) {
+				g.SetColor(60, 100, 200);
+				g.DrawString("来た人", 120, GetBoxHeaderY(wnd[WNDRET_BOX_TOP]), Graphics.HALIGN_CENTER);
+				g.SetColor(30, 30, 30);
+				for (int i = scrollValue_; i < ary1_.Size() && i < scrollValue_ + 7; i++, y += 18) {
+					g.DrawString(LF("10,,+1"), (string)ary1_.ElementAt(i), x, y);
+				}
+				if (ary1_.Size() == 0) g.DrawString(LF("10,,+1"), "まだ誰も来ていません", 120, y, Graphics.HALIGN_CENTER);
+				return;
+			}
+			string[] names = { "種類", "値段", "来客", "先月の利益", "維持費" };
+			string[] values = {
+				chipModel_.name_,
+				YEN(chipModel_.price_),
+				building_ == null ? "-" : LT("<0>人", building_.GetVisitorNum()),
+				building_ == null || building_.lastMonthProfit_ < 0 ? "-" : YEN(building_.lastMonthProfit_),
+				LT("<0>/月", YEN(chipModel_.upkeep_)),
+			};
+			for (int i = 0; i < names.Length; i++, y += 18) {
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), names[i], x, y);
+				g.SetColor(30, 30, 30);
+				g.DrawString(LF("10,,+1"), values[i], right, y, Graphics.HALIGN_RIGHT);
+			}
+			if (building_ != null && building_.human_ != null) {
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), LT("<0>さんの家", building_.human_.GetCharacter().name_), 120, GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]), Graphics.HALIGN_CENTER);
+			}
+		}
+
+		// The products a shop may sell.
+		private void DrawSaleItems(Graphics g)
+		{
+			int[] wnd = DrawWindow(g, 200, 150, "販売する商品", 8, 24, 21, WNDFLAG_BOX);
+			int y = wnd[WNDRET_BOX_TOP] + 8;
+			for (int i = scrollValue_; i < list1_.Length && i < scrollValue_ + 6; i++, y += 18) {
+				g.SetColor(i == select_ ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
+				g.DrawString(LF("10,,+1"), apdat_.itemData_[list1_[i]].name_, wnd[WNDRET_BOX_LEFT] + 10, y);
+				surface.GameView.AddTouch(g, 11, wnd[WNDRET_BOX_LEFT], y - 2, 180, 16, 0x20000 | i);
+			}
+		}
+
+		// The save: what it came to.
+		private void DrawSave(Graphics g)
+		{
+			int[] wnd = apdat_.DrawWindow(g, 200, 60, 0, "セーブ");
+			g.SetColor(30, 30, 30);
+			g.DrawString(LF("10,,+1"), text_ ?? "セーブしています…", 120, wnd[WNDRET_BOX_TOP] + 26, Graphics.HALIGN_CENTER);
+			if (saveState_ == 2) surface.GameView.AddTouch(g, 2, wnd[0], wnd[1], 200, 60);
 		}
 
 		// The connecting overlay while the remove-ads purchase runs; it goes once the purchase has ended.

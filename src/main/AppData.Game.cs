@@ -57,9 +57,50 @@ namespace main
 			recordReports_[1][1][category] += cost;
 		}
 
+		// The monthly upkeep: each building's, and a villager's by level.
 		public int GetUpkeep()
 		{
-			return 0;	// TODO(#5): the monthly upkeep of facilities and villagers
+			int upkeep = 0;
+			for (int i = 0; i < map_.buildings_.Size(); i++) {
+				upkeep += ((game.Building)map_.buildings_.ElementAt(i)).model_.upkeep_;
+			}
+			foreach (data.Character c in characters_) {
+				if (c.CheckVillage()) upkeep += c.level_ * UPKEEP_LEVEL;
+			}
+			return upkeep;
+		}
+
+		public const int UPKEEP_LEVEL = 10;
+
+		// A new month: the upkeep is paid, the month's profits are counted, the month's report starts anew.
+		public void NewMonth()
+		{
+			for (int i = 0; i < map_.buildings_.Size(); i++) {
+				game.Building b = (game.Building)map_.buildings_.ElementAt(i);
+				b.lastMonthProfit_ = b.monthProfit_;
+				b.monthProfit_ = 0;
+			}
+			foreach (data.ChipModel m in chipModels_) {
+				if (m == null) continue;
+				m.lastMonthProfit_ = 0;
+				foreach (game.Building b in map_.Buildings(m.type_)) {
+					if (b.model_ == m) m.lastMonthProfit_ += b.lastMonthProfit_;
+				}
+			}
+			recordReports_[0] = new long[][] { new long[8], new long[8] };
+			int upkeep = GetUpkeep();
+			SubMoney(upkeep, 4);
+			ExecEvent(150, YEN(upkeep));
+		}
+
+		public void NewYear()
+		{
+			recordReports_[1] = new long[][] { new long[8], new long[8] };
+		}
+
+		private static string YEN(long money)
+		{
+			return MyFormBase.YEN(money);
 		}
 
 		//------------------------------------------------------------------
@@ -98,10 +139,26 @@ namespace main
 			ExecEvent(id, args, null);
 		}
 
+		// The event's talk (res/events.txt → res/talks.txt), its <0>, <1>… filled from args.
 		public void ExecEvent(int id, string args, int[] iargs)
 		{
 			eventNum_[id]++;
-			// TODO(#4): the event's talk
+			int talk = eventTalks_[id];
+			if (talk == -1) return;
+			FormManager.GetInstance().Push(MakeTalk(talk, args));
+		}
+
+		// The talk form of talks_[index]: "speaker\tnext\tpage…".
+		public SubForm MakeTalk(int index, string args)
+		{
+			string[] t = talks_[index].Split('\t');
+			int speaker = int.Parse(t[0]);
+			if (speaker == -1) speaker = save_ == null ? 0 : save_.ints[13];
+			string[] pages = new string[t.Length - 2];
+			Array.Copy(t, 2, pages, 0, pages.Length);
+			SubForm f = SubForm.MakeTalkForm(speaker, string.Join("\t", pages), args);
+			f.nextIndex_ = int.Parse(t[1]);
+			return f;
 		}
 
 		public bool CheckAlreadyEvent(int id)
@@ -145,22 +202,15 @@ namespace main
 		}
 
 		//------------------------------------------------------------------
-		//	セーブ
-		public void SaveGame()
-		{
-			throw new NotImplementedException("TODO(#3): save the game");
-		}
-
-		public void SaveTakeData()
-		{
-			// TODO(#3): the carried-over characters and chips
-		}
-
-		//------------------------------------------------------------------
 		//	村と合戦
+		// The person of the character on the map, null when it is not in the village.
 		public game.Human SearchHuman(int charaId)
 		{
-			return null;	// TODO(#4): the resident on the map
+			for (int i = 0; i < allHumans_.elementCount; i++) {
+				game.Human h = (game.Human)allHumans_.elementData[i];
+				if (h.characterIndex_ == charaId) return h;
+			}
+			return null;
 		}
 
 		public int GetBattleForceMax(data.LordData lord)

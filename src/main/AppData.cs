@@ -18,13 +18,14 @@ namespace main
 
 		//	ソフトキーの表示（ラベル番号）
 		public static string[] softLabels_ = {
-			"", "終了", "戻る", "セーブ", "作戦", "サイト", "装備", "情報", "はずす", "名前", "", "購入", "", "", "採用", "", "探す",
+			"", "終了", "戻る", "セーブ", "作戦", "サイト", "装備", "情報", "はずす", "名前", "メニュー", "購入", "", "", "採用", "", "探す",
 		};
 
 		public static string BuyGameorderID;			//	去广告の注文番号
 		public static int m_IsPaySuccess_removeAD;		//	1=去广告済み
 
 		public const int SYSINT_MAX = 32;
+		public const int SYSINT_LANGUAGE = 13;		//	0=日本語,1=English
 		public const int SYSSTR_MAX = 16;
 		public const int SYSLNG_MAX = 4;
 
@@ -104,6 +105,8 @@ namespace main
 			resFlight_ = new ResourceManager(null, null, null, null, null, null, null);
 			resResident_ = new ResourceManager(null, null, null, null, null, null, null);
 			resWorld_ = new ResourceManager(null, null, null, null, null, null, null);
+			LoadGameTables();
+			LoadTalks();
 			LoadSystem();
 		}
 
@@ -122,7 +125,7 @@ namespace main
 		//	システムセーブ
 		public void LoadSystem()
 		{
-			sysSave_ = new SaveData(SYSINT_MAX, SYSSTR_MAX, new int[] { characters_.Length, characters_.Length }, SYSLNG_MAX);
+			sysSave_ = new SaveData(SYSINT_MAX, SYSSTR_MAX, new int[] { characters_.Length, characters_.Length, chipModels_.Length }, SYSLNG_MAX);
 			for (int i = 6; i <= 9; i++) {
 				sysSave_.ints[i] = -1;
 			}
@@ -136,18 +139,11 @@ namespace main
 			for (int i = 0; i < takeCharas_.Length; i++) {
 				takeCharas_[i] = sysSave_.bins[1][i] == 1;
 			}
-			language_ = sysSave_.ints[11];
-		}
-
-		// A fresh game in the slot, with the villager copied from copyCharaId (-1 = none).
-		public void NewGame(int slot, string village, string family, int copyCharaId, string residentName)
-		{
-			throw new NotImplementedException("TODO(#3): a new game");
-		}
-
-		public void LoadGame(int slot, bool suspend)
-		{
-			throw new NotImplementedException("TODO(#3): load a game");
+			takeChips_ = new bool[chipModels_.Length];
+			for (int i = 0; i < takeChips_.Length; i++) {
+				takeChips_[i] = sysSave_.bins[2][i] == 1;
+			}
+			language_ = sysSave_.ints[SYSINT_LANGUAGE];
 		}
 
 		public void SaveSystem()

@@ -27,6 +27,16 @@ namespace main
 			formMan.ChangeCurrentForm(apdat.frmBoot_, false);
 		}
 
+		// The player left the app: a game that is running leaves its suspend data.
+		private void OnApplicationPause(bool pause)
+		{
+			AppData apdat = AppData.GetInstance();
+			bool playing = GameDefines.nowScreen == GameDefines.SceneType.ST_GAME || GameDefines.nowScreen == GameDefines.SceneType.ST_ACTION;
+			if (pause && playing && apdat.save_ != null) {
+				apdat.SaveSuspend();
+			}
+		}
+
 		private void Update()
 		{
 			FormManager formMan = FormManager.GetInstance();

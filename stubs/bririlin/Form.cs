@@ -149,16 +149,21 @@ namespace bririlin.unity.form
 			return true;
 		}
 
-		// Replaces the whole stack by one form.
+		// Makes the form the only one: a form already on the stack comes back (Resume), a new one starts (Init).
 		public bool ChangeCurrentForm(FormBase form, bool keep)
 		{
+			bool stacked = forms_.Contains(form);
 			for (int i = forms_.Count - 1; i >= 0; i--) {
 				FormBase old = forms_[i];
 				forms_.RemoveAt(i);
 				if (old != form) old.Finish();
 			}
 			forms_.Add(form);
-			form.Init();
+			if (stacked) {
+				form.Resume();
+			} else {
+				form.Init();
+			}
 			return true;
 		}
 

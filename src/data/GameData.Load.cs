@@ -1,0 +1,158 @@
+using System.Globalization;
+using System.IO;
+
+namespace data
+{
+	// The rows of the tables in res/, and the state that a saved game keeps of them.
+	public partial class ChipModel
+	{
+		public const int TYPE_GROUND = 0;
+		public const int TYPE_HOUSE = 1;
+		public const int TYPE_ROAD = 2;
+		public const int TYPE_SHOP = 3;
+		public const int TYPE_WATER = 4;
+		public const int TYPE_ATTRACTION = 7;
+		public const int TYPE_FIELD = 8;
+		public const int TYPE_LANDMARK = 10;
+		public const int TYPE_CASKET = 11;
+		public const int TYPE_MAX = 12;
+
+		public int buildTime_;
+		public int visitPrice_;
+		public int upkeep_;
+		public int product_ = -1;
+
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			name_ = row[1];
+			type_ = int.Parse(row[2]);
+			flag_ = int.Parse(row[3]);
+			price_ = int.Parse(row[4]);
+			width_ = int.Parse(row[5]);
+			depth_ = int.Parse(row[6]);
+			height_ = int.Parse(row[7]);
+			seb_ = int.Parse(row[8]);
+			frame_ = int.Parse(row[9]);
+			buildTime_ = int.Parse(row[10]);
+			spec_ = new int[] { int.Parse(row[11]), int.Parse(row[12]) };
+			visitPrice_ = int.Parse(row[13]);
+			upkeep_ = int.Parse(row[14]);
+			product_ = int.Parse(row[15]);
+			state_ = int.Parse(row[16]);
+			depthLayers_ = new int[FRAME_MAX][][];
+			for (int i = 0; i < FRAME_MAX; i++) depthLayers_[i] = new int[][] { new int[] { 0, 0 } };
+		}
+
+		public const int FRAME_MAX = 4;		//	向き
+
+		public void Save(BinaryWriter w)
+		{
+			w.Write(state_);
+			w.Write(haveNum_);
+			w.Write(new_);
+		}
+
+		public void Restore(BinaryReader r)
+		{
+			state_ = r.ReadInt32();
+			haveNum_ = r.ReadInt32();
+			new_ = r.ReadBoolean();
+		}
+	}
+
+	public partial class ItemData
+	{
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			name_ = row[1];
+			category_ = int.Parse(row[2]);
+			state_ = int.Parse(row[3]);
+			price_ = basePrice_ = int.Parse(row[4]);
+			labCost_ = int.Parse(row[5]);
+			labTimeMax_ = int.Parse(row[6]);
+			icon_ = int.Parse(row[7]);
+			equipTerm_ = int.Parse(row[8]);
+			explain_ = row[9];
+			shot_ = int.Parse(row[10]);
+			for (int i = 0; i < Character.STATUS_MAX; i++) equipStatus_[i] = int.Parse(row[11 + i]);
+			equipSpecial_ = new int[] { int.Parse(row[17]), int.Parse(row[18]) };
+			flag_ = int.Parse(row[19]);
+			infinitySale_ = Check(8);
+		}
+
+		public void Save(BinaryWriter w)
+		{
+			w.Write(state_);
+			w.Write(stock_);
+			w.Write(price_);
+			w.Write(new_);
+			w.Write(buyNum_);
+			w.Write(saleNum_);
+		}
+
+		public void Restore(BinaryReader r)
+		{
+			state_ = r.ReadInt32();
+			stock_ = r.ReadInt32();
+			price_ = r.ReadInt32();
+			new_ = r.ReadBoolean();
+			buyNum_ = r.ReadInt32();
+			saleNum_ = r.ReadInt32();
+		}
+	}
+
+	public partial class TerritoryData
+	{
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			name_ = row[1];
+			ruler_ = int.Parse(row[2]);
+			lord_ = int.Parse(row[3]);
+			cost_ = int.Parse(row[4]);
+			flag_ = int.Parse(row[5]);
+			state_ = int.Parse(row[6]);
+		}
+
+		public void Save(BinaryWriter w)
+		{
+			w.Write(state_);
+			w.Write(capture_);
+		}
+
+		public void Restore(BinaryReader r)
+		{
+			state_ = r.ReadInt32();
+			capture_ = r.ReadBoolean();
+		}
+	}
+
+	public partial class Character
+	{
+		public void Save(BinaryWriter w)
+		{
+			w.Write(name_);
+			w.Write(flag_);
+			w.Write(level_);
+			w.Write(state_);
+			w.Write(skill_);
+			w.Write(formation_);
+			foreach (int v in status_) w.Write(v);
+			foreach (int v in equip_) w.Write(v);
+		}
+
+		public void Restore(BinaryReader r)
+		{
+			name_ = r.ReadString();
+			flag_ = r.ReadInt32();
+			level_ = r.ReadInt32();
+			state_ = r.ReadInt32();
+			skill_ = r.ReadInt32();
+			formation_ = r.ReadInt32();
+			for (int i = 0; i < status_.Length; i++) status_[i] = r.ReadInt32();
+			for (int i = 0; i < equip_.Length; i++) equip_[i] = r.ReadInt32();
+		}
+	}
+}
