@@ -156,3 +156,44 @@ namespace data
 		}
 	}
 }
+
+namespace data
+{
+	public partial class LordData
+	{
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			name_ = row[1];
+			fname_ = row[2];
+			type_ = int.Parse(row[3]);
+			state_ = int.Parse(row[4]);
+			field_ = int.Parse(row[5]);
+			flagNo_ = int.Parse(row[6]);
+			kamon_ = int.Parse(row[7]);
+			soldierMax_ = int.Parse(row[8]);
+			for (int i = 0; i < 4; i++) soldierPower_[i] = int.Parse(row[9 + i]);
+			marchCost_ = int.Parse(row[13]);
+			talker_ = int.Parse(row[14]);
+			customer_ = int.Parse(row[15]);
+			rewardMoney_ = int.Parse(row[16]);
+			worldChip_ = int.Parse(row[17]);
+			position_ = new int[] { int.Parse(row[18]), int.Parse(row[19]) };
+			flag_ = int.Parse(row[20]);
+		}
+
+		public void Save(BinaryWriter w)
+		{
+			w.Write(state_);
+			foreach (int v in soldierPower_) w.Write(v);
+			foreach (int v in soldierUpCount_) w.Write(v);
+		}
+
+		public void Restore(BinaryReader r)
+		{
+			state_ = r.ReadInt32();
+			for (int i = 0; i < soldierPower_.Length; i++) soldierPower_[i] = r.ReadInt32();
+			for (int i = 0; i < soldierUpCount_.Length; i++) soldierUpCount_[i] = r.ReadInt32();
+		}
+	}
+}

@@ -131,7 +131,7 @@ namespace form
 			if (apdat_.offGameScreen_ != null) apdat_.offGameScreen_.Dispose();
 			apdat_.offGameScreen_ = bririlin.unity.graphics.Offscreen.CreateOffscreen(RenderGameScreen, null, GameScreenLayout, 0);
 			MapChip start = apdat_.map_.GetEntrance();
-			foreach (Building b in apdat_.map_.Buildings(data.ChipModel.TYPE_HOUSE)) start = b.mapchip_;
+			if (apdat_.humans_[0].elementCount > 0) start = ((Human)apdat_.humans_[0].elementData[0]).chip_;
 			SetCursor(start.GetDrawX() + MapChip.W / 2, start.GetDrawY() + MapChip.H / 2);
 			ChangeState(initState_ == -1 ? STATE_NORMAL : initState_);
 			initState_ = -1;

@@ -65,9 +65,10 @@ namespace form
 			return formMan_.Push(form);
 		}
 
+		// Closes this form, wherever it stands on the stack.
 		public bool Pop()
 		{
-			return formMan_.Pop();
+			return formMan_.Remove(this);
 		}
 
 		// The form is the top one and the frame loop runs.

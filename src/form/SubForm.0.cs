@@ -207,6 +207,7 @@ namespace form
 			}
 			InitMenu();
 			if (type_ == 13) MakeEndingPoints();
+			if (type_ == 17) MakeBuildList();
 			if (type_ == 18) {
 				tabs_ = building_ == null ? new int[] { 0 } : new int[] { 0, 1 };
 				ary1_ = building_ == null ? new java.util.Vector() : building_.log_;
@@ -305,6 +306,8 @@ namespace form
 				DrawSave(g);
 			} else if (type_ == 13) {
 				DrawEnding(g);
+			} else if (type_ == 17) {
+				DrawBuildList(g);
 			} else if (type_ == 18) {
 				DrawFacility(g);
 			} else if (type_ == 19) {
@@ -385,6 +388,51 @@ namespace form
 				g.DrawString(LF("10,,+1"), LT("<0>点", main.AppData.CommaSeparate(edEffectPoints_[i])), wnd[WNDRET_BOX_RIGHT] - 14, y, Graphics.HALIGN_RIGHT);
 			}
 			surface.GameView.AddTouch(g, 2, wnd[0], wnd[1], 210, 200);
+		}
+
+		public static readonly string[] BUILD_CATEGORIES = { "施設", "道", "整備" };
+
+		// What may be built, by category: {kind, model} (kind -1 demolish, -2 move).
+		private void MakeBuildList()
+		{
+			java.util.Vector[] lists = { new java.util.Vector(), new java.util.Vector(), new java.util.Vector() };
+			foreach (data.ChipModel m in apdat_.chipModels_) {
+				if (m == null || m.state_ < 1 || m.price_ <= 0) continue;
+				lists[m.type_ == data.ChipModel.TYPE_ROAD ? 1 : 0].AddElement(new int[] { 0, m.id_ });
+			}
+			lists[2].AddElement(new int[] { -1, 0 });
+			lists[2].AddElement(new int[] { -2, 0 });
+			buildList_ = new int[3][][];
+			for (int c = 0; c < 3; c++) {
+				buildList_[c] = new int[lists[c].Size()][];
+				for (int i = 0; i < buildList_[c].Length; i++) buildList_[c][i] = (int[])lists[c].ElementAt(i);
+			}
+			buildCategory_ = 0;
+		}
+
+		// The build menu: two columns of what the category holds, with prices.
+		private void DrawBuildList(Graphics g)
+		{
+			if (frame_ < 3) frame_++;
+			int[] wnd = DrawWindow(g, 218, 150, "建設", 8, 24, 21, WNDFLAG_BOX, buildCategory_, BUILD_CATEGORIES.Length);
+			g.SetColor(60, 100, 200);
+			g.DrawString(LF("10,,+1"), BUILD_CATEGORIES[buildCategory_], 120, GetBoxHeaderY(wnd[WNDRET_BOX_TOP]), Graphics.HALIGN_CENTER);
+			int[][] list = buildList_[buildCategory_];
+			for (int i = scrollValue_ * 2; i < list.Length && i < scrollValue_ * 2 + 6; i++) {
+				int x = wnd[WNDRET_BOX_LEFT] + 6 + (i % 2) * 101;
+				int y = wnd[WNDRET_BOX_TOP] + 6 + (i / 2 - scrollValue_) * 36;
+				string name = list[i][0] == -1 ? "撤去" : (list[i][0] == -2 ? "移動" : apdat_.chipModels_[list[i][1]].name_);
+				g.SetColor(i == select_ ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
+				g.DrawString(LF("10,,+1"), name, x, y);
+				if (list[i][0] >= 0) {
+					int price = apdat_.chipModels_[list[i][1]].price_;
+					g.SetColor(apdat_.CheckMoney(price) ? apdat_.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(200, 0, 0));
+					g.DrawString(LF("10,,+1"), YEN(price), x + 95, y + 16, Graphics.HALIGN_RIGHT);
+				}
+				surface.GameView.AddTouch(g, 2, x, y - 2, 100, 34, 0x20000 | i);
+			}
+			g.SetColor(60, 100, 200);
+			g.DrawString(LF("10,,+1"), "←→で種類を切り替え", 120, GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]), Graphics.HALIGN_CENTER);
 		}
 
 		// A facility's info: its name, kind, visitors, profit and upkeep (tab 0), and who came (tab 1).

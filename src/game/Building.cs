@@ -103,11 +103,7 @@ namespace game
 			frame_++;
 			if (!IsBuilt()) {
 				buildWait_++;
-				if (IsBuilt()) {
-					main.AppData.GetInstance().ExecEvent(110, name_);
-					return true;
-				}
-				return false;
+				return IsBuilt();
 			}
 			if (GetProductItem() == -1) return false;
 			productTime_ += human_ != null && human_.state_ == Human.STATE_INSIDE ? 2 : 1;

@@ -53,6 +53,7 @@ namespace game
 		public int wait_;
 		public int visits_;
 		private Building target_;
+		private Building last_;				//	最後にいた建物
 		private List<MapChip> path_ = new List<MapChip>();
 		private readonly List<int[]> queue_ = new List<int[]>();
 		private readonly List<int[]> scripts_ = new List<int[]>();
@@ -142,8 +143,14 @@ namespace game
 				return;
 			}
 			Building work = workshop_ ?? map.ChooseWork(chip_);
-			Building goal = target_ == work || work == null ? house_ : work;
-			if (goal != null) GoTo(map, goal.mapchip_, goal);
+			Building goal = last_ == house_ || last_ == null ? (work ?? house_) : house_;
+			if (goal == null) return;
+			if (goal.mapchip_ == chip_) {
+				target_ = goal;
+				EnterBuilding(apdat);
+				return;
+			}
+			GoTo(map, goal.mapchip_, goal);
 		}
 
 		private void GoTo(Map map, MapChip goal, Building target)
@@ -161,6 +168,7 @@ namespace game
 		private void EnterBuilding(main.AppData apdat)
 		{
 			state_ = STATE_INSIDE;
+			last_ = target_;
 			wait_ = STAY;
 			if (kind_ == KIND_TRAVELER) {
 				visits_++;

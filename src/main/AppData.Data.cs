@@ -34,6 +34,14 @@ namespace main
 				itemData_[i] = new data.ItemData();
 				itemData_[i].Load(rows[i]);
 			}
+			rows = ReadTable("lords");
+			lordData_ = new data.LordData[rows.Length];
+			for (int i = 0; i < rows.Length; i++) {
+				lordData_[i] = new data.LordData();
+				lordData_[i].Load(rows[i]);
+			}
+			lordGeneral_ = lordData_[0];
+			lordVillage_ = lordData_[rows.Length - 1];
 			rows = ReadTable("territories");
 			territoryData_ = new data.TerritoryData[rows.Length];
 			for (int i = 0; i < rows.Length; i++) {
@@ -180,6 +188,8 @@ namespace main
 			}
 			w.Write(territoryData_.Length);
 			foreach (data.TerritoryData t in territoryData_) t.Save(w);
+			w.Write(lordData_.Length);
+			foreach (data.LordData l in lordData_) l.Save(w);
 			map_.Save(w);
 			foreach (long[][] period in recordReports_) {
 				foreach (long[] rows in period) {
@@ -206,6 +216,8 @@ namespace main
 			}
 			n = r.ReadInt32();
 			for (int i = 0; i < n; i++) territoryData_[i].Restore(r);
+			n = r.ReadInt32();
+			for (int i = 0; i < n; i++) lordData_[i].Restore(r);
 			map_.Restore(r);
 			foreach (long[][] period in recordReports_) {
 				foreach (long[] rows in period) {

@@ -88,9 +88,7 @@ namespace main
 				}
 			}
 			recordReports_[0] = new long[][] { new long[8], new long[8] };
-			int upkeep = GetUpkeep();
-			SubMoney(upkeep, 4);
-			ExecEvent(150, YEN(upkeep));
+			SubMoney(GetUpkeep(), 4);
 		}
 
 		public void NewYear()
@@ -98,10 +96,6 @@ namespace main
 			recordReports_[1] = new long[][] { new long[8], new long[8] };
 		}
 
-		private static string YEN(long money)
-		{
-			return MyFormBase.YEN(money);
-		}
 
 		//------------------------------------------------------------------
 		//	フォーム

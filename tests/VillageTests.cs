@@ -1,0 +1,135 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace tests
+{
+	public class VillageTests
+	{
+		// The build menu: the main menu's first item, then the facility at index i of the category.
+		private static string Build(int i)
+		{
+			return "key SOFT2\nkey SELECT\nwait 2\n" + string.Concat(Enumerable.Repeat("key RIGHT\n", i)) + "key SELECT\nwait 1\nkey SELECT\nkey SELECT\nwait 1\n";
+		}
+
+		private static main.AppData Village()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		[Fact]
+		public void TimePassesPeopleWalkAndMoneyChanges()
+		{
+			string output = Play.Run(SaveTests.NEW_GAME + "screen\nwait 1500\nscreen");
+			string[] screens = output.Split("--- screen").Skip(1).ToArray();
+			Assert.Contains("1年1月1週", screens[0]);
+			Assert.Contains("1年2月1週", screens[1]);
+			main.AppData apdat = Village();
+			Assert.NotEqual(main.AppData.START_MONEY, apdat.save_.lngs[0]);
+			Assert.True(apdat.recordReports_[1][0][0] > 0);
+			Assert.True(apdat.recordReports_[1][1][4] > 0);
+			game.Building teaHouse = apdat.map_.Buildings(data.ChipModel.TYPE_SHOP)[0];
+			Assert.True(teaHouse.GetVisitorNum() > 0);
+			game.Human villager = (game.Human)apdat.humans_[0].elementData[0];
+			Assert.NotNull(villager.workshop_);
+			Assert.Equal(data.ChipModel.TYPE_FIELD, villager.workshop_.model_.type_);
+		}
+
+		[Fact]
+		public void BuildingAFacilityCostsItsPriceAndItWorksOnceBuilt()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Play.Host("", output);
+			game.Start();
+			Commands(game, SaveTests.NEW_GAME + Build(1));
+			main.AppData apdat = Village();
+			Assert.Equal(form.GameForm.STATE_BUILD, apdat.frmGame_.state_);
+			Cursor(8, 11);
+			game.MapChip chip = apdat.frmGame_.GetCursorChip();
+			game.Command("key SELECT");
+			Assert.Equal(main.AppData.START_MONEY - 800, apdat.save_.lngs[0]);
+			game.Building shop = chip.GetBuilding();
+			Assert.Equal("茶屋", shop.name_);
+			Assert.True(chip.IsConstructing());
+			game.Command("wait " + shop.buildMaxWait_);
+			Assert.False(chip.IsConstructing());
+		}
+
+		// The cursor on the chip (xi, yi), as a tap would put it.
+		private static void Cursor(int xi, int yi)
+		{
+			game.MapChip chip = Village().map_.mapchips_[yi][xi];
+			Village().frmGame_.SetCursor(chip.GetDrawX() + 30, chip.GetDrawY() + 15);
+		}
+
+		private static void Commands(host.Host game, string lines)
+		{
+			foreach (string line in lines.Split('\n')) game.Command(line);
+		}
+
+		[Fact]
+		public void PlacementIsRefusedOnAnOccupiedChipOrWithoutMoney()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Play.Host("", output);
+			game.Start();
+			Commands(game, SaveTests.NEW_GAME + Build(0));
+			main.AppData apdat = Village();
+			Assert.NotNull(apdat.frmGame_.GetCursorChip().GetBuilding());
+			game.Command("key SELECT");
+			Assert.Equal(form.GameForm.STATE_BUILD, apdat.frmGame_.state_);
+			Assert.Equal(main.AppData.START_MONEY, apdat.save_.lngs[0]);
+			game.Command("key SOFT2");
+			apdat.save_.lngs[0] = 100;
+			Commands(game, "key SOFT2\nkey SELECT\nwait 2\nkey RIGHT\nkey SELECT\nwait 1\nscreen");
+			Assert.Contains("資金が足りません", Play.LastScreen(output.ToString()));
+			Assert.Equal(form.GameForm.STATE_NORMAL, apdat.frmGame_.state_);
+		}
+
+		[Fact]
+		public void RoadDemolishAndMoveChangeTheMap()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Play.Host("", output);
+			game.Start();
+			Commands(game, SaveTests.NEW_GAME);
+			main.AppData apdat = Village();
+			game.Map map = apdat.map_;
+			// a road from (7,12) to (9,12)
+			Commands(game, "key SOFT2\nkey SELECT\nwait 2\nkey RIGHT\nkey RIGHT\nkey SELECT\nwait 1\nkey SELECT\nkey SELECT\nwait 1");
+			Assert.Equal(form.GameForm.STATE_ROAD, apdat.frmGame_.state_);
+			Cursor(7, 12);
+			game.Command("key SELECT");
+			Cursor(9, 12);
+			game.Command("key SELECT");
+			Assert.True(map.mapchips_[12][7].IsRoad() && map.mapchips_[12][8].IsRoad() && map.mapchips_[12][9].IsRoad());
+			Assert.Equal(main.AppData.START_MONEY - 3 * 20, apdat.save_.lngs[0]);
+			// demolish its end
+			Commands(game, "key SOFT2\nkey SELECT\nwait 2\nkey LEFT\nkey LEFT\nkey SELECT\nwait 1");
+			Assert.Equal(form.GameForm.STATE_DESTRUCT, apdat.frmGame_.state_);
+			Cursor(9, 12);
+			game.Command("key SELECT");
+			Assert.True(map.mapchips_[12][9].IsEmptyChip());
+			// move the tea house beside the road
+			Commands(game, "key SOFT2\nkey SELECT\nwait 2\nkey LEFT\nkey SELECT\nwait 1");
+			Assert.Equal(form.GameForm.STATE_REPLACE, apdat.frmGame_.state_);
+			Cursor(7, 6);
+			game.Command("key SELECT");
+			Cursor(8, 11);
+			game.Command("key SELECT");
+			Assert.Null(map.mapchips_[6][7].GetBuilding());
+			Assert.Equal("茶屋", map.mapchips_[11][8].GetBuilding().name_);
+			Assert.Equal(form.GameForm.STATE_NORMAL, apdat.frmGame_.state_);
+		}
+
+		[Fact]
+		public void SelectOnABuildingOpensItsInfo()
+		{
+			string output = Play.Run(SaveTests.NEW_GAME + "key SELECT\nwait 1\nscreen");
+			string screen = Play.LastScreen(output);
+			Assert.Contains("長屋", screen);
+			Assert.Contains("維持費", screen);
+			Assert.Contains("半蔵さんの家", screen);
+		}
+	}
+}
