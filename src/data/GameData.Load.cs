@@ -197,3 +197,20 @@ namespace data
 		}
 	}
 }
+
+namespace data
+{
+	public partial class SkillData
+	{
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			name_ = row[1];
+			type_ = int.Parse(row[2]);
+			icon_ = int.Parse(row[3]);
+			flag_ = int.Parse(row[4]);
+			data_ = new int[] { int.Parse(row[5]) };
+			explain_ = row[6];
+		}
+	}
+}

@@ -206,19 +206,7 @@ namespace form
 				textLay_.SetText(textAry_[0]);
 			}
 			InitMenu();
-			if (type_ == 13) MakeEndingPoints();
-			if (type_ == 17) MakeBuildList();
-			if (type_ == 18) {
-				tabs_ = building_ == null ? new int[] { 0 } : new int[] { 0, 1 };
-				ary1_ = building_ == null ? new java.util.Vector() : building_.log_;
-			}
-			if (type_ == 19) {
-				java.util.Vector items = new java.util.Vector();
-				foreach (data.ItemData item in apdat_.itemData_) {
-					if (item.category_ == 7 && item.state_ == 3) items.AddElement(new java.lang.JInteger(item.id_));
-				}
-				list1_ = apdat_.IntegerVectorToIntAry(items);
-			}
+			InitType();
 			SetSoftlabel();
 			return true;
 		}
@@ -302,6 +290,12 @@ namespace form
 				g.SetOrigin(0, 0);
 			} else if (type_ == 0) {
 				DrawTalk(g);
+			} else if (type_ == 8) {
+				DrawConfig(g);
+			} else if (type_ == 9) {
+				DrawManual(g);
+			} else if (type_ == 12) {
+				DrawMessage(g);
 			} else if (type_ == 10) {
 				DrawSave(g);
 			} else if (type_ == 13) {
@@ -626,11 +620,6 @@ namespace form
 			g.DrawString(LF("10,,+1"), s.Trim(), 120, y, Graphics.HALIGN_CENTER);
 		}
 
-		private void DrawCharaList(Graphics g, int[] wnd, int pageId, int[] list, int showMax, bool[] checks)
-		{
-			// TODO(#5): the villager rows of a list tab
-		}
-
 		// The scenery of a battle field in z-list 0, for a preview.
 		private void MakeZStageObject(data.StageData stage, int x, int z, int w, int depth, int objMax, int zlist)
 		{
@@ -651,6 +640,7 @@ namespace form
 		//	タッチ
 		public override int GetTouchValue(int tag, int index)
 		{
+			if (type_ == 8 && GetConfigValue(tag) != -1 && (tag & 0xFFFF) == 0 && tag >= 0x200000) return GetConfigValue(tag);
 			switch (tag & unchecked((int)0xFFFF0000)) {
 			case 0x20000:
 				return select_;
@@ -666,6 +656,10 @@ namespace form
 
 		public override void SetTouchValue(int tag, int value)
 		{
+			if (type_ == 8 && tag >= 0x200000 && GetConfigValue(tag) != -1) {
+				SetConfigValue(tag, value);
+				return;
+			}
 			switch (tag & unchecked((int)0xFFFF0000)) {
 			case 0x20000:
 				select_ = value;

@@ -50,9 +50,12 @@ namespace main
 			}
 		}
 
-		// The talks and the events that show them.
+		// The talks and the events that show them, and the manual.
 		private void LoadTalks()
 		{
+			string[][] manual = ReadTable("manual");
+			manualTexts_ = new string[manual.Length];
+			for (int i = 0; i < manual.Length; i++) manualTexts_[i] = manual[i][0];
 			string[][] rows = ReadTable("talks");
 			talks_ = new string[rows.Length];
 			for (int i = 0; i < rows.Length; i++) {
@@ -88,6 +91,9 @@ namespace main
 				if (c.Check(64)) first = c;
 			}
 			if (copyCharaId >= 0) first = characters_[copyCharaId];
+			foreach (data.Character c in characters_) {
+				if (c.type_ == 0 && c.Check(2) && c != first) c.ChangeState(1);
+			}
 			first.name_ = Plain(residentName);
 			JoinVillage(first);
 		}

@@ -91,6 +91,12 @@ namespace main
 				motionSetData_[i] = new data.MotionSetData();
 				motionSetData_[i].Load(motions[i]);
 			}
+			string[][] skills = ReadTable("skills");
+			skillData_ = new data.SkillData[skills.Length];
+			for (int i = 0; i < skills.Length; i++) {
+				skillData_[i] = new data.SkillData();
+				skillData_[i].Load(skills[i]);
+			}
 			string[][] flights = ReadTable("flights");
 			flightData_ = new data.FlightData[flights.Length];
 			for (int i = 0; i < flights.Length; i++) {
