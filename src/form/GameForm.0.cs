@@ -578,7 +578,7 @@ namespace form
 		// A new villager walks in from the entrance.
 		public void AppearNewVillager(data.Character chara)
 		{
-			apdat_.JoinVillage(chara);
+			apdat_.JoinVillage(chara, true);
 		}
 
 		public void StartCatch(Human human)

@@ -129,7 +129,7 @@ namespace form
 		// A font spec "size,dx,dy"; an empty part keeps the default.
 		public static FontSpec LF(string spec)
 		{
-			string[] p = spec.Split(',');
+			string[] p = (spec ?? "").Split(',');
 			int size = p.Length > 0 && p[0] != "" ? int.Parse(p[0]) : 12;
 			int dx = p.Length > 1 && p[1] != "" ? int.Parse(p[1]) : 0;
 			int dy = p.Length > 2 && p[2] != "" ? int.Parse(p[2]) : 0;

@@ -669,7 +669,7 @@ public partial class SubForm : MyFormBase {
 				}
 			}
 			g.SetColor(30, 30, 30);
-			g.DrawString(LT("", (long)villagers), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+			g.DrawString(LT("<0>人", (long)villagers), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 			y += 16;
 			y += 5;
 			g.SetColor(60, 100, 200);
@@ -813,7 +813,7 @@ public partial class SubForm : MyFormBase {
 						profit = model.lastMonthProfit_;
 					}
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(LF("10,,+1"), LT("", (long)buildCount), rect[WNDRET_BOX_RIGHT] - 90, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(LF("10,,+1"), LT("<0>軒", (long)buildCount), rect[WNDRET_BOX_RIGHT] - 90, y, Graphics.HALIGN_RIGHT);
 					if(profit < 0) {
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					}

@@ -15,7 +15,7 @@ namespace form {
 					s=LT("全ての施設");
 				}
 				int frm=WNDFLAG_BOX|WNDFLAG_LEFT_ARW|WNDFLAG_RIGHT_ARW;
-				int[] ret=DrawWindow(g,218,186,LT("",s),8,24,21,frm,page_,2);
+				int[] ret=DrawWindow(g,218,186,LT("<0>",s),8,24,21,frm,page_,2);
 				int x=ret[WNDRET_BOX_LEFT]+10;
 				int y=GetBoxHeaderY(ret[WNDRET_BOX_TOP]);
 				DrawScroll(g,ret,ary1_.Size(),7,0,131072);

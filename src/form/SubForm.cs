@@ -464,7 +464,7 @@ public partial class SubForm : MyFormBase {
 			g.DrawString(LF("10,,+1"), selected_count, x + 85 - 3 - TYPE_FACILITY_LIST + (!Jp() ? 20 : 0) + tx, y + ((Jp()) ? (0) : (1)), 4);
 			BackFontSize(g);
 			g.SetColor(30, 30, 30);
-			g.DrawString(LF("10,,+1"), LT("", annualupkeep), x + 85 - 3 + ax, y, 4);
+			g.DrawString(LF("10,,+1"), LT("/<0>人", annualupkeep), x + 85 - 3 + ax, y, 4);
 
 			gensen_pay += lordData_.GetMarchCost();
 

@@ -95,7 +95,7 @@ namespace main
 				if (c.type_ == 0 && c.Check(2) && c != first) c.ChangeState(1);
 			}
 			first.name_ = Plain(residentName);
-			JoinVillage(first);
+			JoinVillage(first, false);
 		}
 
 		// A name as the player sees it: without the marks the dialog's defaults carry.
@@ -119,14 +119,14 @@ namespace main
 			warLord_ = -1;
 		}
 
-		// A character comes to live in the village: in a house with room, or at the village's entrance.
-		public game.Human JoinVillage(data.Character chara)
+		// A character comes to live in the village, in a house with room: at home, or walking in from the entrance.
+		public game.Human JoinVillage(data.Character chara, bool walkIn)
 		{
 			chara.ChangeState(2);
 			game.Human human = new game.Human(chara.id_, game.Human.KIND_RESIDENT);
 			human.house_ = map_.FindHouse();
 			if (human.house_ != null) human.house_.human_ = human;
-			human.PlaceAt(human.house_ != null ? human.house_.mapchip_ : map_.GetEntrance());
+			human.PlaceAt(human.house_ != null && !walkIn ? human.house_.mapchip_ : map_.GetEntrance());
 			allHumans_.AddElement(human);
 			humans_[0].AddElement(human);
 			return human;
@@ -234,7 +234,7 @@ namespace main
 			foreach (data.Character c in characters_) {
 				if (c.CheckVillage()) {
 					c.state_ = 0;
-					JoinVillage(c);
+					JoinVillage(c, false);
 				}
 			}
 		}
