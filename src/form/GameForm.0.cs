@@ -191,6 +191,7 @@ namespace form
 			int[] d = apdat_.save_.ints;
 			g.DrawString(LF("10,,+1"), LT("<0>年<1>月<2>週", (d[5] + 1) + "\t" + (d[6] + 1) + "\t" + (d[7] + 1)), 4, 4);
 			g.DrawString(LF("10,,+1"), YEN(apdat_.save_.lngs[0]), GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
+			apdat_.DrawPopupMessage(g, BAR_H + 4);
 		}
 
 		public void ChangeState(int state)
@@ -525,6 +526,14 @@ namespace form
 				info.mapchip_ = chip.GetParent();
 				return Push(info);
 			}
+			for (int i = 0; i < apdat_.humans_[1].elementCount; i++) {
+				Human traveler = (Human)apdat_.humans_[1].elementData[i];
+				if (traveler.chip_ == chip && traveler.Visible()) {
+					SubForm info = new SubForm(SubForm.TYPE_TRAVELER);
+					info.human_ = traveler;
+					return Push(info);
+				}
+			}
 			if (chip.GetTerritoryData().state_ == 1) {
 				SubForm info = new SubForm(20);
 				info.territoryData_ = chip.GetTerritoryData();
@@ -541,6 +550,7 @@ namespace form
 		{
 			int[] d = apdat_.save_.ints;
 			d[8] += seconds;
+			apdat_.ProgressResearch(1);
 			if (d[8] < 86400) return;
 			d[8] -= 86400;
 			if (++d[7] < 4) return;

@@ -135,9 +135,11 @@ namespace form
 			data[4] = new int[] { 5, 2 };
 			data[17] = new int[] { 7, 2 };
 			data[18] = new int[] { 9, 2 };
-			data[21] = new int[] { 8, 2 };
+			data[21] = new int[] { 6, 2 };
 			data[22] = new int[] { 16, 2 };
-			data[31] = new int[] { 16, 14 };
+			data[29] = new int[] { 11, 2 };
+			data[31] = new int[] { 14, 2 };
+			data[33] = new int[] { 15, 2 };
 			data[TYPE_EQUIP] = new int[] { 7, 2 };
 			data[TYPE_REMOVE_AD] = new int[] { 0, 0 };
 			return data;
@@ -218,11 +220,16 @@ namespace form
 			return true;
 		}
 
-		// The soft labels of the type.
+		// The soft labels of the type; on a villager's worn equipment the left one takes it off.
 		public void SetSoftlabel()
 		{
 			int[] labels = configData_[type_ < configData_.Length ? type_ : 0];
-			SetSoftLabel(main.AppData.softLabels_[labels[0]], main.AppData.softLabels_[labels[1]]);
+			int left = labels[0];
+			if (type_ == 21 && tabs_[tab_] == 0) {
+				data.Character chara = apdat_.characters_[list1_[page_]];
+				if (select_ < chara.equip_.Length && chara.equip_[select_] != -1) left = 8;
+			}
+			SetSoftLabel(main.AppData.softLabels_[left], main.AppData.softLabels_[labels[1]]);
 		}
 
 		// The items of the menu types.
@@ -626,9 +633,11 @@ namespace form
 			// TODO(#7): the field's objects
 		}
 
+		// The picture of the page's event (a blank placeholder bank).
 		public void SetEvent(int page)
 		{
-			// TODO(#4): the event's picture
+			int id = eventIds_[page];
+			if (resEvents_[id] == null) resEvents_[id] = new ResourceManager(null, null, null, null, null, null, null);
 		}
 
 		public void WarReady(data.LordData enemy, int[] charaIds)

@@ -97,6 +97,15 @@ namespace form
 			case TYPE_SORT_MENU:
 				list2_ = new int[9];
 				break;
+			case 7:
+			case 23:
+			case 24:
+			case 25:
+			case 26:
+				if (eventIds_ == null) eventIds_ = new int[] { 0 };
+				resEvents_ = new ResourceManager[eventIds_.Length];
+				SetEvent(0);
+				break;
 			}
 		}
 

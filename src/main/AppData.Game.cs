@@ -175,24 +175,9 @@ namespace main
 			return ExecuteScript(script, now, args, iargs, 0);
 		}
 
-		public SubForm ExecuteScript(int[][] script, bool now, string args, int[] iargs, int start)
-		{
-			return null;	// TODO(#4): the script's commands
-		}
-
 		public void AddPopupMessage(int type, string text)
 		{
 			AddPopupMessage(type, text, -1, 0, 0, 0);
-		}
-
-		public void AddPopupMessage(int type, string text, int id, int a, int b, int c)
-		{
-			// TODO(#4): the popups over the village
-		}
-
-		public void RemovePopupMessages(int id)
-		{
-			// TODO(#4): the popups over the village
 		}
 
 		//------------------------------------------------------------------

@@ -100,11 +100,6 @@ namespace main
 			popupScriptBuffer_.AddElement(new object[] { script, new java.lang.JInteger(id), name ?? "" });
 		}
 
-		public void UpdatePopupMessage()
-		{
-			// TODO(#4): the popups age
-		}
-
 		//------------------------------------------------------------------
 		//	エフェクト
 		public void UpdateEffect()
