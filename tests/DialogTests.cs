@@ -186,5 +186,25 @@ namespace tests
 			Assert.Contains("新しい装備", screens[1]);
 			Assert.Equal(1, App().itemData_[6].stock_);
 		}
+
+		[Fact]
+		public void HelpPagesAndTimedMessage()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			App().ExecuteScript(new int[][] { new int[] { main.AppData.SCRIPT_HELP } }, true, "建物を建てよう\t道をつなごう", null, 0);
+			foreach (string line in "wait 1\nscreen\nkey SELECT\nwait 1\nscreen\nkey SELECT\nwait 1\nscreen".Split('\n')) game.Command(line);
+			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
+			Assert.Contains("ヘルプ 1/2", screens[0]);
+			Assert.Contains("道をつなごう", screens[1]);
+			Assert.DoesNotContain("ヘルプ", screens[2]);
+			App().ExecuteScript(new int[][] { new int[] { main.AppData.SCRIPT_MESSAGE, 5 } }, true, "準備が出来ました", null, 0);
+			game.Command("wait 1");
+			game.Command("screen");
+			Assert.Contains("準備が出来ました", Play.LastScreen(output.ToString()));
+			game.Command("wait 5");
+			game.Command("screen");
+			Assert.DoesNotContain("準備が出来ました", Play.LastScreen(output.ToString()));
+		}
 	}
 }

@@ -20,6 +20,19 @@ namespace tests
 		}
 
 		[Fact]
+		public void MainMenuEntryRunsTheSamePurchase()
+		{
+			string output = Play.Run(SaveTests.NEW_GAME + "key SOFT2\nkey UP\nkey SELECT\nwait 1\nscreen\nwait 1\nanswer YES\nwait 3\nanswer NO\nwait 2\nscreen");
+			string[] screens = output.Split("--- screen").Skip(1).ToArray();
+			Assert.Contains("通信中", screens[0]);
+			Assert.Contains("[dialog] 付费去广告", output);
+			Assert.Contains("[dialog] 购买失败", output);
+			Assert.DoesNotContain("通信中", screens[1]);
+			Assert.Contains("[soft]  | メニュー", screens[1]);
+			Assert.True(GameDefines.ADMOB_ENABLE);
+		}
+
+		[Fact]
 		public void NoAtTheFirstDialogCancelsAtOnce()
 		{
 			int sent = NetSender.Instance.sent_.Count;

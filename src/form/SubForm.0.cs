@@ -303,6 +303,11 @@ namespace form
 				DrawManual(g);
 			} else if (type_ == 12) {
 				DrawMessage(g);
+			} else if (type_ == 7) {
+				if (frame_ < 17) frame_++;
+				DrawPages(g, "お知らせ", eventIds_.Length);
+			} else if (type_ == 11) {
+				DrawPages(g, "ヘルプ", pagesNum_);
 			} else if (type_ == 10) {
 				DrawSave(g);
 			} else if (type_ == 13) {
@@ -318,7 +323,6 @@ namespace form
 			} else if (type_ >= 20 && type_ != TYPE_DIALOG2) {
 				_draw2(g);
 			}
-			// TODO(#5): the types 2–19 that are not drawn yet
 		}
 
 		// The message and its buttons, the chosen one highlighted.

@@ -14,6 +14,9 @@ namespace main
 		public const int SCRIPT_EVENT = 13;			//	{13, event}
 		public const int SCRIPT_ITEM_STATE = 14;	//	{14, item, state}
 		public const int SCRIPT_ANIMAL = 15;		//	{15, character}: the animal comes (its item is had)
+		public const int SCRIPT_PAGES = 16;			//	{16, picture…}: pages of a notice, their texts the args
+		public const int SCRIPT_HELP = 17;			//	{17}: help pages, their texts the args
+		public const int SCRIPT_MESSAGE = 18;		//	{18, frames}: a message, the args, that goes by itself
 		public const int POPUP_TIME = 60;
 
 		// Runs the commands from line start. now: their notices are shown at once; otherwise they wait for the
@@ -80,6 +83,25 @@ namespace main
 			case SCRIPT_ITEM_STATE:
 				itemData_[c[1]].ChangeState(c[2]);
 				return null;
+			case SCRIPT_PAGES: {
+				SubForm notice = new SubForm(7);
+				notice.eventIds_ = new int[c.Length - 1];
+				System.Array.Copy(c, 1, notice.eventIds_, 0, notice.eventIds_.Length);
+				notice.textAry_ = (args ?? "").Split('\t');
+				return notice;
+			}
+			case SCRIPT_HELP: {
+				SubForm help = new SubForm(11);
+				help.textAry_ = (args ?? "").Split('\t');
+				help.pagesNum_ = help.textAry_.Length;
+				return help;
+			}
+			case SCRIPT_MESSAGE: {
+				SubForm message = new SubForm(12);
+				message.message_ = args;
+				message.value1_ = c[1];
+				return message;
+			}
 			}
 			return null;
 		}

@@ -90,9 +90,10 @@ namespace main
 			return save_.ints[2] == 0;
 		}
 
+		// A delayed event's script: the event's talk.
 		public int[][] GetDelayScript(int delayId)
 		{
-			return new int[0][];	// TODO(#4): the delayed scripts
+			return new int[][] { new int[] { SCRIPT_EVENT, delayId } };
 		}
 
 		public void AddPopupScriptBuffer(int[] script, int id, string name)
@@ -101,45 +102,78 @@ namespace main
 		}
 
 		//------------------------------------------------------------------
-		//	エフェクト
+		//	エフェクト {種類, x, y, フレーム, 値}
+		public const int EFFECT_SURPLUS = 0;		//	お金が浮かぶ
+		public const int EFFECT_TERRITORY = 1;		//	土地が光る
+		public const int EFFECT_EXPLOSION = 2;		//	天下の爆発
+		public const int EFFECT_SMOKE = 3;			//	天下の煙
+		public static readonly int[] EFFECT_LIFE = { 20, 10, 16, 12 };
+		public FastVector effects_ = new FastVector();
+		public FastVector effects3D_ = new FastVector();
+
+		private static void AgeEffects(FastVector effects)
+		{
+			for (int i = effects.elementCount - 1; i >= 0; i--) {
+				int[] e = (int[])effects.elementData[i];
+				if (++e[3] >= EFFECT_LIFE[e[0]]) effects.RemoveElementAt(i);
+			}
+		}
+
 		public void UpdateEffect()
 		{
-			// TODO(#4): the village's effects
+			AgeEffects(effects_);
 		}
 
 		public void UpdateEffect3D()
 		{
-			// TODO(#6): the world's effects
+			AgeEffects(effects3D_);
 		}
 
 		public void DrawEffect(Graphics g, int offX, int offY)
 		{
-			// TODO(#4): the village's effects
+			for (int i = 0; i < effects_.elementCount; i++) {
+				int[] e = (int[])effects_.elementData[i];
+				if (e[0] == EFFECT_SURPLUS) {
+					g.SetColor(255, 255, 0);
+					g.DrawString("+" + form.MyFormBase.YEN(e[4]), e[1] + offX, e[2] + offY - e[3], Graphics.HALIGN_CENTER);
+				} else {
+					resGame_.DrawSeb(g, e[1] + offX, e[2] + offY - e[4], 47, e[3]);
+				}
+			}
 		}
 
+		// The world's effects in z-list 0, where they fall in the view {x, y, w, h}.
 		public void DrawEffect3D(int offX, int offY, int[] viewRect, bool toZsort)
 		{
-			// TODO(#6): the world's effects
+			for (int i = 0; i < effects3D_.elementCount; i++) {
+				int[] e = (int[])effects3D_.elementData[i];
+				InsertGameObject(0, 20, 4000 + i, e[2] * 100 + 90, e[0] == EFFECT_EXPLOSION ? 60 : 61, e[3], e[1] + offX, e[2] + offY);
+			}
+		}
+
+		private void AddEffect(FastVector effects, int kind, int x, int y, int value)
+		{
+			effects.AddElement(new int[] { kind, x, y, 0, value });
 		}
 
 		public void AddEffectSurplus(int xi, int yi, int x, int y, long money)
 		{
-			// TODO(#4): the money that pops up
+			AddEffect(effects_, EFFECT_SURPLUS, x, y, (int)money);
 		}
 
 		public void AddEffectTerritory(int x, int y, int height)
 		{
-			// TODO(#6): a territory's effect
+			AddEffect(effects_, EFFECT_TERRITORY, x, y, height);
 		}
 
 		public void AddEffectWorldExplosion(int x, int y, int kind)
 		{
-			// TODO(#6): the world's effects
+			AddEffect(effects3D_, EFFECT_EXPLOSION, x, y, kind);
 		}
 
 		public void AddEffectWorldSmoke(int x, int y, int size)
 		{
-			// TODO(#6): the world's effects
+			AddEffect(effects3D_, EFFECT_SMOKE, x, y, size);
 		}
 
 		//------------------------------------------------------------------
