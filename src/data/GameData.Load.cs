@@ -40,6 +40,7 @@ namespace data
 			upkeep_ = int.Parse(row[14]);
 			product_ = int.Parse(row[15]);
 			state_ = int.Parse(row[16]);
+			if (type_ == TYPE_CASKET) execItem_ = product_;
 			depthLayers_ = new int[FRAME_MAX][][];
 			for (int i = 0; i < FRAME_MAX; i++) depthLayers_[i] = new int[][] { new int[] { 0, 0 } };
 		}
@@ -172,7 +173,10 @@ namespace data
 			flagNo_ = int.Parse(row[6]);
 			kamon_ = int.Parse(row[7]);
 			soldierMax_ = int.Parse(row[8]);
-			for (int i = 0; i < 4; i++) soldierPower_[i] = int.Parse(row[9 + i]);
+			for (int i = 0; i < 4; i++) {
+				soldierPower_[i] = int.Parse(row[9 + i]);
+				soldiersChara_[i] = soldierPower_[i] > 0 ? i : -1;
+			}
 			marchCost_ = int.Parse(row[13]);
 			talker_ = int.Parse(row[14]);
 			customer_ = int.Parse(row[15]);
@@ -187,6 +191,7 @@ namespace data
 			w.Write(state_);
 			foreach (int v in soldierPower_) w.Write(v);
 			foreach (int v in soldierUpCount_) w.Write(v);
+			foreach (int v in soldierAddition_) w.Write(v);
 		}
 
 		public void Restore(BinaryReader r)
@@ -194,6 +199,7 @@ namespace data
 			state_ = r.ReadInt32();
 			for (int i = 0; i < soldierPower_.Length; i++) soldierPower_[i] = r.ReadInt32();
 			for (int i = 0; i < soldierUpCount_.Length; i++) soldierUpCount_[i] = r.ReadInt32();
+			for (int i = 0; i < soldierAddition_.Length; i++) soldierAddition_[i] = r.ReadInt32();
 		}
 	}
 }
@@ -211,6 +217,58 @@ namespace data
 			flag_ = int.Parse(row[4]);
 			data_ = new int[] { int.Parse(row[5]) };
 			explain_ = row[6];
+		}
+	}
+}
+
+namespace data
+{
+	public partial class StageData
+	{
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			name_ = row[1];
+			lines_ = int.Parse(row[2]);
+			distance_ = int.Parse(row[3]);
+			string[] roads = row[4].Split(';');
+			roadList_ = new int[roads.Length][];
+			for (int i = 0; i < roads.Length; i++) roadList_[i] = Ints(roads[i]);
+			string[] layers = row[5].Split('|');
+			objects_ = new int[layers.Length][][];
+			referTable_ = new int[layers.Length][][];
+			for (int l = 0; l < layers.Length; l++) {
+				string[] placements = layers[l].Split(';');
+				objects_[l] = new int[roads.Length][];
+				referTable_[l] = new int[roads.Length][];
+				for (int r = 0; r < roads.Length; r++) {
+					objects_[l][r] = r < placements.Length && placements[r].Length > 0 ? Ints(placements[r]) : new int[0];
+					referTable_[l][r] = objects_[l][r];
+				}
+			}
+		}
+
+		public static int[] Ints(string list)
+		{
+			return System.Array.ConvertAll(list.Split(','), int.Parse);
+		}
+	}
+
+	public partial class StageObjectData
+	{
+		public void Load(string[] row)
+		{
+			id_ = int.Parse(row[0]);
+			type_ = int.Parse(row[1]);
+			flag_ = int.Parse(row[2]);
+			width_ = int.Parse(row[3]);
+			scroll_ = int.Parse(row[4]);
+			altitude_ = int.Parse(row[5]);
+			slopeUp_ = int.Parse(row[6]);
+			slopeDown_ = int.Parse(row[7]);
+			coord_ = new int[] { int.Parse(row[8]), int.Parse(row[9]) };
+			brect_ = StageData.Ints(row[10]);
+			image_ = StageData.Ints(row[11]);
 		}
 	}
 }

@@ -109,9 +109,13 @@ namespace data
 			return i < winItemGot_.Length && !winItemGot_[i];
 		}
 
+		// After a war the lords that still stand gather more soldiers.
 		public void UpdatePower()
 		{
-			// TODO(#6): the lord's soldiers grow
+			if (state_ == 2) return;
+			for (int i = 0; i < soldierPower_.Length; i++) {
+				if (soldierPower_[i] > 0) soldierPower_[i] = System.Math.Min(soldierPower_[i] + soldierPower_[i] / 10, POWER_LIMIT);
+			}
 		}
 	}
 
@@ -262,19 +266,24 @@ namespace data
 		}
 		public int marchCost_;
 
+		public const int POWER_LIMIT = 1000;
+		public const int POWER_ADD = 5;			//	増強1回分の兵力
+
+		// The troop of the type: its strength, with what strengthening added.
 		public int GetSoldierPowerMax(int type)
 		{
-			return soldierPower_[type];
+			return System.Math.Min(soldierPower_[type] + soldierAddition_[type] * POWER_ADD, POWER_LIMIT);
 		}
 
 		public int GetSoldierPowerMaxLimit()
 		{
-			return 9999;	// TODO(#6): the limit of the troops
+			return POWER_LIMIT;
 		}
 
+		// Each strengthening of a type costs more than the one before.
 		public int GetSoldierUpCost(int type)
 		{
-			return 100 * (soldierUpCount_[type] + 1);	// TODO(#6): the cost of strengthening
+			return 200 * (soldierUpCount_[type] + 1);
 		}
 
 		public bool CheckCorpsBattle()

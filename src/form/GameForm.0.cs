@@ -85,6 +85,8 @@ namespace form
 		public int worldCamY_;
 		public int worldCursorX_;
 		public int worldCursorY_;
+		public int worldCursorXi_ = -1;
+		public int worldCursorYi_ = -1;
 		public int qWorldCamX_;
 		public int qWorldCamY_;
 		public int qWorldCursorX_;
@@ -184,7 +186,11 @@ namespace form
 		{
 			base.Draw(g);
 			apdat_.offGameScreen_.Draw(g);
-			if (CheckWorldMode() || sceneMode_) return;
+			if (CheckWorldMode()) {
+				DrawWorldBar(g);
+				return;
+			}
+			if (sceneMode_) return;
 			g.SetColor(0, 0, 0);
 			g.FillRect(0, 0, GetGameWidth(), BAR_H);
 			g.SetColor(255, 255, 255);
@@ -194,18 +200,40 @@ namespace form
 			apdat_.DrawPopupMessage(g, BAR_H + 4);
 		}
 
+		// The world's bar: the lord under the cursor, and what it is to the village.
+		private void DrawWorldBar(Graphics g)
+		{
+			g.SetColor(0, 0, 0);
+			g.FillRect(0, 0, GetGameWidth(), BAR_H);
+			g.SetColor(255, 255, 255);
+			g.DrawString(LF("10,,+1"), "天下", 4, 4);
+			if (worldFocusId_ == -1) return;
+			data.LordData lord = apdat_.lordData_[worldFocusId_];
+			string[] states = { "", "攻略可能", "攻略済み" };
+			g.DrawString(LF("10,,+1"), lord.fname_ + " " + states[lord.state_], GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
+		}
+
 		public void ChangeState(int state)
 		{
 			state_ = state;
 			frame_ = 0;
 			cursorHideWait_ = 40;
+			if (state == STATE_CATCH || state == STATE_CAPTURE || state == STATE_TERRITORY_ENABLE || state == STATE_JOIN) {
+				catchStartCursorX_ = apdat_.save_.ints[9];
+				catchStartCursorY_ = apdat_.save_.ints[10];
+				catchFrame_ = 0;
+			}
 			switch (state) {
 			case STATE_NORMAL:
-			case STATE_WORLD:
 				buildNo_ = -1;
 				replaceFromX_ = -1;
 				buildRoadStartX_ = -1;
 				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[SOFT_MENU]);
+				break;
+			case STATE_WORLD:
+				if (worldCursorXi_ == -1) SetWorldCursor(apdat_.lordVillage_.position_[0], apdat_.lordVillage_.position_[1]);
+				ResetOffscreenWorld();
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[2]);
 				break;
 			case STATE_BUILD:
 			case STATE_ROAD:
@@ -286,6 +314,42 @@ namespace form
 			MapChip chip = apdat_.map_.mapchips_[yi][xi];
 			SetCursor(chip.GetDrawX() + MapChip.W / 2, chip.GetDrawY() + MapChip.H / 2);
 			cursorHideWait_ = 40;
+		}
+
+		// The world cursor on the cell (xi, yi); the world camera keeps it in the view.
+		public void SetWorldCursor(int xi, int yi)
+		{
+			worldCursorXi_ = main.AppData.Clamp(xi, 0, apdat_.worldMap_[0].Length - 1);
+			worldCursorYi_ = main.AppData.Clamp(yi, 0, apdat_.worldMap_.Length - 1);
+			int[] p = apdat_.GetIsometric(worldCursorXi_, worldCursorYi_, STATE_WORLD_ANIMAL, 5);
+			worldCursorX_ = p[0];
+			worldCursorY_ = p[1];
+			worldCamX_ = worldCursorX_ - main.AppData.WORLDVIEW_W / 2;
+			worldCamY_ = worldCursorY_ - main.AppData.WORLDVIEW_H / 2;
+			worldFocusId_ = apdat_.worldMapLord_[worldCursorYi_][worldCursorXi_];
+		}
+
+		// The world: the cursor by cells; SELECT on a lord opens the forces' info; back returns to the village.
+		private bool WorldKey()
+		{
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.LEFT)) SetWorldCursor(worldCursorXi_ - 1, worldCursorYi_);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.RIGHT)) SetWorldCursor(worldCursorXi_ + 1, worldCursorYi_);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.UP)) SetWorldCursor(worldCursorXi_, worldCursorYi_ - 1);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.DOWN)) SetWorldCursor(worldCursorXi_, worldCursorYi_ + 1);
+			if (apdat_.IsPushSoftLabel(2)) {
+				ChangeState(STATE_NORMAL);
+				return true;
+			}
+			if (canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT) && worldFocusId_ != -1) {
+				int[] lords = apdat_.GetWorldLords();
+				int page = main.AppData.Search(lords, worldFocusId_);
+				if (page == -1) return true;
+				SubForm info = new SubForm(27);
+				info.list1_ = lords;
+				info.page_ = page;
+				return Push(info);
+			}
+			return true;
 		}
 
 		// A tap on the view: the cursor goes there; a tap on the chip under the cursor selects it.
@@ -480,8 +544,15 @@ namespace form
 			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.RIGHT)) MoveCursor(1, 0);
 			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.UP)) MoveCursor(0, -1);
 			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.DOWN)) MoveCursor(0, 1);
+			if (state_ == STATE_WORLD) return WorldKey();
 			switch (state_) {
 			case STATE_NORMAL:
+				data.TerritoryData capturable = FindCapturable();
+				if (capturable != null) {
+					captureTerritory_ = capturable;
+					ChangeState(STATE_CAPTURE);
+					return true;
+				}
 				if (apdat_.IsPushSoftLabel(SOFT_MENU)) {
 					return Push(new SubForm(2, 10, 30));
 				}
@@ -508,6 +579,15 @@ namespace form
 			return true;
 		}
 
+		// A territory that a war must take, whose lord has been conquered: it may be captured now.
+		private data.TerritoryData FindCapturable()
+		{
+			foreach (data.TerritoryData t in apdat_.territoryData_) {
+				if (t.Check(32) && t.state_ == 1 && !t.capture_ && apdat_.lordData_[t.lord_].state_ == 2) return t;
+			}
+			return null;
+		}
+
 		// SELECT on a chip: a building's info, or the info of a territory not yet the village's.
 		private bool SelectChip(MapChip chip)
 		{
@@ -517,6 +597,9 @@ namespace form
 				casket_ = chip.GetParent();
 				casketMode_ = 0;
 				ChangeState(STATE_CASKET);
+				data.ItemData item = apdat_.itemData_[casket_.GetModel().execItem_];
+				item.stock_++;
+				apdat_.AddPopupMessage(0, LT("<0>を手に入れました", item.name_));
 				return true;
 			}
 			if (b != null) {
@@ -582,13 +665,16 @@ namespace form
 		public void OpenTerritory(int territoryId)
 		{
 			territory_ = apdat_.territoryData_[territoryId];
-			ChangeState(STATE_TERRITORY);	// TODO(#6): what developing a territory brings
+			territory_.state_ = 2;
+			apdat_.map_.UpdateFindTerritory();
+			ChangeState(STATE_TERRITORY);
 		}
 
-		// A new villager walks in from the entrance.
+		// A new villager walks in from the entrance to its house (STATE_JOIN until it is home).
 		public void AppearNewVillager(data.Character chara)
 		{
 			apdat_.JoinVillage(chara, true);
+			ChangeState(STATE_JOIN);
 		}
 
 		public void StartCatch(Human human)

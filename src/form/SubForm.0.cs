@@ -289,6 +289,7 @@ namespace form
 		public override void Draw(Graphics g)
 		{
 			base.Draw(g);
+			if ((type_ == 27 || type_ == 30) && apdat_.viewFighters_ == null) return;	//	まだ更新されていない
 			if (type_ == 1 || type_ == 15 || type_ == TYPE_DIALOG2) {
 				DrawDialog(g);
 			} else if (IsMenu()) {

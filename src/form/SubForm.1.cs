@@ -97,6 +97,11 @@ namespace form
 			case TYPE_SORT_MENU:
 				list2_ = new int[9];
 				break;
+			case 27:
+			case 30:
+				if (list1_ == null) list1_ = apdat_.GetWorldLords();
+				apdat_.viewFighters_ = null;
+				break;
 			case 7:
 			case 23:
 			case 24:

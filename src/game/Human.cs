@@ -107,6 +107,15 @@ namespace game
 			scripts_.Clear();
 		}
 
+		public const int SCRIPT_WALK_IN = 23;	//	里にやって来る
+
+		// Walks in from where it stands to its house, then lives there.
+		public void WalkIn(Map map)
+		{
+			scripts_.Add(new int[] { SCRIPT_WALK_IN });
+			if (house_ != null) GoTo(map, house_.mapchip_, house_);
+		}
+
 		public int[] GetFirstScript()
 		{
 			return scripts_.Count == 0 ? null : scripts_[0];
@@ -157,6 +166,7 @@ namespace game
 		{
 			path_ = map.FindPath(chip_, goal);
 			target_ = target;
+			if (path_.Count == 0) scripts_.RemoveAll(s => s[0] == SCRIPT_WALK_IN);
 			if (path_.Count == 0 && goal != chip_) {
 				target_ = null;
 				wait_ = STAY;
@@ -210,6 +220,7 @@ namespace game
 				y_ = ty;
 				chip_ = next;
 				path_.RemoveAt(0);
+				if (path_.Count == 0) scripts_.RemoveAll(s => s[0] == SCRIPT_WALK_IN);
 				if (path_.Count == 0 && target_ != null) EnterBuilding(main.AppData.GetInstance());
 			} else {
 				x_ += dx / r * SPEED;

@@ -70,10 +70,26 @@ namespace game
 				bspList_[by] = new Vector[pxW / BSP_W + 1];
 				for (int bx = 0; bx < bspList_[by].Length; bx++) bspList_[by][bx] = new Vector();
 			}
-			mcViewLeft_ = 0;
-			mcViewTop_ = 0;
-			mcViewRight_ = width_ - 1;
-			mcViewBottom_ = height_ - 1;
+			foreach (data.TerritoryData t in apdat.territoryData_) {
+				t.mapchips_ = new Vector();
+				t.rect_ = new int[] { width_, height_, 0, 0 };
+			}
+			for (int yi = 0; yi < height_; yi++) {
+				for (int xi = 0; xi < width_; xi++) {
+					data.TerritoryData t = apdat.territoryData_[mapchips_[yi][xi].territory_];
+					t.mapchips_.AddElement(mapchips_[yi][xi]);
+					t.rect_[0] = System.Math.Min(t.rect_[0], xi);
+					t.rect_[1] = System.Math.Min(t.rect_[1], yi);
+					t.rect_[2] = System.Math.Max(t.rect_[2], xi);
+					t.rect_[3] = System.Math.Max(t.rect_[3], yi);
+				}
+			}
+			foreach (data.TerritoryData t in apdat.territoryData_) {
+				t.center_ = new int[] { (t.rect_[0] + t.rect_[2]) / 2, (t.rect_[1] + t.rect_[3]) / 2 };
+				t.rect_[2] = t.rect_[2] - t.rect_[0] + 1;
+				t.rect_[3] = t.rect_[3] - t.rect_[1] + 1;
+			}
+			UpdateFindTerritory();
 			for (int yi = 0; yi < height_; yi++) {
 				for (int xi = 0; xi < width_; xi++) {
 					MapChip chip = mapchips_[yi][xi];
@@ -264,9 +280,20 @@ namespace game
 			update_ = true;
 		}
 
+		// The map's open area: the territories that can be seen.
 		public void UpdateFindTerritory()
 		{
-			// TODO(#6): the territories found
+			mcViewLeft_ = width_;
+			mcViewTop_ = height_;
+			mcViewRight_ = 0;
+			mcViewBottom_ = 0;
+			foreach (data.TerritoryData t in main.AppData.GetInstance().territoryData_) {
+				if (t.state_ == 0) continue;
+				mcViewLeft_ = System.Math.Min(mcViewLeft_, t.rect_[0]);
+				mcViewTop_ = System.Math.Min(mcViewTop_, t.rect_[1]);
+				mcViewRight_ = System.Math.Max(mcViewRight_, t.rect_[0] + t.rect_[2] - 1);
+				mcViewBottom_ = System.Math.Max(mcViewBottom_, t.rect_[1] + t.rect_[3] - 1);
+			}
 		}
 
 		public void UpdateNeighborRouteCost(int x, int y, int w, int h)

@@ -15,6 +15,7 @@ namespace main
 
 		public int slot_;						//	遊んでいるセーブスロット
 		public int[] eventTalks_ = new int[256];	//	イベント番号 → 会話
+		public int[] eventMoney_ = new int[256];	//	1=数値分の報酬,-1=数値分の損失
 
 		// The tables whose rows change in a game: read afresh for each new game.
 		private void LoadGameTables()
@@ -42,6 +43,7 @@ namespace main
 			}
 			lordGeneral_ = lordData_[0];
 			lordVillage_ = lordData_[rows.Length - 1];
+			LoadWorld();
 			rows = ReadTable("territories");
 			territoryData_ = new data.TerritoryData[rows.Length];
 			for (int i = 0; i < rows.Length; i++) {
@@ -64,6 +66,7 @@ namespace main
 			for (int i = 0; i < eventTalks_.Length; i++) eventTalks_[i] = -1;
 			foreach (string[] r in ReadTable("events")) {
 				eventTalks_[int.Parse(r[0])] = int.Parse(r[1]);
+				eventMoney_[int.Parse(r[0])] = int.Parse(r[2]);
 			}
 		}
 
@@ -79,6 +82,8 @@ namespace main
 			save_.strs[1] = Plain(family);
 			save_.lngs[0] = START_MONEY;
 			save_.ints[25] = -1;
+			save_.ints[33] = 1;			//	土地の権利証
+			for (int t = 0; t < 4; t++) save_.ints[28 + t] = 1;	//	使える兵種
 			LoadGameTables();
 			for (int i = 0; i < takeChips_.Length && i < chipModels_.Length; i++) {
 				if (takeChips_[i] && chipModels_[i] != null) chipModels_[i].state_ = 1;
@@ -129,6 +134,7 @@ namespace main
 			human.PlaceAt(human.house_ != null && !walkIn ? human.house_.mapchip_ : map_.GetEntrance());
 			allHumans_.AddElement(human);
 			humans_[0].AddElement(human);
+			if (walkIn) human.WalkIn(map_);
 			return human;
 		}
 

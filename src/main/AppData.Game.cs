@@ -137,6 +137,8 @@ namespace main
 		public void ExecEvent(int id, string args, int[] iargs)
 		{
 			eventNum_[id]++;
+			if (iargs != null && eventMoney_[id] > 0) AddMoney(iargs[0], 7);
+			if (iargs != null && eventMoney_[id] < 0) SubMoney(iargs[0], 7);
 			int talk = eventTalks_[id];
 			if (talk == -1) return;
 			FormManager.GetInstance().Push(MakeTalk(talk, args));
@@ -192,24 +194,32 @@ namespace main
 			return null;
 		}
 
+		// How many villagers may go to war: more for the shogunate's corps, and with each province taken.
 		public int GetBattleForceMax(data.LordData lord)
 		{
-			return -1;	// TODO(#7): the members a war party may have
+			return (lord.CheckCorpsBattle() ? 6 : 3) + GetConquestTotal();
 		}
 
+		// Who speaks for the war party: its first member, or the guide.
 		public int GetBattleForceTalker()
 		{
-			return 0;	// TODO(#7): who speaks for the war party
+			return warBattleForce_.Length > 0 ? warBattleForce_[0] : 0;
 		}
 
+		// The provinces taken: the daimyo conquered.
 		public int GetConquestTotal()
 		{
-			return 0;	// TODO(#6): the provinces taken
+			int n = 0;
+			foreach (data.LordData lord in lordData_) {
+				if (lord.type_ == 1 && lord.state_ == 2 && lord != lordGeneral_) n++;
+			}
+			return n;
 		}
 
+		// What the shogunate gives for the provinces taken.
 		public long GetImperialBonus()
 		{
-			return 0;	// TODO(#6): the shogunate's reward
+			return GetConquestTotal() * 1000L;
 		}
 
 		//------------------------------------------------------------------

@@ -24,8 +24,13 @@ namespace main
 		public static int WORLDVIEW_Y = 0;
 		public static int WORLDVIEW_W = 240;
 		public static int WORLDVIEW_H = 240;
-		//	天下のチップ {高さ, フラグ(1=地面)}
-		public static int[][] WORLDCHIPINFO = { new int[] { 0, 1 } };
+		//	天下のチップ {高さ, フラグ(1=地面)}: 0 平地, 1 山, 2 海, 3 自軍の旗, 4 敵の旗, 5〜 城と里
+		public static int[][] WORLDCHIPINFO = {
+			new int[] { 0, 1 }, new int[] { 6, 0 }, new int[] { 0, 1 }, new int[] { 0, 0 }, new int[] { 0, 0 },
+			new int[] { 8, 0 }, new int[] { 4, 0 }, new int[] { 4, 0 }, new int[] { 4, 0 }, new int[] { 10, 0 }, new int[] { 8, 0 }, new int[] { 4, 0 },
+		};
+		public const string WORLD_LEGEND = ".^~:";
+		public static readonly int[][] WORLD_LEGEND_CHIPS = { new int[] { 0 }, new int[] { 0, 1 }, new int[] { 2 }, new int[] { 0, 1 } };
 
 		public Offscreen offGameScreen_;
 		public Offscreen offScreenBottomBar_;
@@ -178,20 +183,74 @@ namespace main
 
 		//------------------------------------------------------------------
 		//	天下
+		// The world map of res/world.txt: its cells' chips, the lords where they stand, and the march
+		// route from the village to each lord (along x, then along y).
+		public void LoadWorld()
+		{
+			string[][] rows = ReadTable("world");
+			worldMap_ = new int[rows.Length][][];
+			worldMapLord_ = new int[rows.Length][];
+			for (int y = 0; y < rows.Length; y++) {
+				string line = rows[y][0];
+				worldMap_[y] = new int[line.Length][];
+				worldMapLord_[y] = new int[line.Length];
+				for (int x = 0; x < line.Length; x++) {
+					worldMap_[y][x] = WORLD_LEGEND_CHIPS[WORLD_LEGEND.IndexOf(line[x])];
+					worldMapLord_[y][x] = -1;
+				}
+			}
+			int[] home = lordVillage_.position_;
+			worldMapMarchRoute_ = new int[lordData_.Length][][];
+			foreach (data.LordData lord in lordData_) {
+				if (lord.Check(1)) worldMapLord_[lord.position_[1]][lord.position_[0]] = lord.id_;
+				System.Collections.Generic.List<int[]> route = new System.Collections.Generic.List<int[]>();
+				int x = home[0];
+				int y = home[1];
+				route.Add(new int[] { x, y });
+				while (x != lord.position_[0]) {
+					x += System.Math.Sign(lord.position_[0] - x);
+					route.Add(new int[] { x, y });
+				}
+				while (y != lord.position_[1]) {
+					y += System.Math.Sign(lord.position_[1] - y);
+					route.Add(new int[] { x, y });
+				}
+				worldMapMarchRoute_[lord.id_] = route.ToArray();
+			}
+		}
+
+		// The lords the world map shows: seen and on the map.
+		public int[] GetWorldLords()
+		{
+			System.Collections.Generic.List<int> ids = new System.Collections.Generic.List<int>();
+			foreach (data.LordData lord in lordData_) {
+				if (lord.Check(1) && lord.state_ != 0) ids.Add(lord.id_);
+			}
+			return ids.ToArray();
+		}
+
 		// The screen point of a world cell {x, y}: cells are halfW × halfH diamonds.
 		public int[] GetIsometric(int xi, int yi, int halfW, int halfH)
 		{
 			return new int[] { (xi - yi) * halfW, (xi + yi) * halfH };
 		}
 
+		// A lord conquered: the lords whose turn has come may be attacked.
 		public void WorldMapRoadUpdate()
 		{
-			// TODO(#6): the march routes
+			int conquered = GetConquestTotal();
+			foreach (data.LordData lord in lordData_) {
+				if (lord.state_ == 0 && lord.Check(1) && conquered >= lord.type_ - 2) lord.state_ = 1;
+			}
 		}
 
+		// The shogunate's army grows with the provinces it holds.
 		public void UpdateLordSoldierRatio()
 		{
-			// TODO(#6): the lords' soldiers
+			int bonus = GetConquestTotal();
+			for (int i = 0; i < lordGeneral_.soldierPower_.Length; i++) {
+				lordGeneral_.soldierAddition_[i] = System.Math.Max(lordGeneral_.soldierAddition_[i], bonus);
+			}
 		}
 
 		//------------------------------------------------------------------

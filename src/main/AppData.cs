@@ -85,6 +85,14 @@ namespace main
 				characters_[i] = new data.Character();
 				characters_[i].Load(rows[i]);
 			}
+			data.Character.seriesTable_ = new data.Character[4][];
+			for (int t = 0; t < 4; t++) {
+				System.Collections.Generic.List<data.Character> series = new System.Collections.Generic.List<data.Character>();
+				foreach (data.Character c in characters_) {
+					if (c.type_ == 1 && c.soldierType_ == t) series.Add(c);
+				}
+				data.Character.seriesTable_[t] = series.ToArray();
+			}
 			string[][] motions = ReadTable("motionsets");
 			motionSetData_ = new data.MotionSetData[motions.Length];
 			for (int i = 0; i < motions.Length; i++) {
@@ -96,6 +104,18 @@ namespace main
 			for (int i = 0; i < skills.Length; i++) {
 				skillData_[i] = new data.SkillData();
 				skillData_[i].Load(skills[i]);
+			}
+			string[][] stages = ReadTable("stages");
+			stageData_ = new data.StageData[stages.Length];
+			for (int i = 0; i < stages.Length; i++) {
+				stageData_[i] = new data.StageData();
+				stageData_[i].Load(stages[i]);
+			}
+			string[][] objects = ReadTable("stageobjects");
+			stageObjectData_ = new data.StageObjectData[objects.Length];
+			for (int i = 0; i < objects.Length; i++) {
+				stageObjectData_[i] = new data.StageObjectData();
+				stageObjectData_[i].Load(objects[i]);
 			}
 			string[][] flights = ReadTable("flights");
 			flightData_ = new data.FlightData[flights.Length];
