@@ -3,6 +3,15 @@ namespace battle
 	// A fighter's combat: status from its character and equipment, skills, the war commands and damage.
 	public partial class Fighter
 	{
+		public const int ATTACK_FRAMES = 12;	//	攻撃の長さ
+		public const int ATTACK_HIT = 6;		//	当たる（飛ばす）フレーム
+		public const int RELOAD_FRAMES = 30;
+
+		public form.ActionForm War()
+		{
+			return main.AppData.GetInstance().frmAction_;
+		}
+
 		public data.ItemData GetEquip(int slot)
 		{
 			return GetCharacter().GetEquip(slot);
@@ -26,7 +35,7 @@ namespace battle
 
 		public int GetAltitudeHeight()
 		{
-			return 0;	// TODO(#7): the height of the ground under it
+			return 0;
 		}
 
 		public int GetRideAltitude()
@@ -34,39 +43,53 @@ namespace battle
 			return posture_ == 2 ? 12 : 0;
 		}
 
+		// A mount under its rider (it counts in no troop).
 		public bool CheckRideOn()
 		{
-			return posture_ == 2 && partner_ != null;
+			return type_ == 2 && partner_ != null && GetCharacter().Check(8);
+		}
+
+		// What it shoots: its weapon's flight, else its soldier type's; -1 for none.
+		public int GetFlightModel()
+		{
+			data.ItemData weapon = GetEquip(0);
+			if (weapon != null && weapon.shot_ != -1) return weapon.shot_;
+			return form.ActionForm.FLIGHT_OF_TYPE[soldierType_];
 		}
 
 		public int GetReach()
 		{
-			return CheckShortRange() ? 20 : 200;	// TODO(#7): the reach of its arms
+			return CheckShortRange() ? 20 : 240;
 		}
 
 		public int GetArmsType()
 		{
-			return soldierType_;	// TODO(#7): the kind of its arms
+			return GetFlightModel() == -1 ? 0 : 1;
 		}
 
+		// A blow, not a shot: foot soldiers and riders.
 		public bool CheckShortRange()
 		{
-			return soldierType_ >= 2;
+			return soldierType_ == 0 || soldierType_ == 3;
 		}
 
+		// An active skill: an attack skill makes the next attack the skill's.
 		public void UseActiveSkill()
 		{
-			// TODO(#7): the skill's effect
+			data.SkillData skill = GetSkill();
+			skillUsing_ = skill != null && skill.type_ == 1;
 		}
 
+		// The offense against the target: the attack, less half its defense, at least 1.
 		public int CalcTargetOffense(Fighter target, int offense)
 		{
-			return offense;	// TODO(#7): the offense against the target's defense
+			return System.Math.Max(1, offense - target.GetStatus(5) / 2);
 		}
 
 		public void Heal(int amount)
 		{
 			hp_ = main.AppData.ClampMax(hp_ + amount, GetStatus(0));
+			if (War() != null) War().AddEffectHealPoint((int)x_, (int)h_ + 30, (int)z_, amount);
 		}
 
 		public void Damage(int damage, bool critical, bool effect, Fighter attacker, Flight flight)
@@ -74,9 +97,18 @@ namespace battle
 			Damage(damage, critical, effect, false, attacker, flight);
 		}
 
+		// Hit: it loses the damage, its troop with it; a knock-back pushes it away; at 0 it falls.
 		public void Damage(int damage, bool critical, bool effect, bool knockBack, Fighter attacker, Flight flight)
 		{
-			hp_ -= damage;	// TODO(#7): the damage the troops take
+			if (hp_ <= 0) return;
+			damage = System.Math.Min(damage, hp_);
+			hp_ -= damage;
+			if (War() != null) War().OnDamage(this, damage, critical);
+			if (knockBack) x_ += dir_ == DIR_RIGHT ? -4 : 4;
+			if (hp_ > 0) return;
+			ClearScript();
+			vx_ = dir_ == DIR_RIGHT ? -3 : 3;
+			vh_ = 8;
 		}
 
 		public void AddCommandRotate(int dir)
@@ -96,12 +128,18 @@ namespace battle
 
 		public void AddCommandAttack(int motion)
 		{
-			AddCommand(CMD_ATTACK, motion, 0);
+			AddCommandAttack(motion, actTarget_, motion == 13 ? GetFlightModel() : -1);
+		}
+
+		// cmd 7: [1] motion, [2] frame, [3] the target's id (-1 ahead), [4] the flight (-1 a blow).
+		public void AddCommandAttack(int motion, int targetId, int flight)
+		{
+			AddCommand(CMD_ATTACK, motion, 0, targetId, flight);
 		}
 
 		public void AddCommandReload()
 		{
-			AddCommand(CMD_RELOAD, 0);
+			AddCommand(CMD_RELOAD, RELOAD_FRAMES);
 		}
 
 		public void AddCommandDamage(int frames)
@@ -145,9 +183,57 @@ namespace battle
 				return true;
 			case CMD_HEAL:
 				Heal(c[1]);
+				if (War() != null) War().AddEffectHeal(id_);
 				return true;
+			case CMD_RELOAD:
+			case CMD_DAMAGE:
+			case CMD_GUARD:
+			case CMD_CHANT:
+				return --c[1] <= 0;
+			case CMD_ATTACK:
+				if (++c[2] == ATTACK_HIT) Strike(c);
+				return c[2] >= ATTACK_FRAMES;
+			case CMD_CHARGE:
+				return Charge(c);
 			}
-			return true;	// TODO(#7): attack, reload, damage, guard, chant and charge
+			return true;
+		}
+
+		// The moment of an attack: the flight leaves, or the blow lands on the target (or the one ahead).
+		private void Strike(int[] c)
+		{
+			form.ActionForm war = War();
+			if (war == null) return;
+			Fighter target = c[3] == -1 ? null : war.GetFighter(c[3]);
+			bool critical = main.AppData.Random(10) == 0;
+			int offense = GetStatus(4) * (critical ? 2 : 1);
+			if (c[4] != -1) {
+				Flight f = war.ShotFlight(this, c[4], x_ + (dir_ == DIR_RIGHT ? 10 : -10), z_, h_ + 20, dir_, target, offense, critical);
+				f.gravity_ = target == null ? 0 : 0.25f;
+				if (target != null) f.vh_ = f.gravity_ * f.targetDiatance_ / f.speed_ / 2;
+				return;
+			}
+			if (target == null || target.hp_ <= 0 || System.Math.Abs(target.x_ - x_) > GetReach() + 10) return;
+			target.Damage(CalcTargetOffense(target, offense), critical, true, this, null);
+		}
+
+		// A charge: on toward x at its speed, which eases to the target speed; done there.
+		private bool Charge(int[] c)
+		{
+			if (c[3] < c[5]) c[3] = System.Math.Min(c[5], c[3] + c[4] * 100);
+			if (c[3] > c[5]) c[3] = System.Math.Max(c[5], c[3] - c[4] * 100);
+			float speed = c[3] / 100f;
+			float dx = c[1] - x_;
+			if (dx != 0) dir_ = dx > 0 ? DIR_RIGHT : DIR_LEFT;
+			vx_ = System.Math.Sign(dx) * System.Math.Min(System.Math.Abs(dx), speed);
+			x_ += vx_;
+			z_ += System.Math.Sign(c[2] - z_) * System.Math.Min(System.Math.Abs(c[2] - z_), 1f);
+			if (partner_ != null && partner_.type_ == 2) {
+				partner_.x_ = x_;
+				partner_.z_ = z_;
+				partner_.dir_ = dir_;
+			}
+			return System.Math.Abs(c[1] - x_) < 1 || (c[3] == 0 && c[5] == 0);
 		}
 	}
 }

@@ -83,6 +83,7 @@ namespace battle
 			type_ = type;
 			chara_ = charaIndex;
 			soldierType_ = GetCharacter().GetSoldierType();
+			hp_ = GetCharacter().GetStatus(0);
 			paintInfo_ = new int[PAINT_MAX][];
 			for (int i = 0; i < PAINT_MAX; i++) {
 				paintInfo_[i] = new int[9];
@@ -157,10 +158,15 @@ namespace battle
 		}
 
 		// Runs the commands at the head of the queue that finish at once, and counts down a wait.
-		// False when the fighter is gone.
+		// False when the fighter is gone: it has fallen (and flies off the field, pop_).
 		public bool Update()
 		{
 			frame_++;
+			if (hp_ <= 0 && warMode_) {
+				form.ActionForm war = main.AppData.GetInstance().frmAction_;
+				if (war.pop_.IndexOf(this) == -1) war.pop_.AddElement(this);
+				return false;
+			}
 			if (appear_ > 0) appear_--;
 			while (script_.elementCount > 0) {
 				int[] c = (int[])script_.elementData[0];

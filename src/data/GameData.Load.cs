@@ -184,6 +184,18 @@ namespace data
 			worldChip_ = int.Parse(row[17]);
 			position_ = new int[] { int.Parse(row[18]), int.Parse(row[19]) };
 			flag_ = int.Parse(row[20]);
+			winItems_ = Script(row[21]);
+			winScript_ = Script(row[22]);
+		}
+
+		// "a,b;c,d" as {{a, b}, {c, d}}; "-" as none.
+		public static int[][] Script(string text)
+		{
+			if (text == "-") return new int[0][];
+			string[] parts = text.Split(';');
+			int[][] script = new int[parts.Length][];
+			for (int i = 0; i < parts.Length; i++) script[i] = StageData.Ints(parts[i]);
+			return script;
 		}
 
 		public void Save(BinaryWriter w)

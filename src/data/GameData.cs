@@ -64,8 +64,8 @@ namespace data
 	// A lord of the world map (res/lords.txt): [0] is the shogunate, the player's side.
 	public partial class LordData : BaseData
 	{
-		public static readonly string[] SOLDIERTYPENAMES = { "鉄砲", "弓", "足軽", "騎馬" };
-		public static readonly string[] SOLDIERTYPENAMES_LONG = { "鉄砲隊", "弓隊", "足軽隊", "騎馬隊" };
+		public static readonly string[] SOLDIERTYPENAMES = { "足軽", "弓", "鉄砲", "騎馬" };
+		public static readonly string[] SOLDIERTYPENAMES_LONG = { "足軽隊", "弓隊", "鉄砲隊", "騎馬隊" };
 
 		public string name_;
 		public string fname_;
@@ -86,7 +86,6 @@ namespace data
 		public int rewardMoney_;
 		public int worldChip_;
 		public int[][] winScript_ = new int[0][];
-		public bool[] winItemGot_ = new bool[0];
 
 		public int GetWorldChip()
 		{
@@ -104,9 +103,11 @@ namespace data
 		}
 
 		// Whether the win item i is given (not yet had).
+		// Whether the win item i is had already (or there is none, only money).
 		public bool CheckGetWinItem(int i)
 		{
-			return i < winItemGot_.Length && !winItemGot_[i];
+			int item = winItems_[i][0];
+			return item == -1 || main.AppData.GetInstance().itemData_[item].stock_ > 0;
 		}
 
 		// After a war the lords that still stand gather more soldiers.

@@ -235,6 +235,12 @@ namespace form
 				ResetOffscreenWorld();
 				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[2]);
 				break;
+			case STATE_WORLD_CONQUEST:
+			case STATE_WORLD_OPEN:
+			case STATE_WORLD_ANIMAL:
+				StartWorldResult();
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[0]);
+				break;
 			case STATE_BUILD:
 			case STATE_ROAD:
 			case STATE_DESTRUCT:
@@ -285,9 +291,16 @@ namespace form
 
 		//------------------------------------------------------------------
 		//	カーソル
-		// The cursor at the map pixel (x, y); the camera keeps it in the view.
+		// The cursor at the map pixel (x, y), or the world's in the world's states; the camera keeps it in the view.
 		public void SetCursor(int x, int y)
 		{
+			if (CheckWorldMode()) {
+				worldCursorX_ = x;
+				worldCursorY_ = y;
+				worldCamX_ = x - main.AppData.WORLDVIEW_W / 2;
+				worldCamY_ = y - main.AppData.WORLDVIEW_H / 2;
+				return;
+			}
 			apdat_.save_.ints[9] = x;
 			apdat_.save_.ints[10] = y;
 			camX_ = x - VIEW_W / 2;
@@ -327,6 +340,26 @@ namespace form
 			worldCamX_ = worldCursorX_ - main.AppData.WORLDVIEW_W / 2;
 			worldCamY_ = worldCursorY_ - main.AppData.WORLDVIEW_H / 2;
 			worldFocusId_ = apdat_.worldMapLord_[worldCursorYi_][worldCursorXi_];
+		}
+
+		// Back from a war that was won: the cursor glides to the lord, its chests wait to be opened.
+		private void StartWorldResult()
+		{
+			if (worldCursorXi_ == -1) SetWorldCursor(apdat_.lordVillage_.position_[0], apdat_.lordVillage_.position_[1]);
+			openLord_ = apdat_.lordData_[apdat_.warResultLord_];
+			worldBeginCursor_ = new int[] { worldCursorX_, worldCursorY_ };
+			int[] end = apdat_.GetIsometric(openLord_.position_[0], openLord_.position_[1], STATE_WORLD_ANIMAL, 5);
+			worldEndCursor_ = new int[] { end[0], end[1] };
+			worldOpenCasket_ = new int[openLord_.winItems_.Length][];
+			for (int i = 0; i < worldOpenCasket_.Length; i++) {
+				worldOpenCasket_[i] = new int[] { openLord_.winItems_[i][0], 0, 0 };
+			}
+			worldOpenMode_ = 0;
+			worldOpenCasketIndex_ = 0;
+			worldFreeChara_ = -1;
+			foreach (int[] c in openLord_.GetWinScript()) {
+				if (c[0] == main.AppData.SCRIPT_ANIMAL) worldFreeChara_ = c[1];
+			}
 		}
 
 		// The world: the cursor by cells; SELECT on a lord opens the forces' info; back returns to the village.
@@ -529,7 +562,6 @@ namespace form
 			}
 			fadeType_ = FADE_NONE;
 			if (command[1] == 3) {
-				apdat_.frmAction_ = new ActionForm();
 				return formMan_.ChangeCurrentForm(apdat_.frmAction_, false);
 			}
 			return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
@@ -545,6 +577,10 @@ namespace form
 			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.UP)) MoveCursor(0, -1);
 			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.DOWN)) MoveCursor(0, 1);
 			if (state_ == STATE_WORLD) return WorldKey();
+			if (CheckWorldMode()) {
+				if (worldOpenMode_ == 3 && frame_ >= 17 && canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) frame_ = 19;
+				return true;
+			}
 			switch (state_) {
 			case STATE_NORMAL:
 				data.TerritoryData capturable = FindCapturable();
@@ -634,6 +670,7 @@ namespace form
 			int[] d = apdat_.save_.ints;
 			d[8] += seconds;
 			apdat_.ProgressResearch(1);
+			ProgressMarch();
 			if (d[8] < 86400) return;
 			d[8] -= 86400;
 			if (++d[7] < 4) return;
@@ -643,6 +680,19 @@ namespace form
 			d[6] = 0;
 			d[5]++;
 			apdat_.NewYear();
+		}
+
+		// The army marching on a lord: when it arrives, the war begins.
+		private void ProgressMarch()
+		{
+			if (!apdat_.warMarching_) return;
+			data.LordData lord = apdat_.lordData_[apdat_.warLord_];
+			if (apdat_.warMarchTimeMax_ == -1) apdat_.warMarchTimeMax_ = apdat_.worldMapMarchRoute_[lord.id_].Length * main.AppData.MARCH_STEP;
+			if (++apdat_.warMarchTime_ < apdat_.warMarchTimeMax_) return;
+			apdat_.warMarching_ = false;
+			apdat_.frmAction_.lord_ = lord;
+			AddCommandFade(1);
+			AddCommandChangeForm(3);
 		}
 
 		// Travellers come in from the entrance while the village has somewhere to visit.

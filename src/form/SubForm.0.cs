@@ -645,9 +645,16 @@ namespace form
 			if (resEvents_[id] == null) resEvents_[id] = new ResourceManager(null, null, null, null, null, null, null);
 		}
 
+		// The war party is set: its members join, and against a daimyo or the Tokugawa the army marches on the world map.
 		public void WarReady(data.LordData enemy, int[] charaIds)
 		{
-			// TODO(#7): the party joins, the march begins
+			apdat_.warBattleForce_ = charaIds;
+			foreach (data.Character c in apdat_.characters_) c.join_ = false;
+			foreach (int id in charaIds) apdat_.characters_[id].join_ = true;
+			apdat_.warLord_ = enemy.id_;
+			apdat_.warMarchTime_ = 0;
+			apdat_.warMarchTimeMax_ = -1;
+			apdat_.warMarching_ = enemy.type_ == 1 || enemy.type_ == 5;
 		}
 
 		//------------------------------------------------------------------

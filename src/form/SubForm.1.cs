@@ -98,9 +98,20 @@ namespace form
 				list2_ = new int[9];
 				break;
 			case 27:
-			case 30:
 				if (list1_ == null) list1_ = apdat_.GetWorldLords();
 				apdat_.viewFighters_ = null;
+				break;
+			case 30:
+				list1_ = Ids(i => apdat_.characters_[i].join_ && apdat_.characters_[i].CheckVillage(), apdat_.characters_.Length);
+				qlist1_ = new int[apdat_.GetBattleForceMax(lordData_)][];
+				for (int i = 0; i < qlist1_.Length; i++) qlist1_[i] = new int[] { (i % 3 - 1) * 30, i / 3 * 15 };
+				apdat_.viewFighters_ = null;
+				break;
+			case 31:
+				tabs_ = new int[] { 0, 1, 2, 3, 7 };
+				break;
+			case TYPE_FORMATION:
+				MakeFormationList();
 				break;
 			case 7:
 			case 23:
@@ -173,6 +184,23 @@ namespace form
 				qlist1_[slot] = apdat_.IntegerVectorToIntAry(v);
 			}
 			select_ = System.Math.Max(0, main.AppData.Search(qlist1_[page_], chara_.equip_[page_]));
+		}
+
+		// The members by soldier type, each type under its header (1000 + type).
+		private void MakeFormationList()
+		{
+			java.util.Vector v = new java.util.Vector();
+			for (int type = 0; type < 4; type++) {
+				bool header = false;
+				foreach (int id in list1_) {
+					if (apdat_.characters_[id].GetSoldierType() != type) continue;
+					if (!header) v.AddElement(new java.lang.JInteger(1000 + type));
+					header = true;
+					v.AddElement(new java.lang.JInteger(id));
+				}
+			}
+			list1_ = apdat_.IntegerVectorToIntAry(v);
+			select_ = list1_.Length > 1 ? 1 : 0;
 		}
 
 		// The upkeep, row by row: {0 = facility / 1 = villager, id, count, monthly cost}.

@@ -17,6 +17,7 @@ namespace main
 		public const int SCRIPT_PAGES = 16;			//	{16, picture…}: pages of a notice, their texts the args
 		public const int SCRIPT_HELP = 17;			//	{17}: help pages, their texts the args
 		public const int SCRIPT_MESSAGE = 18;		//	{18, frames}: a message, the args, that goes by itself
+		public const int SCRIPT_LORD_STATE = 19;	//	{19, lord, state}: a lord conquered (2)
 		public const int POPUP_TIME = 60;
 
 		// Runs the commands from line start. now: their notices are shown at once; otherwise they wait for the
@@ -82,6 +83,9 @@ namespace main
 				return null;
 			case SCRIPT_ITEM_STATE:
 				itemData_[c[1]].ChangeState(c[2]);
+				return null;
+			case SCRIPT_LORD_STATE:
+				lordData_[c[1]].state_ = c[2];
 				return null;
 			case SCRIPT_PAGES: {
 				SubForm notice = new SubForm(7);

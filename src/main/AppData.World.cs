@@ -55,6 +55,8 @@ namespace main
 
 		//	合戦
 		public data.LordData lordVillage_;
+		public bool warMarching_;					//	軍勢が進軍中
+		public const int MARCH_STEP = 20;			//	経路1マスのフレーム
 		public int[] warBattleForce_ = new int[0];
 		public int warResult_;
 		public int warResultLord_ = -1;

@@ -24,6 +24,7 @@ namespace main
 			formMan.Restart();
 			apdat.frmBoot_ = new BootForm();
 			apdat.frmTitle_ = new TitleForm();
+			apdat.frmAction_ = new ActionForm();
 			formMan.ChangeCurrentForm(apdat.frmBoot_, false);
 		}
 

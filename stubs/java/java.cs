@@ -140,7 +140,8 @@ namespace java.lang
 
 	public static class JTool
 	{
-		// new int[a][b]… as in Java: every level but the last filled with arrays.
+		// new int[a][b]… as in Java: every level filled with arrays; a last level of objects that can be
+		// made without arguments (vectors) filled with new ones.
 		public static T MakeArray<T>(int[] lengths)
 		{
 			return (T)(object)Make(typeof(T), lengths, 0);
@@ -150,8 +151,12 @@ namespace java.lang
 		{
 			Type element = type.GetElementType();
 			Array a = Array.CreateInstance(element, lengths[depth]);
-			if (depth + 1 < lengths.Length && element.IsArray) {
-				for (int i = 0; i < a.Length; i++) a.SetValue(Make(element, lengths, depth + 1), i);
+			for (int i = 0; i < a.Length; i++) {
+				if (element.IsArray) {
+					a.SetValue(depth + 1 < lengths.Length ? Make(element, lengths, depth + 1) : Array.CreateInstance(element.GetElementType(), 0), i);
+				} else if (element.IsClass && element.GetConstructor(Type.EmptyTypes) != null) {
+					a.SetValue(Activator.CreateInstance(element), i);
+				}
 			}
 			return a;
 		}
