@@ -1,0 +1,133 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace tests
+{
+	public class WarTests
+	{
+		// The world map, the bandits' lord, their forces' info, the war party with 半蔵, march.
+		public const string TO_BANDITS = WorldTests.WORLD + "key DOWN\nkey DOWN\nkey DOWN\nkey LEFT\nkey LEFT\nkey SELECT\nwait 2\nkey SELECT\nwait 2\n";
+		public const string PARTY = "key SELECT\nwait 1\nkey SELECT\nkey SOFT2\nwait 2\n";
+		public const string MARCH = "key RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nkey SELECT\nwait 5\n";
+
+		private static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		private static host.Host Game(StringWriter output, string input)
+		{
+			host.Host game = Play.Host("", output);
+			game.Start();
+			Commands(game, SaveTests.NEW_GAME + input);
+			return game;
+		}
+
+		private static void Commands(host.Host game, string input)
+		{
+			foreach (string line in input.Split('\n')) game.Command(line);
+		}
+
+		private static form.ActionForm War()
+		{
+			return App().frmAction_;
+		}
+
+		[Fact]
+		public void WarPartyPaysTheMarchAndTheBattleOpens()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, TO_BANDITS + "screen\n" + PARTY + MARCH + "screen");
+			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
+			Assert.Contains("合戦参加者", screens[0]);
+			Assert.Contains("200両", screens[0]);
+			// the march: the lord's cost and each member's
+			Assert.Equal(main.AppData.START_MONEY - 200 - 15, App().save_.lngs[0]);
+			Assert.Same(War(), form.FormManager.GetInstance().GetTopForm());
+			Assert.Contains("山賊の頭", screens[1]);
+			Assert.Equal(new[] { 1 }, App().warBattleForce_);
+		}
+
+		[Fact]
+		public void BattlePlaysOutInTurnsAndTroopsFall()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
+			int turns = 0;
+			for (int i = 0; i < 400 && War().state_ != 3; i++) {
+				game.Command("wait 1");
+				if (War().state_ == 1 && War().frame_ == 1) turns++;
+			}
+			Assert.True(turns >= 1);
+			Assert.Equal(3, War().state_);
+			Assert.Equal(1, War().warWinner_);
+			Assert.Contains("(114,229) 0", Screen(game, output));
+		}
+
+		private static string Screen(host.Host game, StringWriter output)
+		{
+			game.Command("screen");
+			return Play.LastScreen(output.ToString());
+		}
+
+		[Fact]
+		public void ShootersFireFlightsThatHit()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			App().characters_[2].ChangeState(2);
+			App().characters_[2].SetEquip(0, 3);
+			Commands(game, TO_BANDITS + "key SELECT\nwait 1\nkey SELECT\nkey DOWN\nkey SELECT\nkey SOFT2\nwait 2\n" + MARCH);
+			bool flew = false;
+			int enemyPower = App().lordData_[2].GetSoldierPowerMax(0);
+			for (int i = 0; i < 400 && War().state_ != 3; i++) {
+				game.Command("wait 1");
+				if (War().flights_.elementCount > 0) flew = true;
+			}
+			Assert.True(flew);
+			Assert.Contains("(234,229) ", Screen(game, output));
+			Assert.DoesNotContain("(234,229) " + enemyPower + "\n", Screen(game, output));
+		}
+
+		[Fact]
+		public void WinConquersTheLordAndBringsItsReward()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			App().lordData_[2].soldierPower_ = new int[] { 1, 0, 0, 0 };
+			App().characters_[1].status_[4] = 200;
+			Commands(game, TO_BANDITS + PARTY + MARCH);
+			for (int i = 0; i < 600 && War().state_ != 3; i++) game.Command("wait 1");
+			Assert.Equal(0, War().warWinner_);
+			for (int i = 0; i < 200 && form.FormManager.GetInstance().GetTopForm() == War(); i++) game.Command("wait 1");
+			Assert.Equal(form.GameForm.STATE_WORLD_ANIMAL, App().frmGame_.state_);
+			for (int i = 0; i < 10; i++) Commands(game, "wait 10\nkey SELECT");
+			Assert.Equal(2, App().lordData_[2].state_);
+			Assert.Contains(App().itemData_, item => item.category_ == 4 && item.stock_ > 0);
+			Assert.Contains("山賊の頭 攻略済み", Screen(game, output) + output.ToString());
+		}
+
+		[Fact]
+		public void RetreatFromTheBattleMenuEndsTheWar()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH + "wait 20\nkey SOFT2\nwait 1\nkey DOWN\nkey DOWN\nkey SELECT\nwait 1\nkey LEFT\nkey SELECT\nwait 2");
+			Assert.Equal(-99, App().warResult_);
+			for (int i = 0; i < 30 && form.FormManager.GetInstance().GetTopForm() == War(); i++) game.Command("wait 1");
+			Assert.Equal(form.GameForm.STATE_WORLD, App().frmGame_.state_);
+			Assert.Equal(-1, App().warLord_);
+		}
+
+		[Fact]
+		public void PartyLargerThanTheMaximumIsRefused()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			for (int i = 2; i <= 5; i++) App().characters_[i].ChangeState(2);
+			Commands(game, TO_BANDITS + "key SELECT\nwait 1\nkey SELECT\nkey DOWN\nkey SELECT\nkey DOWN\nkey SELECT\nkey DOWN\nkey SELECT\nkey SOFT2\nwait 1\nscreen");
+			Assert.Contains("参加出来る最大人数を", Play.LastScreen(output.ToString()));
+			Assert.Equal(3, App().GetBattleForceMax(App().lordData_[2]));
+		}
+	}
+}
