@@ -632,10 +632,21 @@ namespace form
 			g.DrawString(LF("10,,+1"), s.Trim(), 120, y, Graphics.HALIGN_CENTER);
 		}
 
-		// The scenery of a battle field in z-list 0, for a preview.
+		// The scenery of a battle field in the z-list, for a preview in the rect (x, z, w, depth): the field's
+		// first placements, repeated at their intervals, up to objMax objects.
 		private void MakeZStageObject(data.StageData stage, int x, int z, int w, int depth, int objMax, int zlist)
 		{
-			// TODO(#7): the field's objects
+			int n = 0;
+			foreach (int[][] layer in stage.objects_) {
+				int[] placement = layer[0];
+				if (placement.Length < 4 || placement[0] == -1) continue;
+				data.StageObjectData obj = apdat_.stageObjectData_[placement[0]];
+				int step = placement[3] > 0 ? placement[3] / 4 : w;
+				for (int px = placement[1] / 4; px < w && n < objMax; px += System.Math.Max(step, 8), n++) {
+					int oz = placement[2] == 0 ? obj.coord_[1] : placement[2];
+					apdat_.InsertGameObject(zlist, 6, -1, -oz * 100 - 1000 * obj.type_, 0, obj.image_[0], x + px, z + depth - oz / 4);
+				}
+			}
 		}
 
 		// The picture of the page's event (a blank placeholder bank).

@@ -18,6 +18,7 @@ namespace main
 		public const int SCRIPT_HELP = 17;			//	{17}: help pages, their texts the args
 		public const int SCRIPT_MESSAGE = 18;		//	{18, frames}: a message, the args, that goes by itself
 		public const int SCRIPT_LORD_STATE = 19;	//	{19, lord, state}: a lord conquered (2)
+		public const int SCRIPT_REINFORCE = 23;		//	{23, soldier type, gain, first}: the shogunate strengthens a troop
 		public const int POPUP_TIME = 60;
 
 		// Runs the commands from line start. now: their notices are shown at once; otherwise they wait for the
@@ -83,6 +84,10 @@ namespace main
 				return null;
 			case SCRIPT_ITEM_STATE:
 				itemData_[c[1]].ChangeState(c[2]);
+				return null;
+			case SCRIPT_REINFORCE:
+				lordGeneral_.soldierAddition_[c[1]] += c[2];
+				AddPopupMessage(0, MyFormBase.LT("幕府の<0>が<1>増強されました", data.LordData.SOLDIERTYPENAMES_LONG[c[1]] + "\t" + c[2] * data.LordData.POWER_ADD));
 				return null;
 			case SCRIPT_LORD_STATE:
 				lordData_[c[1]].state_ = c[2];
