@@ -206,5 +206,27 @@ namespace tests
 			game.Command("screen");
 			Assert.DoesNotContain("準備が出来ました", Play.LastScreen(output.ToString()));
 		}
+
+		[Fact]
+		public void EquipmentForTheOtherGenderMoneyAndSortRules()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			App().itemData_[5].stock_ = 1;
+			App().characters_[2].ChangeState(2);
+			App().characters_[2].level_ = 5;
+			foreach (string line in (Menu(1, 0) + "key SELECT\nwait 1\nkey DOWN\nkey SELECT\nwait 1\nkey SELECT\nwait 1\nscreen").Split('\n')) game.Command(line);
+			Assert.Contains("この装備は女性専用です", Play.LastScreen(output.ToString()));
+			Assert.Equal(-1, App().characters_[1].equip_[1]);
+			foreach (string line in "key SOFT2\nkey SOFT2\nwait 1\nkey SOFT1\nwait 1".Split('\n')) game.Command(line);
+			form.SubForm list = (form.SubForm)form.FormManager.GetInstance().GetForm(1);
+			Assert.Equal(new[] { 1, 2 }, list.list1_);
+			game.Command("key SELECT");
+			Assert.Equal(new[] { 2, 1 }, list.list1_);
+			foreach (string line in "key LEFT\nkey SOFT2\nwait 1".Split('\n')) game.Command(line);
+			App().save_.lngs[0] = 10;
+			foreach (string line in (Menu(3) + "key SELECT\nwait 1\nscreen").Split('\n')) game.Command(line);
+			Assert.Contains("お金が足りません", Play.LastScreen(output.ToString()));
+		}
 	}
 }

@@ -84,5 +84,21 @@ namespace tests
 			Assert.False(image.activeSelf);
 			Assert.False(main.Main.QRCode);
 		}
+
+		[Fact]
+		public void QrOverlayInTheVillageResetsTheOrientationAndRedraws()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Play.Host("", output);
+			game.Start();
+			foreach (string line in SaveTests.NEW_GAME.Split('\n')) game.Command(line);
+			bririlin.unity.ui.IApplication.GetCurrentApp().SetOrientation(1);
+			main.AppData.GetInstance().frmGame_.resetOffscreen_ = false;
+			GameDefines.canclickbutton = true;
+			game.Command("click QRCode");
+			Assert.Equal(0, bririlin.unity.ui.IApplication.GetCurrentApp().GetOrientation());
+			Assert.True(main.AppData.GetInstance().frmGame_.resetOffscreen_);
+			Assert.False(GameDefines.canclickbutton);
+		}
 	}
 }

@@ -129,5 +129,31 @@ namespace tests
 			Assert.Contains("参加出来る最大人数を", Play.LastScreen(output.ToString()));
 			Assert.Equal(3, App().GetBattleForceMax(App().lordData_[2]));
 		}
+
+		[Fact]
+		public void MarchOnADaimyoThenTheConquestRewardWithItsChests()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			App().lordData_[1].soldierPower_ = new int[] { 1, 0, 0, 0 };
+			App().characters_[1].status_[4] = 200;
+			Commands(game, WorldTests.WORLD + "key UP\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nwait 2\n" + PARTY + "key RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT");
+			Assert.True(App().warMarching_);
+			for (int i = 0; i < 300 && form.FormManager.GetInstance().GetTopForm() != War(); i++) game.Command("wait 1");
+			Assert.Same(War(), form.FormManager.GetInstance().GetTopForm());
+			for (int i = 0; i < 800 && form.FormManager.GetInstance().GetTopForm() != App().frmGame_; i++) {
+				game.Command(form.FormManager.GetInstance().GetTopForm() is form.SubForm ? "key SELECT" : "wait 1");
+			}
+			Assert.Equal(form.GameForm.STATE_WORLD_CONQUEST, App().frmGame_.state_);
+			Assert.Equal(2, App().frmGame_.worldOpenCasket_.Length);
+			long before = App().save_.lngs[0];
+			for (int i = 0; i < 20; i++) Commands(game, "wait 10\nkey SELECT");
+			Assert.Equal(form.GameForm.STATE_WORLD, App().frmGame_.state_);
+			Assert.Equal(2, App().lordData_[1].state_);
+			Assert.Equal(1, App().GetConquestTotal());
+			Assert.Equal(before + App().lordData_[1].GetRewardMoney(), App().save_.lngs[0]);
+			for (int i = 0; i < 5; i++) Commands(game, "wait 70\nkey SELECT");
+			Assert.True(App().itemData_[5].stock_ > 0);
+		}
 	}
 }
