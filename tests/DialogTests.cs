@@ -4,6 +4,7 @@ using Xunit;
 
 namespace tests
 {
+	using static Play;
 	public class DialogTests
 	{
 		// The main menu's item i, then the submenu's item j (-1: none).
@@ -19,18 +20,7 @@ namespace tests
 			return Play.Run(SaveTests.NEW_GAME + input).Split("--- screen").Skip(1).ToArray();
 		}
 
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
 
-		private static host.Host Game(StringWriter output, string input)
-		{
-			host.Host game = Play.Host("", output);
-			game.Start();
-			foreach (string line in (SaveTests.NEW_GAME + input).Split('\n')) game.Command(line);
-			return game;
-		}
 
 		[Fact]
 		public void MainMenuAndItsSubmenus()

@@ -27,6 +27,25 @@ namespace tests
 			return new host.Host(input.Split('\n'), output);
 		}
 
+		// A new game started and the input played, command by command.
+		public static host.Host Game(StringWriter output, string input)
+		{
+			host.Host game = Host("", output);
+			game.Start();
+			Commands(game, SaveTests.NEW_GAME + input);
+			return game;
+		}
+
+		public static void Commands(host.Host game, string input)
+		{
+			foreach (string line in input.Split('\n')) game.Command(line);
+		}
+
+		public static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
 		public static string NewSaveDir()
 		{
 			return Path.Combine(Path.GetTempPath(), "ninja-test-" + Guid.NewGuid().ToString("N"));

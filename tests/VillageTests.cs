@@ -4,6 +4,7 @@ using Xunit;
 
 namespace tests
 {
+	using static Play;
 	public class VillageTests
 	{
 		// The build menu: the main menu's first item, then the facility at index i of the category.
@@ -12,10 +13,6 @@ namespace tests
 			return "key SOFT2\nkey SELECT\nwait 2\n" + string.Concat(Enumerable.Repeat("key RIGHT\n", i)) + "key SELECT\nwait 1\nkey SELECT\nkey SELECT\nwait 1\n";
 		}
 
-		private static main.AppData Village()
-		{
-			return main.AppData.GetInstance();
-		}
 
 		[Fact]
 		public void TimePassesPeopleWalkAndMoneyChanges()
@@ -24,7 +21,7 @@ namespace tests
 			string[] screens = output.Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("1年1月1週", screens[0]);
 			Assert.Contains("1年2月1週", screens[1]);
-			main.AppData apdat = Village();
+			main.AppData apdat = App();
 			Assert.NotEqual(main.AppData.START_MONEY, apdat.save_.lngs[0]);
 			Assert.True(apdat.recordReports_[1][0][0] > 0);
 			Assert.True(apdat.recordReports_[1][1][4] > 0);
@@ -42,7 +39,7 @@ namespace tests
 			host.Host game = Play.Host("", output);
 			game.Start();
 			Commands(game, SaveTests.NEW_GAME + Build(1));
-			main.AppData apdat = Village();
+			main.AppData apdat = App();
 			Assert.Equal(form.GameForm.STATE_BUILD, apdat.frmGame_.state_);
 			Cursor(8, 11);
 			game.MapChip chip = apdat.frmGame_.GetCursorChip();
@@ -58,14 +55,10 @@ namespace tests
 		// The cursor on the chip (xi, yi), as a tap would put it.
 		private static void Cursor(int xi, int yi)
 		{
-			game.MapChip chip = Village().map_.mapchips_[yi][xi];
-			Village().frmGame_.SetCursor(chip.GetDrawX() + 30, chip.GetDrawY() + 15);
+			game.MapChip chip = App().map_.mapchips_[yi][xi];
+			App().frmGame_.SetCursor(chip.GetDrawX() + 30, chip.GetDrawY() + 15);
 		}
 
-		private static void Commands(host.Host game, string lines)
-		{
-			foreach (string line in lines.Split('\n')) game.Command(line);
-		}
 
 		[Fact]
 		public void PlacementIsRefusedOnAnOccupiedChipOrWithoutMoney()
@@ -74,7 +67,7 @@ namespace tests
 			host.Host game = Play.Host("", output);
 			game.Start();
 			Commands(game, SaveTests.NEW_GAME + Build(0));
-			main.AppData apdat = Village();
+			main.AppData apdat = App();
 			Assert.NotNull(apdat.frmGame_.GetCursorChip().GetBuilding());
 			game.Command("key SELECT");
 			Assert.Equal(form.GameForm.STATE_BUILD, apdat.frmGame_.state_);
@@ -93,7 +86,7 @@ namespace tests
 			host.Host game = Play.Host("", output);
 			game.Start();
 			Commands(game, SaveTests.NEW_GAME);
-			main.AppData apdat = Village();
+			main.AppData apdat = App();
 			game.Map map = apdat.map_;
 			// a road from (7,12) to (9,12)
 			Commands(game, "key SOFT2\nkey SELECT\nwait 2\nkey RIGHT\nkey RIGHT\nkey SELECT\nwait 1\nkey SELECT\nkey SELECT\nwait 1");

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace tests
 {
+	using static Play;
 	public class WarTests
 	{
 		// The world map, the bandits' lord, their forces' info, the war party with 半蔵, march.
@@ -11,23 +12,8 @@ namespace tests
 		public const string PARTY = "key SELECT\nwait 1\nkey SELECT\nkey SOFT2\nwait 2\n";
 		public const string MARCH = "key RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nkey SELECT\nwait 5\n";
 
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
 
-		private static host.Host Game(StringWriter output, string input)
-		{
-			host.Host game = Play.Host("", output);
-			game.Start();
-			Commands(game, SaveTests.NEW_GAME + input);
-			return game;
-		}
 
-		private static void Commands(host.Host game, string input)
-		{
-			foreach (string line in input.Split('\n')) game.Command(line);
-		}
 
 		private static form.ActionForm War()
 		{

@@ -4,22 +4,12 @@ using Xunit;
 
 namespace tests
 {
+	using static Play;
 	public class WorldTests
 	{
 		public const string WORLD = "key SOFT2\nkey DOWN\nkey DOWN\nkey SELECT\nwait 2\n";
 
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
 
-		private static host.Host Game(StringWriter output, string input)
-		{
-			host.Host game = Play.Host("", output);
-			game.Start();
-			foreach (string line in (SaveTests.NEW_GAME + input).Split('\n')) game.Command(line);
-			return game;
-		}
 
 		[Fact]
 		public void MapShowsTheLordsAndSelectOpensForcesInfo()

@@ -29,27 +29,12 @@ namespace main
 				m.Load(r);
 				chipModels_[m.id_] = m;
 			}
-			rows = ReadTable("items");
-			itemData_ = new data.ItemData[rows.Length];
-			for (int i = 0; i < rows.Length; i++) {
-				itemData_[i] = new data.ItemData();
-				itemData_[i].Load(rows[i]);
-			}
-			rows = ReadTable("lords");
-			lordData_ = new data.LordData[rows.Length];
-			for (int i = 0; i < rows.Length; i++) {
-				lordData_[i] = new data.LordData();
-				lordData_[i].Load(rows[i]);
-			}
+			itemData_ = LoadRows("items", r => { data.ItemData d = new data.ItemData(); d.Load(r); return d; });
+			lordData_ = LoadRows("lords", r => { data.LordData d = new data.LordData(); d.Load(r); return d; });
 			lordGeneral_ = lordData_[0];
-			lordVillage_ = lordData_[rows.Length - 1];
+			lordVillage_ = lordData_[lordData_.Length - 1];
 			LoadWorld();
-			rows = ReadTable("territories");
-			territoryData_ = new data.TerritoryData[rows.Length];
-			for (int i = 0; i < rows.Length; i++) {
-				territoryData_[i] = new data.TerritoryData();
-				territoryData_[i].Load(rows[i]);
-			}
+			territoryData_ = LoadRows("territories", r => { data.TerritoryData d = new data.TerritoryData(); d.Load(r); return d; });
 		}
 
 		// The talks and the events that show them, and the manual.

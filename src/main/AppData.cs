@@ -78,51 +78,17 @@ namespace main
 		// Reads the tables from res/ and the system save: once, when the app starts.
 		public void Load()
 		{
-			string[][] rows = ReadTable("characters");
-			characterSource_ = rows;
-			characters_ = new data.Character[rows.Length];
-			for (int i = 0; i < rows.Length; i++) {
-				characters_[i] = new data.Character();
-				characters_[i].Load(rows[i]);
-			}
+			characterSource_ = ReadTable("characters");
+			characters_ = LoadRows("characters", r => { data.Character c = new data.Character(); c.Load(r); return c; });
 			data.Character.seriesTable_ = new data.Character[4][];
 			for (int t = 0; t < 4; t++) {
-				System.Collections.Generic.List<data.Character> series = new System.Collections.Generic.List<data.Character>();
-				foreach (data.Character c in characters_) {
-					if (c.type_ == 1 && c.soldierType_ == t) series.Add(c);
-				}
-				data.Character.seriesTable_[t] = series.ToArray();
+				data.Character.seriesTable_[t] = Array.FindAll(characters_, c => c.type_ == 1 && c.soldierType_ == t);
 			}
-			string[][] motions = ReadTable("motionsets");
-			motionSetData_ = new data.MotionSetData[motions.Length];
-			for (int i = 0; i < motions.Length; i++) {
-				motionSetData_[i] = new data.MotionSetData();
-				motionSetData_[i].Load(motions[i]);
-			}
-			string[][] skills = ReadTable("skills");
-			skillData_ = new data.SkillData[skills.Length];
-			for (int i = 0; i < skills.Length; i++) {
-				skillData_[i] = new data.SkillData();
-				skillData_[i].Load(skills[i]);
-			}
-			string[][] stages = ReadTable("stages");
-			stageData_ = new data.StageData[stages.Length];
-			for (int i = 0; i < stages.Length; i++) {
-				stageData_[i] = new data.StageData();
-				stageData_[i].Load(stages[i]);
-			}
-			string[][] objects = ReadTable("stageobjects");
-			stageObjectData_ = new data.StageObjectData[objects.Length];
-			for (int i = 0; i < objects.Length; i++) {
-				stageObjectData_[i] = new data.StageObjectData();
-				stageObjectData_[i].Load(objects[i]);
-			}
-			string[][] flights = ReadTable("flights");
-			flightData_ = new data.FlightData[flights.Length];
-			for (int i = 0; i < flights.Length; i++) {
-				flightData_[i] = new data.FlightData();
-				flightData_[i].Load(flights[i]);
-			}
+			motionSetData_ = LoadRows("motionsets", r => { data.MotionSetData m = new data.MotionSetData(); m.Load(r); return m; });
+			skillData_ = LoadRows("skills", r => { data.SkillData d = new data.SkillData(); d.Load(r); return d; });
+			stageData_ = LoadRows("stages", r => { data.StageData d = new data.StageData(); d.Load(r); return d; });
+			stageObjectData_ = LoadRows("stageobjects", r => { data.StageObjectData d = new data.StageObjectData(); d.Load(r); return d; });
+			flightData_ = LoadRows("flights", r => { data.FlightData d = new data.FlightData(); d.Load(r); return d; });
 			resCom_ = new ResourceManager(null, null, null, null, null, null, null);
 			resStgObj_ = new ResourceManager(null, null, null, null, null, null, null);
 			resGame_ = new ResourceManager(null, null, null, null, null, null, null);
@@ -134,6 +100,12 @@ namespace main
 			LoadGameTables();
 			LoadTalks();
 			LoadSystem();
+		}
+
+		// A row of the table each.
+		public static T[] LoadRows<T>(string name, Func<string[], T> load)
+		{
+			return Array.ConvertAll(ReadTable(name), r => load(r));
 		}
 
 		// The rows of res/<name>.txt, split at tabs; lines starting with # are comments.
