@@ -156,11 +156,6 @@ namespace main
 			SoundPlayer.GetInstance().Play(0, id);
 		}
 
-		public void StopBgm()
-		{
-			SoundPlayer.GetInstance().Stop(0);
-		}
-
 		// Queued, and played once a frame by PlaySeFinal.
 		public void PlaySe(int id)
 		{
@@ -234,11 +229,6 @@ namespace main
 			Array.Sort(order, (a, b) => sorted[a][2] != sorted[b][2] ? sorted[a][2].CompareTo(sorted[b][2]) : a.CompareTo(b));
 			l.Clear();
 			foreach (int i in order) l.Add(sorted[i]);
-		}
-
-		public int GetZSortCount(int list)
-		{
-			return zsort_[list].Count;
 		}
 
 		public void DrawZSortObjects(Graphics g, int list)
@@ -340,11 +330,6 @@ namespace main
 		public static int Random(int n)
 		{
 			return n <= 0 ? 0 : random_.Next(n);
-		}
-
-		public static void SetRandomSeed(int seed)
-		{
-			random_ = new Random(seed);
 		}
 
 		public static int Clamp(int v, int min, int max)

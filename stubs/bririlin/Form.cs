@@ -89,11 +89,6 @@ namespace bririlin.unity.form
 			pause_ = false;
 		}
 
-		public void Pause()
-		{
-			pause_ = true;
-		}
-
 		public bool IsPause()
 		{
 			return pause_;

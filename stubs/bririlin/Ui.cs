@@ -356,7 +356,6 @@ namespace bririlin.unity.ui
 		public const int FRAME_COUNT = 256;
 		public Seb[] seb;
 		public Image[] img;
-		private bool disposed_;
 
 		public ResourceManager(object a, object b, object c, object d, object e, object f, object h)
 		{
@@ -396,14 +395,9 @@ namespace bririlin.unity.ui
 		{
 		}
 
-		public bool IsDisposed()
-		{
-			return disposed_;
-		}
-
+		// The blank banks hold nothing to free.
 		public void Dispose()
 		{
-			disposed_ = true;
 		}
 	}
 
@@ -438,11 +432,6 @@ namespace bririlin.unity.ui
 		{
 			text_ = text ?? "";
 			shown_ = 0;
-		}
-
-		public string GetText()
-		{
-			return text_;
 		}
 
 		// Two more characters.
@@ -806,11 +795,6 @@ namespace bririlin.unity.graphics
 		public bool IsEmpty
 		{
 			get { return empty_; }
-		}
-
-		public bool IsDisposed()
-		{
-			return disposed_;
 		}
 
 		// Runs the render method into g.

@@ -104,11 +104,6 @@ namespace bririlin.unity.util
 			return value & ~bits;
 		}
 
-		public static int On(int value, int bits)
-		{
-			return value | bits;
-		}
-
 		public static bool Check(int value, int bits)
 		{
 			return (value & bits) != 0;
