@@ -124,5 +124,19 @@ namespace tests
 			Assert.Contains("維持費", screen);
 			Assert.Contains("半蔵さんの家", screen);
 		}
+
+		[Fact]
+		public void EventTalkShowsItsLinesAndSelectPagesThrough()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "");
+			App().save_.lngs[0] = 60000;
+			Commands(game, "wait 20\nscreen\nkey SELECT\nkey SELECT\nwait 30\nscreen\nkey SELECT\nkey SELECT\nwait 1\nscreen");
+			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
+			Assert.Contains("資金が50000両を超えました", screens[0]);
+			Assert.Contains("施設を増やして", screens[1]);
+			Assert.DoesNotContain("施設を増やして", screens[2]);
+			Assert.True(App().CheckAlreadyEvent(200));
+		}
 	}
 }

@@ -306,3 +306,55 @@ namespace data
 		}
 	}
 }
+
+namespace data
+{
+	// A condition that fires its event once (res/conditions.txt): the village's money, people, buildings,
+	// age or visitors reaching a value.
+	public class ConditionData : BaseData
+	{
+		public int level_;
+		public int event_;
+		public int kind_;
+		public int value_;
+
+		public void Load(string[] row)
+		{
+			level_ = int.Parse(row[0]);
+			event_ = int.Parse(row[1]);
+			kind_ = int.Parse(row[2]);
+			value_ = int.Parse(row[3]);
+		}
+
+		// Its event has not been seen yet.
+		public override bool CheckNotFind()
+		{
+			return !apdat_.CheckAlreadyEvent(event_);
+		}
+
+		// The condition holds: the event is shown.
+		public override bool CheckTerm()
+		{
+			if (Measure() < value_) return false;
+			apdat_.ExecEvent(event_, value_.ToString());
+			return true;
+		}
+
+		private long Measure()
+		{
+			switch (kind_) {
+			case 0:
+				return apdat_.save_.lngs[0];
+			case 1:
+				return System.Array.FindAll(apdat_.characters_, c => c.CheckVillage()).Length;
+			case 2:
+				return apdat_.map_.buildings_.Size();
+			case 3:
+				return apdat_.save_.ints[5] * 12 + apdat_.save_.ints[6];
+			}
+			long visitors = 0;
+			for (int i = 0; i < apdat_.map_.buildings_.Size(); i++) visitors += ((game.Building)apdat_.map_.buildings_.ElementAt(i)).visitorNum_;
+			return visitors;
+		}
+	}
+}

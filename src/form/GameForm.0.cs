@@ -274,14 +274,17 @@ namespace form
 			resetOffscreen_ = true;
 		}
 
+		public const int SCALE_MIN = 60;
+		public const int SCALE_MAX = 140;
+
 		public int GetScaleMin()
 		{
-			return 100;
+			return SCALE_MIN;
 		}
 
 		public int GetScaleMax()
 		{
-			return 100;
+			return SCALE_MAX;
 		}
 
 		public void SetScale(int scale)

@@ -35,6 +35,12 @@ namespace main
 			lordVillage_ = lordData_[lordData_.Length - 1];
 			LoadWorld();
 			territoryData_ = LoadRows("territories", r => { data.TerritoryData d = new data.TerritoryData(); d.Load(r); return d; });
+			data.ConditionData[] conditions = LoadRows("conditions", r => { data.ConditionData d = new data.ConditionData(); d.Load(r); return d; });
+			int levels = 0;
+			foreach (data.ConditionData c in conditions) levels = Math.Max(levels, c.level_ + 1);
+			checkScriptData_ = new data.BaseData[levels][];
+			for (int l = 0; l < levels; l++) checkScriptData_[l] = Array.FindAll(conditions, c => c.level_ == l);
+			checkScriptIndex_ = new int[levels];
 		}
 
 		// The talks and the events that show them, and the manual.
