@@ -33,9 +33,10 @@ namespace battle
 			return GetCharacter().GetStatus(s);
 		}
 
+		// The height of the ground it stands on: the battle field's slopes.
 		public int GetAltitudeHeight()
 		{
-			return 0;
+			return warMode_ ? War().GetGroundAltitude((int)x_) : 0;
 		}
 
 		public int GetRideAltitude()

@@ -132,6 +132,11 @@ namespace form
 			return roads[roads.Length - 1];
 		}
 
+		public int GetGroundAltitude(int x)
+		{
+			return stage_ == null ? 0 : apdat_.stageObjectData_[GetRoad(x)[0]].altitude_;
+		}
+
 		// The clock of the turn: from the morning, a third of the day's light a turn; the last is the night.
 		private void SetWarTime(int turn)
 		{

@@ -224,9 +224,10 @@ namespace main
 
 		//------------------------------------------------------------------
 		//	描画
+		// The body's sprite bank: the next bank shows the armour worn.
 		public int GetEquipSeb(data.Character chara, int defaultSeb)
 		{
-			return defaultSeb;
+			return chara.GetEquip(2) == null ? defaultSeb : defaultSeb + 1;
 		}
 
 		public int GetBodyFrame(int motion, int counter)
