@@ -1,6 +1,7 @@
 // The host: it does Unity's part for the game. It creates the scene's objects, calls Start,
 // then Update once a frame, and feeds the player's input from standard input, one command a line:
 //   wait N | key K | tap X Y | text S | answer K | click NAME | screen
+// (screen also lists the scene's images that are shown, such as the QR overlay's)
 using System;
 using System.Collections.Generic;
 using bririlin.unity.ui;
@@ -20,6 +21,7 @@ namespace host
 		};
 
 		private readonly List<GameObject> scene_ = new List<GameObject>();
+		private readonly List<GameObject> images_ = new List<GameObject>();	//	UIの画像（screenに出る）
 		private readonly Queue<string> input_;
 		private readonly Queue<int> answers_queued_ = new Queue<int>();
 		private readonly System.IO.TextWriter out_;
@@ -48,7 +50,7 @@ namespace host
 			GameObject overlay = new GameObject("QRCode");
 			overlay.AddComponent<closeQRcode>();
 			overlay.AddComponent<closeimg>();
-			new GameObject("Image");
+			images_.Add(new GameObject("Image"));
 			scene_.Add(main);
 			scene_.Add(overlay);
 		}
@@ -144,6 +146,9 @@ namespace host
 			Canvas canvas = Canvas.GetInstance();
 			out_.WriteLine("--- screen");
 			foreach (DrawnString s in canvas.lastFrame_.strings_) out_.WriteLine(s);
+			foreach (GameObject o in images_) {
+				if (o.activeSelf) out_.WriteLine("[image] " + o.name);
+			}
 			out_.WriteLine("[soft] " + canvas.GetSoftLabel(0) + " | " + canvas.GetSoftLabel(1));
 			out_.WriteLine("---");
 		}

@@ -75,14 +75,16 @@ namespace tests
 			host.Host game = Play.Host("", output);
 			game.Start();
 			UnityEngine.GameObject image = UnityEngine.GameObject.FindAny("Image");
-			Assert.False(image.activeSelf);
-			GameDefines.canclickbutton = true;
-			main.Main.QRCode = true;
-			game.Command("wait 1");
+			Assert.True(GameDefines.canclickbutton);
 			Assert.True(image.activeSelf);
+			game.Command("screen");
+			Assert.Contains("[image] Image", Play.LastScreen(output.ToString()));
 			game.Command("click QRCode");
+			game.Command("wait 1");
+			game.Command("screen");
 			Assert.False(image.activeSelf);
 			Assert.False(main.Main.QRCode);
+			Assert.DoesNotContain("[image] Image", Play.LastScreen(output.ToString()));
 		}
 
 		[Fact]
@@ -94,7 +96,6 @@ namespace tests
 			foreach (string line in SaveTests.NEW_GAME.Split('\n')) game.Command(line);
 			bririlin.unity.ui.IApplication.GetCurrentApp().SetOrientation(1);
 			main.AppData.GetInstance().frmGame_.resetOffscreen_ = false;
-			GameDefines.canclickbutton = true;
 			game.Command("click QRCode");
 			Assert.Equal(0, bririlin.unity.ui.IApplication.GetCurrentApp().GetOrientation());
 			Assert.True(main.AppData.GetInstance().frmGame_.resetOffscreen_);

@@ -7,10 +7,11 @@ namespace main
 	// (which leads to the title), then runs one frame of the framework each Update.
 	public class Main : MonoBehaviour
 	{
-		public static bool QRCode;			//	QRコードを表示中
+		public static bool QRCode = true;		//	QRコードを表示する（閉じるまで）
 
 		private void Start()
 		{
+			QRCode = true;
 			AppData.Reset();
 			bririlin.unity.ui.Canvas.Reset();
 			AppData apdat = AppData.GetInstance();
@@ -40,6 +41,7 @@ namespace main
 
 		private void Update()
 		{
+			if (QRCode) GameDefines.canclickbutton = true;
 			FormManager formMan = FormManager.GetInstance();
 			formMan.Frame();
 			if (formMan.IsTerminated()) {
