@@ -28,9 +28,9 @@ namespace tests
 		}
 
 		// A new game started and the input played, command by command.
-		public static host.Host Game(StringWriter output, string input)
+		public static host.Host Game(StringWriter output, string input, string saveDir = null)
 		{
-			host.Host game = Host("", output);
+			host.Host game = Host("", output, saveDir);
 			game.Start();
 			Commands(game, SaveTests.NEW_GAME + input);
 			return game;
@@ -39,6 +39,17 @@ namespace tests
 		public static void Commands(host.Host game, string input)
 		{
 			foreach (string line in input.Split('\n')) game.Command(line);
+		}
+
+		// A frame, or SELECT where a dialog or talk stands over the game.
+		public static void Step(host.Host game)
+		{
+			game.Command(form.FormManager.GetInstance().GetTopForm() is form.SubForm ? "key SELECT" : "wait 1");
+		}
+
+		public static void Steps(host.Host game, int n)
+		{
+			for (int i = 0; i < n; i++) Step(game);
 		}
 
 		public static main.AppData App()

@@ -33,8 +33,11 @@ namespace tests
 		public void SavedGameShowsOnTheSlotAndContinues()
 		{
 			string save = Play.NewSaveDir();
-			string output = Play.Run(NEW_GAME + "wait 400\n" + SAVE_AND_TITLE + "key SELECT\nscreen\nkey SELECT\nkey SELECT\nwait 2\nscreen", save);
-			string[] screens = output.Split("--- screen").Skip(1).ToArray();
+			StringWriter output = new StringWriter();
+			host.Host game = Play.Game(output, "", save);
+			Play.Steps(game, 400);
+			Play.Commands(game, SAVE_AND_TITLE + "key SELECT\nscreen\nkey SELECT\nkey SELECT\nwait 2\nscreen");
+			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("雪隠れの里", screens[0]);
 			Assert.Contains(" 1年1 月2週", screens[0]);
 			Assert.Matches("30,[0-9]{3}両", screens[0]);
@@ -47,7 +50,9 @@ namespace tests
 		public void LeavingDuringAGameLeavesSuspendDataThatContinues()
 		{
 			string save = Play.NewSaveDir();
-			Play.Run(NEW_GAME + "wait 400", save);
+			host.Host game = Play.Game(new StringWriter(), "", save);
+			Play.Steps(game, 400);
+			game.Finish();
 			string output = Play.Run("key SELECT\nkey UP\nscreen\nkey SELECT\nwait 2\nscreen", save);
 			string[] screens = output.Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("中断データから再開", screens[0]);
@@ -67,7 +72,9 @@ namespace tests
 		[Fact]
 		public void SlotSummaryEncodesTheDate()
 		{
-			Play.Run(NEW_GAME + "wait 1500");
+			host.Host game = Play.Game(new StringWriter(), "");
+			Play.Steps(game, 1500);
+			game.Finish();
 			main.AppData apdat = main.AppData.GetInstance();
 			int[] d = apdat.save_.ints;
 			Assert.Equal(1, d[6]);

@@ -17,8 +17,11 @@ namespace tests
 		[Fact]
 		public void TimePassesPeopleWalkAndMoneyChanges()
 		{
-			string output = Play.Run(SaveTests.NEW_GAME + "screen\nwait 1500\nscreen");
-			string[] screens = output.Split("--- screen").Skip(1).ToArray();
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "screen");
+			Steps(game, 1500);
+			game.Command("screen");
+			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("1年1月1週", screens[0]);
 			Assert.Contains("1年2月1週", screens[1]);
 			main.AppData apdat = App();

@@ -42,7 +42,7 @@ namespace tests
 			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
 			int turns = 0;
 			for (int i = 0; i < 400 && War().state_ != 3; i++) {
-				game.Command("wait 1");
+				Step(game);
 				if (War().state_ == 1 && War().frame_ == 1) turns++;
 			}
 			Assert.True(turns >= 1);
@@ -68,7 +68,7 @@ namespace tests
 			bool flew = false;
 			int enemyPower = App().lordData_[2].GetSoldierPowerMax(0);
 			for (int i = 0; i < 400 && War().state_ != 3; i++) {
-				game.Command("wait 1");
+				Step(game);
 				if (War().flights_.elementCount > 0) flew = true;
 			}
 			Assert.True(flew);
@@ -84,9 +84,9 @@ namespace tests
 			App().lordData_[2].soldierPower_ = new int[] { 1, 0, 0, 0 };
 			App().characters_[1].status_[4] = 200;
 			Commands(game, TO_BANDITS + PARTY + MARCH);
-			for (int i = 0; i < 600 && War().state_ != 3; i++) game.Command("wait 1");
+			for (int i = 0; i < 600 && War().state_ != 3; i++) Step(game);
 			Assert.Equal(0, War().warWinner_);
-			for (int i = 0; i < 200 && form.FormManager.GetInstance().GetTopForm() == War(); i++) game.Command("wait 1");
+			for (int i = 0; i < 200 && form.FormManager.GetInstance().GetTopForm() == War(); i++) Step(game);
 			Assert.Equal(form.GameForm.STATE_WORLD_ANIMAL, App().frmGame_.state_);
 			for (int i = 0; i < 10; i++) Commands(game, "wait 10\nkey SELECT");
 			Assert.Equal(2, App().lordData_[2].state_);
@@ -125,11 +125,9 @@ namespace tests
 			App().characters_[1].status_[4] = 200;
 			Commands(game, WorldTests.WORLD + "key UP\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nwait 2\n" + PARTY + "key RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT");
 			Assert.True(App().warMarching_);
-			for (int i = 0; i < 300 && form.FormManager.GetInstance().GetTopForm() != War(); i++) game.Command("wait 1");
+			for (int i = 0; i < 300 && form.FormManager.GetInstance().GetTopForm() != War(); i++) Step(game);
 			Assert.Same(War(), form.FormManager.GetInstance().GetTopForm());
-			for (int i = 0; i < 800 && form.FormManager.GetInstance().GetTopForm() != App().frmGame_; i++) {
-				game.Command(form.FormManager.GetInstance().GetTopForm() is form.SubForm ? "key SELECT" : "wait 1");
-			}
+			for (int i = 0; i < 800 && form.FormManager.GetInstance().GetTopForm() != App().frmGame_; i++) Step(game);
 			Assert.Equal(form.GameForm.STATE_WORLD_CONQUEST, App().frmGame_.state_);
 			Assert.Equal(2, App().frmGame_.worldOpenCasket_.Length);
 			long before = App().save_.lngs[0];

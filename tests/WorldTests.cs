@@ -57,7 +57,7 @@ namespace tests
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, "");
 			App().lordData_[1].state_ = 2;
-			for (int i = 0; i < 60; i++) game.Command(form.FormManager.GetInstance().GetTopForm() is form.SubForm ? "key SELECT" : "wait 1");
+			for (int i = 0; i < 60; i++) Step(game);
 			Assert.Equal(main.AppData.START_MONEY + 50000, App().save_.lngs[0]);
 			Assert.True(App().territoryData_[1].capture_);
 			Assert.Equal(form.GameForm.STATE_NORMAL, App().frmGame_.state_);

@@ -186,6 +186,7 @@ namespace data
 			flag_ = int.Parse(row[20]);
 			winItems_ = Script(row[21]);
 			winScript_ = Script(row[22]);
+			execScript_ = Script(row[23]);
 		}
 
 		// "a,b;c,d" as {{a, b}, {c, d}}; "-" as none.

@@ -86,6 +86,7 @@ namespace game
 			}
 			foreach (data.TerritoryData t in apdat.territoryData_) {
 				t.center_ = new int[] { (t.rect_[0] + t.rect_[2]) / 2, (t.rect_[1] + t.rect_[3]) / 2 };
+				t.area_ = t.mapchips_.Size();
 				t.rect_[2] = t.rect_[2] - t.rect_[0] + 1;
 				t.rect_[3] = t.rect_[3] - t.rect_[1] + 1;
 			}
