@@ -75,17 +75,14 @@ namespace main
 		// A new month: the upkeep is paid, the month's profits are counted, the month's report starts anew.
 		public void NewMonth()
 		{
+			foreach (data.ChipModel m in chipModels_) {
+				if (m != null) m.lastMonthProfit_ = 0;
+			}
 			for (int i = 0; i < map_.buildings_.Size(); i++) {
 				game.Building b = (game.Building)map_.buildings_.ElementAt(i);
 				b.lastMonthProfit_ = b.monthProfit_;
 				b.monthProfit_ = 0;
-			}
-			foreach (data.ChipModel m in chipModels_) {
-				if (m == null) continue;
-				m.lastMonthProfit_ = 0;
-				foreach (game.Building b in map_.Buildings(m.type_)) {
-					if (b.model_ == m) m.lastMonthProfit_ += b.lastMonthProfit_;
-				}
+				b.model_.lastMonthProfit_ += b.lastMonthProfit_;
 			}
 			recordReports_[0] = new long[][] { new long[8], new long[8] };
 			SubMoney(GetUpkeep(), 4);
@@ -237,7 +234,7 @@ namespace main
 
 		public int GetBodyFrame(data.Character chara, int motion, int counter, bool turn, int n)
 		{
-			return (turn ? 100 : 0) + motion * 4 + counter / 4 % 4;
+			return (turn ? 100 : 0) + GetBodyFrame(motion, counter);
 		}
 
 		public void DrawHuman(Graphics g, int x, int y, int equipSeb, int bodyFrame, int charaId, int a, int b, int c)
