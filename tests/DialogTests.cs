@@ -90,11 +90,11 @@ namespace tests
 			Assert.Equal(330, shuriken.price_);
 			Assert.Equal(main.AppData.START_MONEY - 300, App().save_.lngs[0]);
 			Assert.Contains("毎度", output.ToString());
-			foreach (string line in ("key SELECT\nkey SELECT\nwait 1\nkey SOFT2\nwait 1\nkey SELECT\nkey SELECT\nwait 1\n" + Menu(4) + "key SELECT\nwait 1\nkey LEFT\nkey SELECT\nwait 2").Split('\n')) game.Command(line);
+			Play.Commands(game, "key SELECT\nkey SELECT\nwait 1\nkey SOFT2\nwait 1\nkey SELECT\nkey SELECT\nwait 1\n" + Menu(4) + "key SELECT\nwait 1\nkey LEFT\nkey SELECT\nwait 2");
 			Assert.Equal(4, App().save_.ints[25]);
 			Assert.Equal(2, App().itemData_[4].state_);
 			Assert.Equal(main.AppData.START_MONEY - 300 - 200, App().save_.lngs[0]);
-			foreach (string line in (Menu(6, 3) + "key SELECT\nwait 1").Split('\n')) game.Command(line);
+			Play.Commands(game, Menu(6, 3) + "key SELECT\nwait 1");
 			Assert.Equal(1, App().save_.ints[35]);
 		}
 
@@ -105,7 +105,7 @@ namespace tests
 			host.Host game = Game(output, "");
 			game.MapChip tea = App().map_.Buildings(data.ChipModel.TYPE_SHOP)[0].mapchip_;
 			App().frmGame_.SetCursor(tea.GetDrawX() + 30, tea.GetDrawY() + 15);
-			foreach (string line in "key SELECT\nwait 1\nscreen\ntext 茶屋みどり\nkey SOFT1\nwait 1\ntext 馬鹿\nkey SOFT1\nwait 1\nscreen\nkey SELECT\nkey SELECT\nkey SELECT\nwait 1".Split('\n')) game.Command(line);
+			Play.Commands(game, "key SELECT\nwait 1\nscreen\ntext 茶屋みどり\nkey SOFT1\nwait 1\ntext 馬鹿\nkey SOFT1\nwait 1\nscreen\nkey SELECT\nkey SELECT\nkey SELECT\nwait 1");
 			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("来客", screens[0]);
 			Assert.Contains("不可使用禁用词，请重试", screens[1]);
@@ -170,7 +170,7 @@ namespace tests
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, "");
 			App().AddPopupScriptBuffer(new int[] { main.AppData.SCRIPT_ITEM, 6 }, -1, null);
-			foreach (string line in "wait 2\nscreen\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT\nwait 1\nscreen".Split('\n')) game.Command(line);
+			Play.Commands(game, "wait 2\nscreen\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT\nwait 1\nscreen");
 			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("馬を", screens[0]);
 			Assert.Contains("新しい装備", screens[1]);
@@ -183,7 +183,7 @@ namespace tests
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, "");
 			App().ExecuteScript(new int[][] { new int[] { main.AppData.SCRIPT_HELP } }, true, "建物を建てよう\t道をつなごう", null, 0);
-			foreach (string line in "wait 1\nscreen\nkey SELECT\nwait 1\nscreen\nkey SELECT\nwait 1\nscreen".Split('\n')) game.Command(line);
+			Play.Commands(game, "wait 1\nscreen\nkey SELECT\nwait 1\nscreen\nkey SELECT\nwait 1\nscreen");
 			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("ヘルプ 1/2", screens[0]);
 			Assert.Contains("道をつなごう", screens[1]);
@@ -205,17 +205,17 @@ namespace tests
 			App().itemData_[5].stock_ = 1;
 			App().characters_[2].ChangeState(2);
 			App().characters_[2].level_ = 5;
-			foreach (string line in (Menu(1, 0) + "key SELECT\nwait 1\nkey DOWN\nkey SELECT\nwait 1\nkey SELECT\nwait 1\nscreen").Split('\n')) game.Command(line);
+			Play.Commands(game, Menu(1, 0) + "key SELECT\nwait 1\nkey DOWN\nkey SELECT\nwait 1\nkey SELECT\nwait 1\nscreen");
 			Assert.Contains("この装備は女性専用です", Play.LastScreen(output.ToString()));
 			Assert.Equal(-1, App().characters_[1].equip_[1]);
-			foreach (string line in "key SOFT2\nkey SOFT2\nwait 1\nkey SOFT1\nwait 1".Split('\n')) game.Command(line);
+			Play.Commands(game, "key SOFT2\nkey SOFT2\nwait 1\nkey SOFT1\nwait 1");
 			form.SubForm list = (form.SubForm)form.FormManager.GetInstance().GetForm(1);
 			Assert.Equal(new[] { 1, 2 }, list.list1_);
 			game.Command("key SELECT");
 			Assert.Equal(new[] { 2, 1 }, list.list1_);
-			foreach (string line in "key LEFT\nkey SOFT2\nwait 1".Split('\n')) game.Command(line);
+			Play.Commands(game, "key LEFT\nkey SOFT2\nwait 1");
 			App().save_.lngs[0] = 10;
-			foreach (string line in (Menu(3) + "key SELECT\nwait 1\nscreen").Split('\n')) game.Command(line);
+			Play.Commands(game, Menu(3) + "key SELECT\nwait 1\nscreen");
 			Assert.Contains("お金が足りません", Play.LastScreen(output.ToString()));
 		}
 	}

@@ -91,9 +91,7 @@ namespace tests
 		public void QrOverlayInTheVillageResetsTheOrientationAndRedraws()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Play.Host("", output);
-			game.Start();
-			foreach (string line in SaveTests.NEW_GAME.Split('\n')) game.Command(line);
+			host.Host game = Play.Game(output, "");
 			bririlin.unity.ui.IApplication.GetCurrentApp().SetOrientation(1);
 			main.AppData.GetInstance().frmGame_.resetOffscreen_ = false;
 			game.Command("click QRCode");

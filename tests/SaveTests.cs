@@ -109,9 +109,7 @@ namespace tests
 			Assert.Contains("記録なし", screens[1]);
 			Assert.DoesNotContain("記録なし", screens[2]);
 			StringWriter output = new StringWriter();
-			host.Host game = Play.Host("", output, save);
-			game.Start();
-			foreach (string line in NEW_GAME.Split('\n')) game.Command(line);
+			host.Host game = Play.Game(output, "", save);
 			form.FormManager.GetInstance().Push(new form.SubForm(13));
 			for (int i = 0; i < 20; i++) game.Command("key SELECT");
 			main.AppData apdat = main.AppData.GetInstance();

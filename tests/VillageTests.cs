@@ -39,9 +39,7 @@ namespace tests
 		public void BuildingAFacilityCostsItsPriceAndItWorksOnceBuilt()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Play.Host("", output);
-			game.Start();
-			Commands(game, SaveTests.NEW_GAME + Build(1));
+			host.Host game = Play.Game(output, Build(1));
 			main.AppData apdat = App();
 			Assert.Equal(form.GameForm.STATE_BUILD, apdat.frmGame_.state_);
 			Cursor(8, 11);
@@ -67,9 +65,7 @@ namespace tests
 		public void PlacementIsRefusedOnAnOccupiedChipOrWithoutMoney()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Play.Host("", output);
-			game.Start();
-			Commands(game, SaveTests.NEW_GAME + Build(0));
+			host.Host game = Play.Game(output, Build(0));
 			main.AppData apdat = App();
 			Assert.NotNull(apdat.frmGame_.GetCursorChip().GetBuilding());
 			game.Command("key SELECT");
@@ -86,9 +82,7 @@ namespace tests
 		public void RoadDemolishAndMoveChangeTheMap()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Play.Host("", output);
-			game.Start();
-			Commands(game, SaveTests.NEW_GAME);
+			host.Host game = Play.Game(output, "");
 			main.AppData apdat = App();
 			game.Map map = apdat.map_;
 			// a road from (7,12) to (9,12)

@@ -42,7 +42,7 @@ namespace tests
 			host.Host game = Game(output, "");
 			game.MapChip chip = App().map_.mapchips_[2][3];
 			App().frmGame_.SetCursor(chip.GetDrawX() + 30, chip.GetDrawY() + 15);
-			foreach (string line in "key SELECT\nwait 1\nscreen\nkey SELECT\nwait 1\nkey LEFT\nkey SELECT\nwait 30".Split('\n')) game.Command(line);
+			Play.Commands(game, "key SELECT\nwait 1\nscreen\nkey SELECT\nwait 1\nkey LEFT\nkey SELECT\nwait 30");
 			Assert.Contains("土地の情報", Play.LastScreen(output.ToString()));
 			Assert.Equal(2, App().territoryData_[2].state_);
 			Assert.Equal(0, App().save_.ints[33]);
@@ -73,7 +73,7 @@ namespace tests
 			game.Command("key SELECT");
 			Assert.Equal(form.GameForm.STATE_CASKET, App().frmGame_.state_);
 			Assert.Equal(1, App().itemData_[2].stock_);
-			foreach (string line in "wait 40\nkey SELECT\nwait 30".Split('\n')) game.Command(line);
+			Play.Commands(game, "wait 40\nkey SELECT\nwait 30");
 			Assert.Equal(form.GameForm.STATE_NORMAL, App().frmGame_.state_);
 			Assert.Null(chest.GetBuilding());
 		}
