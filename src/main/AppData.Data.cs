@@ -76,12 +76,10 @@ namespace main
 			save_.ints[33] = 1;			//	土地の権利証
 			for (int t = 0; t < 4; t++) save_.ints[28 + t] = 1;	//	使える兵種
 			LoadGameTables();
+			ResetGameState();
 			for (int i = 0; i < takeChips_.Length && i < chipModels_.Length; i++) {
 				if (takeChips_[i] && chipModels_[i] != null) chipModels_[i].state_ = 1;
 			}
-			ResetGameState();
-			map_ = new game.Map();
-			map_.Load(ReadTable("map"));
 			data.Character first = null;
 			foreach (data.Character c in characters_) {
 				if (c.Check(64)) first = c;
@@ -100,6 +98,7 @@ namespace main
 			return name.Replace("\b", "");
 		}
 
+		// What a game builds up starts empty, on the village map of res/.
 		private void ResetGameState()
 		{
 			recordReports_ = new long[][][] { new long[][] { new long[8], new long[8] }, new long[][] { new long[8], new long[8] } };
@@ -113,6 +112,8 @@ namespace main
 			fireworks_.RemoveAllElements();
 			lordEvents_.RemoveAllElements();
 			warLord_ = -1;
+			map_ = new game.Map();
+			map_.Load(ReadTable("map"));
 		}
 
 		// A character comes to live in the village, in a house with room: at home, or walking in from the entrance.
@@ -167,8 +168,6 @@ namespace main
 			slot_ = slot;
 			LoadGameTables();
 			ResetGameState();
-			map_ = new game.Map();
-			map_.Load(ReadTable("map"));
 			GameFromBytes(data);
 			sysSave_.ints[10] = slot;
 		}

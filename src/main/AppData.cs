@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using bririlin.unity.form;
 using bririlin.unity.io;
 using bririlin.unity.ui;
@@ -78,8 +79,9 @@ namespace main
 		// Reads the tables from res/ and the system save: once, when the app starts.
 		public void Load()
 		{
-			characterSource_ = ReadTable("characters");
-			characters_ = LoadRows("characters", r => { data.Character c = new data.Character(); c.Load(r); return c; });
+			string[][] characterRows = ReadTable("characters");
+			characterSource_ = characterRows;
+			characters_ = Array.ConvertAll(characterRows, r => { data.Character c = new data.Character(); c.Load(r); return c; });
 			data.Character.seriesTable_ = new data.Character[4][];
 			for (int t = 0; t < 4; t++) {
 				data.Character.seriesTable_[t] = Array.FindAll(characters_, c => c.type_ == 1 && c.soldierType_ == t);
@@ -222,13 +224,7 @@ namespace main
 		// By depth, then by the order of insertion.
 		public void Zsort(int list)
 		{
-			List<int[]> l = zsort_[list];
-			int[][] sorted = l.ToArray();
-			int[] order = new int[sorted.Length];
-			for (int i = 0; i < order.Length; i++) order[i] = i;
-			Array.Sort(order, (a, b) => sorted[a][2] != sorted[b][2] ? sorted[a][2].CompareTo(sorted[b][2]) : a.CompareTo(b));
-			l.Clear();
-			foreach (int i in order) l.Add(sorted[i]);
+			zsort_[list] = zsort_[list].OrderBy(o => o[2]).ToList();
 		}
 
 		public void DrawZSortObjects(Graphics g, int list)
