@@ -1,3 +1,4 @@
+using System.Linq;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using data;
@@ -128,11 +129,7 @@ namespace form
 		// The ids below n that the test passes.
 		private int[] Ids(System.Func<int, bool> test, int n)
 		{
-			java.util.Vector v = new java.util.Vector();
-			for (int i = 0; i < n; i++) {
-				if (test(i)) v.AddElement(new java.lang.JInteger(i));
-			}
-			return apdat_.IntegerVectorToIntAry(v);
+			return Enumerable.Range(0, n).Where(test).ToArray();
 		}
 
 		// The village's people (not its animals).
