@@ -43,8 +43,8 @@ namespace form
 			}
 			bool ret = WarUpdate();
 			AgeEffects();
-			nightRatio_ = CheckMorning() ? 0 : 255;
 			isMorning_ = CheckMorning();
+			nightRatio_ = isMorning_ ? 0 : 255;
 			showDate_ = date_;
 			return ret;
 		}
