@@ -48,8 +48,12 @@ namespace tests
 			game.Command("key SELECT");
 			game.Command("wait 2");
 			Assert.Equal(3, hanzo.equip_[0]);
-			Assert.Equal(main.AppData.START_MONEY - 330, App().save_.lngs[0]);
+			Assert.Equal(main.AppData.START_MONEY - 300, App().save_.lngs[0]);
 			Assert.Equal(20, hanzo.GetStatus(4));
+			Assert.Equal(0, App().itemData_[3].stock_);
+			game.Command("key SOFT1");
+			Assert.Equal(1, App().itemData_[3].stock_);
+			Assert.Equal(-1, hanzo.equip_[0]);
 			// find in the village (the left soft key finds once the cursor is off the worn weapon)
 			game.Command("key UP");
 			game.Command("key SOFT1");
@@ -99,6 +103,28 @@ namespace tests
 		}
 
 		[Fact]
+		public void ShopOffersAllAndOnlyTheTabsWithSomethingOnSale()
+		{
+			string screen = Screens(Menu(3) + "key LEFT\nwait 1\nscreen")[0];
+			Assert.Contains("かぼちゃ家 4/4", screen);
+			Assert.Contains("動物", screen);
+		}
+
+		[Fact]
+		public void ModelInfoFromTheBuildListOffersNoRename()
+		{
+			Assert.Contains("[soft]  | 戻る", Screens("key SOFT2\nkey SELECT\nwait 2\nkey SOFT1\nwait 1\nkey SOFT1\nwait 1\nscreen")[0]);
+		}
+
+		[Fact]
+		public void ReportBooksAPurchaseUnderTheShop()
+		{
+			string screen = Screens(Menu(3) + "key SELECT\nwait 1\nkey SELECT\nkey SELECT\nwait 1\nkey SOFT2\nwait 1\nkey SELECT\nkey SELECT\nwait 1\n" + Menu(6, 2) + "screen")[0];
+			string y = System.Text.RegularExpressions.Regex.Match(screen, @",(\d+)\) お店\n").Groups[1].Value;
+			Assert.Contains("," + y + ") 300両", screen);
+		}
+
+		[Fact]
 		public void FacilityInfoRenameAndSaleItem()
 		{
 			StringWriter output = new StringWriter();
@@ -111,13 +137,13 @@ namespace tests
 			Assert.Contains("不可使用禁用词，请重试", screens[1]);
 			game.Building shop = tea.GetBuilding();
 			Assert.Equal("茶屋みどり", shop.name_);
-			Assert.Equal(0, shop.saleItem_);
+			Assert.Equal(7, shop.saleItem_);
 		}
 
 		[Fact]
 		public void VillageInfoUpkeepAndReport()
 		{
-			string[] screens = Screens(Menu(6, 0) + "screen\nkey SELECT\nwait 1\nscreen");
+			string[] screens = Screens(Menu(6, 0) + "screen\nkey SELECT\nwait 1\nkey DOWN\nwait 1\nscreen");
 			Assert.Contains("里の情報", screens[0]);
 			Assert.Contains("1人", screens[0]);
 			Assert.Contains("維持費の詳細", screens[1]);

@@ -61,6 +61,21 @@ namespace tests
 		}
 
 		[Fact]
+		public void ContinuedGameKeepsTheProfitsAndTheVisitorLog()
+		{
+			string save = Play.NewSaveDir();
+			host.Host game = Play.Game(new StringWriter(), "", save);
+			Play.Steps(game, 1500);
+			int profit = main.AppData.GetInstance().chipModels_[6].lastMonthProfit_;
+			game.Finish();
+			Play.Run("key SELECT\nkey UP\nkey SELECT\nwait 2", save);
+			main.AppData apdat = main.AppData.GetInstance();
+			Assert.True(profit > 0);
+			Assert.Equal(profit, apdat.chipModels_[6].lastMonthProfit_);
+			Assert.True(apdat.map_.Buildings(data.ChipModel.TYPE_SHOP)[0].log_.Size() > 0);
+		}
+
+		[Fact]
 		public void DeletedSlotIsEmptyAgain()
 		{
 			string save = Play.NewSaveDir();

@@ -36,6 +36,41 @@ namespace tests
 		}
 
 		[Fact]
+		public void TravellersLeaveTheOnlyShopSoThatOthersComeIn()
+		{
+			host.Host game = Game(new StringWriter(), "");
+			Steps(game, 2500);
+			Assert.True(App().map_.Buildings(data.ChipModel.TYPE_SHOP)[0].GetVisitorNum() > 4);
+		}
+
+		[Fact]
+		public void ConditionMetLaterInTheSessionIsSeenAtANewWeek()
+		{
+			host.Host game = Game(new StringWriter(), "");
+			Steps(game, 100);
+			App().characters_[2].ChangeState(2);
+			App().characters_[3].ChangeState(2);
+			Steps(game, 500);
+			Assert.True(App().CheckAlreadyEvent(201));
+		}
+
+		[Fact]
+		public void ShopSellsItsSaleItemFromPermittedMaterials()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "key SOFT2\nkey UP\nkey UP\nkey UP\nkey SELECT\nwait 1\nkey DOWN\nkey DOWN\nkey DOWN\nkey SELECT\nwait 2\nkey SELECT\nwait 1\nkey SOFT2\nwait 1");
+			game.Building tea = App().map_.Buildings(data.ChipModel.TYPE_SHOP)[0];
+			Cursor(tea.mapchip_.xi_, tea.mapchip_.yi_);
+			Commands(game, "key SELECT\nwait 1\nkey SELECT\nwait 1\nkey SELECT\nwait 1\nkey SOFT2\nwait 1");
+			App().itemData_[0].stock_ = 10;
+			Steps(game, 1200);
+			int sold = Enumerable.Range(0, tea.log_.Size()).Count(i => ((string)tea.log_.ElementAt(i)).EndsWith(" 100両"));
+			int grown = App().map_.Buildings(data.ChipModel.TYPE_FIELD).Sum(f => f.stock_);
+			Assert.True(sold > 0);
+			Assert.Equal(10 + grown - 2 * sold, App().itemData_[0].stock_);
+		}
+
+		[Fact]
 		public void BuildingAFacilityCostsItsPriceAndItWorksOnceBuilt()
 		{
 			StringWriter output = new StringWriter();
@@ -100,7 +135,10 @@ namespace tests
 			Cursor(9, 12);
 			game.Command("key SELECT");
 			Assert.True(map.mapchips_[12][9].IsEmptyChip());
-			// move the tea house beside the road
+			// move the tea house beside the road: it keeps what it has earned
+			game.Building before = map.mapchips_[6][7].GetBuilding();
+			before.visitorNum_ = 3;
+			before.log_.AddElement("旅人 40両");
 			Commands(game, "key SOFT2\nkey SELECT\nwait 2\nkey LEFT\nkey SELECT\nwait 1");
 			Assert.Equal(form.GameForm.STATE_REPLACE, apdat.frmGame_.state_);
 			Cursor(7, 6);
@@ -109,6 +147,8 @@ namespace tests
 			game.Command("key SELECT");
 			Assert.Null(map.mapchips_[6][7].GetBuilding());
 			Assert.Equal("茶屋", map.mapchips_[11][8].GetBuilding().name_);
+			Assert.Equal(3, map.mapchips_[11][8].GetBuilding().visitorNum_);
+			Assert.Equal(1, map.mapchips_[11][8].GetBuilding().log_.Size());
 			Assert.Equal(form.GameForm.STATE_NORMAL, apdat.frmGame_.state_);
 		}
 

@@ -68,6 +68,7 @@ namespace tests
 		{
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, "");
+			Steps(game, 500);
 			game.MapChip chest = App().map_.mapchips_[9][9];
 			App().frmGame_.SetCursor(chest.GetDrawX() + 30, chest.GetDrawY() + 15);
 			game.Command("key SELECT");

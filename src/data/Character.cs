@@ -119,8 +119,11 @@ namespace data
 			return equip_[slot] < 0 ? null : apdat_.itemData_[equip_[slot]];
 		}
 
+		// What is worn is not in stock: the old item goes back, the new one leaves it.
 		public void SetEquip(int slot, int itemId)
 		{
+			if (equip_[slot] >= 0) apdat_.itemData_[equip_[slot]].stock_++;
+			if (itemId >= 0) apdat_.itemData_[itemId].stock_--;
 			equip_[slot] = itemId;
 		}
 

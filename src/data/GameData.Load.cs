@@ -52,6 +52,7 @@ namespace data
 			w.Write(state_);
 			w.Write(haveNum_);
 			w.Write(new_);
+			w.Write(lastMonthProfit_);
 		}
 
 		public void Restore(BinaryReader r)
@@ -59,6 +60,7 @@ namespace data
 			state_ = r.ReadInt32();
 			haveNum_ = r.ReadInt32();
 			new_ = r.ReadBoolean();
+			lastMonthProfit_ = r.ReadInt32();
 		}
 	}
 
@@ -81,6 +83,8 @@ namespace data
 			equipSpecial_ = new int[] { int.Parse(row[17]), int.Parse(row[18]) };
 			flag_ = int.Parse(row[19]);
 			infinitySale_ = Check(8);
+			productMaterial_ = LordData.Script(row[20]);
+			saleFacility_ = row[21] == "-" ? new int[0] : StageData.Ints(row[21]);
 		}
 
 		public void Save(BinaryWriter w)

@@ -534,6 +534,13 @@ namespace form
 				Building placed = chip.GetBuilding();
 				placed.name_ = moved.name_;
 				placed.human_ = moved.human_;
+				placed.visitorNum_ = moved.visitorNum_;
+				placed.monthProfit_ = moved.monthProfit_;
+				placed.lastMonthProfit_ = moved.lastMonthProfit_;
+				placed.log_ = moved.log_;
+				placed.saleItem_ = moved.saleItem_;
+				placed.stock_ = moved.stock_;
+				placed.productTime_ = moved.productTime_;
 				if (placed.human_ != null && placed.human_.house_ == moved) placed.human_.house_ = placed;
 				ChangeState(STATE_NORMAL);
 				break;
@@ -676,6 +683,7 @@ namespace form
 			ProgressMarch();
 			if (d[8] < 86400) return;
 			d[8] -= 86400;
+			System.Array.Clear(apdat_.checkScriptIndex_);	// a new week: each condition is looked at again
 			if (++d[7] < 4) return;
 			d[7] = 0;
 			apdat_.NewMonth();

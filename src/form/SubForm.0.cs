@@ -229,6 +229,7 @@ namespace form
 				data.Character chara = apdat_.characters_[list1_[page_]];
 				if (select_ < chara.equip_.Length && chara.equip_[select_] != -1) left = 8;
 			}
+			if (type_ == 18 && building_ == null) left = 0;	// 名前: a building's, not a model's
 			SetSoftLabel(main.AppData.softLabels_[left], main.AppData.softLabels_[labels[1]]);
 		}
 
@@ -472,7 +473,7 @@ namespace form
 				g.SetColor(30, 30, 30);
 				g.DrawString(LF("10,,+1"), values[i], right, y, Graphics.HALIGN_RIGHT);
 			}
-			if (building_ != null && building_.human_ != null) {
+			if (building_ != null && building_.human_ != null && building_.model_.type_ == data.ChipModel.TYPE_HOUSE) {
 				g.SetColor(60, 100, 200);
 				g.DrawString(LF("10,,+1"), LT("<0>さんの家", building_.human_.GetCharacter().name_), 120, GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]), Graphics.HALIGN_CENTER);
 			}

@@ -153,16 +153,19 @@ namespace form
 		// The shop's tabs (all, each category, the rest) and what each sells.
 		private void MakeShop()
 		{
-			tabs_ = new int[] { -1, 0, 1, 2, 4, -2 };
-			qary1_ = new java.util.Vector[tabs_.Length];
-			for (int t = 0; t < tabs_.Length; t++) {
-				qary1_[t] = new java.util.Vector();
+			int[] all = new int[] { -1, 0, 1, 2, 4, -2 };
+			java.util.Vector[] lists = new java.util.Vector[all.Length];
+			for (int t = 0; t < all.Length; t++) {
+				lists[t] = new java.util.Vector();
 				foreach (ItemData item in apdat_.itemData_) {
 					if (item.state_ != 3 || !item.Check(8) || (item.saleNum_ <= 0 && !item.infinitySale_)) continue;
-					bool known = System.Array.IndexOf(tabs_, item.category_) > 0;
-					if (tabs_[t] == -1 || tabs_[t] == item.category_ || (tabs_[t] == -2 && !known)) qary1_[t].AddElement(new java.lang.JInteger(item.id_));
+					bool known = System.Array.IndexOf(all, item.category_) > 0;
+					if (all[t] == -1 || all[t] == item.category_ || (all[t] == -2 && !known)) lists[t].AddElement(new java.lang.JInteger(item.id_));
 				}
 			}
+			// 全て, and only the tabs that have something on sale
+			tabs_ = all.Where((tab, t) => t == 0 || lists[t].Size() > 0).ToArray();
+			qary1_ = lists.Where((list, t) => t == 0 || list.Size() > 0).ToArray();
 			list2_ = new int[apdat_.itemData_.Length];
 		}
 

@@ -279,8 +279,8 @@ namespace form
 						ItemData itemData2 = apdat_.itemData_ [id];
 						itemData2.buyNum_++;
 						itemData2.stock_++;
-						itemData2.RaisePrice ();
 						apdat_.SubMoney (itemData2.price_, 3);
+						itemData2.RaisePrice ();
 						chara_.SetEquip (page_, itemData2.id_);
 						return Pop ();
 					}

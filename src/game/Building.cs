@@ -62,10 +62,10 @@ namespace game
 			return model_.height_;
 		}
 
-		// What it grows or makes: an item id, -1 for none.
+		// What it grows: an item id, -1 for none. Only a field grows; a casket's item is its contents.
 		public int GetProductItem()
 		{
-			return model_.product_;
+			return model_.type_ == data.ChipModel.TYPE_FIELD ? model_.product_ : -1;
 		}
 
 		public int GetProductTimeMax()
@@ -86,14 +86,29 @@ namespace game
 			drawFukidashiTimeMax_ = time;
 		}
 
-		// A visitor came in: the building earns what its model asks.
+		// A visitor came in: the building earns what its model asks, and the price of its sale item when it sells one.
 		public int Visit(Human visitor)
 		{
+			int money = model_.visitPrice_ + Sell();
 			visitorNum_++;
-			monthProfit_ += model_.visitPrice_;
-			log_.InsertElementAt(visitor.GetCharacter().name_ + " " + MyFormBaseYen(model_.visitPrice_), 0);
+			monthProfit_ += money;
+			log_.InsertElementAt(visitor.GetCharacter().name_ + " " + MyFormBaseYen(money), 0);
 			if (log_.Size() > LOG_MAX) log_.RemoveElementAt(LOG_MAX);
-			return model_.visitPrice_;
+			return money;
+		}
+
+		// The sale item, when each of its materials is in stock, in its count, with its sale permitted (save_.ints[35 + id]):
+		// the materials leave the stock and its price is paid.
+		private int Sell()
+		{
+			main.AppData apdat = main.AppData.GetInstance();
+			if (saleItem_ == -1) return 0;
+			data.ItemData item = apdat.itemData_[saleItem_];
+			foreach (int[] m in item.productMaterial_) {
+				if (apdat.itemData_[m[0]].stock_ < m[1] || apdat.save_.ints[35 + m[0]] != 1) return 0;
+			}
+			foreach (int[] m in item.productMaterial_) apdat.itemData_[m[0]].stock_ -= m[1];
+			return item.price_;
 		}
 
 		// One step: the construction goes on, then the product grows while a villager works it.

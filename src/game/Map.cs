@@ -217,13 +217,13 @@ namespace game
 			return null;
 		}
 
-		// Where a traveller goes next: a shop or an attraction reachable by road, at random.
+		// Where a traveller goes next: a shop or an attraction reachable by road, other than where it stands, at random.
 		public Building ChooseVisit(MapChip from)
 		{
 			List<Building> open = new List<Building>();
 			foreach (Building b in Buildings(data.ChipModel.TYPE_SHOP)) open.Add(b);
 			foreach (Building b in Buildings(data.ChipModel.TYPE_ATTRACTION)) open.Add(b);
-			open.RemoveAll(b => !b.IsBuilt() || FindPath(from, b.mapchip_).Count == 0 && from != b.mapchip_);
+			open.RemoveAll(b => !b.IsBuilt() || from == b.mapchip_ || FindPath(from, b.mapchip_).Count == 0);
 			return open.Count == 0 ? null : open[main.AppData.Random(open.Count)];
 		}
 
@@ -323,6 +323,8 @@ namespace game
 				w.Write(b.visitorNum_);
 				w.Write(b.monthProfit_);
 				w.Write(b.lastMonthProfit_);
+				w.Write(b.log_.Size());
+				for (int l = 0; l < b.log_.Size(); l++) w.Write((string)b.log_.ElementAt(l));
 			}
 		}
 
@@ -345,6 +347,7 @@ namespace game
 				b.visitorNum_ = r.ReadInt32();
 				b.monthProfit_ = r.ReadInt32();
 				b.lastMonthProfit_ = r.ReadInt32();
+				for (int l = r.ReadInt32(); l > 0; l--) b.log_.AddElement(r.ReadString());
 			}
 			for (int yi = 0; yi < height_; yi++) {
 				for (int xi = 0; xi < width_; xi++) {

@@ -9,8 +9,9 @@ namespace main
 	// The game's state behind the village, the world and the dialogs.
 	public partial class AppData
 	{
-		public static readonly string[] REPORTTEXT = { "施設の売上", "旅人の宿泊", "お店", "村人", "維持費", "合戦", "研究", "その他" };
-		public static readonly int[] REPORTFLAGS = { 1, 1, 2, 2, 2, 3, 2, 3 };	//	1=収入,2=支出
+		// By the category that AddMoney/SubMoney are given: 0 sales, 1 troops and march, 2 fireworks, 3 shop, 4 upkeep, 5 villagers, 6 research, 7 other.
+		public static readonly string[] REPORTTEXT = { "施設の売上", "合戦", "旅人の宿泊", "お店", "維持費", "村人", "研究", "その他" };
+		public static readonly int[] REPORTFLAGS = { 1, 3, 1, 2, 2, 2, 2, 3 };	//	1=収入,2=支出
 		public static readonly string[] TECKNAME = { "建築", "農業", "商業", "武術", "忍術", "医術" };
 		public static readonly int[] TECKORDER = { 0, 1, 2, 3, 4, 5 };
 

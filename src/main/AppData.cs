@@ -330,7 +330,7 @@ namespace main
 
 		public static int Clamp(int v, int min, int max)
 		{
-			return v < min ? min : (v > max ? max : v);
+			return System.Math.Max(min, System.Math.Min(v, max));
 		}
 
 		public static int ClampMin(int v, int min)
