@@ -24,14 +24,15 @@ namespace tests
 		public void WarPartyPaysTheMarchAndTheBattleOpens()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Game(output, TO_BANDITS + "screen\n" + PARTY + MARCH + "screen");
+			host.Host game = Game(output, TO_BANDITS + "screen\n" + PARTY + "key RIGHT\nkey RIGHT\nkey SELECT\nwait 20\nscreen\nkey SELECT\nkey SELECT\nwait 5\nscreen");
 			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
 			Assert.Contains("合戦参加者", screens[0]);
 			Assert.Contains("200両", screens[0]);
+			Assert.Contains("山賊の討伐に向かいます", screens[1]);
 			// the march: the lord's cost and each member's
 			Assert.Equal(main.AppData.START_MONEY - 200 - 15, App().save_.lngs[0]);
 			Assert.Same(War(), form.FormManager.GetInstance().GetTopForm());
-			Assert.Contains("山賊の頭", screens[1]);
+			Assert.Contains("山賊の頭", screens[2]);
 			Assert.Equal(new[] { 1 }, App().warBattleForce_);
 		}
 
@@ -47,8 +48,10 @@ namespace tests
 			}
 			Assert.True(turns >= 1);
 			Assert.Equal(3, War().state_);
-			Assert.Equal(1, War().warWinner_);
-			Assert.Contains("(114,229) 0", Screen(game, output));
+			// 半蔵's troop of 1 stands while he does, though hit
+			Assert.Equal(0, War().warWinner_);
+			Assert.Contains("(114,229) 1\n", Screen(game, output));
+			Assert.Contains("(234,229) 0\n", Screen(game, output));
 		}
 
 		private static string Screen(host.Host game, StringWriter output)
@@ -80,10 +83,7 @@ namespace tests
 		public void WinConquersTheLordAndBringsItsReward()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Game(output, "");
-			App().lordData_[2].soldierPower_ = new int[] { 1, 0, 0, 0 };
-			App().characters_[1].status_[4] = 200;
-			Commands(game, TO_BANDITS + PARTY + MARCH);
+			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
 			for (int i = 0; i < 600 && War().state_ != 3; i++) Step(game);
 			Assert.Equal(0, War().warWinner_);
 			for (int i = 0; i < 200 && form.FormManager.GetInstance().GetTopForm() == War(); i++) Step(game);
@@ -120,14 +120,13 @@ namespace tests
 		public void MarchOnADaimyoThenTheConquestRewardWithItsChests()
 		{
 			StringWriter output = new StringWriter();
-			host.Host game = Game(output, "");
-			App().lordData_[1].soldierPower_ = new int[] { 1, 0, 0, 0 };
-			App().characters_[1].status_[4] = 200;
+			// the shogunate's foot and horse strengthened to 200: its army fights beside the village
+			host.Host game = Game(output, "key SOFT2\nkey DOWN\nkey DOWN\nkey DOWN\nkey DOWN\nkey DOWN\nkey SELECT\nwait 2\nkey SELECT\nwait 150\nkey SELECT\nkey DOWN\nkey DOWN\nkey DOWN\nkey SELECT\nwait 150\nkey SELECT\nwait 1\nkey SOFT2\nwait 1");
 			Commands(game, WorldTests.WORLD + "key UP\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nwait 2\n" + PARTY + "key RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT");
 			Assert.True(App().warMarching_);
 			for (int i = 0; i < 300 && form.FormManager.GetInstance().GetTopForm() != War(); i++) Step(game);
 			Assert.Same(War(), form.FormManager.GetInstance().GetTopForm());
-			for (int i = 0; i < 800 && form.FormManager.GetInstance().GetTopForm() != App().frmGame_; i++) Step(game);
+			for (int i = 0; i < 3000 && form.FormManager.GetInstance().GetTopForm() != App().frmGame_; i++) Step(game);
 			Assert.Equal(form.GameForm.STATE_WORLD_CONQUEST, App().frmGame_.state_);
 			Assert.Equal(2, App().frmGame_.worldOpenCasket_.Length);
 			long before = App().save_.lngs[0];

@@ -287,9 +287,11 @@ namespace data
 			return 200 * (soldierUpCount_[type] + 1);
 		}
 
+		// A war of corps: the daimyos' (types 1 and 5), and the shogunate's army that fights beside the village against them
+		// (ActionForm makes side 0's soldiers from its lord when that lord answers true).
 		public bool CheckCorpsBattle()
 		{
-			return type_ == 5;
+			return type_ == 1 || type_ == 5 || this == apdat_.lordGeneral_;
 		}
 
 		public int GetMarchCost()

@@ -256,7 +256,7 @@ namespace form
 			int type = fighter.soldierType_;
 			soldierHp_[side][type] = main.AppData.ClampMin(soldierHp_[side][type] - damage, 0);
 			int begin = soldierHpBegin_[side][type];
-			soldierPower_[side][type] = begin <= 0 ? 0 : (int)((long)soldierPowerMax_[side][type] * soldierHp_[side][type] / begin);
+			soldierPower_[side][type] = begin <= 0 ? 0 : (int)(((long)soldierPowerMax_[side][type] * soldierHp_[side][type] + begin - 1) / begin);	//	rounded up: 0 only when the strength is gone
 			if (CountLiving(side, type) == 0) soldierPower_[side][type] = 0;
 			soldierDamage_[side][type] += damage;
 			soldierDamageFrame_[side][type] = 0;

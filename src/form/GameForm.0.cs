@@ -209,8 +209,9 @@ namespace form
 			g.DrawString(LF("10,,+1"), "天下", 4, 4);
 			if (worldFocusId_ == -1) return;
 			data.LordData lord = apdat_.lordData_[worldFocusId_];
+			if (lord.state_ == 0) return;	//	not yet seen
 			string[] states = { "", "攻略可能", "攻略済み" };
-			g.DrawString(LF("10,,+1"), lord.fname_ + " " + states[lord.state_], GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
+			g.DrawString(LF("10,,+1"), lord.type_ == 0 ? lord.fname_ : lord.fname_ + " " + states[lord.state_], GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
 		}
 
 		public void ChangeState(int state)
