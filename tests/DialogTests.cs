@@ -196,10 +196,10 @@ namespace tests
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, "");
 			App().AddPopupScriptBuffer(new int[] { main.AppData.SCRIPT_ITEM, 6 }, -1, null);
-			Play.Commands(game, "wait 2\nscreen\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT\nwait 1\nscreen");
+			Play.Commands(game, "wait 2\nscreen\nwait 30\nkey SELECT\nwait 1\nscreen");
 			string[] screens = output.ToString().Split("--- screen").Skip(1).ToArray();
-			Assert.Contains("馬を", screens[0]);
-			Assert.Contains("新しい装備", screens[1]);
+			Assert.Contains("新しい装備", screens[0]);
+			Assert.Contains("馬を", screens[1]);
 			Assert.Equal(1, App().itemData_[6].stock_);
 		}
 

@@ -135,11 +135,24 @@ namespace tests
 		}
 
 		[Fact]
+		public void TallyOfTheSixteenthYearCountsNoConquestOfTheOwnSide()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Play.Game(output, "");
+			int[] d = main.AppData.GetInstance().save_.ints;
+			d[5] = 15; d[6] = 2; d[7] = 3; d[8] = 86000;
+			Play.Steps(game, 10);
+			game.Command("screen");
+			Assert.Contains("(29,133) 攻略した勢力\n(211,133) 0点\n", Play.LastScreen(output.ToString()));
+		}
+
+		[Fact]
 		public void LanguageChoiceTurnsTheGameEnglish()
 		{
-			string output = Play.Run("tap 200 30\nwait 1\nscreen\nkey DOWN\nkey SELECT\nwait 1\n" + NEW_GAME + "key SOFT2\nkey UP\nkey UP\nkey SELECT\nkey UP\nkey UP\nkey SELECT\nwait 1\nscreen");
+			string output = Play.Run("tap 200 30\nwait 1\nscreen\nkey DOWN\nkey SELECT\nwait 1\n" + NEW_GAME + "key SOFT2\nwait 1\nscreen\nkey UP\nkey UP\nkey SELECT\nkey UP\nkey UP\nkey SELECT\nwait 1\nscreen");
 			Assert.Contains("English", output.Split("--- screen")[1]);
 			Assert.True(form.MyFormBase.En());
+			Assert.Contains("System", output.Split("--- screen")[2]);
 			Assert.Contains("Return to the title screen without saving?", Play.LastScreen(output));
 		}
 	}

@@ -130,8 +130,11 @@ namespace tests
 			Assert.Equal(form.GameForm.STATE_WORLD_CONQUEST, App().frmGame_.state_);
 			Assert.Equal(2, App().frmGame_.worldOpenCasket_.Length);
 			long before = App().save_.lngs[0];
-			for (int i = 0; i < 20; i++) Commands(game, "wait 10\nkey SELECT");
+			for (int i = 0; i < 20; i++) Commands(game, "wait 10\nscreen\nkey SELECT");
 			Assert.Equal(form.GameForm.STATE_WORLD, App().frmGame_.state_);
+			// the conquest's talk, then its reward: pushed in one update, read in that order
+			string talks = output.ToString();
+			Assert.InRange(talks.IndexOf("武田信玄を攻略しました"), 0, talks.IndexOf("報酬として") - 1);
 			Assert.Equal(2, App().lordData_[1].state_);
 			Assert.Equal(1, App().GetConquestTotal());
 			Assert.Equal(before + App().lordData_[1].GetRewardMoney(), App().save_.lngs[0]);

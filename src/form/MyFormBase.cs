@@ -106,14 +106,24 @@ namespace form
 			return !Jp();
 		}
 
-		// Text: no translation tables; <0>, <1>… are filled from the tab-separated args.
+		private static System.Collections.Generic.Dictionary<string, string> texts_;	//	res/texts.txt: Japanese → English
+
+		// Text: the Japanese key, or in English its line of res/texts.txt (the key where there is none);
+		// <0>, <1>… are filled from the tab-separated args.
 		public static string LT(string key)
 		{
-			return key;
+			if (Jp()) return key;
+			if (texts_ == null) {
+				texts_ = new System.Collections.Generic.Dictionary<string, string>();
+				foreach (string[] row in main.AppData.ReadTable("texts")) texts_[row[0]] = row[1];
+			}
+			string text;
+			return texts_.TryGetValue(key, out text) ? text : key;
 		}
 
 		public static string LT(string key, string args)
 		{
+			key = LT(key);
 			string[] a = (args ?? "").Split('\t');
 			for (int i = 0; i < a.Length; i++) {
 				key = key.Replace("<" + i + ">", a[i]);

@@ -366,7 +366,7 @@ namespace form
 				if (t.state_ == 2) p[3] += 3000;
 			}
 			foreach (data.LordData l in apdat_.lordData_) {
-				if (l.state_ == 2) p[4] += 5000;
+				if (l.state_ == 2 && l.type_ != 0) p[4] += 5000;	//	the player's own side is not conquered
 			}
 			foreach (data.ItemData item in apdat_.itemData_) {
 				p[5] += item.stock_ * 10L;

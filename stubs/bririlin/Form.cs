@@ -66,6 +66,7 @@ namespace bririlin.unity.form
 		private readonly List<FormBase> forms_ = new List<FormBase>();
 		private bool terminated_;
 		private bool pause_;
+		private FormBase updating_;		//	the form whose Update runs: what it pushes goes directly above it
 
 		public FormManagerBase()
 		{
@@ -119,9 +120,16 @@ namespace bririlin.unity.form
 			return forms_.Count;
 		}
 
+		// A form pushed while a form updates goes directly above that form, so that the forms pushed in one update
+		// show in the order they were pushed; otherwise it goes on top.
 		public bool Push(FormBase form)
 		{
-			forms_.Add(form);
+			int updating = forms_.IndexOf(updating_);
+			if (updating < 0) {
+				forms_.Add(form);
+			} else {
+				forms_.Insert(updating + 1, form);
+			}
 			form.Init();
 			return true;
 		}
@@ -208,7 +216,9 @@ namespace bririlin.unity.form
 			}
 			if (GetTopForm() != null) {
 				PreUpdate();
-				GetTopForm().Update();
+				updating_ = GetTopForm();
+				updating_.Update();
+				updating_ = null;
 			}
 			if (terminated_ || forms_.Count == 0) {
 				terminated_ = true;
