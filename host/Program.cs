@@ -22,6 +22,7 @@ namespace host
 
 		private readonly List<GameObject> scene_ = new List<GameObject>();
 		private readonly List<GameObject> images_ = new List<GameObject>();	//	UIの画像（screenに出る）
+		private readonly Dictionary<GameObject, GameObject> shownBy_ = new Dictionary<GameObject, GameObject>();	//	an object and the image that shows it
 		private readonly Queue<string> input_;
 		private readonly Queue<int> answers_queued_ = new Queue<int>();
 		private readonly System.IO.TextWriter out_;
@@ -50,7 +51,9 @@ namespace host
 			GameObject overlay = new GameObject("QRCode");
 			overlay.AddComponent<closeQRcode>();
 			overlay.AddComponent<closeimg>();
-			images_.Add(new GameObject("Image"));
+			GameObject image = new GameObject("Image");
+			images_.Add(image);
+			shownBy_[overlay] = image;
 			scene_.Add(main);
 			scene_.Add(overlay);
 		}
@@ -124,6 +127,8 @@ namespace host
 				GameObject target = GameObject.FindAny(arg);
 				if (target == null) {
 					out_.WriteLine("[host] no scene object: " + arg);
+				} else if (!target.activeSelf || shownBy_.ContainsKey(target) && !shownBy_[target].activeSelf) {
+					out_.WriteLine("[host] not shown, takes no click: " + arg);
 				} else {
 					foreach (MonoBehaviour c in target.components) {
 						if (c is IPointerClickHandler) ((IPointerClickHandler)c).OnPointerClick(new PointerEventData());

@@ -125,6 +125,14 @@ namespace tests
 		}
 
 		[Fact]
+		public void TapOnAPermitArrowTogglesItsRow()
+		{
+			Screens(Menu(6, 3) + "tap 144 88\nwait 1\ntap 204 112\nwait 1");
+			Assert.Equal(1, App().save_.ints[35]);
+			Assert.Equal(1, App().save_.ints[36]);
+		}
+
+		[Fact]
 		public void FacilityInfoRenameAndSaleItem()
 		{
 			StringWriter output = new StringWriter();

@@ -76,6 +76,20 @@ namespace tests
 		}
 
 		[Fact]
+		public void PauseAndReturnAreHandedToTheForms()
+		{
+			host.Host game = Play.Game(new StringWriter(), "");
+			UnityEngine.GameObject start = UnityEngine.GameObject.FindAny("Main");
+			start.SendMessage("OnApplicationPause", true);
+			Assert.True(form.FormManager.GetInstance().IsPause());
+			start.SendMessage("OnApplicationPause", false);
+			Assert.False(form.FormManager.GetInstance().IsPause());
+			int seconds = main.AppData.GetInstance().save_.ints[8];
+			game.Command("wait 5");
+			Assert.NotEqual(seconds, main.AppData.GetInstance().save_.ints[8]);
+		}
+
+		[Fact]
 		public void DeletedSlotIsEmptyAgain()
 		{
 			string save = Play.NewSaveDir();

@@ -706,6 +706,14 @@ namespace form
 			case 0x170000:
 				page_ = value;
 				return;
+			case 0x110000:
+			case 0x120000:
+			case 0x130000:
+				apdat_.save_.ints[35 + (tag >> 16) - 0x11] = value;	//	a material's sale permit
+				return;
+			case 0x150000:
+				apdat_.characters_[value >> 8].formation_ = value & 0xFF;	//	a member's formation (id << 8 | formation)
+				return;
 			}
 			base.SetTouchValue(tag, value);
 		}

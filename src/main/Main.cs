@@ -29,13 +29,19 @@ namespace main
 			formMan.ChangeCurrentForm(apdat.frmBoot_, false);
 		}
 
-		// The player left the app: a game that is running leaves its suspend data.
+		// The player left the app: a game that is running leaves its suspend data, and the forms wait;
+		// on the player's return they take up again.
 		private void OnApplicationPause(bool pause)
 		{
 			AppData apdat = AppData.GetInstance();
 			bool playing = GameDefines.nowScreen == GameDefines.SceneType.ST_GAME || GameDefines.nowScreen == GameDefines.SceneType.ST_ACTION;
 			if (pause && playing && apdat.save_ != null) {
 				apdat.SaveSuspend();
+			}
+			if (pause) {
+				FormManager.GetInstance().Pause();
+			} else {
+				FormManager.GetInstance().Resume();
 			}
 		}
 

@@ -7,7 +7,8 @@ namespace surface
 {
 	// The game's view: its logical size, and the touch areas each frame registers.
 	// A tap on an area of kind 1 presses the key it names; on any other area it selects the area's
-	// value through the top form (GetTouchValue/SetTouchValue), and a tap on the value already held acts as SELECT.
+	// value through the top form (GetTouchValue/SetTouchValue), and a tap on the value already held acts as SELECT;
+	// an area with an extended value (an arrow beside a row) selects its row and sets that value too.
 	public class GameView
 	{
 		public const int TAG_TITLE_MENU = 0x30000;
@@ -63,7 +64,8 @@ namespace surface
 		{
 			int[] m = option == null ? new int[4] : option.margin_;
 			int form = Canvas.drawingForm_ == null ? 0 : Canvas.drawingForm_.GetHashCode();
-			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form });
+			int extend = option == null || option.values_ == null ? 0 : option.values_[0];
+			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form, extend, g.GetOriginX() + x, g.GetOriginY() + y, w, h });
 		}
 
 		public static void AddTouch(Graphics g, int kind, int x, int y, Seb seb, int frame, int value)
@@ -87,9 +89,18 @@ namespace surface
 		private void Dispatch(FormBase form, TouchEvent e)
 		{
 			touchedKind_ = -1;
+			// the last area drawn that the tap falls in; one whose own rectangle it falls in before one it reaches by a margin
+			int[] a = null;
 			for (int i = areas_.Count - 1; i >= 0; i--) {
-				int[] a = areas_[i];
-				if (a[6] != form.GetHashCode() || e.x_ < a[1] || e.y_ < a[2] || e.x_ >= a[1] + a[3] || e.y_ >= a[2] + a[4]) continue;
+				int[] b = areas_[i];
+				if (b[6] != form.GetHashCode() || !Inside(b, 1, e)) continue;
+				if (Inside(b, 8, e)) {
+					a = b;
+					break;
+				}
+				if (a == null) a = b;
+			}
+			if (a != null) {
 				touchedKind_ = a[0];
 				int value = a[5];
 				if (a[0] == 1 || value == VALUE_SELECT) {
@@ -98,13 +109,24 @@ namespace surface
 				}
 				if (a[0] == 0) value |= TAG_TITLE_MENU;
 				int index = value & 0xFFFF;
+				if (a[7] != 0) {
+					// an arrow beside a row: the row is chosen, and the value the arrow hands on is set
+					form.SetTouchValue(value, index);
+					form.SetTouchValue(a[7], a[7] & 0xFFFF);
+					return;
+				}
 				if (form.GetTouchValue(value, index) == index) {
 					Canvas.GetInstance().InjectKey(Key.SELECT);
 				} else {
 					form.SetTouchValue(value, index);
 				}
-				return;
 			}
+		}
+
+		// The tap in the area's rectangle from a[k]: {x, y, w, h}.
+		private static bool Inside(int[] a, int k, TouchEvent e)
+		{
+			return e.x_ >= a[k] && e.y_ >= a[k + 1] && e.x_ < a[k] + a[k + 2] && e.y_ < a[k + 1] + a[k + 3];
 		}
 	}
 

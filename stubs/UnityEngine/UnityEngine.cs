@@ -12,7 +12,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Object
 	{
-		public GameObject gameObject;
 	}
 
 	// A scene object: found by name, shown or hidden.
@@ -49,7 +48,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : MonoBehaviour, new()
 		{
 			T c = new T();
-			c.gameObject = this;
 			c.name = name;
 			components.Add(c);
 			return c;

@@ -85,9 +85,17 @@ namespace bririlin.unity.form
 			return terminated_;
 		}
 
+		// The application goes to the background: the forms wait (IsPause) until it comes back.
+		public void Pause()
+		{
+			pause_ = true;
+		}
+
+		// The application comes back: each form, bottom-up, takes up again.
 		public virtual void Resume()
 		{
 			pause_ = false;
+			foreach (FormBase f in forms_.ToArray()) f.Resume();
 		}
 
 		public bool IsPause()

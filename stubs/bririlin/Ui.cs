@@ -25,9 +25,6 @@ namespace bririlin.unity.ui
 	// Key masks: a DoJa key index n is the mask 1 << n.
 	public static class Key
 	{
-		public const int NUM4 = 0x10;
-		public const int NUM5 = 0x20;
-		public const int ASTERISK = 0x400;
 		public const int POUND = 0x800;
 		public const int LEFT = 0x10000;
 		public const int UP = 0x20000;
@@ -60,7 +57,6 @@ namespace bririlin.unity.ui
 		public string text_;
 		public float x_;
 		public float y_;
-		public int align_;
 
 		public override string ToString()
 		{
@@ -162,10 +158,6 @@ namespace bririlin.unity.ui
 		{
 		}
 
-		public void ClipRect(float x, float y, float w, float h)
-		{
-		}
-
 		public void ClipRect(float x, float y, float w, float h, bool intersect)
 		{
 		}
@@ -187,10 +179,6 @@ namespace bririlin.unity.ui
 		}
 
 		public void SetCameraDepth(float depth)
-		{
-		}
-
-		public void DrawImage(Image img, float x, float y)
 		{
 		}
 
@@ -229,7 +217,7 @@ namespace bririlin.unity.ui
 		public void DrawString(string s, float x, float y, int align)
 		{
 			if (s == null) return;
-			strings_.Add(new DrawnString { text_ = s, x_ = x + originX_, y_ = y + originY_, align_ = align });
+			strings_.Add(new DrawnString { text_ = s, x_ = x + originX_, y_ = y + originY_ });
 		}
 
 		public void DrawString(FontSpec font, string s, float x, float y)
@@ -374,11 +362,6 @@ namespace bririlin.unity.ui
 		{
 		}
 
-		public void Load(byte[] data)
-		{
-			Load(data, 3);
-		}
-
 		public void DrawSeb(Graphics g, float x, float y, int seb)
 		{
 		}
@@ -406,16 +389,6 @@ namespace bririlin.unity.ui
 	{
 		private string text_ = "";
 		private int shown_;
-
-		public static void Draw(Graphics g, string text, float x, float y, float w, float h, int color)
-		{
-			Draw(null, g, text, x, y, w, h, color, 0, Graphics.HALIGN_LEFT);
-		}
-
-		public static void Draw(Graphics g, string text, float x, float y, float w, float h, int color, int flags)
-		{
-			Draw(null, g, text, x, y, w, h, color, flags, Graphics.HALIGN_LEFT);
-		}
 
 		public static void Draw(Graphics g, string text, float x, float y, float w, float h, int color, int flags, int align)
 		{
@@ -461,7 +434,6 @@ namespace bririlin.unity.ui
 	{
 		private static SoundPlayer instance_;
 		private readonly int[] volume_ = new int[2];
-		private readonly bool[] mute_ = new bool[2];
 		public readonly List<string> log_ = new List<string>();
 
 		public static SoundPlayer GetInstance()
@@ -482,22 +454,12 @@ namespace bririlin.unity.ui
 
 		public void SetMute(int channel, bool mute)
 		{
-			mute_[channel] = mute;
-		}
-
-		public bool IsMute(int channel)
-		{
-			return mute_[channel];
+			Log("mute " + channel + " " + mute);
 		}
 
 		public void Play(int channel, int id)
 		{
 			Log("play " + channel + " " + id);
-		}
-
-		public void Stop(int channel)
-		{
-			Log("stop " + channel);
 		}
 
 		private void Log(string s)
@@ -565,7 +527,6 @@ namespace bririlin.unity.ui
 
 		// The host's input: answers what the player chose. Without one a dialog is cancelled.
 		public static Func<Dialog, int> answer_;
-		public static readonly List<string> shown_ = new List<string>();
 		public readonly int type_;
 		public readonly string title_;
 		public string text_;
@@ -590,7 +551,6 @@ namespace bririlin.unity.ui
 		public int Show()
 		{
 			string line = "[dialog] " + title_ + ": " + text_ + (buttons_ == null ? "" : " [" + string.Join("/", buttons_) + "]");
-			shown_.Add(line);
 			UnityEngine.Debug.Log(line);
 			int result = answer_ == null ? BUTTON_CANCEL : answer_(this);
 			if (type_ == DIALOG_INFO && result != BUTTON_CANCEL) result = BUTTON_OK;
@@ -620,7 +580,6 @@ namespace bririlin.unity.ui
 		public static Action frameDrawn_;
 		public static FormBase drawingForm_;
 		public static readonly List<string> browserLog_ = new List<string>();
-		public static bool vibrating_;
 
 		public static Canvas GetInstance()
 		{
@@ -643,7 +602,6 @@ namespace bririlin.unity.ui
 		// Stand-in for the vibrator.
 		public static void Vibrator(bool on)
 		{
-			vibrating_ = on;
 			UnityEngine.Debug.Log("[vibrator] " + (on ? "on" : "off"));
 		}
 
@@ -776,19 +734,17 @@ namespace bririlin.unity.graphics
 		public delegate int[] GetLayoutMethod();
 
 		private readonly RenderMethod render_;
-		private readonly GetLayoutMethod layout_;
 		private bool empty_ = true;
 		private bool disposed_;
 
-		private Offscreen(RenderMethod render, GetLayoutMethod layout)
+		private Offscreen(RenderMethod render)
 		{
 			render_ = render;
-			layout_ = layout;
 		}
 
 		public static Offscreen CreateOffscreen(RenderMethod render, object parent, GetLayoutMethod layout, int flags)
 		{
-			return new Offscreen(render, layout);
+			return new Offscreen(render);
 		}
 
 		// Nothing has been rendered into it yet.
@@ -804,11 +760,6 @@ namespace bririlin.unity.graphics
 			bool drawn = render_(g, this);
 			empty_ = false;
 			return drawn;
-		}
-
-		public int[] GetLayout()
-		{
-			return layout_ == null ? null : layout_();
 		}
 
 		public void RenderStatics()

@@ -26,13 +26,6 @@ namespace bririlin.unity.util
 			elementData[elementCount++] = o;
 		}
 
-		public void InsertElementAt(object o, int index)
-		{
-			AddElement(null);
-			Array.Copy(elementData, index, elementData, index + 1, elementCount - 1 - index);
-			elementData[index] = o;
-		}
-
 		public int Size()
 		{
 			return elementCount;
@@ -55,11 +48,6 @@ namespace bririlin.unity.util
 				if (Equals(elementData[i], o)) return i;
 			}
 			return -1;
-		}
-
-		public bool Contains(object o)
-		{
-			return IndexOf(o) >= 0;
 		}
 
 		public void RemoveElementAt(int index)
@@ -201,16 +189,6 @@ namespace bririlin.unity.surface
 			x_ = x;
 			y_ = y;
 		}
-
-		public int GetX()
-		{
-			return x_;
-		}
-
-		public int GetY()
-		{
-			return y_;
-		}
 	}
 
 	// Extra settings of a touch area: a flag, margins around it, values it sets besides its own.
@@ -257,7 +235,6 @@ namespace bririlin.unity.surface
 	// The phone's surface: it turns with the device.
 	public class SurfaceManager
 	{
-		public int rotationChecks_;
 
 		public void CheckScreenRotation()
 		{
@@ -266,7 +243,6 @@ namespace bririlin.unity.surface
 
 		public void CheckScreenRotation(bool force)
 		{
-			rotationChecks_++;
 		}
 	}
 }

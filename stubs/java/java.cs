@@ -67,17 +67,8 @@ namespace java.lang
 
 	public static class JString
 	{
-		public static string ValueOf(object o)
-		{
-			return o == null ? "null" : o.ToString();
-		}
 
 		public static string ValueOf(int v)
-		{
-			return v.ToString();
-		}
-
-		public static string ValueOf(long v)
 		{
 			return v.ToString();
 		}
@@ -104,11 +95,6 @@ namespace java.lang
 		}
 
 		public static float Abs(float v)
-		{
-			return Math.Abs(v);
-		}
-
-		public static long Abs(long v)
 		{
 			return Math.Abs(v);
 		}
@@ -209,19 +195,9 @@ namespace java.util
 			items_.Clear();
 		}
 
-		public bool Contains(object o)
-		{
-			return items_.Contains(o);
-		}
-
 		public int IndexOf(object o)
 		{
 			return items_.IndexOf(o);
-		}
-
-		public bool IsEmpty()
-		{
-			return items_.Count == 0;
 		}
 	}
 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 public static class TalkingDataGA
 {
-	public static bool adShown_ = true;
 
 	public static void Login()
 	{
@@ -22,7 +21,6 @@ public static class TalkingDataGA
 	// Hides the native ad banner.
 	public static void AndroidADClose()
 	{
-		adShown_ = false;
 		UnityEngine.Debug.Log("[sdk] ads closed");
 	}
 }
