@@ -64,7 +64,7 @@ namespace surface
 		{
 			int[] m = option == null ? new int[4] : option.margin_;
 			int form = Canvas.drawingForm_ == null ? 0 : Canvas.drawingForm_.GetHashCode();
-			int extend = option == null || option.values_ == null ? 0 : option.values_[0];
+			int extend = option == null || option.extendValues_ == null ? 0 : option.extendValues_[0];
 			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form, extend, g.GetOriginX() + x, g.GetOriginY() + y, w, h });
 		}
 

@@ -197,6 +197,7 @@ namespace bririlin.unity.surface
 		public int flag_;
 		public int[] margin_ = new int[4];
 		public int[] values_;
+		public int[] extendValues_;		//	what a tap on the area hands on beside its value
 
 		public static TouchOption Create()
 		{
@@ -221,7 +222,7 @@ namespace bririlin.unity.surface
 
 		public TouchOption ExtendValues(params int[] values)
 		{
-			values_ = values;
+			extendValues_ = values;
 			return this;
 		}
 
