@@ -153,6 +153,16 @@ namespace tests
 		}
 
 		[Fact]
+		public void BuildListOffersInfoOnlyOnACellThatHoldsAModel()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, "key SOFT2\nkey SELECT\nwait 2\nkey DOWN\nkey DOWN\nwait 1\nkey SOFT1\nwait 1\nscreen");
+			form.SubForm top = (form.SubForm)form.FormManager.GetInstance().GetTopForm();
+			Assert.Equal(17, top.type_);
+			Assert.DoesNotContain("情報", Play.LastScreen(output.ToString()));
+		}
+
+		[Fact]
 		public void SelectOnABuildingOpensItsInfo()
 		{
 			string output = Play.Run(SaveTests.NEW_GAME + "key SELECT\nwait 1\nscreen");

@@ -133,7 +133,7 @@ namespace form
 			data[0] = new int[] { 0, 0 };
 			data[2] = new int[] { 0, 3 };
 			data[4] = new int[] { 5, 2 };
-			data[17] = new int[] { 7, 2 };
+			data[17] = new int[] { 0, 2 };
 			data[18] = new int[] { 9, 2 };
 			data[21] = new int[] { 6, 2 };
 			data[22] = new int[] { 16, 2 };
@@ -230,6 +230,7 @@ namespace form
 				if (select_ < chara.equip_.Length && chara.equip_[select_] != -1) left = 8;
 			}
 			if (type_ == 18 && building_ == null) left = 0;	// 名前: a building's, not a model's
+			if (type_ == 17 && select_ < buildList_[buildCategory_].Length && buildList_[buildCategory_][select_][0] >= 0 && apdat_.chipModels_[buildList_[buildCategory_][select_][1]].Check(64)) left = 7;	// 情報: on a cell that holds a model
 			SetSoftLabel(main.AppData.softLabels_[left], main.AppData.softLabels_[labels[1]]);
 		}
 
