@@ -160,6 +160,15 @@ namespace tests
 		}
 
 		[Fact]
+		public void TapLowOnAScrollBarSelectsARowBelowThoseShown()
+		{
+			host.Host game = Game(new StringWriter(), Menu(6, 1) + "key SELECT\nwait 1\ntap 224 180\nwait 1");
+			form.SubForm list = (form.SubForm)form.FormManager.GetInstance().GetTopForm();
+			Assert.Equal(form.SubForm.TYPE_FACILITY_LIST, list.type_);
+			Assert.True(list.select_ >= 7 && list.scrollValue_ > 0);
+		}
+
+		[Fact]
 		public void FacilityKindsAndListFindOnTheMap()
 		{
 			string[] screens = Screens(Menu(6, 1) + "screen\nkey DOWN\nkey SELECT\nwait 1\nscreen\nkey SELECT\nwait 1");

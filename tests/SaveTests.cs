@@ -84,9 +84,9 @@ namespace tests
 			Assert.True(form.FormManager.GetInstance().IsPause());
 			start.SendMessage("OnApplicationPause", false);
 			Assert.False(form.FormManager.GetInstance().IsPause());
-			int seconds = main.AppData.GetInstance().save_.ints[8];
-			game.Command("wait 5");
-			Assert.NotEqual(seconds, main.AppData.GetInstance().save_.ints[8]);
+			game.Command("key SOFT2");
+			game.Command("wait 1");
+			Assert.Equal(2, ((form.SubForm)form.FormManager.GetInstance().GetTopForm()).type_);
 		}
 
 		[Fact]

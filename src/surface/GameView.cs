@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using bririlin.unity.form;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
@@ -8,7 +9,8 @@ namespace surface
 	// The game's view: its logical size, and the touch areas each frame registers.
 	// A tap on an area of kind 1 presses the key it names; on any other area it selects the area's
 	// value through the top form (GetTouchValue/SetTouchValue), and a tap on the value already held acts as SELECT;
-	// an area with an extended value (an arrow beside a row) selects its row and sets that value too.
+	// an area with an extended value (an arrow beside a row) selects its row and sets that value too;
+	// a scroll bar sets the value it moves to the row at the tap's height in the whole list.
 	public class GameView
 	{
 		public const int TAG_TITLE_MENU = 0x30000;
@@ -65,7 +67,8 @@ namespace surface
 			int[] m = option == null ? new int[4] : option.margin_;
 			int form = Canvas.drawingForm_ == null ? 0 : Canvas.drawingForm_.GetHashCode();
 			int extend = option == null || option.extendValues_ == null ? 0 : option.extendValues_[0];
-			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form, extend, g.GetOriginX() + x, g.GetOriginY() + y, w, h });
+			int[] bar = option == null || option.values_ == null ? new int[0] : option.values_;	//	a scroll bar: {length, rows shown, value it moves}
+			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form, extend, g.GetOriginX() + x, g.GetOriginY() + y, w, h }.Concat(bar).ToArray());
 		}
 
 		public static void AddTouch(Graphics g, int kind, int x, int y, Seb seb, int frame, int value)
@@ -105,6 +108,11 @@ namespace surface
 				int value = a[5];
 				if (a[0] == 1 || value == VALUE_SELECT) {
 					Canvas.GetInstance().InjectKey(value == VALUE_SELECT ? Key.SELECT : 1 << value);
+					return;
+				}
+				if (a.Length > 12) {
+					// a scroll bar: the row at the tap's height in the whole list
+					form.SetTouchValue(a[14], a[12] * (e.y_ - a[9]) / a[11]);
 					return;
 				}
 				if (a[0] == 0) value |= TAG_TITLE_MENU;
