@@ -92,6 +92,11 @@ namespace tests
 			Assert.Equal(2, App().lordData_[2].state_);
 			Assert.Contains(App().itemData_, item => item.category_ == 4 && item.stock_ > 0);
 			Assert.Contains("山賊の頭 攻略済み", Screen(game, output) + output.ToString());
+			// the war is over: from the bandits' info, 武田's page sets out on another
+			Steps(game, 20);
+			Commands(game, "key SELECT\nwait 2\nkey LEFT\nwait 1\nkey SELECT\nwait 2");
+			Assert.Equal(-1, App().warLord_);
+			Assert.Contains("合戦参加者", Screen(game, output));
 		}
 
 		[Fact]
@@ -138,8 +143,11 @@ namespace tests
 			Assert.Equal(2, App().lordData_[1].state_);
 			Assert.Equal(1, App().GetConquestTotal());
 			Assert.Equal(before + App().lordData_[1].GetRewardMoney(), App().save_.lngs[0]);
+			long other = App().recordReports_[1][0][7];
 			for (int i = 0; i < 5; i++) Commands(game, "wait 70\nkey SELECT");
 			Assert.True(App().itemData_[5].stock_ > 0);
+			// its 財宝 is paid besides the 天下統一 reward, booked as other income
+			Assert.Equal(other + App().lordData_[1].winItems_[1][1] + 50000, App().recordReports_[1][0][7]);
 		}
 	}
 }

@@ -1486,6 +1486,7 @@ namespace form
 							apdat_.ExecuteScript(lord_.GetWinScript(), true, null, null, 0);
 						}
 						fadeType_ = 1;
+						apdat_.warLord_ = -1;
 						if (lord_.type_ == 1)
 						{
 							apdat_.frmGame_.initState_ = 8;

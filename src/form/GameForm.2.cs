@@ -792,6 +792,7 @@ namespace form
                             // 未入手アイテムを得る
                             for (int i = 0; i < openLord_.winItems_.Length; i++)
                             {
+                                if (openLord_.winItems_[i][0] == -1) this.apdat_.AddPopupScriptBuffer(new int[] { AppData.SCRIPT_MONEY, openLord_.winItems_[i][1] }, -1, null);	// 財宝
                                 // 入手状態取得
                                 bool lag = openLord_.CheckGetWinItem(i);
                                 if (!lag)
