@@ -67,8 +67,9 @@ namespace surface
 			int[] m = option == null ? new int[4] : option.margin_;
 			int form = Canvas.drawingForm_ == null ? 0 : Canvas.drawingForm_.GetHashCode();
 			int extend = option == null || option.extendValues_ == null ? 0 : option.extendValues_[0];
-			int[] bar = option == null || option.values_ == null ? new int[0] : option.values_;	//	a scroll bar: {length, rows shown, value it moves}
-			GetInstance().drawing_.Add(new int[] { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form, extend, g.GetOriginX() + x, g.GetOriginY() + y, w, h }.Concat(bar).ToArray());
+			int[] area = { kind, g.GetOriginX() + x - m[0], g.GetOriginY() + y - m[2], w + m[0] + m[1], h + m[2] + m[3], value, form, extend, g.GetOriginX() + x, g.GetOriginY() + y, w, h };
+			if (option != null && option.values_ != null) area = area.Concat(option.values_).ToArray();	//	a scroll bar: {length, rows shown, value it moves}
+			GetInstance().drawing_.Add(area);
 		}
 
 		public static void AddTouch(Graphics g, int kind, int x, int y, Seb seb, int frame, int value)
