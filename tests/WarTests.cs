@@ -129,6 +129,8 @@ namespace tests
 			host.Host game = Game(output, "key SOFT2\nkey DOWN\nkey DOWN\nkey DOWN\nkey DOWN\nkey DOWN\nkey SELECT\nwait 2\nkey SELECT\nwait 150\nkey SELECT\nkey DOWN\nkey DOWN\nkey DOWN\nkey SELECT\nwait 150\nkey SELECT\nwait 1\nkey SOFT2\nwait 1");
 			Commands(game, WorldTests.WORLD + "key UP\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nwait 2\n" + PARTY + "key RIGHT\nkey RIGHT\nkey SELECT\nwait 2\nkey SELECT\nkey SELECT\nkey SELECT\nkey SELECT");
 			Assert.True(App().warMarching_);
+			// 道場 is buildable only once 武田 is conquered
+			Assert.Equal(0, App().chipModels_[8].state_);
 			for (int i = 0; i < 300 && form.FormManager.GetInstance().GetTopForm() != War(); i++) Step(game);
 			Assert.Same(War(), form.FormManager.GetInstance().GetTopForm());
 			for (int i = 0; i < 3000 && form.FormManager.GetInstance().GetTopForm() != App().frmGame_; i++) Step(game);
@@ -143,6 +145,7 @@ namespace tests
 			Assert.Equal(2, App().lordData_[1].state_);
 			Assert.Equal(1, App().GetConquestTotal());
 			Assert.Equal(before + App().lordData_[1].GetRewardMoney(), App().save_.lngs[0]);
+			Assert.Equal(1, App().chipModels_[8].state_);
 			long other = App().recordReports_[1][0][7];
 			for (int i = 0; i < 5; i++) Commands(game, "wait 70\nkey SELECT");
 			Assert.True(App().itemData_[5].stock_ > 0);
