@@ -511,7 +511,7 @@ namespace form
 					if (frame_ > 5)
 					{
 						warMode_ = 2;
-						if (((warTurn_ == 0) && (tacticePowerUpEffect_[0].Length > 0)) || (tacticePowerUpEffect_[1].Length > 0))
+						if ((warTurn_ == 0) && ((tacticePowerUpEffect_[0].Length > 0) || (tacticePowerUpEffect_[1].Length > 0)))
 						{
 							warMode_ = 10;
 						}

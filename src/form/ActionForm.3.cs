@@ -61,7 +61,7 @@ namespace form
 					int scrY = -chip[3] - chip[2] - camY + camY/data.scroll_ + data.coord_[0];
 
 					if (scrX+data.brect_[0]+data.brect_[2]<camX) continue;
-					if (camX+viewWidth<scrY+data.brect_[0]) continue;
+					if (camX+viewWidth<scrX+data.brect_[0]) continue;
 
 					int scrZ = (data.scroll_-1)*-3000;
 					if (data.type_==0) {

@@ -115,8 +115,8 @@ namespace form {
 			}
 
 
-			this.oldTime_ = java.lang.JSystem.CurrentTimeMillis();
 			long dt = java.lang.JSystem.CurrentTimeMillis() - this.oldTime_;
+			this.oldTime_ = java.lang.JSystem.CurrentTimeMillis();
 			if (dt < 0L) {
 				dt = (long)period;
 			}
@@ -170,6 +170,9 @@ namespace form {
 		}
 
 		public void StopVibrator() {
+			if (this.vibeFlag_ == 2) {
+				Canvas.Vibrator(false);
+			}
 			this.vibeFlag_ = 0;
 		}
 

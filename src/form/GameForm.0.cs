@@ -325,6 +325,7 @@ namespace form
 
 		private void MoveCursor(int dxi, int dyi)
 		{
+			if (CheckWorldMode()) return;
 			int[] cell = GetCurCellLocation();
 			int xi = main.AppData.Clamp(cell[0] + dxi, 0, apdat_.map_.width_ - 1);
 			int yi = main.AppData.Clamp(cell[1] + dyi, 0, apdat_.map_.height_ - 1);

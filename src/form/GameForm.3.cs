@@ -575,6 +575,7 @@ namespace form {
 			bool symmetry = cm.Check(2);
 			Seb seb = cm.GetSeb();
 			int[] rect = apdat_.GetBRectSeb(seb, x, y, frame);
+			flagext = GetZListBitsFront(frontClips, rect);
 			for (int i = 0; i < cm.depthLayers_[frame].Length; i++) {
 				int depth2 = cm.depthLayers_[frame][i][1];
 				int layeralpha = alpha;

@@ -251,7 +251,7 @@ namespace form {
 										if (this.state_ == 3) {
 											int imgId = STATE_CAPTURE;
 											int depth = parent.GetDepth(240) + 1;
-											frame = loopCounter_ / 4 % this.apdat_.resGame_.seb[STATE_CASKET].GetMaxFrame();
+											frame = loopCounter_ / 4 % this.apdat_.resGame_.seb[imgId].GetMaxFrame();
 											apdat_.InsertGameObject(0, 3,
 													curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
 													depth, imgId, frame,
@@ -599,7 +599,7 @@ namespace form {
 							int drawY = point[1];
 							int gameY = point[1] * DLGID_TESTLIMIT;
 
-							var viewRect = new int[] { this.worldCamX_ - main.AppData.WORLDVIEW_X, this.worldCamY_ - main.AppData.WORLDVIEW_Y, (main.AppData.WORLDVIEW_W - this.worldCamX_), (main.AppData.WORLDVIEW_H + this.worldCamY_) };
+							var viewRect = new int[] { this.worldCamX_ - main.AppData.WORLDVIEW_X, this.worldCamY_ - main.AppData.WORLDVIEW_Y, main.AppData.WORLDVIEW_W, main.AppData.WORLDVIEW_H };
 							if (bririlin.unity.math.BririlinMath.CheckHitRect(viewRect[0], viewRect[1], viewRect[2], viewRect[3],
 							        drawX, drawY - 20, 20, 30) == false) {
 								// 表示範囲外

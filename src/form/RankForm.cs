@@ -29,11 +29,11 @@ namespace form
 		public override void Draw(Graphics g)
 		{
 			base.Draw(g);
-			int[] wnd = apdat_.DrawWindow(g, 200, 120, 0, "ハイスコア");
+			int[] wnd = apdat_.DrawWindow(g, 200, 120, 0, LT("ハイスコア"));
 			g.SetColor(30, 30, 30);
 			int y = wnd[WNDRET_BOX_TOP] + 40;
 			if (apdat_.sysSave_.lngs[0] <= 0) {
-				g.DrawString(LF("10,,+1"), "記録なし", 120, y, Graphics.HALIGN_CENTER);
+				g.DrawString(LF("10,,+1"), LT("記録なし"), 120, y, Graphics.HALIGN_CENTER);
 				return;
 			}
 			g.DrawString(LF("10,,+1"), apdat_.sysSave_.strs[0], 120, y, Graphics.HALIGN_CENTER);

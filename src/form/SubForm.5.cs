@@ -337,7 +337,7 @@ namespace form
 						if (chara_.equip_ [page_] == num14) {
 							chara_.SetEquip (page_, -1);
 						} else {
-							if (apdat_.itemData_ [num14].stock_ > 0) {
+							if (num14 == -1 || apdat_.itemData_ [num14].stock_ > 0) {
 								chara_.SetEquip (page_, num14);
 								return Pop ();
 							}

@@ -256,6 +256,7 @@ namespace form
 				
 			if (newGameDialog_.result_ == 1)
 			{
+				newGameDialog_.result_ = -1;
 				data.StreamingData instance = data.StreamingData.GetInstance();
 				if (instance.CheckIfHaveBanWord(newGameDialog_.textAry_[0]))
 				{
@@ -272,7 +273,6 @@ namespace form
 					Push(SubForm.MakeDialog("不可使用禁用词，请重试"));
 					return false;
 				}
-				newGameDialog_.result_ = -1;
 				try
 				{
 					for (int i = 0; i < apdat_.characterSource_.Length; i++)
