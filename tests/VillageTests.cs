@@ -68,6 +68,9 @@ namespace tests
 			int grown = App().map_.Buildings(data.ChipModel.TYPE_FIELD).Sum(f => f.stock_);
 			Assert.True(sold > 0);
 			Assert.Equal(10 + grown - 2 * sold, App().itemData_[0].stock_);
+			// the travellers' buy logs name what they bought
+			int[][] buys = Enumerable.Range(0, App().humans_[1].elementCount).SelectMany(i => ((game.Human)App().humans_[1].elementData[i]).buyLog_).ToArray();
+			Assert.Contains(buys, b => b[1] == tea.saleItem_ && b[2] == 100);
 		}
 
 		[Fact]

@@ -37,6 +37,24 @@ namespace tests
 		}
 
 		[Fact]
+		public void BlowWithNoTargetLandsOnTheFoeAhead()
+		{
+			StringWriter output = new StringWriter();
+			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
+			for (int i = 0; i < 400 && War().state_ != 2; i++) Step(game);
+			battle.Fighter hanzo = (battle.Fighter)War().players_.elementData[0];
+			battle.Fighter enemy = (battle.Fighter)War().enemies_.elementData[0];
+			enemy.x_ = hanzo.x_ + 15;
+			enemy.gridYi_ = hanzo.gridYi_;
+			// 半蔵's blow, queued with no target, lands on the foe ahead of him
+			hanzo.ClearScript();
+			hanzo.AddCommandAttack(14, -1, -1);
+			int hp = enemy.hp_;
+			game.Command("wait 8");
+			Assert.True(enemy.hp_ < hp);
+		}
+
+		[Fact]
 		public void BattlePlaysOutInTurnsAndTroopsFall()
 		{
 			StringWriter output = new StringWriter();

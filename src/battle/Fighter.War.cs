@@ -214,6 +214,7 @@ namespace battle
 				if (target != null) f.vh_ = f.gravity_ * f.targetDiatance_ / f.speed_ / 2;
 				return;
 			}
+			if (target == null) target = war.GetFrontFighter(this, GetReach() + 10, gridYi_, gridYi_, 1 - type_);
 			if (target == null || target.hp_ <= 0 || System.Math.Abs(target.x_ - x_) > GetReach() + 10) return;
 			target.Damage(CalcTargetOffense(target, offense), critical, true, this, null);
 		}

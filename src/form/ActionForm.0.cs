@@ -216,7 +216,7 @@ namespace form
 		}
 
 		// The nearest fighter ahead of the fighter (the way it faces) within range, in the rows, of the type (-1 any).
-		private Fighter GetFrontFighter(Fighter fighter, int range, int gridZFrom, int gridZTo, int type)
+		public Fighter GetFrontFighter(Fighter fighter, int range, int gridZFrom, int gridZTo, int type)
 		{
 			Fighter nearest = null;
 			float best = range + 1;

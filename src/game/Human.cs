@@ -185,7 +185,7 @@ namespace game
 				int money = target_.Visit(this);
 				if (money > 0) {
 					apdat.AddMoney(money, 0);
-					buyLog_.Add(new int[] { target_.id_, target_.model_.product_, money });
+					buyLog_.Add(new int[] { target_.id_, money > target_.model_.visitPrice_ ? target_.saleItem_ : -1, money });
 				}
 			} else if (target_ != house_) {
 				workshop_ = target_;
