@@ -1,915 +1,813 @@
-using System;
-namespace form {
-
-
-	//----------------------------------------------------
-	// このクラスはGameFormのレンダリング機能を提供します
-	//----------------------------------------------------
-	public partial class GameForm : MyFormBase {
-		//----------------------------------------------
-		// ゲーム画面を描画する
-		// true:描画	false:描画しない（オフスクリーン除く）
-		//----------------------------------------------
-		public bool RenderGameScreen(bririlin.unity.ui.Graphics g, bririlin.unity.graphics.Offscreen offscreen) {
-			bool drawParamBar = !this.sceneMode_;
-			if (this.fadeType_ != -1) {
-				drawParamBar = false;
-			}
-
-			this.VIEW_W = this.view_.GetGameWidth() - this.VIEW_X;
-			this.VIEW_H = this.view_.GetGameHeight() - this.VIEW_Y;
-			
-			int newScale = main.AppData.Clamp(this.scale_, GetScaleMin(), GetScaleMax() + 40);
-			if (newScale != this.scale_) {
-				SetScale(newScale);
-			}
-
-			if (offscreen.IsEmpty == false) {
-				if (this.apdat_.IsTopForm(this) == false && CheckWorldMode() == false) {
-					return false;
-				}
-			}
-			this.errLine_ = 3;
-			int viewW = VIEW_W;
-			int viewH = VIEW_H;
-			VIEW_W = GetGameWidth();
-			VIEW_H = GetGameHeight();
-
-			// 現在のカーソル位置のパネルを取得する
-			var curMapChip = GetCursorChip();
-
-			offX = VIEW_X - camX_;
-			offY = VIEW_Y - camY_;
-
-			if (state_ == 0 ||
-					state_ == 1 ||
-					state_ == 3 ||
-					state_ == 2 ||
-					state_ == 5 ||
-					state_ == STATE_CAPTURE ||
-					state_ == STATE_TERRITORY_ENABLE ||
-					state_ == STATE_JOIN ||
-					state_ == STATE_CASKET ||
-					state_ == 6 ||
-					state_ == 4) {
-
-				//----------------------------------
-				// ゲーム画面
-				//----------------------------------
-
-				this.apdat_.offGameScreen_.Clear(0, 0, 0, 0);
-				
-				data.TerritoryData selectTerritory = null;
-				if (curMapChip != null) {
-					if (curMapChip.territory_ != -1) {
-						selectTerritory = this.apdat_.territoryData_[curMapChip.territory_];
-					}
-				}
-
-				try {
-					if (this.resetOffscreen_) {
-						offscreen.RenderStatics();
-					}
-
-					// ゲームビューにいる人のチェック
-					try {
-						for (int i = 0; i < this.apdat_.allHumans_.elementCount; i++) {
-							game.Human human = (game.Human)this.apdat_.allHumans_.elementData[i];
-							human.draw_ = false;
-
-							int gap = human.GetHeight();
-							human.headCenterX_ = human.drawX_;
-							human.headTopY_ = human.drawY_ - gap;
-
-							if (human.Visible() == false) {
-								continue;
-							}
-
-							int x1 = (int)human.x_ + this.offX - STATE_WORLD_ANIMAL;
-							int y1 = (int)human.y_ + this.offY - gap - 30;
-							int w1 = 20;
-							int h1 = 32;
-							if (VIEW_X <= x1 + w1
-									&& VIEW_Y <= y1 + h1
-									&& VIEW_X + GetGameWidth() >= x1
-									&& VIEW_Y + GetGameHeight() >= y1) {
-								human.draw_ = true;
-								human.UpdatePaintInfo(this.offX, this.offY);
-							}
-						}
-					} catch (Exception e) {
-						if (cfg.MyConfig.PRINT) {
-							bririlin.unity.util.Log.Info(e);
-						}
-					}
-
-					offscreen.SetStaticsTransform(this.offX, this.offY, 0, 1f, 1f);
-					offscreen.SetDynamicsTransform(this.offX, this.offY, 0, 1f, 1f);
-
-					g.SetCameraDepth(this.camY_ * DLGID_TESTLIMIT);
-
-					if (this.resetOffscreen_) {
-						offscreen.RenderStatics();
-					}
-
-					// ゲームを描画する。
-					this.apdat_.ClearZSortObjects();
-					g.SetColor(255, 255, 255);
-					this.i4_[0] = this.camX_;
-					this.i4_[1] = this.camY_;
-					this.i4_[2] = this.VIEW_W;
-					this.i4_[3] = this.VIEW_H;
-					MakeZMapChips(this.i4_);
-					MakeZObjects(this.i4_);
-
-					bool captureEnable = curMapChip != null;
-					if (captureEnable) {
-						if (this.state_ == 0 || this.state_ == 5) {
-							if (curMapChip.CheckSelect() == false) {
-								captureEnable = false;
-							}
-							if (this.trackingFocus_ || this.focus_ != null) {
-								captureEnable = false;
-							}
-						} else if (this.state_ == 1 || this.state_ == 2) {
-							this.constructBlinkWait_ = (this.constructBlinkWait_ + 1) % 20;
-							this.buildTouchFrame_ = (this.buildTouchFrame_ + 1) % 20;
-						} else if (this.state_ == 3) {
-							this.buildTouchFrame_ = (this.buildTouchFrame_ + 1) % 20;
-						} else if (this.state_ == 4) {
-							this.constructBlinkWait_ = (this.constructBlinkWait_ + 1) % 20;
-							this.buildTouchFrame_ = (this.buildTouchFrame_ + 1) % 20;
-						}
-					}
-
-					//----------------------
-					// 建設できるマスを表示
-					//----------------------
-					this.errLine_ = 16;
-					if (this.state_ == 1 && this.apdat_.chipModels_[this.buildNo_].type_ == 1) {
-						for (int yi = 0; yi < this.buildAreaPermissions_.Length; yi++) {
-							for (int xi = 0; xi < this.buildAreaPermissions_[yi].Length; xi++) {
-								if (this.buildAreaPermissions_[yi][xi] == false) {
-									continue;
-								}
-								var chip = this.apdat_.map_.mapchips_[yi][xi];
-								if (chip == null) {
-									continue;
-								}
-								if (chip.GetModelType() != 1) {
-									continue;
-								}
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[STATE_WORLD_ANIMAL], chip.GetDrawX(), chip.GetDrawY(), 0);
-								if (camX_ - VIEW_X <= rect[0] + rect[2]
-										&& camY_ - VIEW_Y <= rect[1] + rect[3]
-										&& camX_ - VIEW_X + VIEW_W >= rect[0]
-										&& camY_ - VIEW_Y + VIEW_H >= rect[1]
-								) {
-									int imgId = STATE_WORLD_ANIMAL;
-									int frame = 0;
-									int depth = chip.GetDepth(240);
-									int yj = chip.GetDrawY();
-									if (!chip.IsConstructing()) {
-										yj -= chip.GetModel().height_;
-									}
-									this.apdat_.InsertGameObject(0,
-										3, yi * DLGID_TESTLIMIT + xi,
-										depth, imgId, frame,
-										chip.GetDrawX(), yj);
-								}
-							}
-						}
-					}
-
-					//---------------
-					// 境界線を引く
-					//---------------
-					if (selectTerritory != null && selectTerritory.state_ == 1) {
-						if (this.apdat_.save_.ints[2] == 1) {
-							for (int i = 0; i < selectTerritory.mapchips_.Size(); i++) {
-								var chip = (game.MapChip)(selectTerritory.mapchips_.ElementAt(i));
-								int slope = chip.GetSlopeIndex();
-								// 描画が必要かどうかを判定
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[STATE_JOIN], chip.GetDrawX(), chip.GetDrawY(), 0);
-								rect[1] -= 15;
-								rect[3] += 15;
-								if (camX_ - VIEW_X <= rect[0] + rect[2]
-										&& camY_ - VIEW_Y <= rect[1] + rect[3]
-										&& camX_ - VIEW_X + VIEW_W >= rect[0]
-										&& camY_ - VIEW_Y + VIEW_H >= rect[1]
-								) {
-									int yj = chip.GetDrawY();
-									this.apdat_.InsertGameObject(0,
-										9, 0,
-										chip.GetDepth(30) - 15, slope, 15,
-										chip.GetDrawX(), yj,
-										bririlin.unity.ui.Graphics.GetColorOfRGB(0, 55, 255));
-								}
-							}
-						} else {
-							for (int i = 0; i < selectTerritory.outlines_.Length; i++) {
-								int[] line = selectTerritory.outlines_[i];
-								var chip = this.apdat_.map_.mapchips_[line[1]][line[0]];
-								int slope = chip.GetSlopeIndex();
-								// 描画が必要かどうかを判定
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[STATE_JOIN], chip.GetDrawX(), chip.GetDrawY(), 0);
-								rect[1] -= 15;
-								rect[3] += 15;
-								if (camX_ - VIEW_X <= rect[0] + rect[2]
-										&& camY_ - VIEW_Y <= rect[1] + rect[3]
-										&& camX_ - VIEW_X + VIEW_W >= rect[0]
-										&& camY_ - VIEW_Y + VIEW_H >= rect[1]
-								) {
-									int yj = chip.GetDrawY();
-									this.apdat_.InsertGameObject(0,
-										9, 0,
-										chip.GetDepth(30) - 15, slope, line[2],
-										chip.GetDrawX(), yj,
-										bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 255));
-								}
-							}
-						}
-
-					}
-
-					errLine_ = 17;
-
-					//---------------
-					// カーソルを表示
-					//---------------
-					if (selectTerritory != null && selectTerritory.state_ == 2) {
-						if (captureEnable) {
-							if (this.cursorHideWait_ > 0 && drawParamBar != false || state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4) {
-								if (curMapChip != null) {
-									if (this.state_ != 1 || constructBlinkWait_ >= STATE_WORLD_ANIMAL) {
-										int frame = 0;
-										int yj = curMapChip.GetDrawY();
-										if (!curMapChip.IsConstructing()) {
-											yj -= curMapChip.GetModel().height_;
-										}
-										var parent = curMapChip.GetParent();
-										if (this.state_ == 3) {
-											int imgId = STATE_CAPTURE;
-											int depth = parent.GetDepth(240) + 1;
-											frame = loopCounter_ / 4 % this.apdat_.resGame_.seb[imgId].GetMaxFrame();
-											apdat_.InsertGameObject(0, 3,
-													curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
-													depth, imgId, frame,
-													curMapChip.GetDrawX(), yj);
-
-										} else {
-											int depth = parent.GetDepth(240);
-											frame = loopCounter_ / 4 % apdat_.resGame_.seb[27].GetMaxFrame();
-											apdat_.InsertGameObject(0, 3,
-													curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
-													depth, 27, frame,
-													curMapChip.GetDrawX(), yj);
-
-											if (this.state_ == 4 && this.buildNo_ == -1) {
-												apdat_.InsertGameObject(0, 3,
-														curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
-														curMapChip.GetDepth(30) - 1, 2, 1,
-														curMapChip.GetDrawX(), curMapChip.GetDrawY() - 5);
-											}
-										}
-									}
-								}
-							}
-						}
-					}
-
-					//-----------------
-					// 建設候補を引く
-					//-----------------
-					if (this.state_ == 1
-							&& apdat_.chipModels_[this.buildNo_].type_ == 7
-							&& curMapChip != null) {
-						var bkRect = game.Building.GetAroundRect(
-								this.apdat_.chipModels_[this.buildNo_],
-								(int)curMapChip.xi_, (int)curMapChip.yi_,
-								this.buildFrame_, 2);
-						for (int yi = 0; yi < bkRect[3]; yi++) {
-							for (int xi = 0; xi < bkRect[2]; xi++) {
-								if (1 < yi && yi < bkRect[3] - 2 && 1 < xi && xi < bkRect[2] - 2) {
-									continue;
-								}
-
-								int xj = curMapChip.xi_ + xi - bkRect[2] / 2;
-								int yj = curMapChip.yi_ + yi - bkRect[3] / 2;
-								if (apdat_.map_.CheckDataRange(xj, yj) == false) {
-									continue;
-								}
-
-								var chip = apdat_.map_.mapchips_[yj][xj];
-								var chipTerritory = chip.GetTerritoryData();
-								if (chipTerritory.state_ != 2) {
-									continue;
-								}
-
-								if (chip.GetSlopeIndex() != -1) {
-									continue;
-								}
-								int alpha = game.Building.GetAttractionEffectPower(xi, yi, bkRect[2], bkRect[3]);
-								this.apdat_.InsertGameObject(0, 3,
-										chip.yi_ * DLGID_TESTLIMIT + chip.xi_,
-										chip.GetDepth() + 15 + 25, 48, alpha,
-										chip.GetDrawX(), chip.GetDrawY() - chip.GetHeight());
-							}
-						}
-					}
-
-					//-----------------------
-					// 建物内の人が出る口
-					//-----------------------
-					if (curMapChip != null) {
-						if (curMapChip.GetModelType() == 1) {
-							var building = curMapChip.GetBuilding();
-							if (building.human_ != null && building.human_.state_ == 5) {
-								this.apdat_.InsertGameObject(0,
-										24, curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
-										curMapChip.GetDepth(16) + 50, 0, 1, curMapChip.GetDrawX() + 30, curMapChip.GetDrawY() + 15 - 20);
-							}
-						}
-					}
-
-					//-------------------
-					// 未支配かどうかの目印
-					//-------------------
-					for (int i = 0; i < this.apdat_.territoryData_.Length; i++) {
-						var t = this.apdat_.territoryData_[i];
-						if (t.state_ == 1 && t.Check(8) == false && t.capture_) {
-							int[] center = t.center_;
-							var chip = this.apdat_.map_.mapchips_[center[1]][center[0]];
-							int xj = chip.GetDrawX() + 30;
-							int yj = chip.GetDrawY() + 15;
-							this.apdat_.InsertGameObject(0,
-									3, -1,
-									chip.GetDepth(15) + 4, 35, 0, xj, yj);
-							this.apdat_.InsertGameObject(0,
-									3, -1,
-									chip.GetDepth(15) + 5, 35, 1 + loopCounter_ / 2 % 3, xj, yj);
-							this.apdat_.InsertGameObject(0,
-									3, -1,
-									chip.GetDepth(315), 35, 4, xj, yj + STATE_JOIN);
-						}
-					}
-
-					//-----------------
-					// 支配演出
-					//-----------------
-					if (state_ == STATE_CAPTURE && frame_ >= STATE_WORLD_ANIMAL) {
-						int time = frame_ - STATE_WORLD_ANIMAL;
-						var t = this.captureTerritory_;
-						int[] center = t.center_;
-
-						int xj1 = bririlin.unity.graph.Graph.Easing(-6, 0, 2, time, 0);
-						int yj1 = bririlin.unity.graph.Graph.Easing(-18, 0, 2, time, 0);
-						int alpha = bririlin.unity.graph.Graph.Easing(0, 255, 2, time + 1, 80);
-
-						var chip = this.apdat_.map_.mapchips_[center[1]][center[0]];
-						int xj = chip.GetDrawX() + 30;
-						int yj = chip.GetDrawY() + 15;
-						this.apdat_.InsertGameObject(0,
-								3, -1,
-								chip.GetDepth(15) + 4, 35, 0, xj, yj,
-								0, -1, 1000 + alpha);
-						this.apdat_.InsertGameObject(0,
-								3, -1,
-								chip.GetDepth(15) + 5, 35, 1, xj + xj1, yj + yj1,
-								0, -1, 1000 + alpha);
-						if (time >= STATE_WORLD_ANIMAL) {
-							time -= STATE_WORLD_ANIMAL;
-							yj1 = bririlin.unity.graph.Graph.Easing(3, 0, 4, time, 80);
-							alpha = bririlin.unity.graph.Graph.Easing(0, 255, 4, time + 1, 80);
-							this.apdat_.InsertGameObject(0,
-									3, -1,
-									chip.GetDepth(315), 35, 4, xj, yj + STATE_JOIN + yj1,
-									0, -1, 1000 + alpha);
-						}
-					}
-
-					//--------------------------
-					// マップチップとオブジェクトのクリッピングして表示
-					//--------------------------
-					g.SetClip(this.VIEW_X, this.VIEW_Y, this.VIEW_W, this.VIEW_H);
-					this.apdat_.DrawZSortObjects(g, 0, bririlin.unity.util.BitUtil.Off(-1, 1));
-
-					int[] curCell = GetCurCellLocation();
-
-					//--------------
-					// 地形作成動き
-					//--------------
-					if (this.state_ == 1
-							|| (this.state_ == 2 && this.apdat_.map_.CheckLot(curCell[0], curCell[1]))
-							|| (this.state_ == 4 && replaceFromX_ != -1)
-							|| (this.state_ == 3 && buildRoadStartX_ != -1)) {
-						if (this.apdat_.map_.CheckDataRange(curCell[0], curCell[1])) {
-							int frame = (this.buildTouchFrame_ + STATE_TERRITORY_ENABLE) % 20;
-							int imgId = STATE_CASKET;
-							int imgFrame = 0;
-							if (this.state_ == 3) {
-								imgId = STATE_CAPTURE;
-								imgFrame = 1;
-								if (imgFrame >= apdat_.resGame_.seb[imgId].GetMaxFrame()) {
-									imgFrame = apdat_.resGame_.seb[imgId].GetMaxFrame() - 1;
-								}
-							}
-							float scale = 1.1f + frame * 0.02f;
-							int alpha = bririlin.unity.graph.Graph.Easing(128, 0, 20, frame, 0);
-							int width = (int)(apdat_.resGame_.seb[imgId].GetSprite(imgFrame, 0)[4] * scale);
-							int height = (int)(apdat_.resGame_.seb[imgId].GetSprite(imgFrame, 0)[5] * scale);
-							if (apdat_.map_.CheckDataRange(curCell[0], curCell[1])) {
-								g.SetRenderMode(1, alpha);
-								game.MapChip buildChip = apdat_.map_.mapchips_[curCell[1]][curCell[0]];
-								if (this.state_ == 2 || (this.state_ == 3 && buildRoadStartX_ != -1)) {
-									buildChip = GetBuildRoadLast();
-								}
-								apdat_.DrawSebScale(g, buildChip.GetDrawX() + (apdat_.resGame_.seb[imgId].GetSprite(imgFrame, 0)[4] - width) / 2,
-										buildChip.GetDrawY() - buildChip.GetHeight() + (apdat_.resGame_.seb[imgId].GetSprite(imgFrame, 0)[5] - height) / 2,
-										apdat_.resGame_.seb[imgId],
-										imgFrame,
-										width, height);
-								g.SetRenderMode();
-							}
-						}
-					}
-					//--------------
-					// 限定使用表示
-					//--------------
-					if (GetTouchValue(393216, 0) == 1) {
-						g.SetRenderMode(1, 96, 159);
-						this.apdat_.DrawZSortObjects(g, 0, 2);
-						g.SetRenderMode(0, 255, 0);
-					}
-
-					//--------------
-					// 建物を表示
-					//--------------
-					if (captureEnable && buildNo_ != -1) {
-						if (state_ == 1 || (state_ == 4 && buildNo_ != -1)) {
-							if (this.constructBlinkWait_ < STATE_WORLD_ANIMAL && curMapChip != null) {
-								var pModel = this.apdat_.chipModels_[this.buildNo_];
-								// 描画
-								this.apdat_.DrawChipModel(g, pModel,
-										curMapChip.GetDrawX(),
-										curMapChip.GetDrawY(),
-										false,
-										this.buildFrame_,
-										false, // 動くかどうか
-										(data.Character)null, // キャラデータ
-										(game.Human)null, // 人ポインタ
-										loopCounter_);
-							}
-						}
-					}
-
-					errLine_ = 20;
-
-					if (drawParamBar) {
-						this.apdat_.DrawZSortObjects(g, 0, 1);
-					}
-
-					//---------------------------
-					// 建設中に建物の必要個数を表示
-					//---------------------------
-					if (state_ == 1) {
-						var model = this.apdat_.chipModels_[this.buildNo_];
-						if (curMapChip != null && model.Check(128)) {
-							this.apdat_.DrawNumImage(g,
-									34,
-									":", (long)model.haveNum_, "",
-									curMapChip.GetDrawX() + 60 + STATE_CAPTURE,
-									curMapChip.GetDrawY() - STATE_TERRITORY_ENABLE,
-									2, 4);
-						}
-					}
-
-					errLine_ = 26;
-					
-					//----------------------
-					// 道路を表示
-					//----------------------
-					if (state_ == 2 || (state_ == 3 && buildRoadStartX_ != -1)) {
-						var list = GetBuildRoadList();
-						for (int ri = 0; ri < list.Size(); ri++) {
-							int[] point = (int[])list.ElementAt(ri);
-							game.MapChip road = this.apdat_.map_.mapchips_[point[1]][point[0]];
-							int drawX = road.GetDrawX();
-							int drawY = road.GetDrawY();
-							g.SetColor(255, 0, 0);
-							int slope = road.GetSlopeIndex();
-							if (slope == -1) {
-								// 平地なら平地情報
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[55], drawX, drawY, 0);
-								if (bririlin.unity.math.BririlinMath.CheckHitRect(this.camX_ - this.VIEW_X, this.camY_ - this.VIEW_Y, this.VIEW_W, this.VIEW_H, rect[0], rect[1], rect[2], rect[3])) {
-									this.apdat_.resGame_.seb[55].DrawFrame(g, drawX, drawY, this.apdat_.resGame_.img, 0, -1);
-								}
-							} else {
-								// 坂なら
-								if (slope == 0 || slope == 2) {
-									var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[55], drawX, drawY, 1);
-									if (bririlin.unity.math.BririlinMath.CheckHitRect(this.camX_ - this.VIEW_X, this.camY_ - this.VIEW_Y, this.VIEW_W, this.VIEW_H, rect[0], rect[1], rect[2], rect[3])) {
-										this.apdat_.resGame_.seb[55].DrawFrame(g, drawX, drawY, this.apdat_.resGame_.img, 1, -1);
-									}
-								}
-								if (slope == 1 || slope == 3) {
-									var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[55], drawX, drawY, 2);
-									if (bririlin.unity.math.BririlinMath.CheckHitRect(this.camX_ - this.VIEW_X, this.camY_ - this.VIEW_Y, this.VIEW_W, this.VIEW_H, rect[0], rect[1], rect[2], rect[3])) {
-										this.apdat_.resGame_.seb[55].DrawFrame(g, drawX, drawY, this.apdat_.resGame_.img, 2, -1);
-									}
-								}
-							}
-						}
-					}
-
-					if (state_ == 0) {
-						apdat_.DrawEffect(g, 0, 0);
-					}
-					errLine_ = 31;
-
-					if (this.apdat_.IsTopForm(this) && this.trackingFocus_ == false && this.cursorHideWait_ > 0) {
-						if (drawParamBar && this.focus_ != null) {
-							if (state_ != STATE_JOIN) {
-								apdat_.resCom_.DrawSeb(g, focus_.paintInfo_[0][5] - offX, focus_.headTopY_ - 4, 9, 0);
-							}
-						}
-					}
-
-					if (this.apdat_.IsTopForm(this) && this.cursorHideWait_ > 0 && this.trackingFocus_ == false) {
-						if (drawParamBar) {
-							if (state_ != STATE_JOIN) {
-								int imgFrame = 0;
-								if (state_ == 1 || state_ == 3 || state_ == 4) {
-									if (curMapChip == null || this.buildPermissions_[curMapChip.yi_][curMapChip.xi_] == false) {
-										imgFrame = 1;
-									}
-								}
-								if (state_ == 1 && buildEffectWait_ > 0) {
-									imgFrame = 0;
-								}
-								apdat_.resCom_.DrawSeb(g, this.apdat_.save_.ints[9], this.apdat_.save_.ints[STATE_WORLD_ANIMAL], 4, imgFrame);
-							}
-						}
-					}
-					errLine_ = 32;
-					g.ClearClip();
-				} finally {
-					this.VIEW_W = viewW;
-					this.VIEW_H = viewH;
-				}
-
-			} else if (CheckWorldMode()) {
-				//----------------------------------
-				// ワールド画面
-				//----------------------------------
-
-				offX = main.AppData.WORLDVIEW_X - worldCamX_;
-				offY = main.AppData.WORLDVIEW_Y - worldCamY_;
-
-				apdat_.offGameScreen_.Clear(0, 0, 0, 0);
-
-				offscreen.SetStaticsTransform(offX, offY, 0, 1f, 1f);
-				offscreen.SetDynamicsTransform(offX, offY, 0, 1f, 1f);
-
-				int preWorldViewW = main.AppData.WORLDVIEW_W;
-				int preWorldViewH = main.AppData.WORLDVIEW_H;
-				try {
-					if (qWorldCamX_ != worldCamX_
-							|| qWorldCamY_ != worldCamY_
-							|| qWorldCursorX_ != worldCursorX_
-							|| qWorldCursorY_ != worldCursorY_
-							|| qGameWidth != this.view_.GetGameWidth()
-					) {
-						ResetOffscreenWorld();
-					}
-
-					if (this.resetOffscreen_) {
-						offscreen.RenderStatics();
-					}
-
-					g.SetColor(255, 255, 0);
-
-					// ソートしない層をすべて登録
-					this.apdat_.ClearZSortObjects(0);
-					g.SetColor(255, 255, 0);
-					for (int yi = 0; yi < this.apdat_.worldMap_.Length; yi++) {
-						for (int xi = 0; xi < this.apdat_.worldMap_[yi].Length; xi++) {
-							int[] point = apdat_.GetIsometric(xi, yi, STATE_WORLD_ANIMAL, 5);
-							int drawX = point[0];
-							int drawY = point[1];
-							int gameY = point[1] * DLGID_TESTLIMIT;
-
-							var viewRect = new int[] { this.worldCamX_ - main.AppData.WORLDVIEW_X, this.worldCamY_ - main.AppData.WORLDVIEW_Y, main.AppData.WORLDVIEW_W, main.AppData.WORLDVIEW_H };
-							if (bririlin.unity.math.BririlinMath.CheckHitRect(viewRect[0], viewRect[1], viewRect[2], viewRect[3],
-							        drawX, drawY - 20, 20, 30) == false) {
-								// 表示範囲外
-								continue;
-							}
-
-							int drawOffY = 0;
-							for (int zi = 0; zi < this.apdat_.worldMap_[yi][xi].Length; zi++) {
-								if (this.apdat_.worldMap_[yi][xi][zi] == -1) {
-									continue;
-								}
-								int worldChip = this.apdat_.worldMap_[yi][xi][zi];
-								if (main.AppData.WORLDCHIPINFO[worldChip][0] == 0
-										|| (main.AppData.WORLDCHIPINFO[worldChip][0] > 0 && bririlin.unity.util.BitUtil.Check(main.AppData.WORLDCHIPINFO[worldChip][1], 1))) {
-									drawOffY += main.AppData.WORLDCHIPINFO[worldChip][0];
-									continue;
-								}
-								int gameZ = gameY;
-								if (bririlin.unity.util.BitUtil.Check(main.AppData.WORLDCHIPINFO[worldChip][1], 1)) {
-									gameZ -= 10000;
-								}
-								else if (this.apdat_.worldMapLord_[yi][xi] != -1) {
-									continue;
-								}
-								drawOffY += main.AppData.WORLDCHIPINFO[worldChip][0];
-								this.apdat_.InsertGameObject(0, 20, -1,
-										gameZ, 7, worldChip,
-										drawX, drawY - drawOffY);
-							}
-
-							// 領主を描画
-							if (this.apdat_.worldMapLord_[yi][xi] != -1) {
-								var lord = this.apdat_.lordData_[this.apdat_.worldMapLord_[yi][xi]];
-								drawOffY = 5;
-								if (lord.state_ != 0) {
-									int gameZ = gameY - 3 - 10000;
-									if (this.worldMarkLord_ == lord.id_
-											&& this.view_.CheckTouch(18) == false) {
-										gameZ = gameY + 400;
-										this.apdat_.InsertGameObject(0,
-												25, -1,
-												gameY + 300,
-												0, 0, drawX, drawY - drawOffY - 1);
-									}
-									if (lord.state_ == 2) {
-										this.apdat_.InsertGameObject(0, 20, -1,
-												gameZ, 7, 3,
-												drawX, drawY - drawOffY);
-									} else if (lord.state_ == 1) {
-										this.apdat_.InsertGameObject(0, 20, -1,
-												gameZ, 7, 4,
-												drawX, drawY - drawOffY);
-									}
-									int worldChip = lord.GetWorldChip();
-									if (worldChip == 26) {
-										worldChip += frame_ / 8 % 2;
-									}
-									this.apdat_.InsertGameObject(0, 20, -1,
-											gameY + 500, 7, worldChip,
-											drawX, drawY - drawOffY - 1);
-								}
-								if (this.apdat_.warLord_ == lord.id_) {
-									this.apdat_.InsertGameObject(0, 20, -1,
-											gameY + 10000, 0, loopCounter_ / STATE_WORLD_ANIMAL % 2,
-											drawX + STATE_WORLD_ANIMAL, drawY - drawOffY - 15);
-								}
-							}
-
-							if (this.state_ == 7
-									&& this.apdat_.worldMapLord_[yi][xi] != -1
-									&& this.apdat_.worldMapLord_[yi][xi] == this.worldFocusId_) {
-								this.apdat_.InsertGameObject(0, 20, -1,
-										gameY - 1, 4, 0,
-										drawX, drawY - drawOffY);
-							}
-
-						} // xi
-					} // yi
-
-					// 進軍経路を表示
-					if (this.apdat_.warLord_ != -1) {
-						if (this.apdat_.lordData_[this.apdat_.warLord_].type_ == 1 || this.apdat_.lordData_[this.apdat_.warLord_].type_ == 5) {
-							var lord = this.apdat_.lordData_[this.apdat_.warLord_];
-							var route = this.apdat_.worldMapMarchRoute_[lord.id_];
-
-							int totalMinutes = main.AppData.ClampMin((route.Length - 1) * DLGID_TESTLIMIT - 50 - 25, 0);
-							int drawTime = 25;
-							if (this.apdat_.warMarchTimeMax_ == -1) {
-								// 進軍速度が決定していない
-								drawTime += totalMinutes;
-							} else {
-								drawTime += totalMinutes * this.apdat_.warMarchTime_ / this.apdat_.warMarchTimeMax_;
-							}
-
-							int no = drawTime / DLGID_TESTLIMIT;
-							int no2 = main.AppData.ClampMax(no + 1, route.Length - 1);
-							int seconds = drawTime % DLGID_TESTLIMIT;
-
-							var p1 = apdat_.GetIsometric(route[no][0], route[no][1], STATE_WORLD_ANIMAL, 5);
-							int drawX1 = p1[0] + STATE_WORLD_ANIMAL;
-							int drawY1 = p1[1] + 5;
-							p1 = apdat_.GetIsometric(route[no2][0], route[no2][1], STATE_WORLD_ANIMAL, 5);
-							int drawX2 = p1[0] + STATE_WORLD_ANIMAL;
-							int drawY2 = p1[1] + 5;
-
-							int drawX = drawX1 + (drawX2 - drawX1) * seconds / DLGID_TESTLIMIT;
-							int drawY = drawY1 + (drawY2 - drawY1) * seconds / DLGID_TESTLIMIT;
-							int zOffs = drawY * DLGID_TESTLIMIT;
-
-							// 方向
-							int imgFrame = 1;
-							if (route[no][1] < route[no2][1]) {
-								// 下
-								imgFrame = 2;
-							}
-							else if (route[no][1] > route[no2][1]) {
-								// 上
-								imgFrame = 0;
-							}
-							else if (route[no][0] < route[no2][0]) {
-								// 右
-								imgFrame = 1;
-							}
-							else if (route[no][0] > route[no2][0]) {
-								// 左
-								imgFrame = 3;
-							}
-							imgFrame = imgFrame * 5 + (loopCounter_ / 4 % 3);
-							apdat_.InsertGameObject(
-									0,
-									20, -1, zOffs, STATE_WORLD_ANIMAL, imgFrame,
-									drawX, drawY - 5);
-						}
-					}
-
-					//----------------------
-					// 影を表示
-					//----------------------
-					i4_[0] = main.AppData.WORLDVIEW_X;
-					i4_[1] = main.AppData.WORLDVIEW_Y;
-					i4_[2] = main.AppData.WORLDVIEW_W;
-					i4_[3] = main.AppData.WORLDVIEW_H;
-					apdat_.DrawEffect3D(0, 0, this.i4_, true);
-
-					//---------------
-					// ゲームを描画する。
-					//---------------
-					this.apdat_.Zsort(0);
-					g.SetClip(main.AppData.WORLDVIEW_X, main.AppData.WORLDVIEW_Y, main.AppData.WORLDVIEW_W, main.AppData.WORLDVIEW_H);
-					this.apdat_.DrawZSortObjects(g, 0);
-					g.ClearClip();
-
-					//----------------------
-					// 単独で動いている人を表示
-					//----------------------
-					if (this.state_ == STATE_WORLD_ANIMAL && this.worldFreeChara_ != -1 && frame_ > 20) {
-						int time = frame_ - 20;
-						int equipType = 27;
-						// 周囲をしらべる
-						int power1 = 0;
-						int power2 = 0;
-						var open = this.openLord_;
-						int xi = open.position_[0];
-						int yi = open.position_[1];
-						for (int i = 1; i <= 2; i++) {
-							int lord;
-							// 下をしらべる
-							lord = this.apdat_.worldMapLord_[yi+i][xi];
-							if (lord != -1) {
-								if (this.apdat_.lordData_[lord].state_ == 1) {
-									power1 += 2;
-								}
-								else if (this.apdat_.lordData_[lord].state_ == 2) {
-									if (i == 1) {
-										power1 += 1;
-									}
-								}
-							}
-							// 右をしらべる
-							lord = this.apdat_.worldMapLord_[yi][xi+i];
-							if (lord != -1) {
-								if (this.apdat_.lordData_[lord].state_ == 1) {
-									power2 += 2;
-								}
-								else if (this.apdat_.lordData_[lord].state_ == 2) {
-									if (i == 1) {
-										power2 += 1;
-									}
-								}
-							}
-						}
-						if (power1 > power2) {
-							equipType = 26;
-						}
-
-						int drawX = bririlin.unity.graph.Graph.Easing(
-								this.worldEndCursor_[0], this.worldEndCursor_[0],
-								8, time, 20);
-						int drawY = this.worldEndCursor_[1] + 4;
-						int jumpY = main.AppData.Easing2(0, STATE_JOIN, 8, time, 80);
-						int animaNo = 0;
-						if (time <= 4) {
-							animaNo = 5;
-						} else if (time <= 8) {
-							animaNo = 6;
-						}
-						var chara = this.apdat_.characters_[this.worldFreeChara_];
-						if (jumpY > 0) {
-							this.apdat_.resGame_.DrawSeb(g, drawX, drawY, 28, chara.shadow_);
-						}
-						// 装備を表示
-						equipType = apdat_.GetEquipSeb(chara, equipType);
-						int frame = apdat_.GetBodyFrame(chara, animaNo, frame_, false, 0);
-						apdat_.DrawHuman(g, drawX, drawY - jumpY, equipType, frame, chara.id_);
-					}
-
-					//---------------
-					// 宝箱を開くアニメーション
-					//---------------
-					if (this.state_ == 8) {
-						for (int i = 0; i < worldOpenCasket_.Length; i++) {
-							if (worldOpenCasket_[i][1] == 0) {
-								continue;
-							}
-							int casketX = this.worldEndCursor_[0];
-							int casketY = this.worldEndCursor_[1];
-							int casketFrame = 0;
-							int x = casketX;
-							int y = casketY;
-							if (i == 0) {
-								x -= 25;
-							} else if (i == 1) {
-								x += 23;
-							} else {
-								x -= 3;
-								y += 20;
-							}
-							if (worldOpenCasket_[i][1] == 1) {
-								x = bririlin.unity.graph.Graph.Easing(
-										casketX, x,
-										8, worldOpenCasket_[i][2] + 1, 20);
-								y = bririlin.unity.graph.Graph.Easing(
-										casketY, y,
-										8, worldOpenCasket_[i][2] + 1, 20);
-								int par = main.AppData.Easing2(0, STATE_JOIN, 8, worldOpenCasket_[i][2] + 1, 80);
-								y -= par;
-
-							} else if (worldOpenCasket_[i][1] == 2) {
-								casketFrame = 1;
-							} else if (worldOpenCasket_[i][1] == 3) {
-								casketFrame = 1;
-
-							} else if (worldOpenCasket_[i][1] == 4) {
-								casketFrame = 0;
-								if (worldOpenCasket_[i][2] >= STATE_WORLD_ANIMAL) {
-									casketFrame = -1;
-								}
-							}
-							if (casketFrame != -1) {
-								this.apdat_.resWorld_.DrawSeb(g, x, y, 8, casketFrame);
-							}
-							if (worldOpenCasket_[i][1] == 2 && worldOpenCasket_[i][2] >= 1) {
-								int icon = 300;
-								if (worldOpenCasket_[i][0] != -1) {
-									icon = apdat_.itemData_[worldOpenCasket_[i][0]].icon_;
-								}
-								this.apdat_.resCom_.DrawSeb(g,
-										-6 + x,
-										-7 + y - bririlin.unity.graph.Graph.Easing(STATE_CASKET, 30, 5, worldOpenCasket_[i][2] - 1, 80),
-										20,
-										icon);
-							}
-							if (worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] >= STATE_WORLD_ANIMAL) {
-								casketFrame = (worldOpenCasket_[i][2] - STATE_WORLD_ANIMAL) / 2;
-								if (casketFrame < apdat_.resCom_.seb[5].GetMaxFrame()) {
-									this.apdat_.resCom_.DrawSeb(g, x, y + STATE_WORLD_ANIMAL, 5, casketFrame);
-								}
-							}
-						}
-					}
-
-					//------------------
-					// カーソルを表示
-					//------------------
-					if (this.state_ == 7 && this.apdat_.IsTopForm(this)) {
-						if (drawParamBar
-								&& this.view_.CheckTouch(18) == false
-								&& this.touchCameraSpeed_.GetX() == 0f
-								&& this.touchCameraSpeed_.GetZ() == 0f) {
-							this.apdat_.resCom_.DrawSeb(g, this.worldCursorX_, this.worldCursorY_, 4);
-						}
-					}
-				} finally {
-					main.AppData.WORLDVIEW_W = preWorldViewW;
-					main.AppData.WORLDVIEW_H = preWorldViewH;
-
-					qGameWidth = this.view_.GetGameWidth();
-				}
-
-				//---------------------------------
-				// ゲーム画面とワールド画面の境界線
-				//---------------------------------
-				g.SetColor(0, 0, 0);
-				g.FillRect(0, this.VIEW_Y - 0.25f, this.view_.GetGameWidth(), 0.5f);
-
-			}
-
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using game;
+
+namespace form
+{
+	// The first part of GameForm: the village and the world map.
+	public partial class GameForm : MyFormBase
+	{
+		//	状態
+		public const int STATE_NORMAL = 0;
+		public const int STATE_BUILD = 1;
+		public const int STATE_ROAD = 2;
+		public const int STATE_DESTRUCT = 3;
+		public const int STATE_REPLACE = 4;
+		public const int STATE_CATCH = 5;
+		public const int STATE_TERRITORY = 6;
+		public const int STATE_WORLD = 7;
+		public const int STATE_WORLD_CONQUEST = 8;
+		public const int STATE_WORLD_OPEN = 9;
+		public const int STATE_WORLD_ANIMAL = 10;
+		public const int STATE_CAPTURE = 11;
+		public const int STATE_TERRITORY_ENABLE = 12;
+		public const int STATE_CASKET = 13;
+		public const int STATE_JOIN = 14;
+
+		public const int DLGID_TESTLIMIT = 100;
+		public const int FADE_NONE = -1;
+
+		public int state_;
+		public int initState_ = -1;		//	戻ってきた時の状態
+		public int frame_;
+		public int loopCounter_;
+		public int errLine_;
+		public bool sceneMode_;
+		public int fadeType_ = FADE_NONE;
+
+		//	表示範囲
+		public int VIEW_X = 0;
+		public int VIEW_Y = 0;
+		public int VIEW_W = 240;
+		public int VIEW_H = 240;
+		public int offX;
+		public int offY;
+		public int scale_ = 100;
+		public int camX_;
+		public int camY_;
+		public int[] i4_ = new int[4];
+		public bool resetOffscreen_;
+		public MapChip[] drawMapChips_ = new MapChip[4096];
+		public int drawMapChipCount_;
+		public TouchSpeed touchCameraSpeed_ = new TouchSpeed();
+
+		//	カーソルと注目
+		public Human focus_;
+		public bool trackingFocus_;
+		public bool isBuildTrack_;
+		public Human catchHuman_;
+		public MapChip catchMapChip_;
+		public int catchStartCursorX_;
+		public int catchStartCursorY_;
+		public int catchFrame_;
+		public int cursorHideWait_;
+
+		//	建設
+		public int buildNo_ = -1;
+		public int buildFrame_;
+		public int buildEffectWait_;
+		public int buildTouchFrame_;
+		public int constructBlinkWait_;
+		public bool[][] buildAreaPermissions_;
+		public bool[][] buildPermissions_;
+		public int replaceFromX_ = -1;
+		public int buildRoadStartX_ = -1;
+		public int buildRoadStartY_ = -1;
+
+		//	領地、宝箱
+		public data.TerritoryData captureTerritory_;
+		public data.TerritoryData territory_;
+		public MapChip casket_;
+		public int casketMode_;
+
+		//	天下
+		public int worldCamX_;
+		public int worldCamY_;
+		public int worldCursorX_;
+		public int worldCursorY_;
+		public int worldCursorXi_ = -1;
+		public int worldCursorYi_ = -1;
+		public int qWorldCamX_;
+		public int qWorldCamY_;
+		public int qWorldCursorX_;
+		public int qWorldCursorY_;
+		public int qGameWidth;
+		public int worldMarkLord_ = -1;
+		public int worldFocusId_ = -1;
+		public int worldFocusFrame_;
+		public int worldFreeChara_ = -1;
+		public data.LordData openLord_;
+		public int[] worldBeginCursor_ = new int[2];
+		public int[] worldEndCursor_ = new int[2];
+		public int[][] worldOpenCasket_ = new int[0][];
+		public int worldOpenMode_;
+		public int worldOpenCasketIndex_;
+
+		//	スクリプト（フェード、フォーム切り替え）
+		public FastVector script_ = new FastVector();
+
+		public const int SOFT_MENU = 10;		//	softLabels_ 「メニュー」
+		public const int BAR_H = 20;			//	日付と資金の帯
+
+		public GameForm()
+			: base(2)
+		{
+		}
+
+		public int GetGameWidth()
+		{
+			return view_.GetGameWidth();
+		}
+
+		public int GetGameHeight()
+		{
+			return view_.GetGameHeight();
+		}
+
+		public override bool Init()
+		{
+			base.Init();
+			VIEW_Y = BAR_H;
+			VIEW_W = GetGameWidth() - VIEW_X;
+			VIEW_H = GetGameHeight() - VIEW_Y;
+			if (apdat_.offGameScreen_ != null) apdat_.offGameScreen_.Dispose();
+			apdat_.offGameScreen_ = bririlin.unity.graphics.Offscreen.CreateOffscreen(RenderGameScreen, null, GameScreenLayout, 0);
+			MapChip start = apdat_.map_.GetEntrance();
+			if (apdat_.humans_[0].elementCount > 0) start = ((Human)apdat_.humans_[0].elementData[0]).chip_;
+			SetCursor(start.GetDrawX() + MapChip.W / 2, start.GetDrawY() + MapChip.H / 2);
+			ChangeState(initState_ == -1 ? STATE_NORMAL : initState_);
+			initState_ = -1;
+			ResetOffscreen();
+			apdat_.PlayBgm(1);
 			return true;
-		} // RenderGameScreen
+		}
 
+		public override bool Resume()
+		{
+			base.Resume();
+			if (initState_ != -1) {
+				ChangeState(initState_);
+				initState_ = -1;
+			}
+			ResetOffscreen();
+			return true;
+		}
 
-	} // GameForm
-} // form
+		// The offscreen's place on the screen: {x, y, w, h}.
+		public int[] GameScreenLayout()
+		{
+			return new int[] { VIEW_X, VIEW_Y, VIEW_W, VIEW_H };
+		}
+
+		// One displayed frame: a step of the village, or several at the fast speed.
+		public override bool Update()
+		{
+			base.Update();
+			OfflinePay.PayForRemoveAD();
+			if (dialog_ != null) {
+				if (dialog_.dialogId_ == DLGID_TESTLIMIT) {
+					dialog_ = null;
+					bririlin.unity.ui.Canvas.OpenBrowser(GameDefines.URL_SITE);
+					return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
+				}
+				dialog_ = null;
+			}
+			loopCounter_++;
+			int steps = apdat_.save_.ints[4] == 1 && apdat_.save_.ints[3] == 0 ? 2 : 1;
+			bool ret = true;
+			for (int i = 0; i < steps; i++) {
+				ret = _update(i, i < steps - 1);
+				if (!ret) break;
+			}
+			return ret;
+		}
+
+		public override void Draw(Graphics g)
+		{
+			base.Draw(g);
+			apdat_.offGameScreen_.Draw(g);
+			if (CheckWorldMode()) {
+				DrawWorldBar(g);
+				return;
+			}
+			if (sceneMode_) return;
+			g.SetColor(0, 0, 0);
+			g.FillRect(0, 0, GetGameWidth(), BAR_H);
+			g.SetColor(255, 255, 255);
+			int[] d = apdat_.save_.ints;
+			g.DrawString(LF("10,,+1"), LT("<0>年<1>月<2>週", (d[5] + 1) + "\t" + (d[6] + 1) + "\t" + (d[7] + 1)), 4, 4);
+			g.DrawString(LF("10,,+1"), YEN(apdat_.save_.lngs[0]), GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
+			apdat_.DrawPopupMessage(g, BAR_H + 4);
+		}
+
+		// The world's bar: the lord under the cursor, and what it is to the village.
+		private void DrawWorldBar(Graphics g)
+		{
+			g.SetColor(0, 0, 0);
+			g.FillRect(0, 0, GetGameWidth(), BAR_H);
+			g.SetColor(255, 255, 255);
+			g.DrawString(LF("10,,+1"), "天下", 4, 4);
+			if (worldFocusId_ == -1) return;
+			data.LordData lord = apdat_.lordData_[worldFocusId_];
+			if (lord.state_ == 0) return;	//	not yet seen
+			string[] states = { "", "攻略可能", "攻略済み" };
+			g.DrawString(LF("10,,+1"), lord.type_ == 0 ? lord.fname_ : lord.fname_ + " " + states[lord.state_], GetGameWidth() - 4, 4, Graphics.HALIGN_RIGHT);
+		}
+
+		public void ChangeState(int state)
+		{
+			state_ = state;
+			frame_ = 0;
+			cursorHideWait_ = 40;
+			if (state == STATE_CATCH || state == STATE_CAPTURE || state == STATE_TERRITORY_ENABLE || state == STATE_JOIN) {
+				catchStartCursorX_ = apdat_.save_.ints[9];
+				catchStartCursorY_ = apdat_.save_.ints[10];
+				catchFrame_ = 0;
+			}
+			switch (state) {
+			case STATE_NORMAL:
+				buildNo_ = -1;
+				replaceFromX_ = -1;
+				buildRoadStartX_ = -1;
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[SOFT_MENU]);
+				break;
+			case STATE_WORLD:
+				if (worldCursorXi_ == -1) SetWorldCursor(apdat_.lordVillage_.position_[0], apdat_.lordVillage_.position_[1]);
+				ResetOffscreenWorld();
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[2]);
+				break;
+			case STATE_WORLD_CONQUEST:
+			case STATE_WORLD_OPEN:
+			case STATE_WORLD_ANIMAL:
+				StartWorldResult();
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[0]);
+				break;
+			case STATE_BUILD:
+			case STATE_ROAD:
+			case STATE_DESTRUCT:
+			case STATE_REPLACE:
+				MakeBuildPermissions();
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[2]);
+				break;
+			default:
+				SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[0]);
+				break;
+			}
+		}
+
+		// The world map's states.
+		public bool CheckWorldMode()
+		{
+			return STATE_WORLD <= state_ && state_ <= STATE_WORLD_ANIMAL;
+		}
+
+		public void ResetOffscreen()
+		{
+			resetOffscreen_ = true;
+		}
+
+		public void ResetOffscreenWorld()
+		{
+			qWorldCamX_ = worldCamX_;
+			qWorldCamY_ = worldCamY_;
+			qWorldCursorX_ = worldCursorX_;
+			qWorldCursorY_ = worldCursorY_;
+			resetOffscreen_ = true;
+		}
+
+		public const int SCALE_MIN = 60;
+		public const int SCALE_MAX = 140;
+
+		public int GetScaleMin()
+		{
+			return SCALE_MIN;
+		}
+
+		public int GetScaleMax()
+		{
+			return SCALE_MAX;
+		}
+
+		public void SetScale(int scale)
+		{
+			scale_ = scale;
+		}
+
+		//------------------------------------------------------------------
+		//	カーソル
+		// The cursor at the map pixel (x, y), or the world's in the world's states; the camera keeps it in the view.
+		public void SetCursor(int x, int y)
+		{
+			if (CheckWorldMode()) {
+				worldCursorX_ = x;
+				worldCursorY_ = y;
+				worldCamX_ = x - main.AppData.WORLDVIEW_W / 2;
+				worldCamY_ = y - main.AppData.WORLDVIEW_H / 2;
+				return;
+			}
+			apdat_.save_.ints[9] = x;
+			apdat_.save_.ints[10] = y;
+			camX_ = x - VIEW_W / 2;
+			camY_ = y - VIEW_H / 2;
+		}
+
+		// The chip under the cursor, null outside the map.
+		public MapChip GetCursorChip()
+		{
+			int[] cell = GetCurCellLocation();
+			return apdat_.map_.CheckDataRange(cell[0], cell[1]) ? apdat_.map_.mapchips_[cell[1]][cell[0]] : null;
+		}
+
+		public int[] GetCurCellLocation()
+		{
+			return apdat_.map_.GetCellLocation(apdat_.save_.ints[9], apdat_.save_.ints[10]);
+		}
+
+		private void MoveCursor(int dxi, int dyi)
+		{
+			if (CheckWorldMode()) return;
+			int[] cell = GetCurCellLocation();
+			int xi = main.AppData.Clamp(cell[0] + dxi, 0, apdat_.map_.width_ - 1);
+			int yi = main.AppData.Clamp(cell[1] + dyi, 0, apdat_.map_.height_ - 1);
+			MapChip chip = apdat_.map_.mapchips_[yi][xi];
+			SetCursor(chip.GetDrawX() + MapChip.W / 2, chip.GetDrawY() + MapChip.H / 2);
+			cursorHideWait_ = 40;
+		}
+
+		// The world cursor on the cell (xi, yi); the world camera keeps it in the view.
+		public void SetWorldCursor(int xi, int yi)
+		{
+			worldCursorXi_ = main.AppData.Clamp(xi, 0, apdat_.worldMap_[0].Length - 1);
+			worldCursorYi_ = main.AppData.Clamp(yi, 0, apdat_.worldMap_.Length - 1);
+			int[] p = apdat_.GetIsometric(worldCursorXi_, worldCursorYi_, STATE_WORLD_ANIMAL, 5);
+			worldCursorX_ = p[0];
+			worldCursorY_ = p[1];
+			worldCamX_ = worldCursorX_ - main.AppData.WORLDVIEW_W / 2;
+			worldCamY_ = worldCursorY_ - main.AppData.WORLDVIEW_H / 2;
+			worldFocusId_ = apdat_.worldMapLord_[worldCursorYi_][worldCursorXi_];
+		}
+
+		// Back from a war that was won: the cursor glides to the lord, its chests wait to be opened.
+		private void StartWorldResult()
+		{
+			if (worldCursorXi_ == -1) SetWorldCursor(apdat_.lordVillage_.position_[0], apdat_.lordVillage_.position_[1]);
+			openLord_ = apdat_.lordData_[apdat_.warResultLord_];
+			worldBeginCursor_ = new int[] { worldCursorX_, worldCursorY_ };
+			int[] end = apdat_.GetIsometric(openLord_.position_[0], openLord_.position_[1], STATE_WORLD_ANIMAL, 5);
+			worldEndCursor_ = new int[] { end[0], end[1] };
+			worldOpenCasket_ = new int[openLord_.winItems_.Length][];
+			for (int i = 0; i < worldOpenCasket_.Length; i++) {
+				worldOpenCasket_[i] = new int[] { openLord_.winItems_[i][0], 0, 0 };
+			}
+			worldOpenMode_ = 0;
+			worldOpenCasketIndex_ = 0;
+			worldFreeChara_ = -1;
+			foreach (int[] c in openLord_.GetWinScript()) {
+				if (c[0] == main.AppData.SCRIPT_ANIMAL) worldFreeChara_ = c[1];
+			}
+		}
+
+		// The world: the cursor by cells; SELECT on a lord opens the forces' info; back returns to the village.
+		private bool WorldKey()
+		{
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.LEFT)) SetWorldCursor(worldCursorXi_ - 1, worldCursorYi_);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.RIGHT)) SetWorldCursor(worldCursorXi_ + 1, worldCursorYi_);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.UP)) SetWorldCursor(worldCursorXi_, worldCursorYi_ - 1);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.DOWN)) SetWorldCursor(worldCursorXi_, worldCursorYi_ + 1);
+			if (apdat_.IsPushSoftLabel(2)) {
+				ChangeState(STATE_NORMAL);
+				return true;
+			}
+			if (canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT) && worldFocusId_ != -1) {
+				int[] lords = apdat_.GetWorldLords();
+				int page = main.AppData.Search(lords, worldFocusId_);
+				if (page == -1) return true;
+				SubForm info = new SubForm(27);
+				info.list1_ = lords;
+				info.page_ = page;
+				return Push(info);
+			}
+			return true;
+		}
+
+		// A tap on the view: the cursor goes there; a tap on the chip under the cursor selects it.
+		public override bool OnTouchEvent(bririlin.unity.surface.TouchEvent e)
+		{
+			if (CheckWorldMode() || e.y_ < VIEW_Y) return true;
+			int x = e.x_ - VIEW_X + camX_;
+			int y = e.y_ - VIEW_Y + camY_;
+			int[] cell = apdat_.map_.GetCellLocation(x, y);
+			if (!apdat_.map_.CheckDataRange(cell[0], cell[1])) return false;
+			int[] cur = GetCurCellLocation();
+			if (cell[0] == cur[0] && cell[1] == cur[1]) {
+				canvas_.InjectKey(bririlin.unity.ui.Key.SELECT);
+			} else {
+				MoveCursor(cell[0] - cur[0], cell[1] - cur[1]);
+			}
+			return false;
+		}
+
+		public MapChip GetBuildRoadLast()
+		{
+			return GetCursorChip();
+		}
+
+		// The cells of the road being laid: {xi, yi} from where it started to the cursor, straight.
+		public java.util.Vector GetBuildRoadList()
+		{
+			java.util.Vector list = new java.util.Vector();
+			MapChip last = GetCursorChip();
+			if (last == null) return list;
+			int x0 = buildRoadStartX_ == -1 ? last.xi_ : buildRoadStartX_;
+			int y0 = buildRoadStartX_ == -1 ? last.yi_ : buildRoadStartY_;
+			bool alongX = System.Math.Abs(last.xi_ - x0) >= System.Math.Abs(last.yi_ - y0);
+			int n = alongX ? System.Math.Abs(last.xi_ - x0) : System.Math.Abs(last.yi_ - y0);
+			int sx = alongX ? System.Math.Sign(last.xi_ - x0) : 0;
+			int sy = alongX ? 0 : System.Math.Sign(last.yi_ - y0);
+			for (int i = 0; i <= n; i++) list.AddElement(new int[] { x0 + sx * i, y0 + sy * i });
+			return list;
+		}
+
+		//------------------------------------------------------------------
+		//	建設
+		// Where the action of the state may act: build on empty land, demolish or move a building.
+		private void MakeBuildPermissions()
+		{
+			game.Map map = apdat_.map_;
+			buildPermissions_ = new bool[map.height_][];
+			buildAreaPermissions_ = new bool[map.height_][];
+			for (int yi = 0; yi < map.height_; yi++) {
+				buildPermissions_[yi] = new bool[map.width_];
+				buildAreaPermissions_[yi] = new bool[map.width_];
+				for (int xi = 0; xi < map.width_; xi++) {
+					MapChip chip = map.mapchips_[yi][xi];
+					bool ok;
+					if (state_ == STATE_DESTRUCT) {
+						ok = chip.IsOwned() && (chip.GetBuilding() != null || chip.IsRoad());
+					} else if (state_ == STATE_REPLACE && replaceFromX_ == -1) {
+						ok = chip.IsOwned() && chip.GetBuilding() != null;
+					} else {
+						ok = map.CheckBuild(buildNo_, xi, yi);
+					}
+					buildPermissions_[yi][xi] = ok;
+					buildAreaPermissions_[yi][xi] = ok;
+				}
+			}
+		}
+
+		// Placing the model: the road model lays roads (state 2), any other a building (state 1).
+		public bool BuildMode(int modelId, bool fromMenu)
+		{
+			buildNo_ = modelId;
+			buildFrame_ = 0;
+			buildRoadStartX_ = -1;
+			ChangeState(apdat_.chipModels_[modelId].type_ == data.ChipModel.TYPE_ROAD ? STATE_ROAD : STATE_BUILD);
+			return true;
+		}
+
+		public bool DestructMode()
+		{
+			buildNo_ = -1;
+			ChangeState(STATE_DESTRUCT);
+			return true;
+		}
+
+		// Moving a building: first pick it, then where it goes.
+		public bool ReplaceMode(Building building)
+		{
+			replaceFromX_ = -1;
+			if (building != null) {
+				replaceFromX_ = building.mapchip_.xi_;
+				buildRoadStartY_ = building.mapchip_.yi_;
+				buildNo_ = building.model_.id_;
+			}
+			ChangeState(STATE_REPLACE);
+			return true;
+		}
+
+		// SELECT in a build state: the action at the cursor, if the chip allows it.
+		private bool BuildAtCursor()
+		{
+			MapChip chip = GetCursorChip();
+			game.Map map = apdat_.map_;
+			if (chip == null || !buildPermissions_[chip.yi_][chip.xi_]) {
+				apdat_.PlaySe(3);
+				return true;
+			}
+			switch (state_) {
+			case STATE_BUILD:
+				data.ChipModel model = apdat_.chipModels_[buildNo_];
+				if (!apdat_.CheckMoney(model.price_)) return Push(SubForm.MakeDialog("資金が足りません"));
+				apdat_.SubMoney(model.price_, 7);
+				map.Build(buildNo_, chip.xi_, chip.yi_, false);
+				buildEffectWait_ = 10;
+				ChangeState(STATE_NORMAL);
+				break;
+			case STATE_ROAD:
+				if (buildRoadStartX_ == -1) {
+					buildRoadStartX_ = chip.xi_;
+					buildRoadStartY_ = chip.yi_;
+					return true;
+				}
+				java.util.Vector cells = GetBuildRoadList();
+				int price = apdat_.chipModels_[buildNo_].price_;
+				for (int i = 0; i < cells.Size(); i++) {
+					int[] c = (int[])cells.ElementAt(i);
+					if (!map.CheckLot(c[0], c[1])) continue;
+					if (!apdat_.CheckMoney(price)) break;
+					apdat_.SubMoney(price, 7);
+					map.Build(buildNo_, c[0], c[1], true);
+				}
+				ChangeState(STATE_NORMAL);
+				break;
+			case STATE_DESTRUCT:
+				map.Destruct(chip);
+				ChangeState(STATE_NORMAL);
+				break;
+			case STATE_REPLACE:
+				if (replaceFromX_ == -1) {
+					ReplaceMode(chip.GetBuilding());
+					return true;
+				}
+				MapChip from = map.mapchips_[buildRoadStartY_][replaceFromX_];
+				Building moved = from.GetBuilding();
+				map.Destruct(from);
+				map.Build(buildNo_, chip.xi_, chip.yi_, true);
+				Building placed = chip.GetBuilding();
+				placed.name_ = moved.name_;
+				placed.human_ = moved.human_;
+				placed.visitorNum_ = moved.visitorNum_;
+				placed.monthProfit_ = moved.monthProfit_;
+				placed.lastMonthProfit_ = moved.lastMonthProfit_;
+				placed.log_ = moved.log_;
+				placed.saleItem_ = moved.saleItem_;
+				placed.stock_ = moved.stock_;
+				placed.productTime_ = moved.productTime_;
+				if (placed.human_ != null && placed.human_.house_ == moved) placed.human_.house_ = placed;
+				ChangeState(STATE_NORMAL);
+				break;
+			}
+			ResetOffscreen();
+			return true;
+		}
+
+		//------------------------------------------------------------------
+		//	スクリプト（フェード、フォーム切り替え）
+		public void AddCommandFade(int fade)
+		{
+			script_.AddElement(new int[] { 0, fade });
+		}
+
+		public void AddCommandChangeForm(int formId)
+		{
+			script_.AddElement(new int[] { 1, formId });
+		}
+
+		// The queued commands: a fade, then the change to another form (3 = the battle).
+		private bool Script()
+		{
+			int[] command = (int[])script_.elementData[0];
+			script_.RemoveElementAt(0);
+			if (command[0] == 0) {
+				fadeType_ = command[1];
+				return true;
+			}
+			fadeType_ = FADE_NONE;
+			if (command[1] == 3) {
+				return formMan_.ChangeCurrentForm(apdat_.frmAction_, false);
+			}
+			return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
+		}
+
+		// The player's input on the village: the cursor, SELECT on a chip, the menu, the build states.
+		private bool Key()
+		{
+			if (cursorHideWait_ > 0) cursorHideWait_--;
+			if (buildEffectWait_ > 0) buildEffectWait_--;
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.LEFT)) MoveCursor(-1, 0);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.RIGHT)) MoveCursor(1, 0);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.UP)) MoveCursor(0, -1);
+			if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.DOWN)) MoveCursor(0, 1);
+			if (state_ == STATE_WORLD) return WorldKey();
+			if (CheckWorldMode()) {
+				if (worldOpenMode_ == 3 && frame_ >= 17 && canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) frame_ = 19;
+				return true;
+			}
+			switch (state_) {
+			case STATE_NORMAL:
+				data.TerritoryData capturable = FindCapturable();
+				if (capturable != null) {
+					captureTerritory_ = capturable;
+					ChangeState(STATE_CAPTURE);
+					return true;
+				}
+				if (apdat_.IsPushSoftLabel(SOFT_MENU)) {
+					return Push(new SubForm(2, 10, 30));
+				}
+				if (canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) {
+					return SelectChip(GetCursorChip());
+				}
+				break;
+			case STATE_BUILD:
+			case STATE_ROAD:
+			case STATE_DESTRUCT:
+			case STATE_REPLACE:
+				if (apdat_.IsPushSoftLabel(2)) {
+					ChangeState(STATE_NORMAL);
+					return true;
+				}
+				if (canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) {
+					return BuildAtCursor();
+				}
+				break;
+			case STATE_CASKET:
+				if (casketMode_ == 1 && frame_ >= 17 && canvas_.CheckKeyPulse(bririlin.unity.ui.Key.SELECT)) frame_ = 19;
+				break;
+			}
+			return true;
+		}
+
+		// A territory that a war must take, whose lord has been conquered: it may be captured now.
+		private data.TerritoryData FindCapturable()
+		{
+			foreach (data.TerritoryData t in apdat_.territoryData_) {
+				if (t.Check(32) && t.state_ == 1 && !t.capture_ && apdat_.lordData_[t.lord_].state_ == 2) return t;
+			}
+			return null;
+		}
+
+		// SELECT on a chip: a building's info, or the info of a territory not yet the village's.
+		private bool SelectChip(MapChip chip)
+		{
+			if (chip == null) return true;
+			Building b = chip.GetBuilding();
+			if (b != null && chip.GetModelType() == data.ChipModel.TYPE_CASKET && chip.IsOwned()) {
+				casket_ = chip.GetParent();
+				casketMode_ = 0;
+				ChangeState(STATE_CASKET);
+				data.ItemData item = apdat_.itemData_[casket_.GetModel().execItem_];
+				item.stock_++;
+				apdat_.AddPopupMessage(0, LT("<0>を手に入れました", item.name_));
+				return true;
+			}
+			if (b != null) {
+				SubForm info = new SubForm(18);
+				info.building_ = b;
+				info.chipModel_ = b.model_;
+				info.mapchip_ = chip.GetParent();
+				return Push(info);
+			}
+			for (int i = 0; i < apdat_.humans_[1].elementCount; i++) {
+				Human traveler = (Human)apdat_.humans_[1].elementData[i];
+				if (traveler.chip_ == chip && traveler.Visible()) {
+					SubForm info = new SubForm(SubForm.TYPE_TRAVELER);
+					info.human_ = traveler;
+					return Push(info);
+				}
+			}
+			if (chip.GetTerritoryData().state_ == 1) {
+				SubForm info = new SubForm(20);
+				info.territoryData_ = chip.GetTerritoryData();
+				return Push(info);
+			}
+			return true;
+		}
+
+		//------------------------------------------------------------------
+		//	時間
+		// The clock: seconds of the day (ints[8]), the week (ints[7]), the month (ints[6]) and the year (ints[5]).
+		// At each new month the upkeep is paid and the month's profits are counted.
+		private void ProgressTime(int seconds, int frameCount)
+		{
+			int[] d = apdat_.save_.ints;
+			d[8] += seconds;
+			apdat_.ProgressResearch(1);
+			ProgressMarch();
+			if (d[8] < 86400) return;
+			d[8] -= 86400;
+			System.Array.Clear(apdat_.checkScriptIndex_);	// a new week: each condition is looked at again
+			if (++d[7] < 4) return;
+			d[7] = 0;
+			apdat_.NewMonth();
+			if (++d[6] < 12) return;
+			d[6] = 0;
+			d[5]++;
+			apdat_.NewYear();
+		}
+
+		// The army marching on a lord: when it arrives, the war begins.
+		private void ProgressMarch()
+		{
+			if (!apdat_.warMarching_) return;
+			data.LordData lord = apdat_.lordData_[apdat_.warLord_];
+			if (apdat_.warMarchTimeMax_ == -1) apdat_.warMarchTimeMax_ = apdat_.worldMapMarchRoute_[lord.id_].Length * main.AppData.MARCH_STEP;
+			if (++apdat_.warMarchTime_ < apdat_.warMarchTimeMax_) return;
+			apdat_.warMarching_ = false;
+			apdat_.frmAction_.lord_ = lord;
+			AddCommandFade(1);
+			AddCommandChangeForm(3);
+		}
+
+		// Travellers come in from the entrance while the village has somewhere to visit.
+		private void AppearTraveler()
+		{
+			if (frame_ % 60 != 0 || apdat_.humans_[1].elementCount >= 4) return;
+			if (apdat_.map_.ChooseVisit(apdat_.map_.GetEntrance()) == null) return;
+			java.util.Vector travelers = new java.util.Vector();
+			for (int i = 0; i < apdat_.characters_.Length; i++) {
+				if (apdat_.characters_[i].type_ == 2) travelers.AddElement(new java.lang.JInteger(i));
+			}
+			if (travelers.Size() == 0) return;
+			int chara = ((java.lang.JInteger)travelers.ElementAt(main.AppData.Random(travelers.Size()))).IntValue();
+			Human human = new Human(chara, Human.KIND_TRAVELER);
+			human.PlaceAt(apdat_.map_.GetEntrance());
+			apdat_.allHumans_.AddElement(human);
+			apdat_.humans_[1].AddElement(human);
+		}
+
+		public void OpenTerritory(int territoryId)
+		{
+			territory_ = apdat_.territoryData_[territoryId];
+			territory_.state_ = 2;
+			apdat_.map_.UpdateFindTerritory();
+			ChangeState(STATE_TERRITORY);
+		}
+
+		// A new villager walks in from the entrance to its house (STATE_JOIN until it is home).
+		public void AppearNewVillager(data.Character chara)
+		{
+			apdat_.JoinVillage(chara, true);
+			ChangeState(STATE_JOIN);
+		}
+
+		public void StartCatch(Human human)
+		{
+			catchHuman_ = human;
+			catchMapChip_ = null;
+			StartCatch();
+		}
+
+		public void StartCatch(MapChip chip)
+		{
+			catchHuman_ = null;
+			catchMapChip_ = chip;
+			StartCatch();
+		}
+
+		private void StartCatch()
+		{
+			catchStartCursorX_ = apdat_.save_.ints[9];
+			catchStartCursorY_ = apdat_.save_.ints[10];
+			catchFrame_ = 0;
+			ChangeState(STATE_CATCH);
+		}
+
+		// The people in the z-lists.
+		private void MakeZObjects(int[] rect)
+		{
+			for (int i = 0; i < apdat_.allHumans_.elementCount; i++) {
+				Human human = (Human)apdat_.allHumans_.elementData[i];
+				human.UpdatePaintInfo(0, 0);
+				for (int p = 0; p < human.paintNum_; p++) {
+					int[] a = human.paintInfo_[p];
+					apdat_.InsertGameObject(0, a[0], 2000 + i, a[2], a[3], a[4], a[5], a[6], 0, a[8]);
+				}
+			}
+		}
+
+		public void InsertGameObject(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int alpha)
+		{
+			InsertGameObjectLayer(zlistBits, type, id, depth, seb, frame, x, y, flag, -1, alpha);
+		}
+
+		// The goods piled at a building: one sprite a unit, up to a few.
+		private void InsertStockObject(MapChip mc, int x, int y, int count, int[] frontClips, int alpha)
+		{
+			for (int i = 0; i < System.Math.Min(count, 4); i++) {
+				InsertGameObject(1, 3, -1, mc.GetDepth(2 + i), 30, 0, x + 10 + i * 4, y + 20 - i * 3, 0, alpha);
+			}
+		}
+
+		private void DrawLayout(MapChip chip, ResourceManager res, int zlistBits, int x, int y, int seb, int frame, int flag, int layer, int alpha)
+		{
+			InsertGameObjectLayer(zlistBits, 2, chip.xi_ + chip.yi_ * 100, chip.GetDepth(), seb, frame, x, y, flag, layer, alpha);
+		}
+	}
+
+	// The speed of a fling of the camera.
+	public class TouchSpeed
+	{
+		public float x_;
+		public float z_;
+
+		public float GetX()
+		{
+			return x_;
+		}
+
+		public float GetZ()
+		{
+			return z_;
+		}
+	}
+}

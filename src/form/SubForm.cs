@@ -1,1120 +1,722 @@
-using java.util;
-using bririlin;
-using bririlin.unity;
-using bririlin.unity.graph;
+using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using data;
-using game;
-using main;
-using battle;
-using bririlin.unity.surface;
 
+namespace form
+{
+	// The first part of SubForm: the dialogs and menus that stand over the other forms.
+	public partial class SubForm : MyFormBase
+	{
+		public const string BUTTONSTR_HAI_IIE = "はい\tいいえ";
 
-namespace form {
-public partial class SubForm : MyFormBase {
+		public const int TYPE_TAKECHARA = 37;			//	コピーする村人を選択
+		public const int TYPE_FORMATION = 38;			//	部隊配置
+		public const int TYPE_EQUIP = 39;				//	装備の変更
+		public const int TYPE_UPKEEP = 40;				//	維持費の詳細
+		public const int TYPE_VILLAGE = 41;				//	里の情報
+		public const int TYPE_FACILITY_LIST = 42;		//	施設の一覧（種類別）
+		public const int TYPE_REPORT = 43;				//	収支報告
+		public const int TYPE_FACILITY_GROUP_LIST = 44;	//	施設の種類
+		public const int TYPE_REMOVE_AD = 45;			//	去广告
+		public const int TYPE_SORT_MENU = 46;			//	並び替え
+		public const int TYPE_ANIMAL = 47;				//	動物の情報
+		public const int TYPE_TRAVELER = 48;			//	旅人の情報
+		public const int TYPE_DIALOG2 = 49;				//	ボタンの会話
 
-	private void _draw2(Graphics g) {
-		if (type_ == 20) {
-			int[] wnd = DrawWindow(g, 218, 156, "土地の情報", 8, 24, 21, WNDFLAG_BOX);
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
+		public const int GAMEMIN = 60;					//	ゲーム内の1分（秒）
 
-			var charatr = apdat_.characters_[territoryData_.ruler_];
+		//	メニューの項目（メニュー番号）
+		public static readonly string[] MENU_STR = {
+			"システム", "セーブ", "設定", "説明書", "ハイスコア", "ゲーム終了", "続きから", "上書きして始める", "削除", "タイトルへ",
+			"情報", "建設", "村人", "村人の一覧", "装備の一覧", "能力の一覧", "地図", "人材の登用", "お店", "研究",
+			"材料の販売", "里の情報", "退却", "施設の一覧", "収支報告", "兵力の増強", "レベル", "攻撃", "防御", "体力",
+			"忍術", "体術", "知力", "兵種", "特技", "動物", "去广告",
+		};
+		public static readonly int[] MENU_WIDTH = { 100, 100, 80 };
 
-			y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-			g.SetColor(60, 100, 200);
-			if (!territoryData_.Check(32)) {
-				g.DrawString("土地の権利証と交換出来ます", 120, y, 2);
-			} else {
-				g.DrawString("戦闘に勝利すると領地が獲得可能", 120, y, 2);
+		//	設定
+		public static readonly string[] CONFIG_NAMES = { "BGM", "効果音", "画面の向き", "ゲーム速度" };
+		public static readonly int[] CONFIG_VALUES = { 0x200000, 0x210000, 0x220000, 0x230000 };
+		public static readonly bool[] CONFIG_VALUE_REVERSE = { false, false, false, false };
+		public static readonly int[] CONFIG_VALUE_MAX = { 6, 6, 2, 3 };
+		public const int CONFIG_ORIENTATION = 2;
+		public const int CONFIG_SPEED = 3;
+
+		//	エンディングの得点
+		public static readonly int[] POINT_PAGE = { 5, 11 };
+		public static readonly long[] POINT_ADD = { 1000, 100, 100, 100, 100, 100, 100, 100, 100, 100, 1000 };
+		public static readonly string[] POINT_NAMES = { "資金", "村人", "施設", "領地", "攻略した勢力", "道具", "動物", "研究", "旅人", "年数", "合計" };
+
+		//	ソフトキー（タイプ別、softLabels_の番号）
+		public static readonly int[][] configData_ = MakeConfigData();
+
+		public int type_;
+		public int x_;
+		public int y_;
+		public int frame_;
+		public int frame2_;
+		public int loopCounter_;
+		public int mode_;
+		public int page_;
+		public int pagesNum_;
+		public int tab_;
+		public int[] tabs_;
+		public int result_ = -1;
+		public int select_;
+		public int scrollValue_;
+		public int value1_;
+		public int value2_;
+		public int arg1_;
+		public int arg2_;
+		public int dialogId_;
+		public int humanCharaIndex_ = -1;
+		public int wait_;
+		public int jingle_ = -1;
+		public bool untilActiveHide_;
+		public long touchInvalidTime_;
+		public string message_;
+		public string text_;
+		public string[] textAry_;
+		public int textIdx_;
+		public TextLayout textLay_;
+		public int talkType_;
+		public string talkArg_;
+		public int nextIndex_ = -1;
+		public string[] selectButtons_;
+		public int[] list1_;
+		public int[] list2_;
+		public bool[] selectList_;
+		public int[][] qlist1_;
+		public java.util.Vector[] qary1_;
+		public java.util.Vector ary1_;
+		public int saveState_;
+		public int[] eventIds_;
+		public ResourceManager[] resEvents_;
+		public long[] edPoints_;
+		public long[] edEffectPoints_;
+		public int[][][] buildList_;
+		public int buildCategory_;
+		public int[][] menus_;
+		public int menuHeight_ = 24;
+		public float menuFrameDecimal_;
+		public game.Building building_;
+		public game.MapChip mapchip_;
+		public game.Human human_;
+		public data.ChipModel chipModel_;
+		public data.Character chara_;
+		public data.ItemData itemData_;
+		public data.LordData lordData_;
+		public data.TerritoryData territoryData_;
+		public data.SkillData skillData_;
+		private int fontSizeBak_;
+
+		public SubForm(int type)
+			: base(5)
+		{
+			type_ = type;
+		}
+
+		public SubForm(int type, int x, int y)
+			: this(type)
+		{
+			x_ = x;
+			y_ = y;
+		}
+
+		private static int[][] MakeConfigData()
+		{
+			int[][] data = new int[50][];
+			for (int i = 0; i < data.Length; i++) {
+				data[i] = new int[] { 0, 2 };
 			}
+			data[1] = new int[] { 0, 0 };
+			data[0] = new int[] { 0, 0 };
+			data[2] = new int[] { 0, 3 };
+			data[4] = new int[] { 5, 2 };
+			data[17] = new int[] { 0, 2 };
+			data[18] = new int[] { 9, 2 };
+			data[21] = new int[] { 6, 2 };
+			data[22] = new int[] { 16, 2 };
+			data[29] = new int[] { 11, 2 };
+			data[31] = new int[] { 14, 2 };
+			data[33] = new int[] { 15, 2 };
+			data[TYPE_EQUIP] = new int[] { 7, 2 };
+			data[TYPE_REMOVE_AD] = new int[] { 0, 0 };
+			return data;
+		}
 
-			y = wnd[WNDRET_BOX_TOP] + 11;
-			int x2 = x + 60;
-			int y2 = y + 2;
-			int right = x2 + 24 + (wnd[WNDRET_BOX_RIGHT] - (x2 + 24)) / 2;
+		// A message with an OK button.
+		public static SubForm MakeDialog(string message)
+		{
+			return MakeDialog(message, "OK", 0);
+		}
 
-			g.SetColor(60, 100, 200);
-			g.DrawString(LF("10,,+1"), "地名", x2, y2);
-			g.SetColor(30, 30, 30);
-			g.DrawString(LF("10,,+1"), territoryData_.name_, right, y2, 2);
-			y2 += 18;
+		// A message with its buttons (tab-separated); select is the button chosen at first.
+		public static SubForm MakeDialog(string message, string buttons, int select)
+		{
+			SubForm f = new SubForm(1);
+			f.message_ = message;
+			f.selectButtons_ = buttons.Split('\t');
+			f.select_ = select;
+			return f;
+		}
 
-			g.SetColor(60, 100, 200);
-			g.DrawString(LF("10,,+1"), "面積", x2, y2);
-			g.SetColor(30, 30, 30);
-			g.DrawString(LF("10,,+1"), LT("<0> ﾏｽ", territoryData_.area_), right, y2, 2);
-			y2 += 18;
+		// A talk by the character (index into characters_): its pages split at tabs, <0>… filled from arg.
+		public static SubForm MakeTalkForm(int charaIndex, string text, string arg)
+		{
+			SubForm f = new SubForm(0);
+			f.humanCharaIndex_ = charaIndex;
+			f.talkArg_ = arg;
+			if (arg != null && arg.Length > 0) text = main.AppData.GetInstance().Replace(text, arg);
+			f.textAry_ = text.Split('\t');
+			return f;
+		}
 
-			g.SetColor(60, 100, 200);
-			g.DrawString(LF("10,,+1"), "領主", x2, y2);
-			g.SetColor(30, 30, 30);
-			g.DrawString(LF("10,,+1"), apdat_.lordData_[territoryData_.lord_].fname_, right, y2, 2);
+		// A menu of the kind beside its parent menu.
+		public SubForm MakeSubMenu(int kind, int x, int y, int parentSelect)
+		{
+			return new SubForm(kind, x, y + parentSelect * (menuHeight_ - 1));
+		}
 
-			// 領地の領主
-			int x3 = x + 20;
-			int y3 = y2 + 10;
-			if (charatr.talk_ != -1) {
-				apdat_.DrawResident(g, x3, y3, 2, loopCounter_ % apdat_.resResident_.seb[2].GetMaxFrame(), charatr.talk_);
-			} else {
-				int body = apdat_.GetEquipSeb(charatr, 26);
-				apdat_.DrawHuman(g, x3, y3, body, apdat_.GetBodyFrame(charatr, 3, loopCounter_, true, 0), charatr.id_);
+		// A dialog with OK.
+		public bool Push(string message)
+		{
+			return Push(MakeDialog(message));
+		}
+
+		// A dialog with its buttons; its result is read back through dialog_.
+		public bool Push(string message, string buttons)
+		{
+			dialog_ = MakeDialog(message, buttons, 1);
+			return Push(dialog_);
+		}
+
+		public bool Pop(int result)
+		{
+			result_ = result;
+			return Pop();
+		}
+
+		public override bool Init()
+		{
+			base.Init();
+			frame_ = 0;
+			result_ = -1;
+			if (type_ == 0) {
+				textLay_ = new TextLayout();
+				textIdx_ = 0;
+				textLay_.SetText(textAry_[0]);
 			}
+			InitMenu();
+			InitType();
+			SetSoftlabel();
+			return true;
+		}
 
-			y2 = wnd[WNDRET_BOX_BOTTOM] - 21;
-			if (!territoryData_.Check(32)) {
-				/// 権利書
-				apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_LEFT] + 55, y2 - 1, 20, 33);
-				g.SetColor(30, 30, 30);
-				g.DrawString(LF("10,,+1"), "残り", wnd[WNDRET_BOX_LEFT] + 55 + 25, y2);
+		public override bool Resume()
+		{
+			base.Resume();
+			SetSoftlabel();
+			return true;
+		}
 
-				apdat_.DrawNumImage(g, 33, apdat_.save_.ints[33], wnd[WNDRET_BOX_RIGHT] - 55 - 20, y2, 0, 4);
-				g.SetColor(30, 30, 30);
-				g.DrawString(LF("10,,+1"), "枚", wnd[WNDRET_BOX_RIGHT] - 55, y2, 4);
-			} else {
-				g.SetColor(60, 100, 200);
-				g.DrawString(LF("10,,+1"), "攻略費用", 110, y2, 4);
-				g.SetColor(30, 30, 30);
-				if (!apdat_.CheckMoney(territoryData_.cost_)) {
-					g.SetColor(200, 0, 0);
-				}
-				g.DrawString(LF("10,,+1"), YEN(territoryData_.cost_), 130, y2);
+		// The soft labels of the type; on a villager's worn equipment the left one takes it off.
+		public void SetSoftlabel()
+		{
+			int[] labels = configData_[type_ < configData_.Length ? type_ : 0];
+			int left = labels[0];
+			if (type_ == 21 && tabs_[tab_] == 0) {
+				data.Character chara = apdat_.characters_[list1_[page_]];
+				if (select_ < chara.equip_.Length && chara.equip_[select_] != -1) left = 8;
 			}
+			if (type_ == 18 && building_ == null) left = 0;	// 名前: a building's, not a model's
+			if (type_ == 17 && select_ < buildList_[buildCategory_].Length && buildList_[buildCategory_][select_][0] >= 0 && apdat_.chipModels_[buildList_[buildCategory_][select_][1]].Check(64)) left = 7;	// 情報: on a cell that holds a model
+			SetSoftLabel(main.AppData.softLabels_[left], main.AppData.softLabels_[labels[1]]);
+		}
 
-			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-			if (!territoryData_.Check(32)) {
-				if (apdat_.save_.ints[33] > 0) {
-					int[] xywh = DrawCommand(g, "交換する", 120, y, 2, true, 10, true);
-					surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
+		// The items of the menu types.
+		private void InitMenu()
+		{
+			menus_ = null;
+			switch (type_) {
+			case 2:
+				menuHeight_ = 26;
+				AddMenu(11, 1);
+				AddMenu(12, 1);
+				AddMenu(16, 1);
+				AddMenu(18, 1);
+				AddMenu(19, 1);
+				AddMenu(25, 1);
+				AddMenu(10, 1);
+				AddMenu(0, 1);
+				if (GameDefines.ADMOB_ENABLE) AddMenu(36, 1);
+				break;
+			case 3:
+				AddMenu(21, 1);
+				AddMenu(23, 1);
+				AddMenu(24, 1);
+				AddMenu(20, 1);
+				AddMenu(35, 1);
+				break;
+			case 4:
+				AddMenu(1, 1);
+				AddMenu(2, 1);
+				AddMenu(3, 1);
+				AddMenu(4, 1);
+				AddMenu(9, 1);
+				AddMenu(5, 1);
+				break;
+			case 5:
+				AddMenu(13, 1);
+				AddMenu(14, 1);
+				AddMenu(15, 1);
+				AddMenu(17, 1);
+				break;
+			case 6:
+				AddMenu(2, 1);
+				AddMenu(3, 1);
+				AddMenu(22, 1);
+				break;
+			case 16:
+				AddMenu(6, 1);
+				AddMenu(7, 1);
+				AddMenu(8, 1);
+				break;
+			case TYPE_SORT_MENU:
+				for (int i = 26; i <= 34; i++) AddMenu(i, 1);
+				break;
+			}
+		}
+
+		public override void Draw(Graphics g)
+		{
+			base.Draw(g);
+			if ((type_ == 27 || type_ == 30) && apdat_.viewFighters_ == null) return;	//	まだ更新されていない
+			if (type_ == 1 || type_ == 15 || type_ == TYPE_DIALOG2) {
+				DrawDialog(g);
+			} else if (IsMenu()) {
+				g.SetOrigin(x_, y_);
+				DrawMenu(g, type_ == 2 ? 0 : (type_ == TYPE_SORT_MENU ? 2 : 1));
+				g.SetOrigin(0, 0);
+			} else if (type_ == 0) {
+				DrawTalk(g);
+			} else if (type_ == 8) {
+				DrawConfig(g);
+			} else if (type_ == 9) {
+				DrawManual(g);
+			} else if (type_ == 12) {
+				DrawMessage(g);
+			} else if (type_ == 7) {
+				if (frame_ < 17) frame_++;
+				DrawPages(g, "お知らせ", eventIds_.Length);
+			} else if (type_ == 11) {
+				DrawPages(g, "ヘルプ", pagesNum_);
+			} else if (type_ == 10) {
+				DrawSave(g);
+			} else if (type_ == 13) {
+				DrawEnding(g);
+			} else if (type_ == 17) {
+				DrawBuildList(g);
+			} else if (type_ == 18) {
+				DrawFacility(g);
+			} else if (type_ == 19) {
+				DrawSaleItems(g);
+			} else if (type_ == TYPE_REMOVE_AD) {
+				DrawRemoveAd(g);
+			} else if (type_ >= 20 && type_ != TYPE_DIALOG2) {
+				_draw2(g);
+			}
+		}
+
+		// The message and its buttons, the chosen one highlighted.
+		private void DrawDialog(Graphics g)
+		{
+			string[] lines = message_.Replace("<br>", "\n").Split('\n');
+			int h = 24 + lines.Length * 14 + 24;
+			int[] wnd = apdat_.DrawWindow(g, 200, h, 0, null);
+			int y = wnd[WNDRET_BOX_TOP] + 10;
+			g.SetColor(30, 30, 30);
+			foreach (string line in lines) {
+				g.DrawString(LF("10,,+1"), line, 120, y, Graphics.HALIGN_CENTER);
+				y += 14;
+			}
+			y += 8;
+			int w = 200 / selectButtons_.Length;
+			for (int i = 0; i < selectButtons_.Length; i++) {
+				int cx = wnd[WNDRET_BOX_LEFT] + w * i + w / 2;
+				if (i == select_) {
+					g.SetColor(apdat_.COLOR_SELECT_TEXT);
 				} else {
-					g.SetColor(200, 0, 0);
-					g.DrawString("土地の権利証がありません", 120, y, 2);
+					g.SetColor(0, 0, 0);
 				}
-			} else {
-				if (!territoryData_.capture_) {
-					g.SetColor(200, 0, 0);
-					g.DrawString("まだ攻略出来ません", 120, y, 2);
-				} else {
-					g.SetColor(30, 30, 30);
-					int[] xywh = DrawCommand(g, "領地に攻め込む", 120, y, 2, true, 10, true);
-					surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-				}
+				g.DrawString(LF("10,,+1"), selectButtons_[i], cx, y, Graphics.HALIGN_CENTER);
+				surface.GameView.AddTouch(g, 2, cx - w / 2, y - 4, w, 20, 0x20000 | i);
 			}
-		} else if (type_ == 21 || type_ == 28) {
-			int[] wnd = null;
-			if (type_ == 28) {
-				wnd = DrawWindow(g, 218, 186, "人材の登用", 8, 24, 21, WNDFLAG_BOX, page_, list1_.Length);
-			} else {
-				wnd = DrawWindow(g, 218, 202, "村人の情報", 8, 24, 21, WNDFLAG_BOX, page_, list1_.Length);
+		}
+
+		// The tally at the end of a game: rows 0–9 and their total (row 10).
+		private void MakeEndingPoints()
+		{
+			long[] p = new long[11];
+			p[0] = apdat_.save_.lngs[0] / 10;
+			foreach (data.Character c in apdat_.characters_) {
+				if (c.CheckVillage()) p[c.type_ == 3 ? 6 : 1] += 1000 + c.level_ * 100;
 			}
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
+			p[2] = apdat_.map_.buildings_.Size() * 500L;
+			foreach (data.TerritoryData t in apdat_.territoryData_) {
+				if (t.state_ == 2) p[3] += 3000;
+			}
+			foreach (data.LordData l in apdat_.lordData_) {
+				if (l.state_ == 2 && l.type_ != 0) p[4] += 5000;	//	the player's own side is not conquered
+			}
+			foreach (data.ItemData item in apdat_.itemData_) {
+				p[5] += item.stock_ * 10L;
+				if (item.state_ == 3 && item.labTimeMax_ != -1) p[7] += 1000;
+			}
+			p[8] = apdat_.recordReports_[1][0][0] / 10;
+			p[9] = (apdat_.save_.ints[5] + 1) * 1000L;
+			for (int i = 0; i < 10; i++) p[10] += p[i];
+			edPoints_ = p;
+			edEffectPoints_ = new long[p.Length];
+			page_ = 0;
+			select_ = 0;
+		}
 
-			var chara = apdat_.characters_[list1_[page_]];
-			// 0:情報・所持
-			// 1:交渉
-			// 2:修行
-			int tabi = tabs_[tab_];
-
-			DrawScroll(g, wnd, tabs_.Length, 1, 0, 1048576);
-
-			y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-			g.SetColor(0, 0, 0);
-			g.DrawString(chara.name_, 100, y, 2);
-			apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_RIGHT] - TYPE_UPKEEP, y, 23);
-			apdat_.DrawNumImage(g, 32, chara.level_, wnd[WNDRET_BOX_RIGHT], y, 0, 4);
-
-			y = wnd[WNDRET_BOX_TOP] + 9 + 4;
-
-			int x2 = x;
-			int y2 = y;
-			if (tabi == 0 || tabi == 2) {
-				int lineW = 125;
-				if (!Jp()) {
-					lineW += 5;
-				}
-				x2 = x + 60;
-				y2 = y + 35;
-				Human human_ = apdat_.SearchHuman(chara.id_);
-				if (human_ != null) {
-					if (human_.house_ != null) {
-						g.SetClip(wnd[WNDRET_BOX_LEFT] + 3, wnd[WNDRET_BOX_TOP] - 2, 100 - (wnd[WNDRET_BOX_LEFT] + 3), 240f);
-						apdat_.resChip_[0].DrawSeb(g, x2 - 55 - 2, y2 - 28 - 5, human_.house_.model_.seb_, 0);
-						g.ClearClip();
-					}
-				}
-				y2 -= 5;
-				int body = apdat_.GetEquipSeb(chara, 26);
-				apdat_.DrawHuman(g, x2 + 10 - 8, y2, body, apdat_.GetBodyFrame(chara, 3, loopCounter_, false, 0), chara.id_);
-
-				var pet = chara.GetPet();
-				if (pet != null) {
-					body = apdat_.GetEquipSeb(pet, 26);
-					apdat_.DrawHuman(g, x2 + 10 - 8  - 8, y2 + 3, body, apdat_.GetBodyFrame(pet, 3, loopCounter_, false, 0), pet.id_);
-				}
-
-				int pointerX = int.MaxValue;
-				int pointerY = int.MaxValue;
-
-				x2 = wnd[WNDRET_BOX_LEFT] + 10;
-				y2 = y + 24;
-
-				int v = lineW - x2 - 10;
-				y2 += 13;
-
-				for (int n = 0; n < chara.equip_.Length + 1; n++) {
-					int centerX = x2 + 17;
-					g.SetColor(apdat_.COLOR_RULED_LINE);
-					g.DrawRect2(x2 - 1, y2 - 3, v + 2, 18);
-					g.DrawLine(centerX, y2 - 3, centerX, y2 - 2 + 12 + 6 - 2);
-					g.SetColor(255, 255, 255);
-					g.FillRect(x2, y2 - 2, centerX - x2, 16);
-
-					string labelName = "技";
-					if (n < Character.EQUIPNAME_OMIT.Length) {
-						labelName = Character.EQUIPNAME_OMIT[n];
-					}
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), labelName, x2 + ((centerX - x2) / 2) + 1, y2, 2);
-
-					bool selecting = select_ == n && tabi == 0;
-					if (selecting) {
-						g.SetColor(apdat_.COLOR_SELECT_BG);
-						g.FillRect(centerX + 1 + 1, (y2 - 2) + 1, (x2 + v) - (centerX + 1) - 2, 16 - 2);
-						pointerX = x2 - 10;
-						pointerY = y2 + 6;
-					}
-
-					if (tabi == 0) {
-						surface.GameView.AddTouch(g, 3, centerX + 1 + 1, (y2 - 2) + 1, (x2 + v) - (centerX + 1) - 2, 14, 131072 | n, TouchOption.Create().Margin(16, 26, 8, 8));
-					}
-
-					if (selecting) {
-						g.SetColor(apdat_.COLOR_SELECT_TEXT);
-					} else {
-						g.SetColor(30, 30, 30);
-					}
-					if (n < Character.EQUIPNAME_OMIT.Length) {
-						g.DrawString(LF("8,,+2"), (chara.equip_[n] != -1) ? (apdat_.itemData_[chara.equip_[n]].name_) : ("-"), (centerX + ((x2 + v) - centerX) / 2) + 1, y2, 2);
-					} else {
-						if (chara.skill_ == -1) {
-							g.DrawString(LF("8,,+2"), "-", (centerX + ((x2 + v) - centerX) / 2) + 1, y2, 2);
-						} else {
-							var skdat = chara.GetSkill();
-
-							apdat_.resCom_.DrawSeb(g, centerX + 2, y2 - 1, 20, skdat.icon_);
-							g.DrawString(LF("8,,+2"), skdat.name_, centerX + 18, y2);
-						}
-					}
-
-					y2 += 17;
-				}
-
-				x2 = lineW;
-				y2 = y;
-				v = wnd[WNDRET_BOX_RIGHT] - 10 - x2;
-				for (var i = 0; i < Character.OFFDEF_STATUS.Length; ++i) {
-					int status = Character.OFFDEF_STATUS[i];
-
-					int x3 = x2;
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), Character.STATUSNAME_OMIT[status], x3, y2);
-
-					int x4 = x3 + 24 + 2;
-					int right = wnd[WNDRET_BOX_RIGHT] - 10 - 18 - 4;
-					apdat_.DrawRankingGauge(g, x4, y2, right - x4, chara.GetStatus(status), Character.STATUSMAX[status], 1);
-					g.SetColor(30, 30, 30);
-					PushFontSize(g, 10, 1);
-					g.DrawString(LF("10,,+1"), chara.GetStatus(status), wnd[WNDRET_BOX_RIGHT] - 10, y2, 4);
-					BackFontSize(g);
-
-					y2 += 17;
-				}
-
-				g.SetColor(apdat_.COLOR_RULED_LINE);
-				g.DrawLine(x2, y2, x2 + v, y2);
-
-				y2 += 7;
-
-				int ln = 16;
-				if (tabi == 0) {
-					ln = 20;
-					y2 += 2;
-				}
-
-				for (int n = 0; n < Character.MAIN_STATUS.Length; ++n) {
-					int status = Character.MAIN_STATUS[n];
-					int x3 = x2;
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), Character.STATUSNAME[status], x3, y2);
-
-					int x4 = x3 + 24 + 2;
-					int right = wnd[WNDRET_BOX_RIGHT] - 10 - 18 - 4;
-					apdat_.DrawRankingGauge(g, x4, y2, right - x4, chara.GetStatus(status), Character.STATUSMAX[status], 2);
-					g.SetColor(30, 30, 30);
-					PushFontSize(g, 10, 1);
-					g.DrawString(LF("10,,+1"), chara.GetStatus(status), wnd[WNDRET_BOX_RIGHT] - 10, y2, 4);
-					BackFontSize(g);
-					
-					y2 += ln;
-				}
-
-				if (tabi == 2) {
-					y2 -= 1;
-					g.SetColor(apdat_.COLOR_RULED_LINE);
-					g.DrawLine(x2, y2, x2 + v, y2);
-					y2 += 5;
-
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), "費用", x2, y2);
-
-					if (chara.CheckMaxLevel()) {
-						g.SetColor(30, 30, 30);
-						g.DrawString(LF("10,,+1"), "------", wnd[WNDRET_BOX_RIGHT] - 10, y2, 4);
-					} else {
-						int cost = chara.GetLevelUpCost();
-						g.SetColor(30, 30, 30);
-						if (!apdat_.CheckMoney(cost)) {
-							g.SetColor(200, 0, 0);
-						}
-						g.DrawString(LF("10,,+1"), YEN(cost), wnd[WNDRET_BOX_RIGHT] - 10, y2, 4);
-					}
-				}
-
-				apdat_.resCom_.DrawSeb(g, pointerX, pointerY, 11);
-
-				y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-				if (tabi == 2) {
-					if (chara.CheckMaxLevel()) {
-						g.SetColor(60, 100, 200);
-						g.DrawString("最大レベルに達しています", 120, y, 2);
-					} else {
-						g.SetColor(30, 30, 30);
-						int[] xywh = DrawCommand(g, "修行する", 120, y, 2, true, 5, true);
-						surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-					}
-				} else {
-					if (select_ < chara.equip_.Length) {
-						g.SetColor(60, 100, 200);
-						g.DrawString("タッチで装備を変更します", 120, y, 2);
-					} else {
-						var skllDt = chara.GetSkill();
-						if (skllDt == null) {
-							g.SetColor(60, 100, 200);
-							g.DrawString("技能を習得していません", 120, y, 2);
-						} else {
-							g.SetColor(60, 100, 200);
-							g.DrawString(LF("10,,+1"), (!skllDt.Check(2)) ? "個人" : "部隊", wnd[WNDRET_BOX_LEFT], y);
-							g.SetColor(30, 30, 30);
-							g.DrawString2(LF("10,-5,+1"), skllDt.explain_, 144, y, 2);
-						}
-					}
-				}
-			} else if (tabi == 1) {
-				y2 = y - 4;
-				x2 = x + (105 - x) / 2;
-				y2 = y + 15;
-				int[] sprtatr = apdat_.resGame_.seb[24].GetSprite(0, 0);
-				apdat_.resGame_.DrawSeb(g, x2 - sprtatr[4] / 2, y2, 24, 0);
-				y2 += 55;
-				int body = apdat_.GetEquipSeb(chara, 26);
-				apdat_.DrawHuman(g, x2, y2, body, apdat_.GetBodyFrame(chara, 0, loopCounter_, false, 0), chara.id_);
-
-				x2 = 115;
-				y2 = y + 15;
-
-				int v = wnd[WNDRET_BOX_RIGHT] - 10 - x2;
-				for (int i = 0; i < Character.MAIN_STATUS.Length; ++i) {
-					int c = Character.MAIN_STATUS[i];
-					int x3 = x2;
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), Character.STATUSNAME[c], x3, y2);
-
-					int x4 = x3 + 24 + 2;
-					int right = wnd[WNDRET_BOX_RIGHT] - 10 - 18 - 4;
-					apdat_.DrawRankingGauge(g, x4, y2, right - x4, chara.GetStatus(c), Character.STATUSMAX[c], 2);
-					g.SetColor(30, 30, 30);
-					g.DrawString(LF("10,,+1"), chara.GetStatus(c), wnd[WNDRET_BOX_RIGHT] - 10, y2, 4);
-
-					y2 += 17;
-				}
-
-				x2 = 110;
-				y2 = wnd[WNDRET_BOX_BOTTOM] - 24;
-
+		// The tally, row by row as it counts up.
+		private void DrawEnding(Graphics g)
+		{
+			int[] wnd = apdat_.DrawWindow(g, 210, 200, 0, LT("<0>の記録", apdat_.save_.strs[0]));
+			int from = page_ == 0 ? 0 : POINT_PAGE[0];
+			int to = POINT_PAGE[System.Math.Min(page_, 1)];
+			for (int i = from; i < to && i < select_ + 1 && i < edPoints_.Length; i++) {
+				int y = wnd[WNDRET_BOX_TOP] + 24 + (i - from) * 22;
 				g.SetColor(60, 100, 200);
-				g.DrawString(LF("10,,+1"), "交渉費用", x2, y2, 4);
+				g.DrawString(LF("10,,+1"), POINT_NAMES[i], wnd[WNDRET_BOX_LEFT] + 14, y);
 				g.SetColor(30, 30, 30);
-
-				if (!apdat_.CheckMoney(chara.GetCost())) {
-					g.SetColor(200, 0, 0);
-				}
-				g.DrawString(LF("10,,+1"), YEN(chara.GetCost()), x2 + 56, y2, 4);
-
-
-				y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-				g.SetColor(30, 30, 30);
-				int[] xywh = DrawCommand(g, "登用する", 120, y, 2, true, 10, true);
-				surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
+				g.DrawString(LF("10,,+1"), LT("<0>点", main.AppData.CommaSeparate(edEffectPoints_[i])), wnd[WNDRET_BOX_RIGHT] - 14, y, Graphics.HALIGN_RIGHT);
 			}
-		} else if (type_ == 22 || type_ == TYPE_TAKECHARA) {
-			string title = string.Empty;
-			if (type_ == 22) {
-				title = "村人の一覧";
-			} else if (type_ == TYPE_TAKECHARA) {
-				title = "コピーする村人を選択";
+			surface.GameView.AddTouch(g, 2, wnd[0], wnd[1], 210, 200);
+		}
+
+		public static readonly string[] BUILD_CATEGORIES = { "施設", "道", "整備" };
+
+		// What may be built, by category: {kind, model} (kind -1 demolish, -2 move).
+		private void MakeBuildList()
+		{
+			java.util.Vector[] lists = { new java.util.Vector(), new java.util.Vector(), new java.util.Vector() };
+			foreach (data.ChipModel m in apdat_.chipModels_) {
+				if (m == null || m.state_ < 1 || m.price_ <= 0) continue;
+				lists[m.type_ == data.ChipModel.TYPE_ROAD ? 1 : 0].AddElement(new int[] { 0, m.id_ });
 			}
-			int[] wnd = DrawWindow(g, 222, 186, title, 10, 24, 21, WNDFLAG_BOX, page_, tabs_.Length, 1507328);
-
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-
-			DrawCharaList(g, wnd, tabs_[page_], list1_, 7);
-
-			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-			Character chara = null;
-			if (list1_.Length > 0) {
-				chara = apdat_.characters_[list1_[select_]];
+			lists[2].AddElement(new int[] { -1, 0 });
+			lists[2].AddElement(new int[] { -2, 0 });
+			buildList_ = new int[3][][];
+			for (int c = 0; c < 3; c++) {
+				buildList_[c] = new int[lists[c].Size()][];
+				for (int i = 0; i < buildList_[c].Length; i++) buildList_[c][i] = (int[])lists[c].ElementAt(i);
 			}
-			if (tabs_[page_] == 3 && chara != null && chara.skill_ != -1) {
-				var skllDt = chara.GetSkill();
-				g.SetColor(60, 100, 200);
-				g.DrawString(LF("10,,+1"), (!skllDt.Check(2)) ? "個人" : "部隊", wnd[WNDRET_BOX_LEFT], y);
-				g.SetColor(30, 30, 30);
-				g.DrawString2(LF("10,-5,+1"), skllDt.explain_, 144, y, 2);
-			} else if (tabs_[page_] == 8 && chara != null) {
-				g.SetColor(30, 30, 30);
-				g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, wnd[WNDRET_BOX_LEFT] + 5 + (105 - (wnd[WNDRET_BOX_LEFT] + 5)) / 2, y, 2);
-				for (int n = 0; n < 2; n++) {
-					int[] xw = apdat_.GetEvenlyDivisionArea(110, wnd[WNDRET_BOX_RIGHT] - 5, 10, n, 2);
-					int status = 1;
-					if (n == 1) {
-						status = 2;
-					}
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), Character.STATUSNAME[status], xw[0], y);
-					int numImage = TYPE_FORMATION;
-					if ((n == 0 && chara.GetStatus(1) >= chara.GetStatus(2)) || (n == 1 && chara.GetStatus(1) <= chara.GetStatus(2))) {
-						numImage = 34;
-					}
-					apdat_.DrawNumImage(g, numImage, chara.GetStatus(status), xw[1], y + 1, 0, 4);
-				}
-			} else {
-				g.SetColor(60, 100, 200);
-				if (type_ == 22) {
-					g.DrawString("タッチで詳細を見ます", 120, y, 2);
-				} else if (type_ == TYPE_TAKECHARA) {
-					g.DrawString("タッチでコピーします", 120, y, 2);
-				}
-			}
-		} else if (type_ == 31) {
-			int[] wnd = DrawWindow(g, 222, 186, "合戦部隊の編成", 10, 24, 21, WNDFLAG_BOX, page_, tabs_.Length);
+			buildCategory_ = 0;
+		}
 
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-
-			int tabi = tabs_[page_];
-			DrawCharaList(g, wnd, tabi, list1_, 6, selectList_);
-
-			int annualupkeep = apdat_.GetBattleForceMax(lordData_);
-
-			x = wnd[WNDRET_BOX_LEFT] + 5;
-			y = wnd[WNDRET_BOX_BOTTOM] - 19;
-
-			int gensen_pay = 0;
-			int selected_count = 0;
-			bririlin.unity.util.FastVector list = new bririlin.unity.util.FastVector();
-			for (int n = 0; n < selectList_.Length; n++) {
-				if (!selectList_[n]) {
-					continue;
-				}
-				list.AddElement(new java.lang.JInteger(list1_[n]));
-				if (type_ == 31) {
-					gensen_pay += (apdat_.characters_[list1_[n]].GetMarchCost(lordData_));
-				} else {
-					gensen_pay += (apdat_.characters_[list1_[n]].GetCost());
-				}
-				selected_count++;
-			}
-
-			g.SetColor(apdat_.COLOR_RULED_LINE);
-			g.DrawLine(wnd[WNDRET_BOX_LEFT] + 2, y, wnd[WNDRET_BOX_RIGHT] - 3, y);
-			y += 3;
-
+		// The build menu: two columns of what the category holds, with prices.
+		private void DrawBuildList(Graphics g)
+		{
+			if (frame_ < 3) frame_++;
+			int[] wnd = DrawWindow(g, 218, 150, "建設", 8, 24, 21, WNDFLAG_BOX, buildCategory_, BUILD_CATEGORIES.Length);
 			g.SetColor(60, 100, 200);
-			g.DrawString(LF("10,,+1"), "計", x + 1, y, 17);
-			g.SetColor(apdat_.COLOR_RULED_LINE);
-			g.DrawLine(x + 14 + (!Jp() ? 18 : 0), y - 3, x + 14 + (!Jp() ? 18 : 0), (y - 4) + 18);
-			g.DrawLine(x + 90, y - 3, x + 90, (y - 4) + 18);
-
-			int tx = 0;
-			int ax = 0;
-			if (!Jp() && Language.GetLanguageCode() != "en-US") {
-				tx = -10;
-				ax = 2;
+			g.DrawString(LF("10,,+1"), BUILD_CATEGORIES[buildCategory_], 120, GetBoxHeaderY(wnd[WNDRET_BOX_TOP]), Graphics.HALIGN_CENTER);
+			int[][] list = buildList_[buildCategory_];
+			for (int i = scrollValue_ * 2; i < list.Length && i < scrollValue_ * 2 + 6; i++) {
+				int x = wnd[WNDRET_BOX_LEFT] + 6 + (i % 2) * 101;
+				int y = wnd[WNDRET_BOX_TOP] + 6 + (i / 2 - scrollValue_) * 36;
+				string name = list[i][0] == -1 ? "撤去" : (list[i][0] == -2 ? "移動" : apdat_.chipModels_[list[i][1]].name_);
+				g.SetColor(i == select_ ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
+				g.DrawString(LF("10,,+1"), name, x, y);
+				if (list[i][0] >= 0) {
+					int price = apdat_.chipModels_[list[i][1]].price_;
+					g.SetColor(apdat_.CheckMoney(price) ? apdat_.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(200, 0, 0));
+					g.DrawString(LF("10,,+1"), YEN(price), x + 95, y + 16, Graphics.HALIGN_RIGHT);
+				}
+				surface.GameView.AddTouch(g, 2, x, y - 2, 100, 34, 0x20000 | i);
 			}
-
-			g.SetColor(30, 30, 30);
-			if (selected_count > annualupkeep) {
-				g.SetColor(200, 0, 0);
-			}
-
-			PushFontSize(g, 10, 1);
-			g.DrawString(LF("10,,+1"), selected_count, x + 85 - 3 - TYPE_FACILITY_LIST + (!Jp() ? 20 : 0) + tx, y + ((Jp()) ? (0) : (1)), 4);
-			BackFontSize(g);
-			g.SetColor(30, 30, 30);
-			g.DrawString(LF("10,,+1"), LT("/<0>人", annualupkeep), x + 85 - 3 + ax, y, 4);
-
-			gensen_pay += lordData_.GetMarchCost();
-
-			g.SetColor(30, 30, 30);
-			if (!apdat_.CheckMoney(gensen_pay)) {
-				g.SetColor(200, 0, 0);
-			}
-			g.DrawString(LF("10,,+1"), YEN(gensen_pay), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
-
-			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
 			g.SetColor(60, 100, 200);
-			g.DrawString("参加する人を選択してください", 120, y, 2);
-		} else if (type_ == 23 || type_ == 24 || type_ == 25 || type_ == 26) {
-			if (!apdat_.IsTopForm(this)) {
+			g.DrawString(LF("10,,+1"), "←→で種類を切り替え", 120, GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]), Graphics.HALIGN_CENTER);
+		}
+
+		// A facility's info: its name, kind, visitors, profit and upkeep (tab 0), and who came (tab 1).
+		private void DrawFacility(Graphics g)
+		{
+			int[] wnd = DrawWindow(g, 218, 170, building_ == null ? chipModel_.name_ : building_.name_, 8, 24, 21, WNDFLAG_BOX, page_, tabs_.Length);
+			int x = wnd[WNDRET_BOX_LEFT] + 10;
+			int right = wnd[WNDRET_BOX_RIGHT] - 10;
+			int y = wnd[WNDRET_BOX_TOP] + 8;
+			if (tabs_[page_] == 1) {
+				g.SetColor(60, 100, 200);
+				g.DrawString("来た人", 120, GetBoxHeaderY(wnd[WNDRET_BOX_TOP]), Graphics.HALIGN_CENTER);
+				g.SetColor(30, 30, 30);
+				for (int i = scrollValue_; i < ary1_.Size() && i < scrollValue_ + 7; i++, y += 18) {
+					g.DrawString(LF("10,,+1"), (string)ary1_.ElementAt(i), x, y);
+				}
+				if (ary1_.Size() == 0) g.DrawString(LF("10,,+1"), "まだ誰も来ていません", 120, y, Graphics.HALIGN_CENTER);
 				return;
 			}
-			string title = string.Empty;
-			if (type_ == 23) {
-				if (arg1_ == 1) {
-					title = "施設の取得";
-				} else {
-					title = "新しい施設";
-				}
-			} else if (type_ == 24) {
-				title = "新しい村人";
-			} else if (type_ == 25) {
-				title = "新しい商品";
-			} else if (type_ == 26) {
-				title = "新しい装備";
+			string[] names = { "種類", "値段", "来客", "先月の利益", "維持費" };
+			string[] values = {
+				chipModel_.name_,
+				YEN(chipModel_.price_),
+				building_ == null ? "-" : LT("<0>人", building_.GetVisitorNum()),
+				building_ == null || building_.lastMonthProfit_ < 0 ? "-" : YEN(building_.lastMonthProfit_),
+				LT("<0>/月", YEN(chipModel_.upkeep_)),
+			};
+			for (int i = 0; i < names.Length; i++, y += 18) {
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), names[i], x, y);
+				g.SetColor(30, 30, 30);
+				g.DrawString(LF("10,,+1"), values[i], right, y, Graphics.HALIGN_RIGHT);
 			}
-
-			apdat_.DrawWindow(g, 200, 200 - 30, 0, title);
-
-			apdat_.DrawBox(g, 26, 200 - 146, 212, 200 - 1);
-
-			int command_t = eventIds_[page_];
-			int x = 200 - 144;
-			int y = x + 80;
-			int loop = AppData.ClampMin(loopCounter_ - 5, 0);
-
-			resEvents_[command_t].seb[0].DrawFrame(g, 29, x + 2, resEvents_[command_t].img, 0);
-			resEvents_[command_t].DrawSeb(g, 40f, y, 1, loop % resEvents_[command_t].seb[1].GetMaxFrame());
-			resEvents_[command_t].DrawSeb(g, 195f, y, 2, loop % resEvents_[command_t].seb[2].GetMaxFrame());
-
-			int center = 158;
-
-			int side = 0;
-			if (frame_ >= 12) {
-				side = Graph.Easing(-20, 80, 8, frame_ - 12) + 8;
+			if (building_ != null && building_.human_ != null && building_.model_.type_ == data.ChipModel.TYPE_HOUSE) {
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), LT("<0>さんの家", building_.human_.GetCharacter().name_), 120, GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]), Graphics.HALIGN_CENTER);
 			}
-			int y2 = x + TYPE_UPKEEP;
-			if (frame_ < 12) {
-				if (frame_ >= 2) {
-					//背景から迫り出してくる
-					resEvents_[command_t].DrawSeb(g, center, Graph.Easing(y2 - 4, y2, 2, frame_ - 2), 3, 0);
-				}
-			} else {
-				int side2 = side - 8;
-				//枠
-				if (side2 > 0) {
-					g.SetClip(center - side2 - 1, 0f, side2 + 2, 240f);
-					for (int n = -1; n < side2 + 1; n += 8) {
-						resEvents_[command_t].DrawSeb(g, center - side2 + n, y2, 3, 3);
-					}
-					g.ClearClip();
-				}
-				resEvents_[command_t].DrawSeb(g, center, y2, 3, 2);
-				resEvents_[command_t].DrawSeb(g, center - side2, y2, 3, 1);
+		}
+
+		// The products a shop may sell.
+		private void DrawSaleItems(Graphics g)
+		{
+			int[] wnd = DrawWindow(g, 200, 150, "販売する商品", 8, 24, 21, WNDFLAG_BOX);
+			int y = wnd[WNDRET_BOX_TOP] + 8;
+			for (int i = scrollValue_; i < list1_.Length && i < scrollValue_ + 6; i++, y += 18) {
+				g.SetColor(i == select_ ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
+				g.DrawString(LF("10,,+1"), apdat_.itemData_[list1_[i]].name_, wnd[WNDRET_BOX_LEFT] + 10, y);
+				surface.GameView.AddTouch(g, 11, wnd[WNDRET_BOX_LEFT], y - 2, 180, 16, 0x20000 | i);
 			}
+		}
 
-			frame_++;
-			int y3 = AppData.ClampMin(frame_ - 10, 0) * 3;
-			if (y3 >= TYPE_REMOVE_AD) { y3 = TYPE_REMOVE_AD; }
+		// The save: what it came to.
+		private void DrawSave(Graphics g)
+		{
+			int[] wnd = apdat_.DrawWindow(g, 200, 60, 0, "セーブ");
+			g.SetColor(30, 30, 30);
+			g.DrawString(LF("10,,+1"), text_ ?? "セーブしています…", 120, wnd[WNDRET_BOX_TOP] + 26, Graphics.HALIGN_CENTER);
+			if (saveState_ == 2) surface.GameView.AddTouch(g, 2, wnd[0], wnd[1], 200, 60);
+		}
 
-			if (type_ == 23) {
-				var model = apdat_.resChip_[chipModel_.seb_ / 1000];
-				g.SetClip(center - side + 1, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
-				int i = AppData.ClampMin(chipModel_.frame_, 0);
-				int tx = 85;
-				int ty = x + 70 - 29;
-				int w = chipModel_.GetWidthNum(i);
-				int h = chipModel_.GetHeightNum(i);
-				if (w * h == 9) {
-					ty += 29;
-				} else if (w * h >= 6) {
-					ty += 15;
-				}
-				if (w != h) {
-					if (w < h) {
-						tx -= 15;
-					} else {
-						tx += 15;
-					}
-				}
-				apdat_.DrawChipModel(g, chipModel_, tx, ty, false, i, true);
-				g.ClearClip();
-			} else if (type_ == 24) {
-				g.SetClip(center - side, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
-				apdat_.DrawHuman(g, 115, y2 + 30, 4, apdat_.GetBodyFrame(4, loopCounter_), chara_.id_);
-				apdat_.DrawFukidashi(g, 115, y2 + 30 - 35, 6, 0);
-				g.ClearClip();
-			} else if (type_ == 25) {
-				g.SetClip(center - side, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
-				var saleModel = apdat_.chipModels_[itemData_.saleFacility_[0]];
-				g.SetRenderMode(1, 100, 155);
-				apdat_.DrawChipModel(g, saleModel, 70, y2 + 10, false, AppData.ClampMin(saleModel.frame_, 0), true);
-				g.SetRenderMode();
-				int w = Graph.Easing(y2 + 15, y2 - 15, 8, frame_ - 20, 80);
-				apdat_.resCom_.DrawSebAnchor(g, 115f, w, 20, itemData_.GetIcon(), 2);
-				g.ClearClip();
-				if (frame_ >= 27) {
-					int i = frame_ - 27;
-					if (i < apdat_.resCom_.seb[69].GetMaxFrame()) {
-						apdat_.resCom_.DrawSeb(g, 115f, w + 7, 69, i);
-					}
-				}
-			} else if (type_ == 26) {
-				g.SetClip(center - side, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
-				apdat_.DrawResident(g, 95, y2 + 30, 2, frame_, apdat_.characters_[4].talk_);
-				int w = Graph.Easing(y2 + 15, y2 - 15, 8, frame_ - 20, 80);
-				apdat_.resCom_.DrawSebAnchor(g, 115f, w, 20, itemData_.GetIcon(), 2);
-				g.ClearClip();
-
-				if (frame_ >= 27) {
-					int i = frame_ - 27;
-					if (i < apdat_.resCom_.seb[69].GetMaxFrame()) {
-						apdat_.resCom_.DrawSeb(g, 115f, w + 7, 69, i);
-					}
-				}
+		// The connecting overlay while the remove-ads purchase runs; it goes once the purchase has ended.
+		private void DrawRemoveAd(Graphics g)
+		{
+			if (GameDefines.PAYSTATE > 0) {
+				system.form.ConnectForm.DrawConnect(g);
+				return;
 			}
+			GameDefines.cancleConnecting = false;
+			formMan_.Remove(this);
+		}
 
-			g.SetClip(28f, x + 90, 182f, y3);
-			string text = null;
-			if (type_ == 23) {
-				if (arg1_ == 1) {
-					text = LT("<co=3c64c8><0></co>が<br>増えました!!", chipModel_.name_);
-				} else {
-					string before = (chipModel_.Check(128)) ? (string.Empty) : ("新たに");
-					text = LT(before + "<co=3c64c8><0></co>が<br>建築可能になりました!!", chipModel_.name_);
-				}
-			} else if (type_ == 24) {
-				text = LT("<co=3c64c8><0></co>さんが<br>里の仲間になりました!!", chara_.name_);
-			} else if (type_ == 25) {
-				text = LT("<co=3c64c8><0></co>が<br>販売可能になりました!!", itemData_.name_);
-			} else if (type_ == 26) {
-				text = LT("<0> <co=3c64c8><1></co> が<br>購入可能になりました!!", Character.EQUIPNAME_LONG2[itemData_.GetEquipPosition()] + "\t" + itemData_.name_);
-			}
-			TextLayout.Draw(g, text, 28f, x + 90, 182f, 44f, Graphics.GetColorOfRGB(TYPE_FORMATION, 35, 54), 4, 34);
-			g.ClearClip();
-
-			if (frame_ >= 27) {
-				apdat_.resCom_.seb[TYPE_TRAVELER].Draw(g, 203f, x + 145, apdat_.resCom_.img, -1);
-			}
-			surface.GameView.AddTouch(2);
-		} else if (type_ == 27) {
-			int[] wnd = DrawWindow(g, 218, 186, "勢力情報", 8, 24, 21, WNDFLAG_BOX, page_, list1_.Length);
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-
-			var lordDt = apdat_.lordData_[list1_[page_]];
-
-			bool capture = (lordDt != apdat_.lordGeneral_ && lordDt.state_ == 2);
-
-			// 部隊内容
-			y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-			if (lordDt.kamon_ != -1) {
-				apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_LEFT], y - 5, 22, lordDt.kamon_);
+		// The talk window: the speaker's name and the page shown so far.
+		private void DrawTalk(Graphics g)
+		{
+			int[] wnd = apdat_.DrawWindow(g, 220, 70, 80, null);
+			if (humanCharaIndex_ >= 0 && humanCharaIndex_ < apdat_.characters_.Length) {
+				g.SetColor(60, 100, 200);
+				g.DrawString(LF("10,,+1"), apdat_.characters_[humanCharaIndex_].name_, wnd[WNDRET_BOX_LEFT] + 8, wnd[WNDRET_BOX_TOP] + 4);
 			}
 			g.SetColor(30, 30, 30);
-			g.DrawString(lordDt.fname_, 120, y, 2);
+			textLay_.Draw(g, wnd[WNDRET_BOX_LEFT] + 8, wnd[WNDRET_BOX_TOP] + 20);
+			surface.GameView.AddTouch(g, 1, 0, 0, 240, 400, 20);
+		}
 
-			y = wnd[WNDRET_BOX_TOP] + 8;
-			int z = wnd[WNDRET_BOX_TOP] + 7;
-			int zlen = 55;
-			for (int i = 0; i < 4; ++i) {
+		// Menus and popups: forms that a menu's choice closes together.
+		public bool IsMenu()
+		{
+			return type_ == 2 || type_ == 3 || type_ == 4 || type_ == 5 || type_ == 6 || type_ == 16 || type_ == TYPE_SORT_MENU;
+		}
 
-				int[] xw = apdat_.GetEvenlyDivisionArea(wnd[WNDRET_BOX_LEFT] + 5, wnd[WNDRET_BOX_RIGHT] - 5, 1, i, 4);
-				int power = lordDt.GetSoldierPowerMax(i);
-				int tatp = xw[0];
-				int side = xw[1] - xw[0];
+		//------------------------------------------------------------------
+		//	窓
+		public int[] DrawWindow(Graphics g, int w, int h, string title, int sidePad, int headerH, int footerH, int flags)
+		{
+			return DrawWindow(g, w, h, title, sidePad, headerH, footerH, flags, -1, 0, 0);
+		}
 
-				int max = 60;
-				if (!lordDt.CheckCorpsBattle()) {
-					max = TYPE_UPKEEP;
-				}
+		public int[] DrawWindow(Graphics g, int w, int h, string title, int sidePad, int headerH, int footerH, int flags, int page, int pageNum)
+		{
+			return DrawWindow(g, w, h, title, sidePad, headerH, footerH, flags, page, pageNum, 0x100000);
+		}
 
-				MakeZStageObject(apdat_.stageData_[lordDt.field_], tatp, z, side, zlen, max, 0);
+		// A window with its title, a header line, the box and a footer line; with pages, the page and its arrows.
+		public int[] DrawWindow(Graphics g, int w, int h, string title, int sidePad, int headerH, int footerH, int flags, int page, int pageNum, int touchType)
+		{
+			if (pageNum > 1) title = title + " " + (page + 1) + "/" + pageNum;
+			int[] outer = apdat_.DrawWindow(g, w, h, 0, title);
+			int[] ret = new int[7];
+			ret[WNDRET_LEFT] = outer[0];
+			ret[WNDRET_WIDTH] = w;
+			ret[WNDRET_BOX_LEFT] = outer[0] + sidePad;
+			ret[WNDRET_BOX_TOP] = outer[1] + headerH;
+			ret[WNDRET_BOX_RIGHT] = outer[2] - sidePad;
+			ret[WNDRET_BOX_BOTTOM] = outer[3] - footerH;
+			ret[WNDRET_BOX_WIDTH] = ret[WNDRET_BOX_RIGHT] - ret[WNDRET_BOX_LEFT];
+			if ((flags & WNDFLAG_BOX) != 0) {
+				apdat_.DrawBox(g, ret[WNDRET_BOX_LEFT], ret[WNDRET_BOX_TOP], ret[WNDRET_BOX_RIGHT], ret[WNDRET_BOX_BOTTOM]);
+			}
+			if (pageNum > 1) {
+				surface.GameView.AddTouch(g, 1, outer[0] - 8, outer[1] - 8, 16, 16, 16);
+				surface.GameView.AddTouch(g, 1, outer[2] - 8, outer[1] - 8, 16, 16, 18);
+			}
+			return ret;
+		}
 
-				if (power > 0) {
-					if (!capture) {
-						if (apdat_.viewFighters_.elementData[i] != null) {
-							Fighter f = (Fighter)apdat_.viewFighters_.elementData[i];
-							if (lordDt.type_ == 1 || lordDt.type_ == 5) {
-								f.flagNo_ = lordDt.flagNo_;
-							}
-							f.UpdatePaintInfo(tatp + side / 3, z + zlen - 2);
-							for (int n = 0; n < f.paintNum_; n++) {
-								int[] paint = f.paintInfo_[n];
-								if (paint[1] == -1) {
-									paint[1] = 2000 + i;
-								}
-								apdat_.InsertGameObject(0, paint[0], paint[1], paint[2], paint[3], paint[4], paint[5], paint[6], 0, paint[8]);
-							}
-						}
-					}
-				}
+		public int GetBoxHeaderY(int boxTop)
+		{
+			return boxTop - 14;
+		}
 
-				apdat_.Zsort(0);
-				g.SetClip(tatp, z, side, zlen);
-				apdat_.DrawZSortObjects(g, 0);
-				g.ClearClip();
+		public int GetBoxFooterY(int boxBottom)
+		{
+			return boxBottom + 4;
+		}
 
-				g.SetColor(30, 30, 30);
-				g.DrawRect2(tatp, z, side, zlen);
+		// A button; returns its area {x, y, w, h}.
+		public int[] DrawCommand(FontSpec font, Graphics g, string s, int x, int y, int anchor, bool selected, int pad, bool hilite)
+		{
+			int w = g.StringWidth(font, s) + pad * 2;
+			int left = anchor == Graphics.HALIGN_CENTER ? x - w / 2 : (anchor == Graphics.HALIGN_RIGHT ? x - w : x);
+			if (hilite) {
+				g.SetColor(apdat_.COLOR_SELECT_BG);
+				g.FillRect(left, y - 1, w, 14);
+			}
+			g.SetColor(selected ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
+			g.DrawString(font, s, left + w / 2, y, Graphics.HALIGN_CENTER);
+			return new int[] { left, y - 2, w, 16 };
+		}
 
-				if (!capture) {
-					if (power == 0) {
-						g.SetColor(0, 0, 0);
-						g.SetRenderMode(1, 28, 128);
-						g.FillRect(tatp + 1, z + 1, side - 2, zlen - 2);
-						g.SetRenderMode();
-					} else {
-						g.SetColor(255, 255, 255);
-						g.DrawStringBold(LF("10,,+1"), LordData.SOLDIERTYPENAMES_LONG[i], tatp + side / 2, z + 3, Graphics.GetColorOfRGB(30, 30, 30), 2);
-						apdat_.DrawForceNum(g, lordDt.GetSoldierPowerMax(i), tatp + side - 2, z + zlen - 2, 68);
-					}
+		public int[] DrawCommand(FontSpec font, Graphics g, string s, int x, int y, int anchor, bool selected, bool hilite)
+		{
+			return DrawCommand(font, g, s, x, y, anchor, selected, 2, hilite);
+		}
+
+		public int[] DrawCommand(Graphics g, string s, int x, int y, int anchor, bool selected, int pad, bool hilite)
+		{
+			return DrawCommand(LF("10,,+1"), g, s, x, y, anchor, selected, pad, hilite);
+		}
+
+		public int[] DrawCommand(Graphics g, string s, int x, int y, int width, int anchor, bool selected, bool hilite)
+		{
+			int[] area = DrawCommand(LF("10,,+1"), g, s, x + (anchor == Graphics.HALIGN_CENTER ? width / 2 : 0), y, anchor, selected, 2, hilite);
+			return area;
+		}
+
+		public void PushFontSize(Graphics g, int size, int mode)
+		{
+			fontSizeBak_ = g.GetFont().size_;
+			g.SetFont(new FontSpec(size, 0, 0));
+		}
+
+		public void BackFontSize(Graphics g)
+		{
+			g.SetFont(new FontSpec(fontSizeBak_, 0, 0));
+		}
+
+		private void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand)
+		{
+			DrawScroll(g, wnd, num, showMax, expand, 0x20000);
+		}
+
+		// An equipment's stats on one line.
+		public void DrawEquipItemSpeck(Graphics g, int[] wnd, int y, data.ItemData item)
+		{
+			if (item == null) return;
+			g.SetColor(30, 30, 30);
+			string s = "";
+			for (int i = 0; i < item.equipStatus_.Length; i++) {
+				if (item.equipStatus_[i] != 0) s += data.Character.STATUSNAME_2CHARA[i] + "+" + item.equipStatus_[i] + " ";
+			}
+			g.DrawString(LF("10,,+1"), s.Trim(), 120, y, Graphics.HALIGN_CENTER);
+		}
+
+		// The scenery of a battle field in the z-list, for a preview in the rect (x, z, w, depth): the field's
+		// first placements, repeated at their intervals, up to objMax objects.
+		private void MakeZStageObject(data.StageData stage, int x, int z, int w, int depth, int objMax, int zlist)
+		{
+			int n = 0;
+			foreach (int[][] layer in stage.objects_) {
+				int[] placement = layer[0];
+				if (placement.Length < 4 || placement[0] == -1) continue;
+				data.StageObjectData obj = apdat_.stageObjectData_[placement[0]];
+				int step = placement[3] > 0 ? placement[3] / 4 : w;
+				for (int px = placement[1] / 4; px < w && n < objMax; px += System.Math.Max(step, 8), n++) {
+					int oz = placement[2] == 0 ? obj.coord_[1] : placement[2];
+					apdat_.InsertGameObject(zlist, 6, -1, -oz * 100 - 1000 * obj.type_, 0, obj.image_[0], x + px, z + depth - oz / 4);
 				}
 			}
+		}
 
-			y = z + zlen + 8;
-			if (lordDt == apdat_.lordGeneral_) {
-				g.SetColor(60, 100, 200);
-				g.DrawString(LF("10,,+1"), "領国", wnd[WNDRET_BOX_LEFT] + 10, y);
-				g.SetColor(30, 30, 30);
-				g.DrawString(LF("10,,+1"), LT("<0>ヶ国", apdat_.GetConquestTotal()), 95, y, 4);
+		// The picture of the page's event (a blank placeholder bank).
+		public void SetEvent(int page)
+		{
+			int id = eventIds_[page];
+			if (resEvents_[id] == null) resEvents_[id] = new ResourceManager(null, null, null, null, null, null, null);
+		}
 
-				// 将軍が攻め込んでいる勢力
-				string warLordName = LT("状態");
-				g.SetColor(60, 100, 200);
-				g.DrawString(LF("10,,+1"), warLordName, 105, y);
-				int px = 105 + g.GetFont(null).StringWidth(LF("10,,+1"), warLordName) + 3;
-				string stateWord = "待機中";
-				g.SetColor(30, 30, 30);
-				if (apdat_.warLord_ != -1) {
-					stateWord = LT("<0>征伐", apdat_.lordData_[apdat_.warLord_].name_);
-				}
-				TextLayout.Draw(LF("10,,+1"), g, stateWord, px, y, wnd[WNDRET_BOX_RIGHT] - 10 - px, 12, g.GetColor(), 0, 36);
+		// The war party is set: its members join, and against a daimyo or the Tokugawa the army marches on the world map.
+		public void WarReady(data.LordData enemy, int[] charaIds)
+		{
+			apdat_.warBattleForce_ = charaIds;
+			foreach (data.Character c in apdat_.characters_) c.join_ = false;
+			foreach (int id in charaIds) apdat_.characters_[id].join_ = true;
+			apdat_.warLord_ = enemy.id_;
+			apdat_.warMarchTime_ = 0;
+			apdat_.warMarchTimeMax_ = -1;
+			apdat_.warMarching_ = enemy.type_ == 1 || enemy.type_ == 5;
+		}
 
-				y = wnd[WNDRET_BOX_BOTTOM] - 35;
-
-				var nanami = apdat_.characters_[0];
-				apdat_.DrawResident(g, wnd[WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, loopCounter_, nanami.id_);
-				TextLayout.Draw(LF("10,,+1"), g, LT("幕府軍の部隊内容です<br>里から <co=30,30,30><0>名</co> 参加可能です", apdat_.GetBattleForceMax(lordDt)),
-					wnd[WNDRET_BOX_LEFT] + 35, y, wnd[WNDRET_BOX_RIGHT] - 5 - (wnd[WNDRET_BOX_LEFT] + 35), 28, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
-
-			} else if (lordDt.type_ == 2) {
-				y = wnd[WNDRET_BOX_BOTTOM] - 35;
-
-				var nanami = apdat_.characters_[0];
-				apdat_.DrawResident(g, wnd[WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, loopCounter_, nanami.id_);
-				TextLayout.Draw(LF("10,,+1"), g, LT("道が狭いので幕府は不参加<br>里から <co=30,30,30><0>名</co> 参加可能です", apdat_.GetBattleForceMax(lordDt)),
-					wnd[WNDRET_BOX_LEFT] + 35, y, wnd[WNDRET_BOX_RIGHT] - 5 - (wnd[WNDRET_BOX_LEFT] + 35), 28, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
-
-			} else if (lordDt.type_ == 4) {
-				int bottomY = wnd[WNDRET_BOX_BOTTOM] - 35;
-
-				var nanami = apdat_.characters_[0];
-				apdat_.DrawResident(g, wnd[WNDRET_BOX_LEFT] + 15, bottomY + 16 + 12 + 3, 1, 1, nanami.id_);
-				TextLayout.Draw(LF("10,,+1"), g, "道が狭いので幕府は不参加", wnd[WNDRET_BOX_LEFT] + 35, bottomY + 16, wnd[WNDRET_BOX_RIGHT] - 5 - (wnd[WNDRET_BOX_LEFT] + 35), 12, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
-
-			} else if (lordDt.type_ == 3) {
-				apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_LEFT] + 10 + 7, y - 1, 23, 0);
-				apdat_.DrawNumImage(g, 32, apdat_.save_.ints[TYPE_UPKEEP], wnd[WNDRET_BOX_LEFT] + 70, y - 1, 0, 4);
-				g.SetColor(60, 100, 200);
-				g.DrawString("報酬", 125, y);
-				g.SetColor(30, 30, 30);
-				g.DrawString(YEN(apdat_.GetImperialBonus()), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
-
-				y = wnd[WNDRET_BOX_BOTTOM] - 35;
-
-				var nanami = apdat_.characters_[0];
-				apdat_.DrawResident(g, wnd[WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, loopCounter_, nanami.id_);
-				TextLayout.Draw(LF("10,,+1"), g, LT("国王と模擬戦を行います<br>里から <co=30,30,30><0>名</co> 参加可能です", apdat_.GetBattleForceMax(lordDt)),
-					wnd[WNDRET_BOX_LEFT] + 35, y, wnd[WNDRET_BOX_RIGHT] - 5 - (wnd[WNDRET_BOX_LEFT] + 35), 28, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
-
-			} else if (lordDt.type_ == 5) {
-				var nanami = apdat_.characters_[0];
-				apdat_.DrawResident(g, wnd[WNDRET_BOX_LEFT] + 15, y + 16 + 16 + 12, 2, loopCounter_, nanami.id_);
-				TextLayout.Draw(LF("10,,+1"), g, "天下分け目の最終決戦です!!<br>徳川の野望を打ち砕き、<br>真の平和を実現させましょう!!",
-					wnd[WNDRET_BOX_LEFT] + 35, y, wnd[WNDRET_BOX_RIGHT] - 5 - (wnd[WNDRET_BOX_LEFT] + 35), 44, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
-
+		//------------------------------------------------------------------
+		//	タッチ
+		public override int GetTouchValue(int tag, int index)
+		{
+			if (type_ == 8 && GetConfigValue(tag) != -1 && (tag & 0xFFFF) == 0 && tag >= 0x200000) return GetConfigValue(tag);
+			switch (tag & unchecked((int)0xFFFF0000)) {
+			case 0x20000:
+				return select_;
+			case 0x40000:
+				return scrollValue_;
+			case 0x100000:
+				return tab_;
+			case 0x170000:
+				return page_;
 			}
+			return base.GetTouchValue(tag, index);
+		}
 
-			// 褒賞品
-			if ((lordDt != apdat_.lordGeneral_ && lordDt.type_ == 1) || lordDt.type_ == 4) {
-				int top = y;
-				int h = 18;
-				int end = 3;
-				int left = wnd[WNDRET_BOX_LEFT] + 10 + 24 + 9 + (!Jp() ? 14 : 0);
-				if (lordDt.type_ == 4) {
-					end = 2;
-				}
-
-				int ny = top - 4;
-				for (int n = 0; n < end; n++, ny += h - 1) {
-					int right = wnd[WNDRET_BOX_RIGHT] - 10 - 1;
-
-					ItemData item = null;
-					if (n < lordDt.winItems_.Length && lordDt.winItems_[n][0] != -1) {
-						item = apdat_.itemData_[lordDt.winItems_[n][0]];
-					}
-
-					g.SetColor(apdat_.COLOR_RULED_LINE);
-					g.DrawRect(wnd[WNDRET_BOX_LEFT] + 10, ny, 33 + (!Jp() ? 14 : 0), h - 1);
-					g.SetColor(apdat_.COLOR_RULED_LINE);
-					g.DrawRect(left, ny, right - left, h - 1);
-
-					if (n >= lordDt.winItems_.Length) {
-						continue;
-					}
-
-					string category = string.Empty;
-					if (item == null || !item.Check(8)) {
-						category = "財宝";
-					} else {
-						category = "お店";
-					}
-
-					g.SetColor(60, 100, 200);
-					g.DrawString(LF("10,,+1"), category, wnd[WNDRET_BOX_LEFT] + 10 + 5 + 12 + (!Jp() ? 14 : 0) / 2, ny + 3, 2);
-
-					if (item != null) {
-						apdat_.resCom_.DrawSeb(g, left + 2, ny + 3 - 1, 20, item.icon_);
-						g.SetColor(30, 30, 30);
-						g.DrawString(LF("10,,+1"), item.name_, left + 2 + 20, ny + 3);
-					} else {
-						apdat_.resCom_.DrawSeb(g, left + 2, ny + 3 - 1, 20, 300);
-						g.SetColor(30, 30, 30);
-						g.DrawString(LF("10,,+1"), YEN(lordDt.winItems_[n][1]), left + 2 + 20, ny + 3);
-					}
-				}
+		public override void SetTouchValue(int tag, int value)
+		{
+			if (type_ == 8 && tag >= 0x200000 && GetConfigValue(tag) != -1) {
+				SetConfigValue(tag, value);
+				return;
 			}
-
-			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-			if (lordDt.id_ == 0) {
-				g.SetColor(30, 30, 30);
-				int[] xywh = DrawCommand(g, "兵力を増強する", 120, y, 2, true, 10, true);
-				surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-			} else if (lordDt.type_ == 2) {
-				g.SetColor(30, 30, 30);
-				int[] xywh = DrawCommand(g, "退治する", 120, y, 2, true, 10, true);
-				surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-			} else if (lordDt.type_ == 4) {
-				g.SetColor(30, 30, 30);
-				int[] xywh = DrawCommand(g, "鎮圧する", 120, y, 2, true, 10, true);
-				surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-			} else if (lordDt.type_ == 3) {
-				if (apdat_.save_.ints[53] <= 0) {
-					g.SetColor(30, 30, 30);
-					int[] xywh = DrawCommand(g, "鍛錬する", 120, y, 2, true, 10, true);
-					surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-				} else {
-					int i = 172800;
-					g.SetColor(30, 30, 30);
-					TextLayout.Draw(g, LT("演習場の準備 <co=60,100,200><0>%</co> 完了", (i - apdat_.save_.ints[53]) * 100 / i), wnd[WNDRET_LEFT] + 5, y, wnd[WNDRET_WIDTH] - 10, 12, g.GetColor(), 0, 34);
-				}
-			} else {
-				if (apdat_.warLord_ == -1) {
-					if (lordDt.state_ == 1) {
-						g.SetColor(30, 30, 30);
-						if (lordDt.type_ == 5) {
-							int[] xywh = DrawCommand(g, "徳川家と決戦を行う", 120, y, 2, true, 10, true);
-							surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-						} else {
-							int[] xywh = DrawCommand(g, "攻略を進言する", 120, y, 2, true, 10, true);
-							surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3]);
-						}
-					} else if (lordDt.state_ == 2) {
-						g.SetColor(60, 100, 200);
-						TextLayout.Draw(g, "この勢力は攻略済みです", wnd[WNDRET_LEFT] + 5, y, wnd[WNDRET_WIDTH] - 10, 12, g.GetColor(), 0, 34);
-					}
-				} else {
-					g.SetColor(30, 30, 30);
-					int per = 100;
-					if (apdat_.warMarchTimeMax_ != -1) {
-						per = apdat_.warMarchTime_ * 100 / apdat_.warMarchTimeMax_;
-					}
-					TextLayout.Draw(g, LT("<0>領へ <co=60,100,200><1>%</co> 進軍中", apdat_.lordData_[apdat_.warLord_].name_ + "\t" + per), wnd[WNDRET_LEFT] + 5, y, wnd[WNDRET_WIDTH] - 10, 12, g.GetColor(), 0, 34);
-				}
+			switch (tag & unchecked((int)0xFFFF0000)) {
+			case 0x20000:
+				select_ = value;
+				return;
+			case 0x40000:
+				scrollValue_ = value;
+				return;
+			case 0x100000:
+				tab_ = value;
+				return;
+			case 0x170000:
+				page_ = value;
+				return;
+			case 0x110000:
+			case 0x120000:
+			case 0x130000:
+				apdat_.save_.ints[35 + (tag >> 16) - 0x11] = value;	//	a material's sale permit
+				return;
+			case 0x150000:
+				apdat_.characters_[value >> 8].formation_ = value & 0xFF;	//	a member's formation (id << 8 | formation)
+				return;
 			}
-		} else if (type_ == 29) {
-			int[] wnd = DrawWindow(g, 218, 186, "かぼちゃ家", 8, 24, 21, WNDFLAG_BOX, page_, tabs_.Length);
-
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-
-			int tabi = tabs_[page_];
-			var list = qary1_[page_];
-
-			DrawScroll(g, wnd, list.Size(), 6, 0, 131072);
-
-			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString("価格", wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
-			int tx = wnd[WNDRET_BOX_RIGHT] - 95;
-			int ax = wnd[WNDRET_BOX_RIGHT] - (95 - 30);
-			if (mode_ == 0) {
-				g.DrawString("所有", ax - 10, y, 2);
-			} else {
-				g.DrawString("攻撃", tx, y, 2);
-				g.DrawString("防御", ax, y, 2);
-			}
-			tx += 2;
-			ax -= 2;
-
-			apdat_.DrawResident(g, x, y + 15, 1, 1, apdat_.characters_[4].talk_);
-			if (tabs_[page_] == -1) {
-				g.DrawString("全て", x + 20, y);
-			} else if (tabs_[page_] == -2) {
-				g.DrawString("その他", x + 20, y);
-			} else {
-				g.DrawString(ItemData.CATEGORYNAMES[tabs_[page_]], x + 20, y);
-			}
-
-			y = wnd[WNDRET_BOX_TOP] + 7;
-			for (int n = scrollValue_; n < scrollValue_ + 6; n++) {
-				if (n >= list.Size()) {
-					break;
-				}
-				int itemId = ((java.lang.JInteger)list.ElementAt(n)).IntValue();
-				var dat1 = apdat_.itemData_[itemId];
-
-				int color = (select_ != n) ? (Graphics.GetColorOfRGB(30, 30, 30)) : (apdat_.COLOR_SELECT_TEXT);
-				if (select_ == n) {
-					int x2 = x + 20;
-					g.SetColor(apdat_.COLOR_SELECT_BG);
-					g.FillRect(x2 - 1, y - 1, wnd[WNDRET_BOX_RIGHT] - 10 - x2 + 2, 14);
-				}
-
-				int x3 = x + 20;
-				surface.GameView.AddTouch(g, 11, x3 - 1, y - 1, wnd[WNDRET_BOX_RIGHT] - 10 - x3 + 2, 14, 131072 | n, TouchOption.Create(16));
-				g.SetColor(color);
-				g.DrawString(LF("10,,+1"), dat1.name_, x + 20, y, 17);
-				g.SetColor(!apdat_.CheckMoney(dat1.price_) ? (Graphics.GetColorOfRGB(200, 0, 0)) : (color));
-				g.DrawString(LF("10,,+1"), YEN(dat1.price_), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
-				apdat_.DrawIcon(g, x, y - 3, dat1.icon_);
-				if (dat1.new_) {
-					apdat_.resCom_.DrawSeb(g, x - 6, y - 2, 28);
-				}
-				if (mode_ == 1) {
-					if (dat1.CheckEquip()) {
-						if (dat1.equipStatus_[4] != 0) {
-							if (dat1.equipStatus_[4] < 0) {
-								g.SetColor(200, 0, 0);
-							} else {
-								g.SetColor(30, 30, 30);
-							}
-							g.DrawString(LF("10,,+1"), dat1.equipStatus_[4], tx, y, 2);
-						}
-						if (dat1.equipStatus_[5] != 0) {
-							if (dat1.equipStatus_[5] < 0) {
-								g.SetColor(200, 0, 0);
-							} else {
-								g.SetColor(30, 30, 30);
-							}
-							g.DrawString(LF("10,,+1"), dat1.equipStatus_[5], ax, y, 2);
-						}
-					}
-				} else if (mode_ == 0) {
-					int total = dat1.stock_;
-					if (dat1.CheckEquip()) {
-						int equippos = dat1.GetEquipPosition();
-						for (int i = 0; i < apdat_.characters_.Length; ++i) {
-							var chara = apdat_.characters_[i];
-							if (chara == null) {
-								continue;
-							}
-							if (!(chara.CheckVillage())) {
-								continue;
-							}
-							if (chara.equip_[equippos] != dat1.id_) {
-								continue;
-							}
-							total++;
-						}
-					}
-					g.SetColor(30, 30, 30);
-					g.DrawString(LF("10,+6,+1"), total, ax - 10, y, 2);
-				}
-
-				if (select_ == n) {
-					apdat_.resCom_.seb[11].Draw(g, x - 10, y + 6, apdat_.resCom_.img, -1);
-				}
-
-				y += 16;
-
-				if (dat1.new_) {
-					list2_[dat1.id_]++;
-				}
-			}
-			if (list.Size() == 0) {
-				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-				g.DrawString(LF("10,,+1"), "在庫切れです", 120f, y, 2);
-			}
-
-			y = wnd[WNDRET_BOX_BOTTOM] - 21;
-
-			// 装備アイテムなら
-			ItemData item_ = null;
-			if (select_ < list.Size()) {
-				item_ = apdat_.itemData_[((java.lang.JInteger)list.ElementAt(select_)).IntValue()];
-			}
-			if (item_ != null && item_.CheckEquip()) {
-				DrawEquipItemSpeck(g, wnd, y, item_);
-			} else {
-				g.SetColor(apdat_.COLOR_RULED_LINE);
-				g.DrawLine(wnd[WNDRET_BOX_LEFT] + 2, y, wnd[WNDRET_BOX_RIGHT] - 3, y);
-				g.SetColor(60, 100, 200);
-				if (item_ != null) {
-					g.DrawString2(LF("10,,+1"), item_.explain_, 120, y + 4, 2);
-				}
-			}
-
-			x = wnd[WNDRET_BOX_LEFT] + 5;
-			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-			if (item_ != null && item_.CheckEquip()) {
-				g.SetColor(60, 100, 200);
-				g.DrawString2(item_.explain_, 120, y, 2);
-			} else {
-				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString("タッチで購入します", 120f, y, 2);
-			}
-		} else if (type_ == 30) {
-			int[] wnd = DrawWindow(g, 218, 186, "合戦参加者", 8, 24, 21, WNDFLAG_BOX);
-
-			var lordDt = lordData_;
-			var stage = apdat_.stageData_[lordDt.field_];
-
-			int x = wnd[WNDRET_BOX_LEFT] + 10;
-			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
-
-			g.SetColor(60, 100, 200);
-			g.DrawString("合戦に参加する人を選びましょう", 120, y, 2);
-
-			y = wnd[WNDRET_BOX_TOP] + 7;
-			int zlen = 20 + 20 + 20;
-			int z = y;
-			int v = wnd[WNDRET_BOX_WIDTH] - 20;
-
-			g.SetColor(0, 0, 0);
-			g.DrawRect2(x - 1, z - 1, v + 2, zlen + 2);
-
-			int max = TYPE_UPKEEP;
-			if (stage.lines_ <= 3) {
-				max = 15;
-			}
-
-			MakeZStageObject(stage, x, z, v, zlen, max, 0);
-
-			int baseY = z + zlen + 20;
-
-			int tempx = 0;
-			int tempz = 0;
-
-			for (int n = 0; n < qlist1_.Length; n++) {
-				tempx = 120 + qlist1_[n][0];
-				tempz = 35 + qlist1_[n][1];
-				apdat_.InsertGameObject(0, 13, -1, -((tempz + 100) * 100), 1, 0, tempx, baseY - tempz);
-
-				if (n < apdat_.viewFighters_.elementCount) {
-					Fighter f = (Fighter)apdat_.viewFighters_.elementData[n];
-					f.x_ = tempx;
-					f.z_ = tempz;
-
-					f.UpdatePaintInfo(0, baseY);
-					for (int nn = 0; nn < f.paintNum_; ++nn) {
-						int[] paint = f.paintInfo_[nn];
-						if (paint[1] == -1) {
-							paint[1] = 2000 + n;
-						}
-						paint[2] = 10000 * 100;
-
-						apdat_.InsertGameObject(0, paint[0], paint[1], paint[2], paint[3], paint[4], paint[5], paint[6], 0, paint[8]);
-					}
-				}
-			}
-
-			apdat_.Zsort(0);
-			g.ClipRect(x, z, v, zlen, true);
-			apdat_.DrawZSortObjects(g, 0);
-			g.ClearClip();
-
-			y = y + zlen + 5;
-
-			for (int n = 0; n < 4; n++) {
-				var wwww = apdat_.GetEvenlyDivisionArea(wnd[WNDRET_BOX_LEFT] + 10, wnd[WNDRET_BOX_RIGHT] - 10, 0, n, 4);
-				int xx = wwww[0] + (wwww[1] - wwww[0]) / 2;
-
-				// 兵種ごとの人数
-				int sum = 0;
-				for (int nn = 0; nn < apdat_.viewFighters_.elementCount; nn++) {
-					Fighter ff = (Fighter)apdat_.viewFighters_.elementData[nn];
-					if (ff.GetCharacter().GetSoldierType() == n) {
-						sum++;
-					}
-				}
-
-				g.SetColor(60, 100, 200);
-				g.DrawString(LordData.SOLDIERTYPENAMES[n], xx, y, 2);
-				if (sum > 0) {
-					apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, ";", sum, string.Empty, xx, y + 16, 2, 2);
-				}
-			}
-
-			y = wnd[WNDRET_BOX_BOTTOM] - 22;
-			g.SetColor(apdat_.COLOR_RULED_LINE);
-			g.DrawLine(wnd[WNDRET_BOX_LEFT] + 2, y, wnd[WNDRET_BOX_RIGHT] - 3, y);
-			y += 5;
-			g.SetColor(60, 100, 200);
-			g.DrawString("進軍費用", wnd[WNDRET_BOX_LEFT] + TYPE_UPKEEP, y);
-
-			int marchCost = lordDt.GetMarchCost(list1_);
-			if (apdat_.CheckMoney(marchCost)) {
-				g.SetColor(30, 30, 30);
-			} else {
-				g.SetColor(200, 0, 0);
-			}
-			g.DrawString(YEN(marchCost), wnd[WNDRET_BOX_RIGHT] - TYPE_UPKEEP, y, 4);
-
-			x = wnd[WNDRET_BOX_LEFT] + 5;
-			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-
-			for (int n = 2; n >= 0; n--) {
-				var xw = apdat_.GetEvenlyDivisionArea(wnd[WNDRET_BOX_LEFT] + ((!Jp()) ? (-5) : (0)), wnd[WNDRET_BOX_RIGHT] + ((!Jp()) ? (5) : (0)), 0, n, 3);
-				string s = string.Empty;
-				if (n == 0) {
-					s = "参加者";
-				} else if (n == 1) {
-					s = "配置変更";
-				} else if (n == 2) {
-					s = "出陣する";
-				}
-
-				g.SetColor(30, 30, 30);
-				int[] xywh = DrawCommand(LF("9,,+2"), g, s, xw[0] + (xw[1] - xw[0]) / 2, y, 2, select_ == n, 5, select_ == n);
-				surface.GameView.AddTouch(g, 2, xywh[0], xywh[1], xywh[2], xywh[3], 0x20000 | n);
-			}
-
-		} else {
-			_draw3(g);
+			base.SetTouchValue(tag, value);
 		}
 	}
-}
 }
