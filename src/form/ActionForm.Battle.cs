@@ -6,7 +6,7 @@ using data;
 
 namespace form
 {
-	// The missing half of ActionForm: the battle screen's frame (the fades around WarUpdate), its drawing,
+	// ActionForm: the battle screen's frame (the fades around WarUpdate), its drawing,
 	// the clock of the turns, the formation, the tactics, and the damage that lowers the troops.
 	public partial class ActionForm : MyFormBase
 	{

@@ -15,7 +15,7 @@ namespace form
 	
 	public partial class GameForm:MyFormBase
 	{
-		private bool _update(int frameCount, bool skip)
+		private bool UpdateStep(int frameCount, bool skip)
 		{
 			/** ビューの大きさを調整 */
 			VIEW_W = view_.GetGameWidth() - VIEW_X;

@@ -4,7 +4,7 @@ using game;
 
 namespace form
 {
-	// The first part of GameForm: the village and the world map.
+	// GameForm: the village and the world map.
 	public partial class GameForm : MyFormBase
 	{
 		//	状態
@@ -176,7 +176,7 @@ namespace form
 			int steps = apdat_.save_.ints[4] == 1 && apdat_.save_.ints[3] == 0 ? 2 : 1;
 			bool ret = true;
 			for (int i = 0; i < steps; i++) {
-				ret = _update(i, i < steps - 1);
+				ret = UpdateStep(i, i < steps - 1);
 				if (!ret) break;
 			}
 			return ret;

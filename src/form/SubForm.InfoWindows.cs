@@ -14,7 +14,7 @@ using bririlin.unity.surface;
 namespace form {
 public partial class SubForm : MyFormBase {
 
-	private void _draw2(Graphics g) {
+	private void DrawInfoWindows(Graphics g) {
 		if (type_ == 20) {
 			int[] wnd = DrawWindow(g, 218, 156, "土地の情報", 8, 24, 21, WNDFLAG_BOX);
 			int x = wnd[WNDRET_BOX_LEFT] + 10;
@@ -1113,7 +1113,7 @@ public partial class SubForm : MyFormBase {
 			}
 
 		} else {
-			_draw3(g);
+			DrawVillageWindows(g);
 		}
 	}
 }

@@ -6,7 +6,7 @@ using bririlin.unity.ui;
 namespace form {
 	public partial class SubForm : MyFormBase {
 
-		private void _draw4(Graphics g) {
+		private void DrawListWindows(Graphics g) {
 			if(type_==TYPE_FACILITY_LIST) {
 				string s=string.Empty;
 				if(chipModel_!=null) {

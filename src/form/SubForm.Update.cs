@@ -1483,7 +1483,7 @@ namespace form
                 }
             }
             else {
-                return _update2();
+                return UpdateVillageWindows();
             }
 
             SetSoftlabel();

@@ -15,7 +15,7 @@ namespace form
 {
 	public partial class SubForm : MyFormBase
 	{
-		private bool _update2()
+		private bool UpdateVillageWindows()
 		{
 			if (type_ == 33) {
 				LordData lordData = apdat_.lordData_ [0];

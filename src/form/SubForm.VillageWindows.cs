@@ -8,7 +8,7 @@ using surface;
 
 namespace form {
 public partial class SubForm : MyFormBase {
-	private void _draw3(Graphics g) {
+	private void DrawVillageWindows(Graphics g) {
 		if (type_ == 32) {
 			int[] sr = this.DrawWindow(g, 218, 186, "研究", 8, 24, 21, WNDFLAG_BOX);
 			int left = sr[WNDRET_BOX_LEFT] + 10;
@@ -851,7 +851,7 @@ public partial class SubForm : MyFormBase {
 			return;
 		}
 		else {
-			this._draw4(g);
+			this.DrawListWindows(g);
 		}
 	}
 }

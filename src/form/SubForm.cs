@@ -4,7 +4,7 @@ using bririlin.unity.util;
 
 namespace form
 {
-	// The first part of SubForm: the dialogs and menus that stand over the other forms.
+	// SubForm: the dialogs and menus that stand over the other forms.
 	public partial class SubForm : MyFormBase
 	{
 		public const string BUTTONSTR_HAI_IIE = "はい\tいいえ";
@@ -324,7 +324,7 @@ namespace form
 			} else if (type_ == TYPE_REMOVE_AD) {
 				DrawRemoveAd(g);
 			} else if (type_ >= 20 && type_ != TYPE_DIALOG2) {
-				_draw2(g);
+				DrawInfoWindows(g);
 			}
 		}
 
