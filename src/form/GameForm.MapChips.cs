@@ -173,7 +173,7 @@ namespace form {
 								frame = 1;
 								if (frame_ >= 1) {
 									int tx = cx - 6;
-									int ty = cy - 6 - Graph.Easing(STATE_CASKET, 30, 5, frame_ - 1, 80);
+									int ty = cy - 6 - Graph.Easing(13, 30, 5, frame_ - 1, 80);
 									int[] rect = apdat_.GetBRectSeb(apdat_.resCom_.seb[20], tx, ty, iconId);
 									int zlist = GetZListBitsFront(frontClips, rect);
 									if (zlist != 0) {
@@ -192,8 +192,8 @@ namespace form {
 								}
 							}
 							else if (casketMode_ == 2) {
-								if (frame_ >= STATE_WORLD_ANIMAL) {
-									int num = (frame_ - STATE_WORLD_ANIMAL) / 2;
+								if (frame_ >= 10) {
+									int num = (frame_ - 10) / 2;
 									if (num < apdat_.resCom_.seb[5].GetMaxFrame()) {
 										int tx3 = cx;
 										int ty3 = cy;
@@ -205,7 +205,7 @@ namespace form {
 									}
 								}
 								frame = 0;
-								if (frame_ >= STATE_WORLD_ANIMAL) {
+								if (frame_ >= 10) {
 									continue;
 								}
 							}
@@ -213,7 +213,7 @@ namespace form {
 						InsertGameObjectMapChip(x, y, depth, flag, mc2, drawModelId, frame, frontClips, alpha);
 						if (apdat_.save_.ints[2] == 1 && slopeIndex != -1 && territoryData.CheckVisible()) {
 							frame = -1;
-							if (slopeIndex == 5 || slopeIndex == STATE_CAPTURE) {
+							if (slopeIndex == 5 || slopeIndex == 11) {
 								TerritoryData t1 = map.GetTerritory(mc2.xi_, mc2.yi_ - 1);
 								TerritoryData t2 = map.GetTerritory(mc2.xi_ - 1, mc2.yi_);
 								if (t1 != null && !t1.CheckVisible() && t2 != null && !t2.CheckVisible()) {
@@ -227,7 +227,7 @@ namespace form {
 									frame = 1;
 								}
 							}
-							else if (slopeIndex == STATE_WORLD_ANIMAL || slopeIndex == 4) {
+							else if (slopeIndex == 10 || slopeIndex == 4) {
 								TerritoryData t5 = map.GetTerritory(mc2.xi_ + 1, mc2.yi_);
 								TerritoryData t6 = map.GetTerritory(mc2.xi_, mc2.yi_ + 1);
 								if (t5 != null && !t5.CheckVisible() && t6 != null && !t6.CheckVisible()) {
@@ -346,11 +346,11 @@ namespace form {
 							else if (tmp <= 6) {
 								frame = 3;
 							}
-							else if (tmp <= STATE_WORLD_ANIMAL) {
+							else if (tmp <= 10) {
 								frame = 4;
 							}
 							else {
-								tmp = tmp - STATE_WORLD_ANIMAL;
+								tmp = tmp - 10;
 								frame = tmp / 4 % 2;
 							}
 							rect3 = apdat_.GetBRectSeb(apdat_.resGame_.seb[38], dx, dy - d, frame);
@@ -380,7 +380,7 @@ namespace form {
 								state = state - 20;
 								if (0 <= state && state < 15) {
 									frame = 1;
-									if (state >= STATE_WORLD_ANIMAL) {
+									if (state >= 10) {
 										frame = 2;
 									}
 									int px3 = dx - 5;
@@ -600,7 +600,7 @@ namespace form {
 				depth2 = depth2 + depth;
 				InsertGameObjectLayer(flagext,
 					2,
-					cm.id_ * DLGID_TESTLIMIT * 100 + mc.yi_ * 100 + mc.xi_,
+					cm.id_ * 100 * 100 + mc.yi_ * 100 + mc.xi_,
 					depth2,
 					cm.seb_,
 					frame,

@@ -85,7 +85,7 @@ namespace form {
 								continue;
 							}
 
-							int x1 = (int)human.x_ + this.offX - STATE_WORLD_ANIMAL;
+							int x1 = (int)human.x_ + this.offX - 10;
 							int y1 = (int)human.y_ + this.offY - gap - 30;
 							int w1 = 20;
 							int h1 = 32;
@@ -106,7 +106,7 @@ namespace form {
 					offscreen.SetStaticsTransform(this.offX, this.offY, 0, 1f, 1f);
 					offscreen.SetDynamicsTransform(this.offX, this.offY, 0, 1f, 1f);
 
-					g.SetCameraDepth(this.camY_ * DLGID_TESTLIMIT);
+					g.SetCameraDepth(this.camY_ * 100);
 
 					if (this.resetOffscreen_) {
 						offscreen.RenderStatics();
@@ -159,13 +159,13 @@ namespace form {
 								if (chip.GetModelType() != 1) {
 									continue;
 								}
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[STATE_WORLD_ANIMAL], chip.GetDrawX(), chip.GetDrawY(), 0);
+								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[10], chip.GetDrawX(), chip.GetDrawY(), 0);
 								if (camX_ - VIEW_X <= rect[0] + rect[2]
 										&& camY_ - VIEW_Y <= rect[1] + rect[3]
 										&& camX_ - VIEW_X + VIEW_W >= rect[0]
 										&& camY_ - VIEW_Y + VIEW_H >= rect[1]
 								) {
-									int imgId = STATE_WORLD_ANIMAL;
+									int imgId = 10;
 									int frame = 0;
 									int depth = chip.GetDepth(240);
 									int yj = chip.GetDrawY();
@@ -173,7 +173,7 @@ namespace form {
 										yj -= chip.GetModel().height_;
 									}
 									this.apdat_.InsertGameObject(0,
-										3, yi * DLGID_TESTLIMIT + xi,
+										3, yi * 100 + xi,
 										depth, imgId, frame,
 										chip.GetDrawX(), yj);
 								}
@@ -190,7 +190,7 @@ namespace form {
 								var chip = (game.MapChip)(selectTerritory.mapchips_.ElementAt(i));
 								int slope = chip.GetSlopeIndex();
 								// 描画が必要かどうかを判定
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[STATE_JOIN], chip.GetDrawX(), chip.GetDrawY(), 0);
+								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[14], chip.GetDrawX(), chip.GetDrawY(), 0);
 								rect[1] -= 15;
 								rect[3] += 15;
 								if (camX_ - VIEW_X <= rect[0] + rect[2]
@@ -212,7 +212,7 @@ namespace form {
 								var chip = this.apdat_.map_.mapchips_[line[1]][line[0]];
 								int slope = chip.GetSlopeIndex();
 								// 描画が必要かどうかを判定
-								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[STATE_JOIN], chip.GetDrawX(), chip.GetDrawY(), 0);
+								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[14], chip.GetDrawX(), chip.GetDrawY(), 0);
 								rect[1] -= 15;
 								rect[3] += 15;
 								if (camX_ - VIEW_X <= rect[0] + rect[2]
@@ -241,7 +241,7 @@ namespace form {
 						if (captureEnable) {
 							if (this.cursorHideWait_ > 0 && drawParamBar != false || state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4) {
 								if (curMapChip != null) {
-									if (this.state_ != 1 || constructBlinkWait_ >= STATE_WORLD_ANIMAL) {
+									if (this.state_ != 1 || constructBlinkWait_ >= 10) {
 										int frame = 0;
 										int yj = curMapChip.GetDrawY();
 										if (!curMapChip.IsConstructing()) {
@@ -249,11 +249,11 @@ namespace form {
 										}
 										var parent = curMapChip.GetParent();
 										if (this.state_ == 3) {
-											int imgId = STATE_CAPTURE;
+											int imgId = 11;
 											int depth = parent.GetDepth(240) + 1;
 											frame = loopCounter_ / 4 % this.apdat_.resGame_.seb[imgId].GetMaxFrame();
 											apdat_.InsertGameObject(0, 3,
-													curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
+													curMapChip.yi_ * 100 + curMapChip.xi_,
 													depth, imgId, frame,
 													curMapChip.GetDrawX(), yj);
 
@@ -261,13 +261,13 @@ namespace form {
 											int depth = parent.GetDepth(240);
 											frame = loopCounter_ / 4 % apdat_.resGame_.seb[27].GetMaxFrame();
 											apdat_.InsertGameObject(0, 3,
-													curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
+													curMapChip.yi_ * 100 + curMapChip.xi_,
 													depth, 27, frame,
 													curMapChip.GetDrawX(), yj);
 
 											if (this.state_ == 4 && this.buildNo_ == -1) {
 												apdat_.InsertGameObject(0, 3,
-														curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
+														curMapChip.yi_ * 100 + curMapChip.xi_,
 														curMapChip.GetDepth(30) - 1, 2, 1,
 														curMapChip.GetDrawX(), curMapChip.GetDrawY() - 5);
 											}
@@ -311,7 +311,7 @@ namespace form {
 								}
 								int alpha = game.Building.GetAttractionEffectPower(xi, yi, bkRect[2], bkRect[3]);
 								this.apdat_.InsertGameObject(0, 3,
-										chip.yi_ * DLGID_TESTLIMIT + chip.xi_,
+										chip.yi_ * 100 + chip.xi_,
 										chip.GetDepth() + 15 + 25, 48, alpha,
 										chip.GetDrawX(), chip.GetDrawY() - chip.GetHeight());
 							}
@@ -326,7 +326,7 @@ namespace form {
 							var building = curMapChip.GetBuilding();
 							if (building.human_ != null && building.human_.state_ == 5) {
 								this.apdat_.InsertGameObject(0,
-										24, curMapChip.yi_ * DLGID_TESTLIMIT + curMapChip.xi_,
+										24, curMapChip.yi_ * 100 + curMapChip.xi_,
 										curMapChip.GetDepth(16) + 50, 0, 1, curMapChip.GetDrawX() + 30, curMapChip.GetDrawY() + 15 - 20);
 							}
 						}
@@ -350,15 +350,15 @@ namespace form {
 									chip.GetDepth(15) + 5, 35, 1 + loopCounter_ / 2 % 3, xj, yj);
 							this.apdat_.InsertGameObject(0,
 									3, -1,
-									chip.GetDepth(315), 35, 4, xj, yj + STATE_JOIN);
+									chip.GetDepth(315), 35, 4, xj, yj + 14);
 						}
 					}
 
 					//-----------------
 					// 支配演出
 					//-----------------
-					if (state_ == STATE_CAPTURE && frame_ >= STATE_WORLD_ANIMAL) {
-						int time = frame_ - STATE_WORLD_ANIMAL;
+					if (state_ == STATE_CAPTURE && frame_ >= 10) {
+						int time = frame_ - 10;
 						var t = this.captureTerritory_;
 						int[] center = t.center_;
 
@@ -377,13 +377,13 @@ namespace form {
 								3, -1,
 								chip.GetDepth(15) + 5, 35, 1, xj + xj1, yj + yj1,
 								0, -1, 1000 + alpha);
-						if (time >= STATE_WORLD_ANIMAL) {
-							time -= STATE_WORLD_ANIMAL;
+						if (time >= 10) {
+							time -= 10;
 							yj1 = bririlin.unity.graph.Graph.Easing(3, 0, 4, time, 80);
 							alpha = bririlin.unity.graph.Graph.Easing(0, 255, 4, time + 1, 80);
 							this.apdat_.InsertGameObject(0,
 									3, -1,
-									chip.GetDepth(315), 35, 4, xj, yj + STATE_JOIN + yj1,
+									chip.GetDepth(315), 35, 4, xj, yj + 14 + yj1,
 									0, -1, 1000 + alpha);
 						}
 					}
@@ -404,11 +404,11 @@ namespace form {
 							|| (this.state_ == 4 && replaceFromX_ != -1)
 							|| (this.state_ == 3 && buildRoadStartX_ != -1)) {
 						if (this.apdat_.map_.CheckDataRange(curCell[0], curCell[1])) {
-							int frame = (this.buildTouchFrame_ + STATE_TERRITORY_ENABLE) % 20;
-							int imgId = STATE_CASKET;
+							int frame = (this.buildTouchFrame_ + 12) % 20;
+							int imgId = 13;
 							int imgFrame = 0;
 							if (this.state_ == 3) {
-								imgId = STATE_CAPTURE;
+								imgId = 11;
 								imgFrame = 1;
 								if (imgFrame >= apdat_.resGame_.seb[imgId].GetMaxFrame()) {
 									imgFrame = apdat_.resGame_.seb[imgId].GetMaxFrame() - 1;
@@ -447,7 +447,7 @@ namespace form {
 					//--------------
 					if (captureEnable && buildNo_ != -1) {
 						if (state_ == 1 || (state_ == 4 && buildNo_ != -1)) {
-							if (this.constructBlinkWait_ < STATE_WORLD_ANIMAL && curMapChip != null) {
+							if (this.constructBlinkWait_ < 10 && curMapChip != null) {
 								var pModel = this.apdat_.chipModels_[this.buildNo_];
 								// 描画
 								this.apdat_.DrawChipModel(g, pModel,
@@ -478,8 +478,8 @@ namespace form {
 							this.apdat_.DrawNumImage(g,
 									34,
 									":", (long)model.haveNum_, "",
-									curMapChip.GetDrawX() + 60 + STATE_CAPTURE,
-									curMapChip.GetDrawY() - STATE_TERRITORY_ENABLE,
+									curMapChip.GetDrawX() + 60 + 11,
+									curMapChip.GetDrawY() - 12,
 									2, 4);
 						}
 					}
@@ -547,7 +547,7 @@ namespace form {
 								if (state_ == 1 && buildEffectWait_ > 0) {
 									imgFrame = 0;
 								}
-								apdat_.resCom_.DrawSeb(g, this.apdat_.save_.ints[9], this.apdat_.save_.ints[STATE_WORLD_ANIMAL], 4, imgFrame);
+								apdat_.resCom_.DrawSeb(g, this.apdat_.save_.ints[9], this.apdat_.save_.ints[10], 4, imgFrame);
 							}
 						}
 					}
@@ -594,10 +594,10 @@ namespace form {
 					g.SetColor(255, 255, 0);
 					for (int yi = 0; yi < this.apdat_.worldMap_.Length; yi++) {
 						for (int xi = 0; xi < this.apdat_.worldMap_[yi].Length; xi++) {
-							int[] point = apdat_.GetIsometric(xi, yi, STATE_WORLD_ANIMAL, 5);
+							int[] point = apdat_.GetIsometric(xi, yi, 10, 5);
 							int drawX = point[0];
 							int drawY = point[1];
-							int gameY = point[1] * DLGID_TESTLIMIT;
+							int gameY = point[1] * 100;
 
 							var viewRect = new int[] { this.worldCamX_ - main.AppData.WORLDVIEW_X, this.worldCamY_ - main.AppData.WORLDVIEW_Y, main.AppData.WORLDVIEW_W, main.AppData.WORLDVIEW_H };
 							if (bririlin.unity.math.BririlinMath.CheckHitRect(viewRect[0], viewRect[1], viewRect[2], viewRect[3],
@@ -663,8 +663,8 @@ namespace form {
 								}
 								if (this.apdat_.warLord_ == lord.id_) {
 									this.apdat_.InsertGameObject(0, 20, -1,
-											gameY + 10000, 0, loopCounter_ / STATE_WORLD_ANIMAL % 2,
-											drawX + STATE_WORLD_ANIMAL, drawY - drawOffY - 15);
+											gameY + 10000, 0, loopCounter_ / 10 % 2,
+											drawX + 10, drawY - drawOffY - 15);
 								}
 							}
 
@@ -685,7 +685,7 @@ namespace form {
 							var lord = this.apdat_.lordData_[this.apdat_.warLord_];
 							var route = this.apdat_.worldMapMarchRoute_[lord.id_];
 
-							int totalMinutes = main.AppData.ClampMin((route.Length - 1) * DLGID_TESTLIMIT - 50 - 25, 0);
+							int totalMinutes = main.AppData.ClampMin((route.Length - 1) * 100 - 50 - 25, 0);
 							int drawTime = 25;
 							if (this.apdat_.warMarchTimeMax_ == -1) {
 								// 進軍速度が決定していない
@@ -694,20 +694,20 @@ namespace form {
 								drawTime += totalMinutes * this.apdat_.warMarchTime_ / this.apdat_.warMarchTimeMax_;
 							}
 
-							int no = drawTime / DLGID_TESTLIMIT;
+							int no = drawTime / 100;
 							int no2 = main.AppData.ClampMax(no + 1, route.Length - 1);
-							int seconds = drawTime % DLGID_TESTLIMIT;
+							int seconds = drawTime % 100;
 
-							var p1 = apdat_.GetIsometric(route[no][0], route[no][1], STATE_WORLD_ANIMAL, 5);
-							int drawX1 = p1[0] + STATE_WORLD_ANIMAL;
+							var p1 = apdat_.GetIsometric(route[no][0], route[no][1], 10, 5);
+							int drawX1 = p1[0] + 10;
 							int drawY1 = p1[1] + 5;
-							p1 = apdat_.GetIsometric(route[no2][0], route[no2][1], STATE_WORLD_ANIMAL, 5);
-							int drawX2 = p1[0] + STATE_WORLD_ANIMAL;
+							p1 = apdat_.GetIsometric(route[no2][0], route[no2][1], 10, 5);
+							int drawX2 = p1[0] + 10;
 							int drawY2 = p1[1] + 5;
 
-							int drawX = drawX1 + (drawX2 - drawX1) * seconds / DLGID_TESTLIMIT;
-							int drawY = drawY1 + (drawY2 - drawY1) * seconds / DLGID_TESTLIMIT;
-							int zOffs = drawY * DLGID_TESTLIMIT;
+							int drawX = drawX1 + (drawX2 - drawX1) * seconds / 100;
+							int drawY = drawY1 + (drawY2 - drawY1) * seconds / 100;
+							int zOffs = drawY * 100;
 
 							// 方向
 							int imgFrame = 1;
@@ -730,7 +730,7 @@ namespace form {
 							imgFrame = imgFrame * 5 + (loopCounter_ / 4 % 3);
 							apdat_.InsertGameObject(
 									0,
-									20, -1, zOffs, STATE_WORLD_ANIMAL, imgFrame,
+									20, -1, zOffs, 10, imgFrame,
 									drawX, drawY - 5);
 						}
 					}
@@ -799,7 +799,7 @@ namespace form {
 								this.worldEndCursor_[0], this.worldEndCursor_[0],
 								8, time, 20);
 						int drawY = this.worldEndCursor_[1] + 4;
-						int jumpY = main.AppData.Easing2(0, STATE_JOIN, 8, time, 80);
+						int jumpY = main.AppData.Easing2(0, 14, 8, time, 80);
 						int animaNo = 0;
 						if (time <= 4) {
 							animaNo = 5;
@@ -844,7 +844,7 @@ namespace form {
 								y = bririlin.unity.graph.Graph.Easing(
 										casketY, y,
 										8, worldOpenCasket_[i][2] + 1, 20);
-								int par = main.AppData.Easing2(0, STATE_JOIN, 8, worldOpenCasket_[i][2] + 1, 80);
+								int par = main.AppData.Easing2(0, 14, 8, worldOpenCasket_[i][2] + 1, 80);
 								y -= par;
 
 							} else if (worldOpenCasket_[i][1] == 2) {
@@ -854,7 +854,7 @@ namespace form {
 
 							} else if (worldOpenCasket_[i][1] == 4) {
 								casketFrame = 0;
-								if (worldOpenCasket_[i][2] >= STATE_WORLD_ANIMAL) {
+								if (worldOpenCasket_[i][2] >= 10) {
 									casketFrame = -1;
 								}
 							}
@@ -868,14 +868,14 @@ namespace form {
 								}
 								this.apdat_.resCom_.DrawSeb(g,
 										-6 + x,
-										-7 + y - bririlin.unity.graph.Graph.Easing(STATE_CASKET, 30, 5, worldOpenCasket_[i][2] - 1, 80),
+										-7 + y - bririlin.unity.graph.Graph.Easing(13, 30, 5, worldOpenCasket_[i][2] - 1, 80),
 										20,
 										icon);
 							}
-							if (worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] >= STATE_WORLD_ANIMAL) {
-								casketFrame = (worldOpenCasket_[i][2] - STATE_WORLD_ANIMAL) / 2;
+							if (worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] >= 10) {
+								casketFrame = (worldOpenCasket_[i][2] - 10) / 2;
 								if (casketFrame < apdat_.resCom_.seb[5].GetMaxFrame()) {
-									this.apdat_.resCom_.DrawSeb(g, x, y + STATE_WORLD_ANIMAL, 5, casketFrame);
+									this.apdat_.resCom_.DrawSeb(g, x, y + 10, 5, casketFrame);
 								}
 							}
 						}

@@ -125,7 +125,7 @@ namespace form
                 if (frame_ == 20)
                 {
 					// 占領設定が表示されるようになるフラグを立てる
-                    apdat_.save_.ints[GameForm.STATE_CAPTURE] |= 128;
+                    apdat_.save_.ints[11] |= 128;
 					// 地図に占領地かの番号を描く
 					apdat_.map_.UpdateFindTerritory();
                     ResetOffscreen();
@@ -289,7 +289,7 @@ namespace form
 
             if (0 == this.state_ || 7 == this.state_)
             {
-				errLine_ = STATE_WORLD_ANIMAL;
+				errLine_ = 10;
 				// スクリプト実行
                 if (this.script_.elementCount > 0)
                 {
@@ -329,13 +329,13 @@ namespace form
 						j--;
 						i--;
 
-						this.apdat_.save_.ints[GameForm.STATE_CASKET] = delayEvent.rideChara_;
+						this.apdat_.save_.ints[13] = delayEvent.rideChara_;
 						this.apdat_.ExecuteScript(this.apdat_.GetDelayScript(delayEvent.delayId_), true, delayEvent.args_, delayEvent.argi_, delayEvent.line_);
 					}
 				}
 				
 				// チェック処理
-				errLine_ = GameForm.STATE_CASKET;
+				errLine_ = 13;
 				apdat_.checkScriptIndex_[1] = 0;
 				BaseData[] checkers = apdat_.checkScriptData_[1];
                 for (int i = 0; i < checkers.Length; i++)
@@ -375,8 +375,8 @@ namespace form
 				
                 if (0 == frameCount)
                 {
-                    apdat_.resCom_.seb[GameForm.STATE_WORLD_ANIMAL].Frame();
-                    apdat_.resCom_.seb[GameForm.STATE_CAPTURE].Frame();
+                    apdat_.resCom_.seb[10].Frame();
+                    apdat_.resCom_.seb[11].Frame();
 
                     if (Config.DEBUG_MONEYUP && canvas_.CheckKeyRepeat(2048))
                     {
@@ -438,7 +438,7 @@ namespace form
 					{
 						if (++firework[1] >= firework[2])
 						{
-							int money = GameForm.STATE_WORLD_ANIMAL;
+							int money = 10;
 							apdat_.AddMoney(money, 2);
 							
 							int[] point = apdat_.map_.GetCellLocation(firework[4], firework[5]);
@@ -455,9 +455,9 @@ namespace form
 					this.apdat_.save_.ints[50]--;
 					if (this.apdat_.save_.ints[50] <= 0)
 					{
-						if (this.apdat_.map_.modelTypeTable_[GameForm.STATE_WORLD_ANIMAL].Size() > 0)
+						if (this.apdat_.map_.modelTypeTable_[ChipModel.TYPE_LANDMARK].Size() > 0)
 						{
-							Building building = (Building) apdat_.map_.modelTypeTable_[GameForm.STATE_WORLD_ANIMAL].ElementAt(0);
+							Building building = (Building) apdat_.map_.modelTypeTable_[ChipModel.TYPE_LANDMARK].ElementAt(0);
 							building.SetFukidashi(8, 40);
 							apdat_.ExecEvent(152);// 東から始めましょう!!
 						}
@@ -557,11 +557,11 @@ namespace form
                 {
                     apdat_.save_.ints[14] = 1;
                     // 占領設定画面
-                    apdat_.sysSave_.ints[GameForm.STATE_CAPTURE] = 1;
+                    apdat_.sysSave_.ints[11] = 1;
                     apdat_.SaveSystem();
 					// 領地赤くなる：占領可能な領地の紹介です
 					apdat_.ExecEvent(101, apdat_.save_.strs[0] + "\t" + 16, null);
-					return this.Push(new SubForm(GameForm.STATE_CASKET));
+					return this.Push(new SubForm(13));
                 }
 
                 errLine_ = 15;
@@ -988,7 +988,7 @@ namespace form
                 if (frame_ == 40)
                 {
                     int[][] script = openLord_.GetWinScript();
-                    this.apdat_.save_.ints[GameForm.STATE_CASKET] = openLord_.talker_;
+                    this.apdat_.save_.ints[13] = openLord_.talker_;
                     this.apdat_.ExecuteScript(script, true, null, null, 0);
 					
                     Character goal = null;
