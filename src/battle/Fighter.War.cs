@@ -117,9 +117,9 @@ namespace battle
 			AddCommand(CMD_ROTATE, dir);
 		}
 
-		public void AddCommandDrow()
+		public void AddCommandDraw()
 		{
-			AddCommand(CMD_DROW);
+			AddCommand(CMD_DRAW);
 		}
 
 		public void AddCommandPut()
@@ -176,7 +176,7 @@ namespace battle
 			case CMD_ROTATE:
 				dir_ = c[1] == DIR_LEFT ? DIR_LEFT : DIR_RIGHT;
 				return true;
-			case CMD_DROW:
+			case CMD_DRAW:
 				flag_ |= 1;
 				return true;
 			case CMD_PUT:
@@ -211,7 +211,7 @@ namespace battle
 			if (c[4] != -1) {
 				Flight f = war.ShotFlight(this, c[4], x_ + (dir_ == DIR_RIGHT ? 10 : -10), z_, h_ + 20, dir_, target, offense, critical);
 				f.gravity_ = target == null ? 0 : 0.25f;
-				if (target != null) f.vh_ = f.gravity_ * f.targetDiatance_ / f.speed_ / 2;
+				if (target != null) f.vh_ = f.gravity_ * f.targetDistance_ / f.speed_ / 2;
 				return;
 			}
 			if (target == null) target = war.GetFrontFighter(this, GetReach() + 10, gridYi_, gridYi_, 1 - type_);

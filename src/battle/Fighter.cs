@@ -15,7 +15,7 @@ namespace battle
 		public const int CMD_APPEAR = 2;
 		public const int CMD_ROTATE = 3;
 		public const int CMD_WAIT = 4;
-		public const int CMD_DROW = 5;
+		public const int CMD_DRAW = 5;
 		public const int CMD_PUT = 6;
 		public const int CMD_ATTACK = 7;
 		public const int CMD_RELOAD = 8;

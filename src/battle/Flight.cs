@@ -28,7 +28,7 @@ namespace battle{
 		public float sx_;		//	射撃位置
 		public float sh_;
 		public float sz_;
-		public float targetDiatance_;		//	ターゲットへの距離
+		public float targetDistance_;		//	ターゲットへの距離
 		
 		public float targetX_;		//	ターゲット射撃時点座標
 		public float targetZ_;
@@ -64,7 +64,7 @@ namespace battle{
 				float r = (float)FastMath.Sqrt(vx_*vx_ + vz_*vz_);
 				vx_ /= r;
 				vz_ /= r;
-				targetDiatance_ = r;
+				targetDistance_ = r;
 			}
 			vx_ *= speed_;
 			vz_ *= speed_;

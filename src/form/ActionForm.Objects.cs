@@ -104,7 +104,7 @@ namespace form
 			{
 				int date = showDate_ - TIMEZONE_NIGHT;
 				if (date<0) date+=1440;
-				date = (date+WARATTACK_TIME_MAX)%1440;
+				date = (date+120)%1440;
 
 				float d = (float)date*360f/1440f;
 				int c = 10;
@@ -113,15 +113,15 @@ namespace form
 
 				float iconX = (float)iconBaseX + (stage_.distance_/2-250)/c + FastMath.Cos(d)*120f;
 				float iconY = (float)iconBaseY - FastMath.Sin(d)*90f-100f;
-				apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,shadowBaseY+2+5000,3,0,(int)iconX,(int)iconY);
+				apdat_.InsertGameObject(0,13,-1,shadowBaseY+2+5000,3,0,(int)iconX,(int)iconY);
 
 				drawCheckCount_++;
 
-				int skillNameSpriteAlpha = 255;
+				int nightAlpha = 255;
 				if (!isMorning_) {
-					skillNameSpriteAlpha = Graph.Easing(255,128,255,(int)nightRatio_,0);
+					nightAlpha = Graph.Easing(255,128,255,(int)nightRatio_,0);
 				}
-				if (apdat_.save_.ints[2]==0) skillNameSpriteAlpha = 255;
+				if (apdat_.save_.ints[2]==0) nightAlpha = 255;
 
 				int zOff= 5000;
 				for (int i=0; i<allFighters_.elementCount; i++) {
@@ -141,7 +141,7 @@ namespace form
 							paint[2]+zOff,paint[3],
 							paint[4],
 							paint[5],paint[6],0,paint[8],
-							skillNameSpriteAlpha
+							nightAlpha
 						);
 					}
 
@@ -197,7 +197,7 @@ namespace form
 						continue;
 					}
 
-					apdat_.InsertGameObject(0,15,-1,((int)(-current.z_+1f)*100)+60+zOff,seb,frame,scrX,scrY,0,fdata.image_,skillNameSpriteAlpha);
+					apdat_.InsertGameObject(0,15,-1,((int)(-current.z_+1f)*100)+60+zOff,seb,frame,scrX,scrY,0,fdata.image_,nightAlpha);
 
 					int shadowX = scrX;
 					int fx = 0;
@@ -239,7 +239,7 @@ namespace form
 							vx+=dx*a;
 							vh+=dy*a;
 							vz+=dz*a;
-							int alpha = Graph.Easing(skillNameSpriteAlpha/2,10,(int)dist,i2,0);
+							int alpha = Graph.Easing(nightAlpha/2,10,(int)dist,i2,0);
 							apdat_.InsertGameObject(0,15,-1,
 								((int)((-vz+1f)*100f))+60-i2+zOff,seb,frame,
 								(int)vx+scrX0,(int)(-vz-vh)	+ scrY0,
@@ -255,7 +255,7 @@ namespace form
 
 					int scrX = a1[1]+scrX0;
 					int scrY = a1[2]+scrY0;
-					if (a1[0]==0) {
+					if (a1[0]==EFFID_DAMAGEPOINT) {
 						if (a1[4]>=0) {
 							if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX-30,scrY-20,60,40)) continue;
 
@@ -271,33 +271,33 @@ namespace form
 							if (apdat_.save_.ints[2]==0) a = 255;
 							apdat_.InsertGameObject(0,14,-1,a1[3]+zOff,cIndex,a1[5],scrX,scrY,0,-1,a);
 						}
-					} else if (a1[0]==1) {
+					} else if (a1[0]==EFFID_MOTION) {
 						int[] a2 = (int[])a0[1];
 						short[] a3 = apdat_.resBody_.seb[a1[5]].GetBoundingRect(a2[a1[4]/a1[6]]);
 						if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX+a3[0],scrY+a3[1],a3[2],a3[3])) continue;
-						apdat_.InsertGameObject(0,EFFID_SKILLICON,-1,a1[3]+zOff,a1[5],a2[a1[4]/a1[6]],scrX,scrY,0);
-					} else if (a1[0]==2) {
+						apdat_.InsertGameObject(0,12,-1,a1[3]+zOff,a1[5],a2[a1[4]/a1[6]],scrX,scrY,0);
+					} else if (a1[0]==EFFID_DAMAGE) {
 						short[] a2 = apdat_.resBattle_.seb[a1[5]].GetBoundingRect(a1[4]);
 						if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX+a2[0],scrY+a2[1],a2[2],a2[3])) continue;
-						apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,a1[3]+zOff,a1[5],a1[4],scrX,scrY,0);
-					} else if (a1[0]==3) {
+						apdat_.InsertGameObject(0,13,-1,a1[3]+zOff,a1[5],a1[4],scrX,scrY,0);
+					} else if (a1[0]==EFFID_EXPLOSION) {
 						short[] a2 = apdat_.resBattle_.seb[a1[5]].GetBoundingRect(a1[4]);
 						if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX+a2[0],scrY+a2[1],a2[2],a2[3])) continue;
-						apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,a1[3]+zOff,a1[5],a1[4],scrX,scrY,0);
-					} else if (a1[0]==4) {
+						apdat_.InsertGameObject(0,13,-1,a1[3]+zOff,a1[5],a1[4],scrX,scrY,0);
+					} else if (a1[0]==EFFID_DUST) {
 						short[] a2 = apdat_.resBattle_.seb[a1[5]].GetBoundingRect(a1[4]);
 						if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX+a2[0],scrY+a2[1],a2[2],a2[3])) continue;
-						apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,a1[3]+zOff,a1[5],a1[4],scrX,scrY,0,-1,skillNameSpriteAlpha);
-					} else if (a1[0]==5) {
+						apdat_.InsertGameObject(0,13,-1,a1[3]+zOff,a1[5],a1[4],scrX,scrY,0,-1,nightAlpha);
+					} else if (a1[0]==EFFID_TORCH) {
 						scrY-=a1[6]/100;
 						if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX-100,scrY-100,200,200)) continue;
 						int a2 = 1+a1[4]%4;
-						apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,a1[3]+zOff,a1[5],a2,scrX,scrY,0,-1,skillNameSpriteAlpha);
+						apdat_.InsertGameObject(0,13,-1,a1[3]+zOff,a1[5],a2,scrX,scrY,0,-1,nightAlpha);
 						int[] a3 = apdat_.resBattle_.seb[a1[5]].GetSprite(a2,0);
 						a2 = (apdat_.save_.ints[24]/5)%2;
-						apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,a1[3]+1+zOff,9,a2,scrX+a3[6],scrY+a3[7],0,-1);
+						apdat_.InsertGameObject(0,13,-1,a1[3]+1+zOff,9,a2,scrX+a3[6],scrY+a3[7],0,-1);
 						apdat_.InsertGameObject(0,19,-1,a1[3]+5000+zOff,-1,apdat_.save_.ints[24],scrX+a3[6],scrY+a3[7],0,0);
-					} else if (a1[0]==8) {
+					} else if (a1[0]==EFFID_HEALPOINT) {
 						if (!KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX-30,scrY-20,60,40)) continue;
 						int a = 255;
 						if (a1[4]>=15) {
@@ -307,21 +307,21 @@ namespace form
 						scrY-= Graph.Easing(30,40,10,a1[4],80);
 						if (apdat_.save_.ints[2]==0) a = 255;
 						apdat_.InsertGameObject(0,14,-1,a1[3]+zOff,cIndex,a1[5],scrX,scrY,0,-1,a);
-					} else if (a1[0]==7) {
+					} else if (a1[0]==EFFID_HEAL) {
 						Fighter fighter = GetFighter(a1[5]);
 						if (fighter!=null) {
 							int tx = (int)fighter.x_;
 							int tz = (int)fighter.z_;
 							int th = (int)fighter.h_+fighter.GetAltitudeHeight()+fighter.GetRideAltitude();
-							apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,(-tz+1)*100+40+zOff,24,a1[4],tx+scrX0,-tz-th+scrY0);
+							apdat_.InsertGameObject(0,13,-1,(-tz+1)*100+40+zOff,24,a1[4],tx+scrX0,-tz-th+scrY0);
 						}
-					} else if (a1[0]==10) {
+					} else if (a1[0]==EFFID_GUARD) {
 						Fighter fighter = GetFighter(a1[5]);
 						if (fighter!=null) {
 							int tx = (int)fighter.x_;
 							int tz = (int)fighter.z_;
 							int th = (int)fighter.h_+fighter.GetAltitudeHeight()+fighter.GetRideAltitude();
-							apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,(-tz+2)*100+50+zOff,30,a1[4],tx+scrX0,-tz-th+scrY0);
+							apdat_.InsertGameObject(0,13,-1,(-tz+2)*100+50+zOff,30,a1[4],tx+scrX0,-tz-th+scrY0);
 						}
 					} else if (a1[0]==EFFID_POWERUP) {
 						if (a1[4]>=0) {
@@ -330,7 +330,7 @@ namespace form
 								int tx = (int)fighter.x_;
 								int tz = (int)fighter.z_;
 								int th = (int)fighter.h_+fighter.GetAltitudeHeight();
-								apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,(-tz+1)*100+50+zOff,a1[3],a1[4],tx+scrX0,-tz-th+scrY0);
+								apdat_.InsertGameObject(0,13,-1,(-tz+1)*100+50+zOff,a1[3],a1[4],tx+scrX0,-tz-th+scrY0);
 							}
 						}
 					} else if (a1[0]==EFFID_SKILLICON) {
@@ -340,7 +340,7 @@ namespace form
 								int tx = (int)fighter.x_;
 								int tz = (int)fighter.z_;
 								int th = (int)fighter.h_+fighter.GetAltitudeHeight()+fighter.GetRideAltitude();
-								apdat_.InsertGameObject(0,4,-1,(-tz+1)*100+CAMERA_SPACE-a1[4]+zOff,20,a1[3],tx+scrX0-7,-tz-th+scrY0-30-Graph.Easing(0,20,6,a1[4],80));
+								apdat_.InsertGameObject(0,4,-1,(-tz+1)*100+90-a1[4]+zOff,20,a1[3],tx+scrX0-7,-tz-th+scrY0-30-Graph.Easing(0,20,6,a1[4],80));
 							}
 						}
 					} else if (a1[0]==EFFID_SKILLNAME) {
@@ -355,7 +355,7 @@ namespace form
 									alpha = 1000+Graph.Easing(255,0,3,a1[4]-7,0);
 								}
 								if (apdat_.save_.ints[2]==0) alpha = 255;
-								apdat_.InsertGameObject(0,EFFID_SKILLNAME,-1,(-tz+3)*100+0x32-a1[4]+zOff,32,a1[3],tx+scrX0,-tz-th+scrY0-30-a1[4]/2,0,-1,alpha);
+								apdat_.InsertGameObject(0,13,-1,(-tz+3)*100+0x32-a1[4]+zOff,32,a1[3],tx+scrX0,-tz-th+scrY0-30-a1[4]/2,0,-1,alpha);
 							}
 						}
 					}
@@ -369,7 +369,7 @@ namespace form
 						if (a1[1]==-1) {
 							a1[1] = 1000+i;
 						}
-						apdat_.InsertGameObject(0,a1[0],a1[1],a1[2]+zOff,a1[3],a1[4],a1[5],a1[6],0,a1[8],skillNameSpriteAlpha);
+						apdat_.InsertGameObject(0,a1[0],a1[1],a1[2]+zOff,a1[3],a1[4],a1[5],a1[6],0,a1[8],nightAlpha);
 					}
 				}
 			}
@@ -426,7 +426,7 @@ namespace form
 			tacticsCurrent_ = null;
 			tacticsFrame_ = null;
 			tacticsIconPosition_ = null;
-			tacticePowerUpEffect_ = null;
+			tacticsPowerUpEffect_ = null;
 
 			corpsInfoSkills_ = null;
 			corpsInfoFighters_ = null;
@@ -607,57 +607,57 @@ namespace form
 		////////////////////////////////////////////////////////////////////////////
 		public void AddEffectDamagePoint(int x,int y,int depth,int damage,bool critical)
 		{
-			effects_.AddElement(new object[]{new int[]{0,x,y,depth,0,damage,(critical==false) ? 0 : 1}});
+			effects_.AddElement(new object[]{new int[]{EFFID_DAMAGEPOINT,x,y,depth,0,damage,(critical==false) ? 0 : 1}});
 		}
 		public void AddEffectDamagePoint(int x,int y,int depth,int damage,bool critical,int frame)
 		{
-			effects_.AddElement(new object[]{new int[]{0,x,y,depth,frame,damage,(critical==false) ? 0 : 1}});
+			effects_.AddElement(new object[]{new int[]{EFFID_DAMAGEPOINT,x,y,depth,frame,damage,(critical==false) ? 0 : 1}});
 		}
 		public void AddEffectMotion(int x,int y,int depth,int seb,int[] frames,int speed)
 		{
 			effects_.AddElement(
 				new object[]{
-					new int[]{1,x,y,depth,0,seb,speed},
+					new int[]{EFFID_MOTION,x,y,depth,0,seb,speed},
 					frames
 				}
 			);
 		}
 		public void AddEffectDamage(int x,int y,int depth,int seb)
 		{
-			effects_.AddElement(new object[]{new int[]{2,x,y,depth,0,seb}});
+			effects_.AddElement(new object[]{new int[]{EFFID_DAMAGE,x,y,depth,0,seb}});
 		}
 		public void AddEffectExplosion(int x,int y,int depth,int seb)
 		{
-			effects_.AddElement(new object[]{new int[]{3,x,y,depth,0,seb}});
+			effects_.AddElement(new object[]{new int[]{EFFID_EXPLOSION,x,y,depth,0,seb}});
 		}
 		public void AddEffectDust(int x,int y,int depth,int seb)
 		{
-			effects_.AddElement(new object[]{new int[]{4,x,y,depth,0,seb}});
+			effects_.AddElement(new object[]{new int[]{EFFID_DUST,x,y,depth,0,seb}});
 		}
-		public void AddEffecTorcht(int x,int y,int depth,int seb,int h)
+		public void AddEffectTorch(int x,int y,int depth,int seb,int h)
 		{
-			effects_.AddElement(new object[]{new int[]{5,x,y,depth,0,seb,h*100,1000}});
+			effects_.AddElement(new object[]{new int[]{EFFID_TORCH,x,y,depth,0,seb,h*100,1000}});
 		}
 		public void AddEffectPower(int x,int y,int w,int frame)
 		{
-			effects_.AddElement(new object[]{new int[]{6,x,y,w,frame}});
+			effects_.AddElement(new object[]{new int[]{EFFID_POWER,x,y,w,frame}});
 		}
 
 		public void AddEffectHeal(int fighterId)
 		{
-			effects_.AddElement(new object[]{new int[]{7,0,0,0,0,fighterId}});
+			effects_.AddElement(new object[]{new int[]{EFFID_HEAL,0,0,0,0,fighterId}});
 		}
 		public void AddEffectHealPoint(int x,int y,int depth,int heal)
 		{
-			effects_.AddElement(new object[]{new int[]{8,x,y,depth,0,heal}});
+			effects_.AddElement(new object[]{new int[]{EFFID_HEALPOINT,x,y,depth,0,heal}});
 		}
 		public void AddEffectTactics(int x,int y,int icon,int frame,int vx,int vy)
 		{
-			effects_.AddElement(new object[]{new int[]{9,x,y,icon,frame,vx,vy}});
+			effects_.AddElement(new object[]{new int[]{EFFID_TACTICS,x,y,icon,frame,vx,vy}});
 		}
 		public void AddEffectGuard(int fighterId)
 		{
-			effects_.AddElement(new object[]{new int[]{10,0,0,0,0,fighterId}});
+			effects_.AddElement(new object[]{new int[]{EFFID_GUARD,0,0,0,0,fighterId}});
 		}
 		public void AddEffectPowerUp(int fighterId,int seb,int frame)
 		{

@@ -169,7 +169,7 @@ namespace form
 									int[][] execScript = lord_.GetExecScript();
 									if (execScript.Length > 0)
 									{
-										apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+										apdat_.save_.ints[13] = lord_.talker_;
 										apdat_.ExecuteScript(execScript, true, null, null, 0);
 										frame_ = 0;
 									}
@@ -211,11 +211,11 @@ namespace form
 							else
 							{
 								fighter.AddCommandWait(5 + AppData.Random(3));
-								fighter.AddCommandDrow();
+								fighter.AddCommandDraw();
 							}
 						}
 					}
-					if (apdat_.IsPushSoftLabel(EFFID_SKILLICON, 0x100000))
+					if (apdat_.IsPushSoftLabel(12, 0x100000))
 					{
 						warReadySkip_ = true;
 						if (warStatementFlag_)
@@ -224,7 +224,7 @@ namespace form
 							if (skipScript.Length > 0)
 							{
 								camX_ = (int)GetEndEnemy().x_ - 200;
-								apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+								apdat_.save_.ints[13] = lord_.talker_;
 								apdat_.ExecuteScript(skipScript, true, null, null, 0);
 							}
 							warStatementFlag_ = false;
@@ -388,7 +388,7 @@ namespace form
 										powerUps.AddElement(new JInteger(tacticsList_[side][soldierType][t]));
 									}
 								}
-								tacticePowerUpEffect_[side] = apdat_.IntegerVectorToIntAry(powerUps);
+								tacticsPowerUpEffect_[side] = apdat_.IntegerVectorToIntAry(powerUps);
 								if (powerUps.elementCount == 0)
 								{
 									continue;
@@ -416,7 +416,7 @@ namespace form
 								}
 								if (count == 0)
 								{
-									tacticePowerUpEffect_[side] = new int[0];
+									tacticsPowerUpEffect_[side] = new int[0];
 								}
 								else
 								{
@@ -479,7 +479,7 @@ namespace form
 										}
 									}
 									shotAsigaruCamera_[side] -= 20;
-									if ((warTurn_ == 0) && (tacticePowerUpEffect_[side].Length == 0) && (shotAsigaruCamera_[side] < doubleCameraToX_[side]))
+									if ((warTurn_ == 0) && (tacticsPowerUpEffect_[side].Length == 0) && (shotAsigaruCamera_[side] < doubleCameraToX_[side]))
 									{
 										doubleCameraToX_[side] = shotAsigaruCamera_[side];
 									}
@@ -495,7 +495,7 @@ namespace form
 										}
 									}
 									shotAsigaruCamera_[side] -= 80;
-									if ((warTurn_ == 0) && (tacticePowerUpEffect_[side].Length == 0) && (doubleCameraToX_[side] < shotAsigaruCamera_[side]))
+									if ((warTurn_ == 0) && (tacticsPowerUpEffect_[side].Length == 0) && (doubleCameraToX_[side] < shotAsigaruCamera_[side]))
 									{
 										doubleCameraToX_[side] = shotAsigaruCamera_[side];
 									}
@@ -511,7 +511,7 @@ namespace form
 					if (frame_ > 5)
 					{
 						warMode_ = 2;
-						if ((warTurn_ == 0) && ((tacticePowerUpEffect_[0].Length > 0) || (tacticePowerUpEffect_[1].Length > 0)))
+						if ((warTurn_ == 0) && ((tacticsPowerUpEffect_[0].Length > 0) || (tacticsPowerUpEffect_[1].Length > 0)))
 						{
 							warMode_ = 10;
 						}
@@ -525,7 +525,7 @@ namespace form
 						int soldierType = WARACTION_ORDER[currentFighter_];
 						for (int side = 0; side < tacticsList_.Length; side++)
 						{
-							if (tacticePowerUpEffect_[side].Length == 0)
+							if (tacticsPowerUpEffect_[side].Length == 0)
 							{
 								continue;
 							}
@@ -543,9 +543,9 @@ namespace form
 									fighter.AddCommandChant(20);
 								}
 								AddEffectPowerUp(fighter.id_, 0x1f, -2);
-								for (int s = 0; s < tacticePowerUpEffect_[side].Length; s++)
+								for (int s = 0; s < tacticsPowerUpEffect_[side].Length; s++)
 								{
-									AddEffectSkillIcon(fighter.id_, -8 - (s * 3), apdat_.skillData_[tacticePowerUpEffect_[side][s]].icon_);
+									AddEffectSkillIcon(fighter.id_, -8 - (s * 3), apdat_.skillData_[tacticsPowerUpEffect_[side][s]].icon_);
 								}
 							}
 						}
@@ -755,7 +755,7 @@ namespace form
 								}
 								else
 								{
-									fighter.AddCommandAttack(EFFID_SKILLNAME);
+									fighter.AddCommandAttack(13);
 								}
 							}
 						}
@@ -1121,7 +1121,7 @@ namespace form
 							{
 								Fighter fighter = (Fighter)allFighters_.elementData[i];
 								int[] firstScript = fighter.GetFirstScript();
-								if ((firstScript != null) && (firstScript[0] == EFFID_POWERUP))
+								if ((firstScript != null) && (firstScript[0] == Fighter.CMD_CHANT))
 								{
 									poweringUp = true;
 									break;
@@ -1150,7 +1150,7 @@ namespace form
 									continue;
 								}
 								fighter.warOffenseMax_ = fighter.warOffense_ = fighter.GetStatus(4);
-								fighter.AddCommandDrow();
+								fighter.AddCommandDraw();
 								fighter.AddCommandWait(10);
 								if (fighter.type_ == 0)
 								{
@@ -1322,7 +1322,7 @@ namespace form
 						{
 							if ((warWinner_ == 1) || (warWinner_ == -1))
 							{
-								int elapsed = (apdat_.save_.ints[5] * EFFID_SKILLICON * 4) + (apdat_.save_.ints[6] * 4) + apdat_.save_.ints[7];
+								int elapsed = (apdat_.save_.ints[5] * 12 * 4) + (apdat_.save_.ints[6] * 4) + apdat_.save_.ints[7];
 								int sinceLast = elapsed - apdat_.save_.ints[0x2f];
 								int rate = Graph.Easing(100, 500, 8, sinceLast, 0);
 								int gain = rate / 100;
@@ -1482,7 +1482,7 @@ namespace form
 					{
 						if ((lord_.type_ == 1) || (lord_.type_ == 4) || (lord_.type_ == 5))
 						{
-							apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+							apdat_.save_.ints[13] = lord_.talker_;
 							apdat_.ExecuteScript(lord_.GetWinScript(), true, null, null, 0);
 						}
 						fadeType_ = 1;
@@ -1514,7 +1514,7 @@ namespace form
 						{
 							apdat_.ExecEvent(0x7f);
 						}
-						apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+						apdat_.save_.ints[13] = lord_.talker_;
 						apdat_.ExecuteScript(lord_.loseScript_, true, null, null, 0);
 						fadeType_ = 1;
 						apdat_.frmGame_.initState_ = 7;
@@ -1736,7 +1736,7 @@ namespace form
 								{
 									charger.warOffense_ = AppData.ClampMin(charger.warOffense_ - dealt, 0);
 									other.Damage(dealt, false, true, true, charger, null);
-									if (!other.CheckShortRange() && (other.SearchScript(EFFID_POWERUP) != -1))
+									if (!other.CheckShortRange() && (other.SearchScript(Fighter.CMD_CHANT) != -1))
 									{
 										other.ClearScript();
 										other.AddCommandDamage(10);
@@ -1746,7 +1746,7 @@ namespace form
 								{
 									other.warOffense_ = AppData.ClampMin(other.warOffense_ - taken, 0);
 									charger.Damage(taken, false, true, true, other, null);
-									if (!charger.CheckShortRange() && (charger.SearchScript(EFFID_POWERUP) != -1))
+									if (!charger.CheckShortRange() && (charger.SearchScript(Fighter.CMD_CHANT) != -1))
 									{
 										charger.ClearScript();
 										charger.AddCommandDamage(10);

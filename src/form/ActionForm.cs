@@ -326,7 +326,7 @@ namespace form
 
 		public const int WARMODE_TARGETCAMERA_SPACE = 60;
 
-		public const int WARMODE_CAVARLYCAMERA_SPACE = 40;
+		public const int WARMODE_CAVALRYCAMERA_SPACE = 40;
 
 		public const int WARGRID_H = 10;
 
@@ -382,7 +382,7 @@ namespace form
 
 		public int[][][] tacticsIconPosition_;
 
-		public int[][] tacticePowerUpEffect_;
+		public int[][] tacticsPowerUpEffect_;
 
 		public int[][] corpsInfoSkills_;
 
@@ -404,7 +404,7 @@ namespace form
 
 		public const int CINFOFRAMELENGTH = 3;
 
-		public const int PINCH_SACLE_PADDING = 40;
+		public const int PINCH_SCALE_PADDING = 40;
 
 		public int corpsInfoState_ = 0;
 
@@ -555,7 +555,7 @@ namespace form
 					4
 				});
 			this.tacticsIconPosition_ = null;
-			this.tacticePowerUpEffect_ = JTool.MakeArray<int[][]>(new int[]
+			this.tacticsPowerUpEffect_ = JTool.MakeArray<int[][]>(new int[]
 				{
 					2, 
 					0
