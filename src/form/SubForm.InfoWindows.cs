@@ -122,7 +122,7 @@ public partial class SubForm : MyFormBase {
 			y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
 			g.SetColor(0, 0, 0);
 			g.DrawString(chara.name_, 100, y, 2);
-			apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_RIGHT] - TYPE_UPKEEP, y, 23);
+			apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_RIGHT] - 40, y, 23);
 			apdat_.DrawNumImage(g, 32, chara.level_, wnd[WNDRET_BOX_RIGHT], y, 0, 4);
 
 			y = wnd[WNDRET_BOX_TOP] + 9 + 4;
@@ -394,7 +394,7 @@ public partial class SubForm : MyFormBase {
 					}
 					g.SetColor(60, 100, 200);
 					g.DrawString(LF("10,,+1"), Character.STATUSNAME[status], xw[0], y);
-					int numImage = TYPE_FORMATION;
+					int numImage = 38;
 					if ((n == 0 && chara.GetStatus(1) >= chara.GetStatus(2)) || (n == 1 && chara.GetStatus(1) <= chara.GetStatus(2))) {
 						numImage = 34;
 					}
@@ -461,7 +461,7 @@ public partial class SubForm : MyFormBase {
 			}
 
 			PushFontSize(g, 10, 1);
-			g.DrawString(LF("10,,+1"), selected_count, x + 85 - 3 - TYPE_FACILITY_LIST + (!Jp() ? 20 : 0) + tx, y + ((Jp()) ? (0) : (1)), 4);
+			g.DrawString(LF("10,,+1"), selected_count, x + 85 - 3 - 42 + (!Jp() ? 20 : 0) + tx, y + ((Jp()) ? (0) : (1)), 4);
 			BackFontSize(g);
 			g.SetColor(30, 30, 30);
 			g.DrawString(LF("10,,+1"), LT("/<0>人", annualupkeep), x + 85 - 3 + ax, y, 4);
@@ -501,11 +501,11 @@ public partial class SubForm : MyFormBase {
 			apdat_.DrawBox(g, 26, 200 - 146, 212, 200 - 1);
 
 			int command_t = eventIds_[page_];
-			int x = 200 - 144;
-			int y = x + 80;
+			int top = 200 - 144;
+			int y = top + 80;
 			int loop = AppData.ClampMin(loopCounter_ - 5, 0);
 
-			resEvents_[command_t].seb[0].DrawFrame(g, 29, x + 2, resEvents_[command_t].img, 0);
+			resEvents_[command_t].seb[0].DrawFrame(g, 29, top + 2, resEvents_[command_t].img, 0);
 			resEvents_[command_t].DrawSeb(g, 40f, y, 1, loop % resEvents_[command_t].seb[1].GetMaxFrame());
 			resEvents_[command_t].DrawSeb(g, 195f, y, 2, loop % resEvents_[command_t].seb[2].GetMaxFrame());
 
@@ -515,7 +515,7 @@ public partial class SubForm : MyFormBase {
 			if (frame_ >= 12) {
 				side = Graph.Easing(-20, 80, 8, frame_ - 12) + 8;
 			}
-			int y2 = x + TYPE_UPKEEP;
+			int y2 = top + 40;
 			if (frame_ < 12) {
 				if (frame_ >= 2) {
 					//背景から迫り出してくる
@@ -537,14 +537,14 @@ public partial class SubForm : MyFormBase {
 
 			frame_++;
 			int y3 = AppData.ClampMin(frame_ - 10, 0) * 3;
-			if (y3 >= TYPE_REMOVE_AD) { y3 = TYPE_REMOVE_AD; }
+			if (y3 >= 45) { y3 = 45; }
 
 			if (type_ == 23) {
 				var model = apdat_.resChip_[chipModel_.seb_ / 1000];
-				g.SetClip(center - side + 1, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
+				g.SetClip(center - side + 1, top + 42 - 32, 240f, 64f);
 				int i = AppData.ClampMin(chipModel_.frame_, 0);
 				int tx = 85;
-				int ty = x + 70 - 29;
+				int ty = top + 70 - 29;
 				int w = chipModel_.GetWidthNum(i);
 				int h = chipModel_.GetHeightNum(i);
 				if (w * h == 9) {
@@ -562,41 +562,41 @@ public partial class SubForm : MyFormBase {
 				apdat_.DrawChipModel(g, chipModel_, tx, ty, false, i, true);
 				g.ClearClip();
 			} else if (type_ == 24) {
-				g.SetClip(center - side, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
+				g.SetClip(center - side, top + 42 - 32, 240f, 64f);
 				apdat_.DrawHuman(g, 115, y2 + 30, 4, apdat_.GetBodyFrame(4, loopCounter_), chara_.id_);
 				apdat_.DrawFukidashi(g, 115, y2 + 30 - 35, 6, 0);
 				g.ClearClip();
 			} else if (type_ == 25) {
-				g.SetClip(center - side, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
+				g.SetClip(center - side, top + 42 - 32, 240f, 64f);
 				var saleModel = apdat_.chipModels_[itemData_.saleFacility_[0]];
 				g.SetRenderMode(1, 100, 155);
 				apdat_.DrawChipModel(g, saleModel, 70, y2 + 10, false, AppData.ClampMin(saleModel.frame_, 0), true);
 				g.SetRenderMode();
-				int w = Graph.Easing(y2 + 15, y2 - 15, 8, frame_ - 20, 80);
-				apdat_.resCom_.DrawSebAnchor(g, 115f, w, 20, itemData_.GetIcon(), 2);
+				int iconY = Graph.Easing(y2 + 15, y2 - 15, 8, frame_ - 20, 80);
+				apdat_.resCom_.DrawSebAnchor(g, 115f, iconY, 20, itemData_.GetIcon(), 2);
 				g.ClearClip();
 				if (frame_ >= 27) {
 					int i = frame_ - 27;
 					if (i < apdat_.resCom_.seb[69].GetMaxFrame()) {
-						apdat_.resCom_.DrawSeb(g, 115f, w + 7, 69, i);
+						apdat_.resCom_.DrawSeb(g, 115f, iconY + 7, 69, i);
 					}
 				}
 			} else if (type_ == 26) {
-				g.SetClip(center - side, x + TYPE_FACILITY_LIST - 32, 240f, 64f);
+				g.SetClip(center - side, top + 42 - 32, 240f, 64f);
 				apdat_.DrawResident(g, 95, y2 + 30, 2, frame_, apdat_.characters_[4].talk_);
-				int w = Graph.Easing(y2 + 15, y2 - 15, 8, frame_ - 20, 80);
-				apdat_.resCom_.DrawSebAnchor(g, 115f, w, 20, itemData_.GetIcon(), 2);
+				int iconY = Graph.Easing(y2 + 15, y2 - 15, 8, frame_ - 20, 80);
+				apdat_.resCom_.DrawSebAnchor(g, 115f, iconY, 20, itemData_.GetIcon(), 2);
 				g.ClearClip();
 
 				if (frame_ >= 27) {
 					int i = frame_ - 27;
 					if (i < apdat_.resCom_.seb[69].GetMaxFrame()) {
-						apdat_.resCom_.DrawSeb(g, 115f, w + 7, 69, i);
+						apdat_.resCom_.DrawSeb(g, 115f, iconY + 7, 69, i);
 					}
 				}
 			}
 
-			g.SetClip(28f, x + 90, 182f, y3);
+			g.SetClip(28f, top + 90, 182f, y3);
 			string text = null;
 			if (type_ == 23) {
 				if (arg1_ == 1) {
@@ -612,11 +612,11 @@ public partial class SubForm : MyFormBase {
 			} else if (type_ == 26) {
 				text = LT("<0> <co=3c64c8><1></co> が<br>購入可能になりました!!", Character.EQUIPNAME_LONG2[itemData_.GetEquipPosition()] + "\t" + itemData_.name_);
 			}
-			TextLayout.Draw(g, text, 28f, x + 90, 182f, 44f, Graphics.GetColorOfRGB(TYPE_FORMATION, 35, 54), 4, 34);
+			TextLayout.Draw(g, text, 28f, top + 90, 182f, 44f, Graphics.GetColorOfRGB(38, 35, 54), 4, 34);
 			g.ClearClip();
 
 			if (frame_ >= 27) {
-				apdat_.resCom_.seb[TYPE_TRAVELER].Draw(g, 203f, x + 145, apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[48].Draw(g, 203f, top + 145, apdat_.resCom_.img, -1);
 			}
 			surface.GameView.AddTouch(2);
 		} else if (type_ == 27) {
@@ -648,7 +648,7 @@ public partial class SubForm : MyFormBase {
 
 				int max = 60;
 				if (!lordDt.CheckCorpsBattle()) {
-					max = TYPE_UPKEEP;
+					max = 40;
 				}
 
 				MakeZStageObject(apdat_.stageData_[lordDt.field_], tatp, z, side, zlen, max, 0);
@@ -737,7 +737,7 @@ public partial class SubForm : MyFormBase {
 
 			} else if (lordDt.type_ == 3) {
 				apdat_.resCom_.DrawSeb(g, wnd[WNDRET_BOX_LEFT] + 10 + 7, y - 1, 23, 0);
-				apdat_.DrawNumImage(g, 32, apdat_.save_.ints[TYPE_UPKEEP], wnd[WNDRET_BOX_LEFT] + 70, y - 1, 0, 4);
+				apdat_.DrawNumImage(g, 32, apdat_.save_.ints[40], wnd[WNDRET_BOX_LEFT] + 70, y - 1, 0, 4);
 				g.SetColor(60, 100, 200);
 				g.DrawString("報酬", 125, y);
 				g.SetColor(30, 30, 30);
@@ -1016,7 +1016,7 @@ public partial class SubForm : MyFormBase {
 			g.SetColor(0, 0, 0);
 			g.DrawRect2(x - 1, z - 1, v + 2, zlen + 2);
 
-			int max = TYPE_UPKEEP;
+			int max = 40;
 			if (stage.lines_ <= 3) {
 				max = 15;
 			}
@@ -1074,7 +1074,7 @@ public partial class SubForm : MyFormBase {
 				g.SetColor(60, 100, 200);
 				g.DrawString(LordData.SOLDIERTYPENAMES[n], xx, y, 2);
 				if (sum > 0) {
-					apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, ";", sum, string.Empty, xx, y + 16, 2, 2);
+					apdat_.DrawNumImage(g, 44, ";", sum, string.Empty, xx, y + 16, 2, 2);
 				}
 			}
 
@@ -1083,7 +1083,7 @@ public partial class SubForm : MyFormBase {
 			g.DrawLine(wnd[WNDRET_BOX_LEFT] + 2, y, wnd[WNDRET_BOX_RIGHT] - 3, y);
 			y += 5;
 			g.SetColor(60, 100, 200);
-			g.DrawString("進軍費用", wnd[WNDRET_BOX_LEFT] + TYPE_UPKEEP, y);
+			g.DrawString("進軍費用", wnd[WNDRET_BOX_LEFT] + 40, y);
 
 			int marchCost = lordDt.GetMarchCost(list1_);
 			if (apdat_.CheckMoney(marchCost)) {
@@ -1091,7 +1091,7 @@ public partial class SubForm : MyFormBase {
 			} else {
 				g.SetColor(200, 0, 0);
 			}
-			g.DrawString(YEN(marchCost), wnd[WNDRET_BOX_RIGHT] - TYPE_UPKEEP, y, 4);
+			g.DrawString(YEN(marchCost), wnd[WNDRET_BOX_RIGHT] - 40, y, 4);
 
 			x = wnd[WNDRET_BOX_LEFT] + 5;
 			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);

@@ -64,7 +64,7 @@ namespace form {
 								g.DrawString(LF("10,,+1"),it.name_,ret[WNDRET_BOX_RIGHT]-124+20,y);
 							}
 						}
-						apdat_.DrawNumImage(g,TYPE_FACILITY_GROUP_LIST,b.GetSpec(1),ret[WNDRET_BOX_RIGHT]-10,y,0,4);
+						apdat_.DrawNumImage(g,44,b.GetSpec(1),ret[WNDRET_BOX_RIGHT]-10,y,0,4);
 					} else {
 						g.SetColor(30,30,30);
 						g.DrawString(LF("10,,+1"),LT("<0>人",(long)b.GetVisitorNum()),ret[WNDRET_BOX_RIGHT]-90,y,4);

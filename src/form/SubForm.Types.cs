@@ -320,7 +320,7 @@ namespace form
 			int[] wnd = apdat_.DrawWindow(g, 200, 120, 0, title + " " + System.Math.Min(page_ + 1, pages) + "/" + pages);
 			g.SetColor(30, 30, 30);
 			if (textAry_ != null && page_ < textAry_.Length) g.DrawString2(LF("10,,+1"), textAry_[page_], 120, wnd[WNDRET_BOX_TOP] + 30, Graphics.HALIGN_CENTER);
-			apdat_.resCom_.DrawSeb(g, wnd[2] - 12, wnd[3] - 12, TYPE_TRAVELER);
+			apdat_.resCom_.DrawSeb(g, wnd[2] - 12, wnd[3] - 12, 48);
 			surface.GameView.AddTouch(g, 2, wnd[0], wnd[1], 200, 120);
 		}
 

@@ -322,7 +322,7 @@ namespace form
                 }
 
                 if (got) textLay_.Frame();
-                apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
+                apdat_.resCom_.seb[48].Frame();
 
                 if (canvas_.CheckKeyPulse(Key._A) || (Config.DEBUG_CMD && canvas_.CheckKeyState(Key._D))) {
                     if (textLay_.IsEnd()) {
@@ -374,7 +374,7 @@ namespace form
                 }
 
                 if (frame_ >= 17) {
-                    apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
+                    apdat_.resCom_.seb[48].Frame();
 
                     if (canvas_.CheckKeyPulse(Key._A) || (Config.DEBUG_CMD && canvas_.CheckKeyState(Key._D))) {
                         page_++;
@@ -837,7 +837,7 @@ namespace form
                     data.Character chara = apdat_.characters_[list1_[page_]];
 
                     apdat_.SubMoney(chara.GetCost(), 5);
-                    apdat_.save_.ints[TYPE_VILLAGE]++;
+                    apdat_.save_.ints[41]++;
                     apdat_.frmGame_.AppearNewVillager(chara);
                     return Pop();
                 }
@@ -926,7 +926,7 @@ namespace form
                     }
                     else {
                         apdat_.RemovePopupMessages(100);
-                        apdat_.AddPopupMessage(0, LT("<co=200,0,0><0>さんは里にいません</co>", chara1.name_), 100, 22, TYPE_DIALOG2, 0);
+                        apdat_.AddPopupMessage(0, LT("<co=200,0,0><0>さんは里にいません</co>", chara1.name_), 100, 22, 49, 0);
                         apdat_.frmGame_.ChangeState(0);
                         return Pop(0);
                     }
@@ -1069,7 +1069,7 @@ namespace form
                 }
 
                 if (frame_ >= 27) {
-                    apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
+                    apdat_.resCom_.seb[48].Frame();
 
                     if (canvas_.CheckKeyPulse(Key._A) || (Config.DEBUG_CMD && canvas_.CheckKeyState(Key._D))) {
                         return Pop();

@@ -148,7 +148,7 @@ public partial class SubForm : MyFormBase {
 					if(usable) {
 						this.apdat_.DrawForceNum(g, lord.GetSoldierPowerMax(unitType), listX + 55 + (MyFormBase.Jp() ? 0 : 15), rowY, Graphics.HALIGN_RIGHT);
 						if(this.mode_ == 2 && this.value1_ > 0 && this.select_ == row && this.frame_ >= 4) {
-							this.apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, ";", this.value1_, "", listX + 55 + (MyFormBase.Jp() ? 0 : 15) + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), rowY + 1, Graphics.HALIGN_LEFT);
+							this.apdat_.DrawNumImage(g, 44, ";", this.value1_, "", listX + 55 + (MyFormBase.Jp() ? 0 : 15) + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), rowY + 1, Graphics.HALIGN_LEFT);
 						}
 						if(this.mode_ == 0 && lord.GetSoldierPowerMax(unitType) < lord.GetSoldierPowerMaxLimit()) {
 							g.SetColor(30, 30, 30);
@@ -166,13 +166,13 @@ public partial class SubForm : MyFormBase {
 					if(this.mode_ == 0 && this.select_ == row) {
 						this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10 + 10), (float)(rowY + 5), 10);
 					}
-					if(this.apdat_.save_.ints[TYPE_FACILITY_LIST + row] == 1) {
+					if(this.apdat_.save_.ints[42 + row] == 1) {
 						this.apdat_.resCom_.DrawSeb(g, (float)(listX - 6), (float)(rowY - 6), 28);
 					}
 				}
 				if(this.mode_ == 2 && this.value1_ <= 0) {
-					this.apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
-					this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10), (float)(rect[WNDRET_BOX_BOTTOM] - 8), TYPE_TRAVELER);
+					this.apdat_.resCom_.seb[48].Frame();
+					this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10), (float)(rect[WNDRET_BOX_BOTTOM] - 8), 48);
 				}
 			}
 			else if(this.mode_ == 1) {
@@ -180,13 +180,13 @@ public partial class SubForm : MyFormBase {
 				g.SetColor(60, 100, 100);
 				g.DrawString(LF("11,,+1"), LT("<0>の増強中", LordData.SOLDIERTYPENAMES[selectedType]), centerX, y + 15, Graphics.HALIGN_CENTER);
 				if(this.frame_ >= 50) {
-					g.SetClip(0, y + TYPE_UPKEEP, 240, 12);
+					g.SetClip(0, y + 40, 240, 12);
 					g.SetColor(30, 30, 30);
-					g.DrawString(LF("11,,+1"), "完了", centerX, (float)(y + TYPE_UPKEEP + 12 - AppData.ClampMax(this.frame_ - 50, 12)), Graphics.HALIGN_CENTER);
+					g.DrawString(LF("11,,+1"), "完了", centerX, (float)(y + 40 + 12 - AppData.ClampMax(this.frame_ - 50, 12)), Graphics.HALIGN_CENTER);
 					g.ClearClip();
 				}
 				else {
-					this.apdat_.DrawRankingGauge(g, listX + 20, y + TYPE_UPKEEP, rect[WNDRET_BOX_RIGHT] - 10 - 20 - (listX + 20), this.frame_, TYPE_UPKEEP, 0);
+					this.apdat_.DrawRankingGauge(g, listX + 20, y + 40, rect[WNDRET_BOX_RIGHT] - 10 - 20 - (listX + 20), this.frame_, 40, 0);
 				}
 			}
 			y = this.GetBoxFooterY(rect[WNDRET_BOX_BOTTOM]);
@@ -217,7 +217,7 @@ public partial class SubForm : MyFormBase {
 			int listX = rect[WNDRET_BOX_LEFT] + 85;
 			y = this.GetBoxHeaderY(rect[WNDRET_BOX_TOP]);
 			g.SetColor(30, 30, 30);
-			g.DrawString(LF((string)null, g, this.chara_.name_, 72), this.chara_.name_, rect[WNDRET_BOX_LEFT] + TYPE_FACILITY_LIST, y, Graphics.HALIGN_CENTER);
+			g.DrawString(LF((string)null, g, this.chara_.name_, 72), this.chara_.name_, rect[WNDRET_BOX_LEFT] + 42, y, Graphics.HALIGN_CENTER);
 			this.apdat_.resCom_.DrawSeb(g, (float)(listX + 30), (float)y, 23);
 			this.apdat_.DrawNumImage(g, 32, (long)this.chara_.level_, listX + 75, y, Graphics.HALIGN_LEFT, Graphics.HALIGN_RIGHT);
 			y = rect[WNDRET_BOX_TOP] + 10;
@@ -254,7 +254,7 @@ public partial class SubForm : MyFormBase {
 					g.DrawString(Character.STATUSNAME[status], listX, rowY);
 					this.apdat_.DrawForceNum(g, (long)this.qlist1_[row][0], listX + 75, rowY, Graphics.HALIGN_RIGHT);
 					if(this.mode_ == 2 && this.qlist1_[row][1] > 0 && this.frame_ >= 4) {
-						this.apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, ";", (long)this.qlist1_[row][1], "", listX + 75 + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), rowY + 1, Graphics.HALIGN_LEFT);
+						this.apdat_.DrawNumImage(g, 44, ";", (long)this.qlist1_[row][1], "", listX + 75 + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), rowY + 1, Graphics.HALIGN_LEFT);
 					}
 				}
 				if(this.mode_ == 2 && this.value1_ >= 1) {
@@ -273,8 +273,8 @@ public partial class SubForm : MyFormBase {
 					g.ClearClip();
 				}
 				if(this.mode_ == 2 && this.value1_ == 2) {
-					this.apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
-					this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10), (float)(rect[WNDRET_BOX_BOTTOM] - 8), TYPE_TRAVELER);
+					this.apdat_.resCom_.seb[48].Frame();
+					this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10), (float)(rect[WNDRET_BOX_BOTTOM] - 8), 48);
 				}
 			}
 			else if(this.mode_ == 1) {
@@ -282,13 +282,13 @@ public partial class SubForm : MyFormBase {
 				g.SetColor(60, 100, 100);
 				g.DrawString("修行中", centerX, y + 15, Graphics.HALIGN_CENTER);
 				if(this.frame_ >= 50) {
-					g.SetClip(0, y + TYPE_UPKEEP, 240, 12);
+					g.SetClip(0, y + 40, 240, 12);
 					g.SetColor(30, 30, 30);
-					g.DrawString("完了", centerX, (float)(y + TYPE_UPKEEP + 12 - AppData.ClampMax(this.frame_ - 50, 12)), Graphics.HALIGN_CENTER);
+					g.DrawString("完了", centerX, (float)(y + 40 + 12 - AppData.ClampMax(this.frame_ - 50, 12)), Graphics.HALIGN_CENTER);
 					g.ClearClip();
 				}
 				else {
-					this.apdat_.DrawRankingGauge(g, listX + 20, y + TYPE_UPKEEP, rect[WNDRET_BOX_RIGHT] - 10 - 20 - (listX + 20), this.frame_, TYPE_UPKEEP, 0);
+					this.apdat_.DrawRankingGauge(g, listX + 20, y + 40, rect[WNDRET_BOX_RIGHT] - 10 - 20 - (listX + 20), this.frame_, 40, 0);
 				}
 			}
 			y = this.GetBoxFooterY(rect[WNDRET_BOX_BOTTOM]);
@@ -356,7 +356,7 @@ public partial class SubForm : MyFormBase {
 				}
 			}
 			if(this.list1_.Length > 0) {
-				int sectionY = y + TYPE_UPKEEP;
+				int sectionY = y + 40;
 				g.SetColor(this.apdat_.COLOR_RULED_LINE);
 				g.DrawLine(rect[WNDRET_BOX_LEFT] + 2, sectionY + 6, 60 + 24, sectionY + 6, 1f);
 				g.DrawLine(120 + 36, sectionY + 6, rect[WNDRET_BOX_RIGHT] - 3, sectionY + 6, 1f);
@@ -391,7 +391,7 @@ public partial class SubForm : MyFormBase {
 			y = this.GetBoxHeaderY(rect[WNDRET_BOX_TOP]);
 			int nameX = left + 20;
 			int stockX = left + 90;
-			int permitX = rect[WNDRET_BOX_RIGHT] - TYPE_FACILITY_LIST;
+			int permitX = rect[WNDRET_BOX_RIGHT] - 42;
 			g.SetColor(60, 100, 200);
 			g.DrawString(LF(",-20"), "材料", nameX, y);
 			g.DrawString("在庫", stockX, y, Graphics.HALIGN_RIGHT);
@@ -412,8 +412,8 @@ public partial class SubForm : MyFormBase {
 					}
 					g.DrawString((this.apdat_.save_.ints[35 + id] != 1) ? "しない" : "する", permitX, y, Graphics.HALIGN_CENTER);
 					int arrowOffset = 2 + this.loopCounter_ / 5 % 4;
-					GameView.AddTouch(g, 28, permitX - 28 - arrowOffset, y + 6, this.apdat_.resCom_.seb[1], 3, 131072 | AppData.Search(this.list1_, id), TouchOption.Create().Margin(TYPE_UPKEEP, 5, 20, 20).ExtendValues(1114112 + (id << 16) | (this.apdat_.save_.ints[35 + id] + 1) % 2));
-					GameView.AddTouch(g, 29, permitX + 24 + arrowOffset, y + 6, this.apdat_.resCom_.seb[1], 1, 131072 | AppData.Search(this.list1_, id), TouchOption.Create().Margin(5, TYPE_UPKEEP, 20, 20).ExtendValues(1114112 + (id << 16) | (this.apdat_.save_.ints[35 + id] + 1) % 2));
+					GameView.AddTouch(g, 28, permitX - 28 - arrowOffset, y + 6, this.apdat_.resCom_.seb[1], 3, 131072 | AppData.Search(this.list1_, id), TouchOption.Create().Margin(40, 5, 20, 20).ExtendValues(1114112 + (id << 16) | (this.apdat_.save_.ints[35 + id] + 1) % 2));
+					GameView.AddTouch(g, 29, permitX + 24 + arrowOffset, y + 6, this.apdat_.resCom_.seb[1], 1, 131072 | AppData.Search(this.list1_, id), TouchOption.Create().Margin(5, 40, 20, 20).ExtendValues(1114112 + (id << 16) | (this.apdat_.save_.ints[35 + id] + 1) % 2));
 				}
 				else {
 					g.SetColor(128, 128, 128);
@@ -468,7 +468,7 @@ public partial class SubForm : MyFormBase {
 					GameView.AddTouch(g, 11, left, y - 1, 64, 14, 131072 | row);
 					this.apdat_.DrawNumImage(g, 62, (long)member.level_, left + 35, y + 2, 0, 4);
 					g.SetColor((this.select_ != row) ? this.apdat_.COLOR_FONT_BLACK : this.apdat_.COLOR_SELECT_TEXT);
-					g.DrawString(LF("10,,+1"), member.omit_, left + TYPE_UPKEEP, y);
+					g.DrawString(LF("10,,+1"), member.omit_, left + 40, y);
 					int areaLeft = rect[WNDRET_BOX_RIGHT] - 65 - 35;
 					int areaRight = rect[WNDRET_BOX_RIGHT] - 10 - 35;
 					if(!MyFormBase.Jp()) {
@@ -502,11 +502,11 @@ public partial class SubForm : MyFormBase {
 				int x = rect[WNDRET_BOX_LEFT];
 				g.SetColor(60, 100, 200);
 				g.DrawString("体力", x, y);
-				this.apdat_.DrawNumImage(g, TYPE_FORMATION, (long)selected.GetStatus(0), x + 50, y + 1, 0, 4);
+				this.apdat_.DrawNumImage(g, 38, (long)selected.GetStatus(0), x + 50, y + 1, 0, 4);
 				x += 56;
 				g.SetColor(60, 100, 200);
 				g.DrawString("攻撃", x, y);
-				this.apdat_.DrawNumImage(g, TYPE_FORMATION, (long)selected.GetStatus(4), x + 50, y + 1, 0, 4);
+				this.apdat_.DrawNumImage(g, 38, (long)selected.GetStatus(4), x + 50, y + 1, 0, 4);
 				x += 56;
 				x += 5;
 				if(skillData != null) {
