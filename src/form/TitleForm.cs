@@ -1,3 +1,5 @@
+using bririlin.unity.ui;
+
 namespace form
 {
 	public class TitleForm : MyFormBase
@@ -109,7 +111,7 @@ namespace form
 			canvas_.SetBackground(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
 			apdat_.resTitle_ = new bririlin.unity.ui.ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
 			apdat_.resTitle_.Load(bririlin.unity.io.RecordStore.ReadRecord(1, 2), 3);
-			ChangeState(0);
+			ChangeState(STATE_MENU);
 			selMenu_ = 0;
 			selectSave_ = apdat_.sysSave_.ints[10];
 			logoFrame_ = 0;
@@ -159,91 +161,91 @@ namespace form
 				form.MyFormBase.LT("服部") + "\b",
 				character.name_
 			};
-			java.util.Vector vector = new java.util.Vector();
+			java.util.Vector charaIds = new java.util.Vector();
 			for (int m = 0; m < apdat_.takeCharas_.Length; m++)
 			{
 				if (apdat_.takeCharas_[m] && apdat_.characters_[m].type_ != 3)
 				{
-					vector.AddElement(new java.lang.JInteger(m));
+					charaIds.AddElement(new java.lang.JInteger(m));
 				}
 			}
-			newGameDialog_.list1_ = apdat_.IntegerVectorToIntAry(vector);
-			if (vector.Size() > 0)
+			newGameDialog_.list1_ = apdat_.IntegerVectorToIntAry(charaIds);
+			if (charaIds.Size() > 0)
 			{
 				newGameDialog_.value1_ = main.AppData.Search(newGameDialog_.list1_, character.id_);
 			}
 			objects_ = new java.util.Vector();
-			java.util.Vector vector2 = new java.util.Vector();
+			java.util.Vector seenIds = new java.util.Vector();
 			for (int n = 0; n < apdat_.characters_.Length; n++)
 			{
-				data.Character character2 = apdat_.characters_[n];
-				bool flag = false;
-				if (character2.type_ == 0)
+				data.Character chara = apdat_.characters_[n];
+				bool seen = false;
+				if (chara.type_ == 0)
 				{
-					if (character2.Check(2) || apdat_.sysSave_.bins[0][n] == 1)
+					if (chara.Check(2) || apdat_.sysSave_.bins[0][n] == 1)
 					{
-						flag = true;
+						seen = true;
 					}
 				}
-				else if (character2.type_ == 3 && character2.ratioValue_ <= 0 && apdat_.sysSave_.bins[0][n] == 1)
+				else if (chara.type_ == 3 && chara.ratioValue_ <= 0 && apdat_.sysSave_.bins[0][n] == 1)
 				{
-					flag = true;
+					seen = true;
 				}
-				if (flag)
+				if (seen)
 				{
-					vector2.AddElement(new java.lang.JInteger(n));
+					seenIds.AddElement(new java.lang.JInteger(n));
 				}
 			}
-			int[] array = apdat_.IntegerVectorToIntAry(vector2);
-			for (int num = 0; num < array.Length; num++)
+			int[] candidates = apdat_.IntegerVectorToIntAry(seenIds);
+			for (int i = 0; i < candidates.Length; i++)
 			{
-				int num2 = main.AppData.Random(array.Length);
-				main.AppData.ArrayChange(array, num, num2);
+				int j = main.AppData.Random(candidates.Length);
+				main.AppData.ArrayChange(candidates, i, j);
 			}
-			int[] array2 = new int[main.AppData.ClampMax(3, array.Length)];
-			java.lang.JSystem.Arraycopy(array, 0, array2, 0, array2.Length);
-			for (int num3 = 0; num3 < array2.Length - 1; num3++)
+			int[] parade = new int[main.AppData.ClampMax(3, candidates.Length)];
+			java.lang.JSystem.Arraycopy(candidates, 0, parade, 0, parade.Length);
+			for (int i = 0; i < parade.Length - 1; i++)
 			{
-				for (int num4 = array2.Length - 1; num4 > num3; num4--)
+				for (int j = parade.Length - 1; j > i; j--)
 				{
-					if (apdat_.characters_[array2[num4 - 1]].type_ > apdat_.characters_[array2[num4]].type_)
+					if (apdat_.characters_[parade[j - 1]].type_ > apdat_.characters_[parade[j]].type_)
 					{
-						main.AppData.ArrayChange(array2, num4 - 1, num4);
+						main.AppData.ArrayChange(parade, j - 1, j);
 					}
 				}
 			}
 			apdat_.viewFighters2_ = new bririlin.unity.util.FastVector();
-			for (int num5 = 0; num5 < array2.Length; num5++)
+			for (int i = 0; i < parade.Length; i++)
 			{
-				battle.Fighter fighter = new battle.Fighter(0, array2[num5]);
+				battle.Fighter fighter = new battle.Fighter(0, parade[i]);
 				apdat_.viewFighters2_.AddElement(fighter);
 				fighter.x_ = 80f;
 				fighter.z_ = -4f;
-				if (num5 == 0)
+				if (i == 0)
 				{
 					fighter.z_ -= 4f;
 					fighter.x_ -= 20f;
 				}
-				else if (num5 == 2)
+				else if (i == 2)
 				{
 					fighter.z_ += 4f;
 					fighter.x_ -= 50f;
 				}
 				fighter.ChangeState(2);
-				fighter.AddCommandWait(10 + num5 * 3);
+				fighter.AddCommandWait(10 + i * 3);
 				fighter.AddCommandState(0);
 				fighter.AddCommandAppear();
 			}
 			bririlin.unity.ui.IApplication currentApp = bririlin.unity.ui.IApplication.GetCurrentApp();
-			canvas_.SetLinearFilterEnable((currentApp.GetWidth() <= 480 || currentApp.GetHeight() <= 480) ? true : false);
+			canvas_.SetLinearFilterEnable(currentApp.GetWidth() <= 480 || currentApp.GetHeight() <= 480);
 			if (cfg.MyConfig.TRIAL_VERSION && GameDefines.ADMOB_ENABLE)
 			{
-				int num6 = app_.GetOrientation();
+				int orientation = app_.GetOrientation();
 				if (app_.GetWidth() > app_.GetHeight())
 				{
-					num6 = (num6 + 1) % 4;
+					orientation = (orientation + 1) % 4;
 				}
-				apdat_.sysSave_.ints[12] = num6;
+				apdat_.sysSave_.ints[12] = orientation;
 			}
 			return true;
 		}
@@ -289,12 +291,12 @@ namespace form
 					}
 					apdat_.NewGame(selectSave_, newGameDialog_.textAry_[0], newGameDialog_.textAry_[1], characterId, newGameDialog_.textAry_[2]);
 				}
-				catch (System.Exception ex2)
+				catch (System.Exception ex)
 				{
 					apdat_.save_ = null;
 					if (cfg.MyConfig.PRINT)
 					{
-						bririlin.unity.util.Log.Info(ex2);
+						bririlin.unity.util.Log.Info(ex);
 					}
 					apdat_.save_ = null;
 					return Push(SubForm.MakeDialog("ゲーム開始に失敗しました"));
@@ -302,10 +304,10 @@ namespace form
 				apdat_.frmGame_ = new GameForm();
 				return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 			}
-			frame_ = (frame_ + 1) % 2147483647;
-			logoFrame_ = main.AppData.ClampMax(logoFrame_ + 1, 2147483646);
-			int pOUND_PRESS_CNT = POUND_PRESS_CNT;
-			if (canvas_.CheckKeyState(2048))
+			frame_ = (frame_ + 1) % int.MaxValue;
+			logoFrame_ = main.AppData.ClampMax(logoFrame_ + 1, int.MaxValue - 1);
+			int lastPoundPressCnt = POUND_PRESS_CNT;
+			if (canvas_.CheckKeyState(Key.POUND))
 			{
 				POUND_PRESS_CNT++;
 				if (POUND_PRESS_CNT > 40)
@@ -328,24 +330,24 @@ namespace form
 					fighter.AddCommandMove(1073741823, (int)fighter.z_);
 				}
 			}
-			int num = int.MinValue;
+			int headX = int.MinValue;
 			for (int k = 0; k < apdat_.viewFighters2_.elementCount; k++)
 			{
 				battle.Fighter fighter2 = (battle.Fighter)apdat_.viewFighters2_.elementData[k];
 				fighter2.Update();
 				fighter2.Move();
-				if (num < fighter2.x_)
+				if (headX < fighter2.x_)
 				{
-					num = (int)fighter2.x_;
+					headX = (int)fighter2.x_;
 				}
 			}
-			if (camX_ + 120 < num)
+			if (camX_ + 120 < headX)
 			{
-				camX_ = num - 120;
+				camX_ = headX - 120;
 			}
-			if (state_ == 0)
+			if (state_ == STATE_MENU)
 			{
-				if (cfg.MyConfig.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && 0 < pOUND_PRESS_CNT && pOUND_PRESS_CNT < 20 && !cfg.MyConfig.PTW)
+				if (cfg.MyConfig.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && 0 < lastPoundPressCnt && lastPoundPressCnt < 20 && !cfg.MyConfig.PTW)
 				{
 					apdat_.sysSave_.ints[1] = bririlin.unity.util.BitUtil.Off(apdat_.sysSave_.ints[1], 1);
 					apdat_.sysSave_.ints[2] = 0;
@@ -356,11 +358,11 @@ namespace form
 						recordStore.RemoveAllRecord();
 						apdat_.SaveSystem();
 					}
-					catch (System.Exception ex3)
+					catch (System.Exception ex)
 					{
 						if (cfg.MyConfig.PRINT)
 						{
-							bririlin.unity.util.Log.Info(ex3);
+							bririlin.unity.util.Log.Info(ex);
 						}
 					}
 					finally
@@ -383,24 +385,24 @@ namespace form
 
 				if (GameDefines.ADMOB_ENABLE)
 				{
-					if (canvas_.CheckKeyRepeat(131072))
+					if (canvas_.CheckKeyRepeat(Key.UP))
 					{
-						selMenu_ = (selMenu_ - 1 + 3) % 3;
+						selMenu_ = (selMenu_ - 1 + MENU_END_AD) % MENU_END_AD;
 					}
-					if (canvas_.CheckKeyRepeat(524288))
+					if (canvas_.CheckKeyRepeat(Key.DOWN))
 					{
-						selMenu_ = (selMenu_ + 1 + 3) % 3;
+						selMenu_ = (selMenu_ + 1 + MENU_END_AD) % MENU_END_AD;
 					}
 				}
 				else
 				{
-					if (canvas_.CheckKeyRepeat(131072))
+					if (canvas_.CheckKeyRepeat(Key.UP))
 					{
-						selMenu_ = (selMenu_ - 1 + 2) % 2;
+						selMenu_ = (selMenu_ - 1 + MENU_END) % MENU_END;
 					}
-					if (canvas_.CheckKeyRepeat(524288))
+					if (canvas_.CheckKeyRepeat(Key.DOWN))
 					{
-						selMenu_ = (selMenu_ + 1 + 2) % 2;
+						selMenu_ = (selMenu_ + 1 + MENU_END) % MENU_END;
 					}
 				}
 				if (dialog_ != null)
@@ -434,18 +436,18 @@ namespace form
 					bririlin.unity.ui.Canvas.OpenBrowser(GameDefines.URL_SITE);
 					return true;
 				}
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(Key.SELECT))
 				{
 					if (logoFrame_ < 32)
 					{
 						logoFrame_ = 32;
 					}
 
-					if (selMenu_ == 0)
+					if (selMenu_ == MENU_START)
 					{
-						ChangeState(1);
+						ChangeState(STATE_SAVESLOT);
 					}
-					else if (selMenu_ == 1) {
+					else if (selMenu_ == MENU_RANKING) {
 					
 						if (cfg.MyConfig.TRIAL_VERSION) {
 
@@ -458,27 +460,27 @@ namespace form
 						}
 					} else if (selMenu_ == 2) {
 					
-						Debug.LogWarning (new object[]{ "点击了TitleForm界面的去广告按钮============" });
+						Debug.LogWarning("点击了TitleForm界面的去广告按钮============");
 						OfflinePay.ClickButton("offline_ad_off_case0");
 					}
 				}
 			}
-			else if (state_ == 1)
+			else if (state_ == STATE_SAVESLOT)
 			{
 				apdat_.resCom_.seb[10].Frame();
-				if (canvas_.CheckKeyRepeat(65536))
+				if (canvas_.CheckKeyRepeat(Key.LEFT))
 				{
 					selectSave_ = (selectSave_ - 1 + 2) % 2;
 				}
-				if (canvas_.CheckKeyRepeat(262144))
+				if (canvas_.CheckKeyRepeat(Key.RIGHT))
 				{
 					selectSave_ = (selectSave_ + 1 + 2) % 2;
 				}
-				if (canvas_.CheckKeyRepeat(131072))
+				if (canvas_.CheckKeyRepeat(Key.UP))
 				{
 					selectSaveType_ = (selectSaveType_ - 1 + 2) % 2;
 				}
-				if (canvas_.CheckKeyRepeat(524288))
+				if (canvas_.CheckKeyRepeat(Key.DOWN))
 				{
 					selectSaveType_ = (selectSaveType_ + 1 + 2) % 2;
 				}
@@ -507,7 +509,7 @@ namespace form
 					dialog_ = null;
 					return false;
 				}
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(Key.SELECT))
 				{
 					if (apdat_.sysSave_.ints[((selectSaveType_ != 0) ? 6 : 8) + selectSave_] != -1)
 					{
@@ -525,7 +527,7 @@ namespace form
 				}
 				if (apdat_.IsPushSoftLabel(2))
 				{
-					ChangeState(0);
+					ChangeState(STATE_MENU);
 				}
 			}
 			return true;
@@ -543,12 +545,12 @@ namespace form
 					apdat_.frmGame_ = new GameForm();
 					formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 				}
-				catch (System.Exception ex2)
+				catch (System.Exception ex)
 				{
 					apdat_.save_ = null;
 					if (cfg.MyConfig.PRINT)
 					{
-						bririlin.unity.util.Log.Info(ex2);
+						bririlin.unity.util.Log.Info(ex);
 					}
 					formMan_.Push(SubForm.MakeDialog("ロードに失敗しました"));
 				}
@@ -570,16 +572,14 @@ namespace form
 			base.Draw(g);
 			for (int i = 0; i < objects_.Size() - 1; i++)
 			{
-				for (int num = objects_.Size() - 1; num > i; num--)
+				for (int j = objects_.Size() - 1; j > i; j--)
 				{
-					int[] array = (int[])objects_.ElementAt(num - 1);
-					int[] array2 = (int[])objects_.ElementAt(num);
-					int num2 = array[OBJP_Y];
-					int num3 = array2[OBJP_Y];
-					if (num2 > num3)
+					int[] obj1 = (int[])objects_.ElementAt(j - 1);
+					int[] obj2 = (int[])objects_.ElementAt(j);
+					if (obj1[OBJP_Y] > obj2[OBJP_Y])
 					{
-						objects_.SetElementAt(array, num);
-						objects_.SetElementAt(array2, num - 1);
+						objects_.SetElementAt(obj1, j);
+						objects_.SetElementAt(obj2, j - 1);
 					}
 				}
 			}
@@ -587,61 +587,61 @@ namespace form
 			g.FillRect(0f, 0f, view_.GetGameWidth(), view_.GetGameHeight());
 			int gameWidth = view_.GetGameWidth();
 			int gameHeight = view_.GetGameHeight();
-			int num4 = gameHeight - 240;
-			int num5 = (-camX_ / 20) % gameWidth;
-			for (int j = num5; j < gameWidth; j += 240)
+			int offsetY = gameHeight - 240;
+			int layerX = (-camX_ / 20) % gameWidth;
+			for (int x = layerX; x < gameWidth; x += 240)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)j, 144 + num4, 0, 0);
+				apdat_.resStgObj_.DrawSeb(g, x, 144 + offsetY, 0, 0);
 			}
-			num5 = (-camX_ / 12) % gameWidth;
-			for (int k = num5; k < gameWidth; k += 240)
+			layerX = (-camX_ / 12) % gameWidth;
+			for (int x = layerX; x < gameWidth; x += 240)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)k, 140 + num4, 0, 4);
+				apdat_.resStgObj_.DrawSeb(g, x, 140 + offsetY, 0, 4);
 			}
-			num5 = (-camX_ / 8) % 30;
-			for (int l = num5; l < gameWidth; l += 30)
+			layerX = (-camX_ / 8) % 30;
+			for (int x = layerX; x < gameWidth; x += 30)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)l, 186 + num4, 0, 5);
+				apdat_.resStgObj_.DrawSeb(g, x, 186 + offsetY, 0, 5);
 			}
-			num5 = (-camX_ / 1) % gameWidth;
-			for (int m = num5; m < gameWidth; m += 240)
+			layerX = (-camX_ / 1) % gameWidth;
+			for (int x = layerX; x < gameWidth; x += 240)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)m, 246 + num4, 0, 59);
+				apdat_.resStgObj_.DrawSeb(g, x, 246 + offsetY, 0, 59);
 			}
-			num5 = (-camX_ / 1) % (gameWidth + 60);
-			for (int n = num5; n < gameWidth + 60; n += 100)
+			layerX = (-camX_ / 1) % (gameWidth + 60);
+			for (int x = layerX; x < gameWidth + 60; x += 100)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)n, 185 + num4, 0, 105);
+				apdat_.resStgObj_.DrawSeb(g, x, 185 + offsetY, 0, 105);
 			}
 			apdat_.ClearZSortObjects(0);
-			for (int num6 = 0; num6 < apdat_.viewFighters2_.elementCount; num6++)
+			for (int i = 0; i < apdat_.viewFighters2_.elementCount; i++)
 			{
-				battle.Fighter fighter = (battle.Fighter)apdat_.viewFighters2_.elementData[num6];
-				fighter.UpdatePaintInfo(-camX_, 200 + num4);
-				for (int num7 = 0; num7 < fighter.paintNum_; num7++)
+				battle.Fighter fighter = (battle.Fighter)apdat_.viewFighters2_.elementData[i];
+				fighter.UpdatePaintInfo(-camX_, 200 + offsetY);
+				for (int j = 0; j < fighter.paintNum_; j++)
 				{
-					int[] array3 = fighter.paintInfo_[num7];
-					if (array3[1] == -1)
+					int[] paint = fighter.paintInfo_[j];
+					if (paint[1] == -1)
 					{
-						array3[1] = 3000 + num6;
+						paint[1] = 3000 + i;
 					}
-					apdat_.InsertGameObject(0, array3[0], array3[1], array3[2], array3[3], array3[4], array3[5], array3[6], 0, array3[8]);
+					apdat_.InsertGameObject(0, paint[0], paint[1], paint[2], paint[3], paint[4], paint[5], paint[6], 0, paint[8]);
 				}
 			}
 			apdat_.Zsort(0);
 			apdat_.DrawZSortObjects(g, 0);
-			apdat_.resTitle_.DrawSeb(g, 0f, (float)(5 + num4 / 2), 1);
+			apdat_.resTitle_.DrawSeb(g, 0f, 5 + offsetY / 2, 1);
 
 
-			int num8 = (-camX_ / 1) % gameWidth;
-			for (int num9 = num8; num9 < gameWidth; num9 += 40)
+			int groundX = (-camX_ / 1) % gameWidth;
+			for (int x = groundX; x < gameWidth; x += 40)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)num9, 230 + num4, 0, 50);
+				apdat_.resStgObj_.DrawSeb(g, x, 230 + offsetY, 0, 50);
 			}
-			num8 = (-camX_ / 1) % gameWidth;
-			for (int num10 = num8; num10 < gameWidth; num10 += 40)
+			groundX = (-camX_ / 1) % gameWidth;
+			for (int x = groundX; x < gameWidth; x += 40)
 			{
-				apdat_.resStgObj_.DrawSeb(g, (float)num10, 240 + num4, 0, 51);
+				apdat_.resStgObj_.DrawSeb(g, x, 240 + offsetY, 0, 51);
 			}
 			if (GameDefines.PAYSTATE > 0) {
 			
@@ -652,48 +652,45 @@ namespace form
 			
 				GameDefines.cancleConnecting = false;
 			}
-			if (state_ == 0)
+			if (state_ == STATE_MENU)
 			{
-				if (state_ == 0)
+				string[] items;
+				if (GameDefines.ADMOB_ENABLE)
 				{
-					string[] array4;
+					items = title_ad;
+				}
+				else
+				{
+					items = title;
+				}
+				for (int i = 0; i < items.Length; i++)
+				{
+					int x;
+					int y;
+
 					if (GameDefines.ADMOB_ENABLE)
 					{
-						array4 = title_ad;
+						x = 190;
+						y = 165 + offsetY + i * 28;
 					}
 					else
 					{
-						array4 = title;
+						x = 190;
+						y = 193 + offsetY + i * 28;
 					}
-					for (int num11 = 0; num11 < array4.Length; num11++)
+
+					apdat_.resTitle_.DrawSeb(g, x, y, 0, (i != selMenu_) ? 0 : 1);
+					if (i == selMenu_)
 					{
-						int num12;
-						int num13;
-
-						if (GameDefines.ADMOB_ENABLE)
-						{
-							num12 = 190;
-							num13 = 165 + num4 + num11 * 28;
-						}
-						else
-						{
-							num12 = 190;
-							num13 = 193 + num4 + num11 * 28;
-						}
-
-						apdat_.resTitle_.DrawSeb(g, num12, num13, 0, (num11 != selMenu_) ? 0 : 1);
-						if (num11 == selMenu_)
-						{
-							g.SetColor(apdat_.COLOR_SELECT_TEXT);
-							g.DrawString(LF(",-1"), array4[num11], num12, num13 + 1, 34);
-						}
-						else
-						{
-							g.SetColor(0, 0, 0);
-							g.DrawString(LF(",-1"), array4[num11], num12, num13 + 1, 34);
-						}
-						surface.GameView.AddTouch(g, 0, num12 - 40, num13 - 13, 80, 26, num11);
+						g.SetColor(apdat_.COLOR_SELECT_TEXT);
+						g.DrawString(LF(",-1"), items[i], x, y + 1, 34);
 					}
+					else
+					{
+						g.SetColor(0, 0, 0);
+						g.DrawString(LF(",-1"), items[i], x, y + 1, 34);
+					}
+					surface.GameView.AddTouch(g, 0, x - 40, y - 13, 80, 26, i);
 				}
 				if (cfg.MyConfig.DEBUG && cfg.MyConfig.SHOW_DEBUG) {
 					if (!cfg.MyConfig.PTW)
@@ -706,7 +703,7 @@ namespace form
 							}
 							g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
 							g.DrawString(ver_, 2f, 2f);
-							g.DrawString("DEBUG MODE", (float)(view_.GetGameWidth() - 2), 2f, 4);
+							g.DrawString("DEBUG MODE", view_.GetGameWidth() - 2, 2f, 4);
 						}
 					}
 				}
@@ -716,92 +713,92 @@ namespace form
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
 				g.DrawString("☆", 2f, 1f);
 			}
-			if (state_ == 1 && (apdat_.IsTopForm(this) || (formMan_.GetTopForm().GetId() == 5 && ((SubForm)formMan_.GetTopForm()).IsMenu())))
+			if (state_ == STATE_SAVESLOT && (apdat_.IsTopForm(this) || (formMan_.GetTopForm().GetId() == 5 && ((SubForm)formMan_.GetTopForm()).IsMenu())))
 			{
-				int num14 = num4 / 2;
-				apdat_.DrawWindow(g, 198, 146, num14, "セーブスロット " + (selectSave_ + 1) + "/2");
+				int top = offsetY / 2;
+				apdat_.DrawWindow(g, 198, 146, top, "セーブスロット " + (selectSave_ + 1) + "/2");
 				if (Active())
 				{
-					surface.GameView.AddTouch(g, 1, 34 - frame_ % 20 / 5, 54 + num14, apdat_.resCom_.seb[1], 3, 16);
-					surface.GameView.AddTouch(g, 1, 203 + frame_ % 20 / 5, 54 + num14, apdat_.resCom_.seb[1], 1, 18);
+					surface.GameView.AddTouch(g, 1, 34 - frame_ % 20 / 5, 54 + top, apdat_.resCom_.seb[1], 3, 16);
+					surface.GameView.AddTouch(g, 1, 203 + frame_ % 20 / 5, 54 + top, apdat_.resCom_.seb[1], 1, 18);
 				}
-				int num15 = num14 + 74 + 6;
+				int y = top + 74 + 6;
 				g.SetColor(60, 100, 200);
-				apdat_.DrawHuman(g, 48, num15 + 14, 4, 0, 38);
-				apdat_.DrawResident(g, 192, num15 + 14, 0, 0, apdat_.characters_[0].talk_);
+				apdat_.DrawHuman(g, 48, y + 14, 4, 0, 38);
+				apdat_.DrawResident(g, 192, y + 14, 0, 0, apdat_.characters_[0].talk_);
 				if (selectSaveType_ == 0)
 				{
-					g.DrawString("中断データから再開", 120f, num15 - 11, 2);
+					g.DrawString("中断データから再開", 120f, y - 11, 2);
 				}
 				else
 				{
-					g.DrawString("セーブデータを読込", 120f, num15 - 11, 2);
+					g.DrawString("セーブデータを読込", 120f, y - 11, 2);
 				}
-				int num16 = 29;
-				int num17 = 181;
-				int num18 = 41;
-				num15 += 4;
-				for (int num19 = 0; num19 < 2; num19++)
+				int boxX = 29;
+				int boxW = 181;
+				int boxH = 41;
+				y += 4;
+				for (int saveType = 0; saveType < 2; saveType++)
 				{
-					apdat_.DrawBox(g, num16, num15, num16 + num17, num15 + num18);
-					int num20 = apdat_.sysSave_.ints[((num19 != 0) ? 6 : 8) + selectSave_];
-					if (num20 == -1 && num19 == 0)
+					apdat_.DrawBox(g, boxX, y, boxX + boxW, y + boxH);
+					int date = apdat_.sysSave_.ints[((saveType != 0) ? 6 : 8) + selectSave_];
+					if (date == -1 && saveType == 0)
 					{
-						apdat_.resCom_.DrawSeb(g, num16 + 10, (float)num15 + 15f, 78, 1);
+						apdat_.resCom_.DrawSeb(g, boxX + 10, y + 15f, 78, 1);
 						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString("中断データなし", (float)(7 + num16 + num17 / 2), (float)num15 + 15f, 2);
+						g.DrawString("中断データなし", 7 + boxX + boxW / 2, y + 15f, 2);
 						g.SetRenderMode(1, 128);
 						g.SetColor(0, 0, 0);
-						g.FillRect(num16, num15, num17, num18);
+						g.FillRect(boxX, y, boxW, boxH);
 						g.SetRenderMode();
-						if (selectSaveType_ == num19 && apdat_.IsTopForm(this))
+						if (selectSaveType_ == saveType && apdat_.IsTopForm(this))
 						{
-							apdat_.resCom_.seb[10].Draw(g, (float)(7 + num16 + num17 - 40), (float)num15 + 21f, apdat_.resCom_.img, -1);
+							apdat_.resCom_.seb[10].Draw(g, 7 + boxX + boxW - 40, y + 21f, apdat_.resCom_.img, -1);
 						}
 					}
-					else if (num20 == -1 && num19 == 1)
+					else if (date == -1 && saveType == 1)
 					{
-						if (selectSaveType_ == num19)
+						if (selectSaveType_ == saveType)
 						{
 							g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(200, 200, 255));
-							g.FillRect(7 + num16 + num17 / 2 - 36 - 5, (float)num15 + 15f - 1f, 82f, 14f);
+							g.FillRect(7 + boxX + boxW / 2 - 36 - 5, y + 15f - 1f, 82f, 14f);
 						}
-						surface.GameView.AddTouch(g, 3, 0, num15 - 5, 240, num18 + 10, 131072 | num19);
-						apdat_.resCom_.DrawSeb(g, num16 + 10, (float)num15 + 15f, 78, 0);
+						surface.GameView.AddTouch(g, 3, 0, y - 5, 240, boxH + 10, 131072 | saveType);
+						apdat_.resCom_.DrawSeb(g, boxX + 10, y + 15f, 78, 0);
 						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString("空きスロット", (float)(7 + num16 + num17 / 2), (float)num15 + 15f, 2);
-						if (selectSaveType_ == num19 && apdat_.IsTopForm(this))
+						g.DrawString("空きスロット", 7 + boxX + boxW / 2, y + 15f, 2);
+						if (selectSaveType_ == saveType && apdat_.IsTopForm(this))
 						{
-							apdat_.resCom_.seb[10].Draw(g, (float)(7 + num16 + num17 - 40), (float)num15 + 21f, apdat_.resCom_.img, -1);
+							apdat_.resCom_.seb[10].Draw(g, 7 + boxX + boxW - 40, y + 21f, apdat_.resCom_.img, -1);
 						}
 					}
 					else
 					{
-						if (selectSaveType_ == num19)
+						if (selectSaveType_ == saveType)
 						{
 							g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(200, 200, 255));
-							g.FillRect(7 + num16 + 90 - 42 - 5, (float)num15 + 7f - 1f, 94f, 14f);
+							g.FillRect(7 + boxX + 90 - 42 - 5, y + 7f - 1f, 94f, 14f);
 						}
-						surface.GameView.AddTouch(g, 3, 0, num15 - 5, 240, num18 + 10, 131072 | num19);
-						apdat_.resCom_.DrawSeb(g, num16 + 10, num15 + 6, 78, (num19 != 0) ? 0 : 1);
+						surface.GameView.AddTouch(g, 3, 0, y - 5, 240, boxH + 10, 131072 | saveType);
+						apdat_.resCom_.DrawSeb(g, boxX + 10, y + 6, 78, (saveType != 0) ? 0 : 1);
 						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-						bririlin.unity.ui.TextLayout.Draw(g, apdat_.sysSave_.strs[((num19 != 0) ? 3 : 7) + selectSave_], 7 + num16 + 90 - 42, num15 + 7, 84f, 12f, bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
-						int num21 = num20 / 1000000;
-						int num22 = num20 % 1000000 / 10000;
-						int num23 = num20 % 10000;
+						bririlin.unity.ui.TextLayout.Draw(g, apdat_.sysSave_.strs[((saveType != 0) ? 3 : 7) + selectSave_], 7 + boxX + 90 - 42, y + 7, 84f, 12f, bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
+						int year = date / 1000000;
+						int month = date % 1000000 / 10000;
+						int week = date % 10000;
 						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString(LF("10,,+2"), MyFormBase.LT("<0>年<1>月<2>週", bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(num21 + 1), 2, ' ') + "\t" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(num22 + 1), 2, ' ', false) + "\t" + java.lang.JString.ValueOf(num23 + 1)), (float)(7 + num16) + 70f - 72f, (float)num15 + 24f);
-						g.DrawString(MyFormBase.YEN(java.lang.JLong.ParseLong(apdat_.sysSave_.strs[((num19 != 0) ? 5 : 9) + selectSave_])), num16 + 172, num15 + 24, 4);
-						if (selectSaveType_ == num19 && apdat_.IsTopForm(this))
+						g.DrawString(LF("10,,+2"), MyFormBase.LT("<0>年<1>月<2>週", bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(year + 1), 2, ' ') + "\t" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(month + 1), 2, ' ', false) + "\t" + java.lang.JString.ValueOf(week + 1)), 7 + boxX + 70f - 72f, y + 24f);
+						g.DrawString(MyFormBase.YEN(java.lang.JLong.ParseLong(apdat_.sysSave_.strs[((saveType != 0) ? 5 : 9) + selectSave_])), boxX + 172, y + 24, 4);
+						if (selectSaveType_ == saveType && apdat_.IsTopForm(this))
 						{
-							apdat_.resCom_.seb[10].Draw(g, (float)(7 + num16 + 145), (float)num15 + 12f, apdat_.resCom_.img, -1);
+							apdat_.resCom_.seb[10].Draw(g, 7 + boxX + 145, y + 12f, apdat_.resCom_.img, -1);
 						}
 					}
-					num15 += 47;
+					y += 47;
 				}
-				num15 -= 2;
+				y -= 2;
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(125, 158, 116));
-				g.DrawString("データを選択してください", 120f, num15, 2);
+				g.DrawString("データを選択してください", 120f, y, 2);
 			}
 			if (cfg.MyConfig.TRIAL_VERSION) {
 			
@@ -848,26 +845,26 @@ namespace form
 
 		private void ChangeState(int state)
 		{
-			int[] array = softLabels_[state];
-			if (array != null)
+			int[] labels = softLabels_[state];
+			if (labels != null)
 			{
-				SetSoftLabel(main.AppData.softLabels_[array[0]], main.AppData.softLabels_[array[1]], null, null);
+				SetSoftLabel(main.AppData.softLabels_[labels[0]], main.AppData.softLabels_[labels[1]], null, null);
 			}
 			state_ = state;
 		}
 
 		private int[] AddTitleObj(int type, int x, int y, int seb, int frame, int index, int wait, int count)
 		{
-			int[] array = new int[OBJP_END];
-			array[OBJP_TYPE] = type;
-			array[OBJP_X] = x;
-			array[OBJP_Y] = y;
-			array[OBJP_SEB] = seb;
-			array[OBJP_FRAME] = frame;
-			array[OBJP_INDEX] = index;
-			array[OBJP_WAIT] = wait;
-			array[OBJP_COUNT] = count;
-			return array;
+			int[] obj = new int[OBJP_END];
+			obj[OBJP_TYPE] = type;
+			obj[OBJP_X] = x;
+			obj[OBJP_Y] = y;
+			obj[OBJP_SEB] = seb;
+			obj[OBJP_FRAME] = frame;
+			obj[OBJP_INDEX] = index;
+			obj[OBJP_WAIT] = wait;
+			obj[OBJP_COUNT] = count;
+			return obj;
 		}
 
 		public override int GetTouchValue(int type, int index)
