@@ -682,7 +682,7 @@ namespace form
                 }
 
                 errLine_ = 22;
-                bool flag2 = false;
+                bool changed = false;
                 apdat_.map_.update_ = false;
                 for (int k = 0; k < apdat_.map_.updateBuildings_.Size(); k++)
                 {
@@ -691,7 +691,7 @@ namespace form
                         Building building = (Building) apdat_.map_.updateBuildings_.ElementAt(k);
                         if (building.Update())
                         {
-                            flag2 = true;
+                            changed = true;
                         }
                     }
                     catch (System.Exception)
@@ -701,7 +701,7 @@ namespace form
                     }
                 }
                 apdat_.map_.update_ = true;
-                if (flag2)
+                if (changed)
                 {
                     apdat_.map_.ClearAroundBuildingsCache();
                     ResetOffscreen();

@@ -21,19 +21,19 @@ namespace form
 				LordData lordData = apdat_.lordData_ [0];
 				if (mode_ == 0) {
 					frame_++;
-					if (canvas_.CheckKeyRepeat (131072)) {
+					if (canvas_.CheckKeyRepeat (Key.UP)) {
 						select_ = (select_ - 1 + list1_.Length) % list1_.Length;
 					}
-					else if (canvas_.CheckKeyRepeat (524288)) {
+					else if (canvas_.CheckKeyRepeat (Key.DOWN)) {
 						select_ = (select_ + 1 + list1_.Length) % list1_.Length;
 					}
-					if (canvas_.CheckKeyPulse (1048576)) {
+					if (canvas_.CheckKeyPulse (Key.SELECT)) {
 						if (apdat_.save_.ints [28 + list1_ [select_]] == 1 && lordData.GetSoldierPowerMax (list1_ [select_]) < lordData.GetSoldierPowerMaxLimit ()) {
-							int num = lordData.GetSoldierUpCost (list1_ [select_]);
-							if (!apdat_.CheckMoney (num)) {
+							int cost = lordData.GetSoldierUpCost (list1_ [select_]);
+							if (!apdat_.CheckMoney (cost)) {
 								return Push (MakeDialog ("お金が足りません"));
 							}
-							apdat_.SubMoney (num, 1);
+							apdat_.SubMoney (cost, 1);
 							frame_ = 0;
 							mode_ = 1;
 							for (int i = 0; i < 4; i++) {
@@ -64,16 +64,16 @@ namespace form
 					}
 				}
 				else if (mode_ == 2) {
-					int num = list1_ [select_];
+					int soldierType = list1_ [select_];
 					frame_++;
 					if (frame_ >= 30 && value1_ > 0) {
 						value1_--;
-						lordData.soldierAddition_ [num]++;
+						lordData.soldierAddition_ [soldierType]++;
 					}
-					if (value1_ <= 0 && canvas_.CheckKeyPulse (1048576)) {
+					if (value1_ <= 0 && canvas_.CheckKeyPulse (Key.SELECT)) {
 						mode_ = 0;
 						frame_ = 0;
-						lordData.soldierUpCount_ [num]++;
+						lordData.soldierUpCount_ [soldierType]++;
 						if (apdat_.frmGame_.CheckWorldMode ()) {
 							apdat_.frmGame_.ResetOffscreenWorld ();
 							formMan_.DrawAllForms ();
@@ -95,16 +95,16 @@ namespace form
 				else if (mode_ == 2) {
 					frame_++;
 					if (value1_ == 0 && frame_ >= 30) {
-						bool flag = true;
+						bool done = true;
 						for (int i = 0; i < qlist1_.Length; i++) {
 							if (qlist1_ [i] [1] > 0) {
-								int num = AppData.ClampMin (qlist1_ [i] [1] / 5, 1);
-								qlist1_ [i] [1] -= num;
-								qlist1_ [i] [0] += num;
-								flag = false;
+								int step = AppData.ClampMin (qlist1_ [i] [1] / 5, 1);
+								qlist1_ [i] [1] -= step;
+								qlist1_ [i] [0] += step;
+								done = false;
 							}
 						}
-						if (flag) {
+						if (done) {
 							value1_ = 1;
 							frame_ = 0;
 							chara_.level_++;
@@ -118,7 +118,7 @@ namespace form
 							apdat_.resCom_.seb [48].SetCurFrame (0);
 						}
 					}
-					if (value1_ == 2 && canvas_.CheckKeyPulse (1048576)) {
+					if (value1_ == 2 && canvas_.CheckKeyPulse (Key.SELECT)) {
 						for (int j = 0; j < qlist1_.Length; j++) {
 							chara_.status_ [Character.MAIN_STATUS [j]] += qlist1_ [j] [3];
 						}
@@ -132,52 +132,52 @@ namespace form
 			else if (type_ == 35) {
 				if (dialog_ != null) {
 					if (dialog_.result_ != -1) {
-						Character character = apdat_.characters_ [list1_ [value1_]];
+						Character oldChara = apdat_.characters_ [list1_ [value1_]];
 						value1_ = dialog_.result_;
-						Character character2 = apdat_.characters_ [list1_ [value1_]];
-						if (character != character2 && textAry_ [2].Equals (character.name_)) {
-							textAry_ [2] = character2.name_;
+						Character newChara = apdat_.characters_ [list1_ [value1_]];
+						if (oldChara != newChara && textAry_ [2].Equals (oldChara.name_)) {
+							textAry_ [2] = newChara.name_;
 						}
 						dialog_ = null;
 					}
 					dialog_ = null;
 				}
-				int num2 = 0;
-				int num3 = 1;
-				int num4 = 2;
-				int num5 = -1;
-				int num6 = -1;
-				int num7 = 3;
+				int rowVillage = 0;
+				int rowFamily = 1;
+				int rowStart = 2;
+				int rowName = -1;
+				int rowChara = -1;
+				int rowCount = 3;
 				if (list1_.Length > 0) {
-					num5 = 2;
-					num6 = 3;
-					num4 = 4;
-					num7 = 5;
+					rowName = 2;
+					rowChara = 3;
+					rowStart = 4;
+					rowCount = 5;
 				}
-				if (canvas_.CheckKeyRepeat (131072)) {
-					select_ = (select_ - 1 + num7) % num7;
+				if (canvas_.CheckKeyRepeat (Key.UP)) {
+					select_ = (select_ - 1 + rowCount) % rowCount;
 				}
-				else if (canvas_.CheckKeyRepeat (524288)) {
-					select_ = (select_ + 1 + num7) % num7;
+				else if (canvas_.CheckKeyRepeat (Key.DOWN)) {
+					select_ = (select_ + 1 + rowCount) % rowCount;
 				}
-				if (canvas_.CheckKeyPulse (1048576)) {
-					if (select_ == num2 || select_ == num3 || select_ == num5) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
+					if (select_ == rowVillage || select_ == rowFamily || select_ == rowName) {
 						SetSoftLabel ("", "", null, null);
 						canvas_.UpdateSoftLabel ();
 						int initialCharNum = 14;
-						int num8 = 0;
+						int textIndex = 0;
 						string s = "里の名前";
-						if (select_ == num3) {
-							num8 = 1;
+						if (select_ == rowFamily) {
+							textIndex = 1;
 							s = "家の苗字";
 						}
-						if (select_ == num5) {
-							num8 = 2;
+						if (select_ == rowName) {
+							textIndex = 2;
 							s = "村人の名前";
 							initialCharNum = 12;
 						}
 						try {
-							MainPanel mainPanel = new MainPanel (LT (s), textAry_ [num8], initialCharNum);
+							MainPanel mainPanel = new MainPanel (LT (s), textAry_ [textIndex], initialCharNum);
 							mainPanel.Show (canvas_, delegate(string name) {
 								if (name != null) {
 									StreamingData instance = StreamingData.GetInstance ();
@@ -185,7 +185,7 @@ namespace form
 										Push (MakeDialog ("不可使用禁用词，请重试"));
 										return;
 									}
-									textAry_ [num8] = name;
+									textAry_ [textIndex] = name;
 								}
 							});
 						} finally {
@@ -194,13 +194,13 @@ namespace form
 						}
 						return true;
 					}
-					if (select_ == num6) {
+					if (select_ == rowChara) {
 						dialog_ = new SubForm (TYPE_TAKECHARA);
 						dialog_.list1_ = list1_;
 						dialog_.select_ = value1_;
 						return Push (dialog_);
 					}
-					if (select_ == num4) {
+					if (select_ == rowStart) {
 						return Pop (1);
 					}
 				}
@@ -209,52 +209,52 @@ namespace form
 				}
 			}
 			else if (type_ == 36) {
-				if (canvas_.CheckKeyRepeat (131072)) {
+				if (canvas_.CheckKeyRepeat (Key.UP)) {
 					select_ = (select_ - 1 + list1_.Length) % list1_.Length;
 				}
-				else if (canvas_.CheckKeyRepeat (524288)) {
+				else if (canvas_.CheckKeyRepeat (Key.DOWN)) {
 					select_ = (select_ + 1 + list1_.Length) % list1_.Length;
 				}
-				int num9 = list1_ [select_];
-				if (canvas_.CheckKeyRepeat (65536) || canvas_.CheckKeyRepeat (262144) || canvas_.CheckKeyPulse (1048576)) {
-					apdat_.save_.ints [35 + num9] = (apdat_.save_.ints [35 + num9] + 1) % 2;
+				int itemId = list1_ [select_];
+				if (canvas_.CheckKeyRepeat (Key.LEFT) || canvas_.CheckKeyRepeat (Key.RIGHT) || canvas_.CheckKeyPulse (Key.SELECT)) {
+					apdat_.save_.ints [35 + itemId] = (apdat_.save_.ints [35 + itemId] + 1) % 2;
 				}
 				if (apdat_.IsPushSoftLabel (2)) {
 					return Pop ();
 				}
 			}
 			else if (type_ == TYPE_FORMATION) {
-				int num10 = 0;
-				if (canvas_.CheckKeyRepeat (131072)) {
-					num10 = -1;
+				int move = 0;
+				if (canvas_.CheckKeyRepeat (Key.UP)) {
+					move = -1;
 				}
-				else if (canvas_.CheckKeyRepeat (524288)) {
-					num10 = 1;
+				else if (canvas_.CheckKeyRepeat (Key.DOWN)) {
+					move = 1;
 				}
-				if (num10 != 0) {
+				if (move != 0) {
 					for (;;) {
-						select_ = (select_ + num10 + list1_.Length) % list1_.Length;
+						select_ = (select_ + move + list1_.Length) % list1_.Length;
 						if (list1_ [select_] < 1000) {
 							break;
 						}
 					}
 					ScrollUpdate (list1_.Length, 7);
-					if (num10 == 1 && select_ == 1) {
+					if (move == 1 && select_ == 1) {
 						scrollValue_ = 0;
 					}
 				}
 				if (select_ < list1_.Length) {
 					if (list1_ [select_] < 1000) {
-						Character character3 = apdat_.characters_ [list1_ [select_]];
-						if (canvas_.CheckKeyRepeat (65536)) {
-							character3.formation_ = (character3.formation_ - 1 + 3) % 3;
+						Character chara = apdat_.characters_ [list1_ [select_]];
+						if (canvas_.CheckKeyRepeat (Key.LEFT)) {
+							chara.formation_ = (chara.formation_ - 1 + 3) % 3;
 						}
-						else if (canvas_.CheckKeyRepeat (262144)) {
-							character3.formation_ = (character3.formation_ + 1 + 3) % 3;
+						else if (canvas_.CheckKeyRepeat (Key.RIGHT)) {
+							chara.formation_ = (chara.formation_ + 1 + 3) % 3;
 						}
 					}
 				}
-				else if (canvas_.CheckKeyPulse (1048576)) {
+				else if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					return Pop ();
 				}
 				if (apdat_.IsPushSoftLabel (2)) {
@@ -264,10 +264,10 @@ namespace form
 			else if (type_ == TYPE_EQUIP) {
 				if (dialog_ != null) {
 					if (dialog_.type_ == TYPE_ANIMAL) {
-						int num11 = dialog_.list1_ [dialog_.page_];
+						int animalId = dialog_.list1_ [dialog_.page_];
 						for (int k = 0; k < qlist1_ [page_].Length; k++) {
-							ItemData itemData = apdat_.itemData_ [qlist1_ [page_] [k]];
-							if (itemData.category_ == 4 && itemData.equipSpecial_ [0] == 1 && itemData.equipSpecial_ [1] == num11) {
+							ItemData item = apdat_.itemData_ [qlist1_ [page_] [k]];
+							if (item.category_ == 4 && item.equipSpecial_ [0] == 1 && item.equipSpecial_ [1] == animalId) {
 								select_ = k;
 								ScrollUpdate (qlist1_ [page_].Length, 6);
 								break;
@@ -276,19 +276,19 @@ namespace form
 					}
 					else if (dialog_.result_ == 0) {
 						int id = qlist1_ [page_] [select_];
-						ItemData itemData2 = apdat_.itemData_ [id];
-						itemData2.buyNum_++;
-						itemData2.stock_++;
-						apdat_.SubMoney (itemData2.price_, 3);
-						itemData2.RaisePrice ();
-						chara_.SetEquip (page_, itemData2.id_);
+						ItemData item = apdat_.itemData_ [id];
+						item.buyNum_++;
+						item.stock_++;
+						apdat_.SubMoney (item.price_, 3);
+						item.RaisePrice ();
+						chara_.SetEquip (page_, item.id_);
 						return Pop ();
 					}
 					dialog_ = null;
 				}
-				int num12 = select_;
+				int lastSelect = select_;
 				ScrollControl (qlist1_ [page_].Length, 6);
-				if (num12 != select_) {
+				if (lastSelect != select_) {
 					text_ = null;
 				}
 				if (text_ != null) {
@@ -296,14 +296,14 @@ namespace form
 						text_ = null;
 					}
 				}
-				int num13 = page_;
-				if (canvas_.CheckKeyRepeat (65536)) {
+				int lastPage = page_;
+				if (canvas_.CheckKeyRepeat (Key.LEFT)) {
 					page_ = (page_ - 1 + qlist1_.Length) % qlist1_.Length;
 				}
-				else if (canvas_.CheckKeyRepeat (262144)) {
+				else if (canvas_.CheckKeyRepeat (Key.RIGHT)) {
 					page_ = (page_ + 1 + qlist1_.Length) % qlist1_.Length;
 				}
-				if (num13 != page_) {
+				if (lastPage != page_) {
 					select_ = (scrollValue_ = 0);
 					for (int l = 0; l < qlist1_ [page_].Length; l++) {
 						if (chara_.equip_ [page_] == qlist1_ [page_] [l]) {
@@ -314,45 +314,45 @@ namespace form
 					}
 					text_ = null;
 				}
-				if (canvas_.CheckKeyPulse (1048576)) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					text_ = null;
 					value1_ = 0;
 					if (qlist1_ [page_].Length == 0) {
 						return Pop ();
 					}
 					if (qlist1_ [page_].Length > 0) {
-						int num14 = qlist1_ [page_] [select_];
-						if (num14 != -1) {
-							ItemData itemData3 = apdat_.itemData_ [num14];
-							if (chara_.gender_ == 0 && !itemData3.CheckEquipTerm (4)) {
+						int itemId = qlist1_ [page_] [select_];
+						if (itemId != -1) {
+							ItemData item = apdat_.itemData_ [itemId];
+							if (chara_.gender_ == 0 && !item.CheckEquipTerm (4)) {
 								text_ = "この装備は女性専用です";
 							}
-							if (chara_.gender_ == 1 && !itemData3.CheckEquipTerm (8)) {
+							if (chara_.gender_ == 1 && !item.CheckEquipTerm (8)) {
 								text_ = "この装備は男性専用です";
 							}
 							if (text_ != null) {
 								return true;
 							}
 						}
-						if (chara_.equip_ [page_] == num14) {
+						if (chara_.equip_ [page_] == itemId) {
 							chara_.SetEquip (page_, -1);
 						} else {
-							if (num14 == -1 || apdat_.itemData_ [num14].stock_ > 0) {
-								chara_.SetEquip (page_, num14);
+							if (itemId == -1 || apdat_.itemData_ [itemId].stock_ > 0) {
+								chara_.SetEquip (page_, itemId);
 								return Pop ();
 							}
-							if (num14 != -1 && apdat_.itemData_ [num14].stock_ == 0) {
-								ItemData itemData2 = apdat_.itemData_ [num14];
-								if (itemData2.state_ == 3 && itemData2.Check (8) && (itemData2.saleNum_ > 0 || itemData2.infinitySale_)) {
-									if (!apdat_.CheckMoney (itemData2.price_)) {
+							if (itemId != -1 && apdat_.itemData_ [itemId].stock_ == 0) {
+								ItemData item = apdat_.itemData_ [itemId];
+								if (item.state_ == 3 && item.Check (8) && (item.saleNum_ > 0 || item.infinitySale_)) {
+									if (!apdat_.CheckMoney (item.price_)) {
 										return Push ("お金が足りません");
 									}
-									return Push (MyFormBase.LT ("<0>を<br>購入して装備します", itemData2.name_), BUTTONSTR_HAI_IIE);
+									return Push (MyFormBase.LT ("<0>を<br>購入して装備します", item.name_), BUTTONSTR_HAI_IIE);
 								}
-								int num15 = 0;
+								int wearers = 0;
 								for (int l = 0; l < apdat_.characters_.Length; l++) {
-									if (apdat_.characters_ [l].CheckVillage () && apdat_.characters_ [l].equip_ [page_] == num14) {
-										num15++;
+									if (apdat_.characters_ [l].CheckVillage () && apdat_.characters_ [l].equip_ [page_] == itemId) {
+										wearers++;
 									}
 								}
 							}
@@ -364,13 +364,13 @@ namespace form
 						return Pop ();
 					}
 					if (apdat_.IsPushSoftLabel (7)) {
-						int num16 = qlist1_ [page_] [select_];
-						if (num16 != -1) {
-							ItemData itemData4 = apdat_.itemData_ [num16];
-							if (itemData4.category_ == 4 && itemData4.equipSpecial_ [0] == 1) {
+						int itemId = qlist1_ [page_] [select_];
+						if (itemId != -1) {
+							ItemData item = apdat_.itemData_ [itemId];
+							if (item.category_ == 4 && item.equipSpecial_ [0] == 1) {
 								dialog_ = new SubForm (TYPE_ANIMAL);
 								dialog_.arg1_ = 1;
-								dialog_.arg2_ = itemData4.equipSpecial_ [1];
+								dialog_.arg2_ = item.equipSpecial_ [1];
 								return Push (dialog_);
 							}
 						}
@@ -378,13 +378,13 @@ namespace form
 				}
 			}
 			else if (type_ == TYPE_VILLAGE) {
-				if (canvas_.CheckKeyRepeat (65536)) {
+				if (canvas_.CheckKeyRepeat (Key.LEFT)) {
 					page_ = (page_ - 1 + 1) % 1;
 				}
-				else if (canvas_.CheckKeyRepeat (262144)) {
+				else if (canvas_.CheckKeyRepeat (Key.RIGHT)) {
 					page_ = (page_ + 1 + 1) % 1;
 				}
-				if (canvas_.CheckKeyPulse (1048576)) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					SubForm form = new SubForm (TYPE_UPKEEP);
 					return Push (form);
 				}
@@ -394,10 +394,10 @@ namespace form
 			}
 			else if (type_ == TYPE_REPORT) {
 				frame_ = (frame_ + 1) % 20;
-				if (canvas_.CheckKeyRepeat (65536)) {
+				if (canvas_.CheckKeyRepeat (Key.LEFT)) {
 					page_ = (page_ - 1 + 2) % 2;
 				}
-				if (canvas_.CheckKeyRepeat (262144)) {
+				if (canvas_.CheckKeyRepeat (Key.RIGHT)) {
 					page_ = (page_ + 1) % 2;
 				}
 				if (apdat_.IsPushSoftLabel (2)) {
@@ -414,7 +414,7 @@ namespace form
 				frame_ = (frame_ + 1) % 20;
 
 				ScrollControl (list1_.Length, 7);
-				if (canvas_.CheckKeyPulse (1048576)) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					if (list1_.Length > 0) {
 						dialog_ = new SubForm (TYPE_FACILITY_LIST);
 						dialog_.chipModel_ = null;
@@ -431,13 +431,13 @@ namespace form
 			else if (type_ == TYPE_FACILITY_LIST) {
 				frame_ = (frame_ + 1) % 20;
 				ScrollControl (ary1_.Size (), 7);
-				if (canvas_.CheckKeyRepeat (65536)) {
+				if (canvas_.CheckKeyRepeat (Key.LEFT)) {
 					page_ = (page_ - 1 + 2) % 2;
 				}
-				if (canvas_.CheckKeyRepeat (262144)) {
+				if (canvas_.CheckKeyRepeat (Key.RIGHT)) {
 					page_ = (page_ + 1 + 2) % 2;
 				}
-				if (canvas_.CheckKeyPulse (1048576)) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					Building building = (Building)ary1_.ElementAt (select_);
 					apdat_.frmGame_.StartCatch (apdat_.map_.mapchips_ [(int)building.mapchip_.yi_] [(int)building.mapchip_.xi_]);
 					result_ = 1;
@@ -449,10 +449,10 @@ namespace form
 			}
 			else if (type_ == TYPE_UPKEEP) {
 				frame_ = (frame_ + 1) % 20;
-				if (canvas_.CheckKeyRepeat (131072)) {
+				if (canvas_.CheckKeyRepeat (Key.UP)) {
 					scrollValue_ = AppData.Clamp (scrollValue_ - 1, 0, ary1_.Size () - 7);
 				}
-				else if (canvas_.CheckKeyRepeat (524288)) {
+				else if (canvas_.CheckKeyRepeat (Key.DOWN)) {
 					scrollValue_ = AppData.Clamp (scrollValue_ + 1, 0, ary1_.Size () - 7);
 				}
 				else if (apdat_.IsPushSoftLabel (2)) {
@@ -460,112 +460,112 @@ namespace form
 				}
 			}
 			else if (type_ == TYPE_SORT_MENU) {
-				int[] array = FrameMenu ();
-				if (array != null) {
-					int num19 = array [0];
-					int num20 = array [1];
-					int num22 = 0;
-					if (num19 == 26) {
-						num22 = 0;
+				int[] menu = FrameMenu ();
+				if (menu != null) {
+					int menuId = menu [0];
+					int menuState = menu [1];
+					int sortKey = 0;
+					if (menuId == 26) {
+						sortKey = 0;
 					}
-					else if (num19 == 27) {
-						num22 = 1;
+					else if (menuId == 27) {
+						sortKey = 1;
 					}
-					else if (num19 == 28) {
-						num22 = 2;
+					else if (menuId == 28) {
+						sortKey = 2;
 					}
-					else if (num19 == 29) {
-						num22 = 3;
+					else if (menuId == 29) {
+						sortKey = 3;
 					}
-					else if (num19 == 30) {
-						num22 = 4;
+					else if (menuId == 30) {
+						sortKey = 4;
 					}
-					else if (num19 == 31) {
-						num22 = 5;
+					else if (menuId == 31) {
+						sortKey = 5;
 					}
-					else if (num19 == 32) {
-						num22 = 6;
+					else if (menuId == 32) {
+						sortKey = 6;
 					}
-					else if (num19 == 33) {
-						num22 = 7;
+					else if (menuId == 33) {
+						sortKey = 7;
 					}
-					else if (num19 == 34) {
-						num22 = 8;
+					else if (menuId == 34) {
+						sortKey = 8;
 					}
-					for (int num23 = 0; num23 < list1_.Length - 1; num23++) {
-						for (int num24 = list1_.Length - 1; num24 > num23; num24--) {
-							Character character4 = apdat_.characters_ [list1_ [num24 - 1]];
-							Character character5 = apdat_.characters_ [list1_ [num24]];
-							int num25 = 0;
-							int num26 = 0;
-							if (num22 == 0) {
-								num25 = character4.level_;
-								num26 = character5.level_;
+					for (int i = 0; i < list1_.Length - 1; i++) {
+						for (int j = list1_.Length - 1; j > i; j--) {
+							Character chara1 = apdat_.characters_ [list1_ [j - 1]];
+							Character chara2 = apdat_.characters_ [list1_ [j]];
+							int v1 = 0;
+							int v2 = 0;
+							if (sortKey == 0) {
+								v1 = chara1.level_;
+								v2 = chara2.level_;
 							}
-							else if (num22 == 1) {
-								num25 = character4.GetStatus (4);
-								num26 = character5.GetStatus (4);
+							else if (sortKey == 1) {
+								v1 = chara1.GetStatus (4);
+								v2 = chara2.GetStatus (4);
 							}
-							else if (num22 == 2) {
-								num25 = character4.GetStatus (5);
-								num26 = character5.GetStatus (5);
+							else if (sortKey == 2) {
+								v1 = chara1.GetStatus (5);
+								v2 = chara2.GetStatus (5);
 							}
-							else if (num22 == 3) {
-								num25 = character4.GetStatus (0);
-								num26 = character5.GetStatus (0);
+							else if (sortKey == 3) {
+								v1 = chara1.GetStatus (0);
+								v2 = chara2.GetStatus (0);
 							}
-							else if (num22 == 4) {
-								num25 = character4.GetStatus (1);
-								num26 = character5.GetStatus (1);
+							else if (sortKey == 4) {
+								v1 = chara1.GetStatus (1);
+								v2 = chara2.GetStatus (1);
 							}
-							else if (num22 == 5) {
-								num25 = character4.GetStatus (2);
-								num26 = character5.GetStatus (2);
+							else if (sortKey == 5) {
+								v1 = chara1.GetStatus (2);
+								v2 = chara2.GetStatus (2);
 							}
-							else if (num22 == 6) {
-								num25 = character4.GetStatus (3);
-								num26 = character5.GetStatus (3);
+							else if (sortKey == 6) {
+								v1 = chara1.GetStatus (3);
+								v2 = chara2.GetStatus (3);
 							}
-							else if (num22 == 7) {
-								num25 = character4.GetSoldierType ();
-								num26 = character5.GetSoldierType ();
+							else if (sortKey == 7) {
+								v1 = chara1.GetSoldierType ();
+								v2 = chara2.GetSoldierType ();
 							}
-							else if (num22 == 8) {
-								SkillData skill = character4.GetSkill ();
-								SkillData skill2 = character5.GetSkill ();
-								num25 = ((skill != null) ? skill.id_ : 1000);
-								num26 = ((skill2 != null) ? skill2.id_ : 1000);
+							else if (sortKey == 8) {
+								SkillData skill1 = chara1.GetSkill ();
+								SkillData skill2 = chara2.GetSkill ();
+								v1 = ((skill1 != null) ? skill1.id_ : 1000);
+								v2 = ((skill2 != null) ? skill2.id_ : 1000);
 							}
-							if ((list2_ [num22] == 0 && num25 < num26) || (list2_ [num22] == 1 && num25 > num26)) {
-								AppData.ArrayChange (list1_, num24 - 1, num24);
+							if ((list2_ [sortKey] == 0 && v1 < v2) || (list2_ [sortKey] == 1 && v1 > v2)) {
+								AppData.ArrayChange (list1_, j - 1, j);
 								if (selectList_ != null) {
-									AppData.ArrayChange (selectList_, num24 - 1, num24);
+									AppData.ArrayChange (selectList_, j - 1, j);
 								}
 							}
 						}
 					}
-					for (int num27 = 0; num27 < list2_.Length; num27++) {
-						if (num27 == num22) {
-							list2_ [num27] = (list2_ [num22] + 1) % 2;
+					for (int i = 0; i < list2_.Length; i++) {
+						if (i == sortKey) {
+							list2_ [i] = (list2_ [sortKey] + 1) % 2;
 						}
 						else {
-							list2_ [num27] = 0;
+							list2_ [i] = 0;
 						}
 					}
 					formMan_.DrawAllForms ();
 				}
-				else if (canvas_.CheckKeyPulse (65536) || canvas_.CheckKeyPulse (262144)) {
+				else if (canvas_.CheckKeyPulse (Key.LEFT) || canvas_.CheckKeyPulse (Key.RIGHT)) {
 					return Pop ();
 				}
 			}
 			else if (type_ == TYPE_ANIMAL) {
-				if (canvas_.CheckKeyRepeat (65536)) {
+				if (canvas_.CheckKeyRepeat (Key.LEFT)) {
 					page_ = (page_ - 1 + list1_.Length) % list1_.Length;
 				}
-				else if (canvas_.CheckKeyRepeat (262144)) {
+				else if (canvas_.CheckKeyRepeat (Key.RIGHT)) {
 					page_ = (page_ + 1 + list1_.Length) % list1_.Length;
 				}
-				if (canvas_.CheckKeyPulse (1048576)) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					return Pop ();
 				}
 				if (apdat_.IsPushSoftLabel (2)) {
@@ -573,7 +573,7 @@ namespace form
 				}
 			}
 			else if (type_ == TYPE_TRAVELER) {
-				if (canvas_.CheckKeyPulse (1048576)) {
+				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					return Pop ();
 				}
 				if (apdat_.IsPushSoftLabel (2)) {
@@ -595,11 +595,11 @@ namespace form
 			{
 				return 0;
 			}
-			if (this.canvas_.CheckKeyRepeat(131072))
+			if (this.canvas_.CheckKeyRepeat(Key.UP))
 			{
 				value = (value - 1 + num) % num;
 			}
-			else if (this.canvas_.CheckKeyRepeat(524288))
+			else if (this.canvas_.CheckKeyRepeat(Key.DOWN))
 			{
 				value = (value + 1) % num;
 			}
@@ -640,25 +640,25 @@ namespace form
 			}
 			else
 			{
-				int num2 = (num + showMax - 1) / showMax * showMax;
-				int num3 = this.select_ % showMax;
-				if (this.canvas_.CheckKeyRepeat(131072))
+				int total = (num + showMax - 1) / showMax * showMax;
+				int row = this.select_ % showMax;
+				if (this.canvas_.CheckKeyRepeat(Key.UP))
 				{
-					num3 = (num3 - 1 + showMax) % showMax;
+					row = (row - 1 + showMax) % showMax;
 				}
-				else if (this.canvas_.CheckKeyRepeat(524288))
+				else if (this.canvas_.CheckKeyRepeat(Key.DOWN))
 				{
-					num3 = (num3 + 1) % showMax;
+					row = (row + 1) % showMax;
 				}
-				else if (this.canvas_.CheckKeyRepeat(65536))
+				else if (this.canvas_.CheckKeyRepeat(Key.LEFT))
 				{
-					this.select_ = (this.select_ - showMax + num2) % num2;
+					this.select_ = (this.select_ - showMax + total) % total;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(Key.RIGHT))
 				{
-					this.select_ = (this.select_ + showMax) % num2;
+					this.select_ = (this.select_ + showMax) % total;
 				}
-				this.select_ = this.select_ / showMax * showMax + num3;
+				this.select_ = this.select_ / showMax * showMax + row;
 			}
 			this.ScrollUpdateTable(num, showMax);
 		}
@@ -698,18 +698,18 @@ namespace form
 			{
 				this.menus_ = new int[0][];
 			}
-			int[][] array = new int[this.menus_.Length + 1][];
+			int[][] menus = new int[this.menus_.Length + 1][];
 			if (this.menus_.Length > 0)
 			{
-				JSystem.Arraycopy(this.menus_, 0, array, 0, this.menus_.Length);
+				JSystem.Arraycopy(this.menus_, 0, menus, 0, this.menus_.Length);
 			}
-			array[array.Length - 1] = new int[]
+			menus[menus.Length - 1] = new int[]
 			{
 
 				menuId,
 				state
 			};
-			this.menus_ = array;
+			this.menus_ = menus;
 		}
 		private void DrawMenu(Graphics g, int type)
 		{
@@ -718,120 +718,120 @@ namespace form
 		
 		private void DrawMenu(Graphics g, int type, bool cursor)
 		{
-			int num = this.menuHeight_ - 1;
-			int num2 = num * this.menus_.Length + 3;
-			int num3 = SubForm.MENU_WIDTH[type];
-			int num4 = 0;
-			int num5 = 0;
-			if (g.GetOriginX() + num3 > this.view_.GetGameWidth())
+			int rowH = this.menuHeight_ - 1;
+			int menuH = rowH * this.menus_.Length + 3;
+			int menuW = SubForm.MENU_WIDTH[type];
+			int left = 0;
+			int top = 0;
+			if (g.GetOriginX() + menuW > this.view_.GetGameWidth())
 			{
-				num4 = this.view_.GetGameWidth() - num3 - g.GetOriginX();
+				left = this.view_.GetGameWidth() - menuW - g.GetOriginX();
 			}
-			if (g.GetOriginY() + num2 > this.view_.GetGameHeight())
+			if (g.GetOriginY() + menuH > this.view_.GetGameHeight())
 			{
-				num5 = this.view_.GetGameHeight() - num2 - g.GetOriginY();
+				top = this.view_.GetGameHeight() - menuH - g.GetOriginY();
 			}
 			g.SetColor(Graphics.GetColorOfRGB(32, 32, 32));
-			g.DrawRect((float)num4, (float)num5, (float)(num3 * this.frame_ / 3), (float)(num2 * this.frame_ / 3));
+			g.DrawRect(left, top, menuW * this.frame_ / 3, menuH * this.frame_ / 3);
 			g.SetColor(Graphics.GetColorOfRGB(149, 76, 11));
-			g.DrawRect((float)num4, (float)num5, (float)((num3 - 1) * this.frame_ / 3), (float)((num2 - 1) * this.frame_ / 3));
+			g.DrawRect(left, top, (menuW - 1) * this.frame_ / 3, (menuH - 1) * this.frame_ / 3);
 			g.SetColor(Graphics.GetColorOfRGB(87, 44, 23));
-			g.DrawRect((float)num4, (float)num5, (float)((num3 - 1) * this.frame_ / 3), 0f);
+			g.DrawRect(left, top, (menuW - 1) * this.frame_ / 3, 0f);
 			for (int i = 0; i < this.menus_.Length; i++)
 			{
-				int[] array = this.menus_[i];
-				int num6 = 1000 * this.frame_ / 3;
-				int num7 = type * 2;
+				int[] menu = this.menus_[i];
+				int scale = 1000 * this.frame_ / 3;
+				int frame = type * 2;
 				if (i == this.select_)
 				{
-					num7++;
+					frame++;
 				}
-				this.apdat_.DrawSeb(g, num4 + 1, num5 + 1 + num * i, this.apdat_.resCom_.seb[26], this.apdat_.resCom_.img, num7, num6, num6, -1, this.menuHeight_);
-				int num8 = num4 + 10;
+				this.apdat_.DrawSeb(g, left + 1, top + 1 + rowH * i, this.apdat_.resCom_.seb[26], this.apdat_.resCom_.img, frame, scale, scale, -1, this.menuHeight_);
+				int textX = left + 10;
 				if (type == 0)
 				{
-					num8 += 10;
+					textX += 10;
 				}
-				int num9 = num5 + 5 + num * i;
+				int textY = top + 5 + rowH * i;
 				if (this.menuHeight_ == 24)
 				{
-					num9--;
+					textY--;
 				}
-				int num10 = 0;
-				int sy = num9 + 3;
-				string text = LT(SubForm.MENU_STR[array[0]]).Trim();
+				int strX = 0;
+				int sy = textY + 3;
+				string text = LT(SubForm.MENU_STR[menu[0]]).Trim();
 				if (this.type_ == 2)
 				{
-					int num11 = 0;
-					int num12 = array[0];
-					if (num12 == 10)
+					int icon = 0;
+					int id = menu[0];
+					if (id == 10)
 					{
-						num11 = 1;
+						icon = 1;
 					}
-					if (num12 == 0)
+					if (id == 0)
 					{
-						num11 = 5;
+						icon = 5;
 					}
-					if (num12 == 11)
+					if (id == 11)
 					{
-						num11 = 0;
+						icon = 0;
 					}
-					if (num12 == 12)
+					if (id == 12)
 					{
-						num11 = 2;
+						icon = 2;
 					}
-					if (num12 == 18)
+					if (id == 18)
 					{
-						num11 = 4;
+						icon = 4;
 					}
-					if (num12 == 19)
+					if (id == 19)
 					{
-						num11 = 3;
+						icon = 3;
 					}
-					if (num12 == 25)
+					if (id == 25)
 					{
-						num11 = 6;
+						icon = 6;
 					}
-					if (GameDefines.ADMOB_ENABLE && num12 == 36)
+					if (GameDefines.ADMOB_ENABLE && id == 36)
 					{
-						num11 = 7;
+						icon = 7;
 					}
 					if (this.menuHeight_ == 26)
 					{
-						g.DrawScaledImage(this.apdat_.resCom_.img[21], num8 - 16, num9, 19f, 19f, num11 * 16, 0, 16, 16);
+						g.DrawScaledImage(this.apdat_.resCom_.img[21], textX - 16, textY, 19f, 19f, icon * 16, 0, 16, 16);
 					}
 					else
 					{
-						g.DrawScaledImage(this.apdat_.resCom_.img[21], num8 - 16, num9, 17f, 17f, num11 * 16, 0, 16, 16);
+						g.DrawScaledImage(this.apdat_.resCom_.img[21], textX - 16, textY, 17f, 17f, icon * 16, 0, 16, 16);
 					}
-					num10 = num4 + num3 / 2 + 9;
-					surface.GameView.AddTouch(g, 8, num4, num5 + num * i, num3, num, 131072 | i);
+					strX = left + menuW / 2 + 9;
+					surface.GameView.AddTouch(g, 8, left, top + rowH * i, menuW, rowH, 131072 | i);
 				}
 				else
 				{
 					if (this.type_ == 16)
 					{
-						num10 = num8 - 4;
+						strX = textX - 4;
 					}
 					else
 					{
-						num10 = num8;
+						strX = textX;
 					}
 					if (!MyFormBase.Jp())
 					{
-						num10 -= 3;
+						strX -= 3;
 					}
 					if (!MyFormBase.Jp() && this.type_ == 16)
 					{
-						num10 += 3;
+						strX += 3;
 					}
-					surface.GameView.AddTouch(g, 9, num4, num5 + num * i, num3, num, 131072 | i);
+					surface.GameView.AddTouch(g, 9, left, top + rowH * i, menuW, rowH, 131072 | i);
 				}
 				if (i == this.select_)
 				{
 					sy--;
 				}
-				if (array[1] == 0)
+				if (menu[1] == 0)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				}
@@ -845,92 +845,92 @@ namespace form
 				}
 				if (this.type_ == 2)
 				{
-					g.DrawString(text, (float)num10, (float)sy, 2);
+					g.DrawString(text, strX, sy, 2);
 				}
 				else
 				{
-					g.DrawString(text, (float)num10, (float)sy);
+					g.DrawString(text, strX, sy);
 				}
-				int num13 = array[0];
-				bool flag = false;
-				if (num13 == 11)
+				int menuId = menu[0];
+				bool hasNew = false;
+				if (menuId == 11)
 				{
 					for (int j = 0; j < this.apdat_.chipModels_.Length; j++)
 					{
 						if (this.apdat_.chipModels_[j] != null && this.apdat_.chipModels_[j].new_)
 						{
-							flag = true;
+							hasNew = true;
 							break;
 						}
 					}
 				}
-				if (num13 == 19)
+				if (menuId == 19)
 				{
 					for (int k = 0; k < this.apdat_.itemData_.Length; k++)
 					{
-						ItemData itemData = this.apdat_.itemData_[k];
-						if (itemData != null && itemData.state_ == 1)
+						ItemData item = this.apdat_.itemData_[k];
+						if (item != null && item.state_ == 1)
 						{
-							if (itemData.labTimeMax_ != -1)
+							if (item.labTimeMax_ != -1)
 							{
 								if (this.apdat_.itemData_[k].new_)
 								{
-									flag = true;
+									hasNew = true;
 									break;
 								}
 							}
 						}
 					}
 				}
-				if (num13 == 18)
+				if (menuId == 18)
 				{
 					for (int l = 0; l < this.apdat_.itemData_.Length; l++)
 					{
-						ItemData itemData = this.apdat_.itemData_[l];
-						if (itemData != null && itemData.state_ == 3 && itemData.Check(8))
+						ItemData item = this.apdat_.itemData_[l];
+						if (item != null && item.state_ == 3 && item.Check(8))
 						{
-							if (itemData.saleNum_ > 0 || itemData.infinitySale_)
+							if (item.saleNum_ > 0 || item.infinitySale_)
 							{
 								if (this.apdat_.itemData_[l].new_)
 								{
-									flag = true;
+									hasNew = true;
 									break;
 								}
 							}
 						}
 					}
 				}
-				if (num13 == 25)
+				if (menuId == 25)
 				{
 					for (int m = 0; m < 4; m++)
 					{
 						if (apdat_.save_.ints[42 + m] == 1)
 						{
-							flag = true;
+							hasNew = true;
 							break;
 						}
 					}
 				}
-				if (flag)
+				if (hasNew)
 				{
-					this.apdat_.resCom_.DrawSeb(g, (float)(num8 - 18), (float)(num9 - 1), 28);
+					this.apdat_.resCom_.DrawSeb(g, textX - 18, textY - 1, 28);
 				}
 				if (i == this.select_)
 				{
 					if (cursor && this.apdat_.IsTopForm(this))
 					{
-						int num14 = 0;
+						int dx = 0;
 						if (type == 2)
 						{
-							num14 = 3;
+							dx = 3;
 						}
-						if (num4 < 120)
+						if (left < 120)
 						{
-							this.apdat_.resCom_.seb[10].Draw(g, (float)(num4 + 1 + num3 + 1 + num14), (float)(num5 + 5 + num * i + 8), this.apdat_.resCom_.img, -1);
+							this.apdat_.resCom_.seb[10].Draw(g, left + 1 + menuW + 1 + dx, top + 5 + rowH * i + 8, this.apdat_.resCom_.img, -1);
 						}
 						else
 						{
-							this.apdat_.resCom_.seb[11].Draw(g, (float)(num4 - 2), (float)(num5 + 5 + num * i + 8), this.apdat_.resCom_.img, -1);
+							this.apdat_.resCom_.seb[11].Draw(g, left - 2, top + 5 + rowH * i + 8, this.apdat_.resCom_.img, -1);
 						}
 					}
 				}
@@ -944,24 +944,24 @@ namespace form
 		{
 			this.menuFrameDecimal_ += 20f / this.formMan_.GetFps();
 			this.frame_ += AppData.ClampMin((int)this.menuFrameDecimal_, 1);
-			this.menuFrameDecimal_ -= (float)((int)this.menuFrameDecimal_);
+			this.menuFrameDecimal_ -= (int)this.menuFrameDecimal_;
 			if (this.frame_ > 3)
 			{
 				this.frame_ = 3;
 			}
 			this.formMan_.DrawAllForms();
-			if (this.canvas_.CheckKeyRepeat(131072))
+			if (this.canvas_.CheckKeyRepeat(Key.UP))
 			{
 				this.select_ = (this.select_ + this.menus_.Length - 1) % this.menus_.Length;
 			}
-			if (this.canvas_.CheckKeyRepeat(524288))
+			if (this.canvas_.CheckKeyRepeat(Key.DOWN))
 			{
 				this.select_ = (this.select_ + 1) % this.menus_.Length;
 			}
-			bool flag = false;
+			bool fromMainMenu = false;
 			if (this.type_ == 2)
 			{
-				flag = true;
+				fromMainMenu = true;
 			}
 			else
 			{
@@ -971,17 +971,17 @@ namespace form
 					FormBase form = this.formMan_.GetForm(formIndex - 1);
 					if (form.GetId() == 5 && ((SubForm)form).type_ == 2)
 					{
-						flag = true;
+						fromMainMenu = true;
 					}
 				}
 			}
-			if (this.canvas_.CheckKeyPulse(1048576) || (flag && this.canvas_.CheckKeyPulse(262144)))
+			if (this.canvas_.CheckKeyPulse(Key.SELECT) || (fromMainMenu && this.canvas_.CheckKeyPulse(Key.RIGHT)))
 			{
 				this.frame_ = 3;
                 this.formMan_.DrawAllForms();
                 return this.menus_[this.select_];
 			}
-			if (this.apdat_.IsPushSoftLabel(2) || (flag && this.canvas_.CheckKeyPulse(65536)))
+			if (this.apdat_.IsPushSoftLabel(2) || (fromMainMenu && this.canvas_.CheckKeyPulse(Key.LEFT)))
 			{
 				this.result_ = backResult;
 				this.Pop();
