@@ -61,7 +61,7 @@ namespace battle{
 				targetZ_ = target_.z_;
 				vx_ = targetX_ - x_;
 				vz_ = targetZ_ - z_;
-				float r = (float)FastMath.Sqrt(vx_*vx_ + vz_*vz_);
+				float r = FastMath.Sqrt(vx_*vx_ + vz_*vz_);
 				vx_ /= r;
 				vz_ /= r;
 				targetDistance_ = r;

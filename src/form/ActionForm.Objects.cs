@@ -19,13 +19,13 @@ namespace form
 		/////////////////////////////////////////////////////////////////////////////
 		private void MakeZObjects(int camX,int camY,int viewX,int viewY,int viewWidth,int viewHeight,Graphics g)
 		{
-			int scrX0 = (int)viewX - camX;
-			int scrY0 = (int)viewY + viewHeight - BASELINE + camY;
+			int scrX0 = viewX - camX;
+			int scrY0 = viewY + viewHeight - BASELINE + camY;
 
 			for (int i=0; i<allFighters_.elementCount; i++) {
 				Fighter current = (Fighter)allFighters_.elementData[i];
-				int scrX = (int)(scrX0 + (int)current.x_);
-				int scrY = (int)(scrY0 - (int)current.h_ - current.GetAltitudeHeight());
+				int scrX = scrX0 + (int)current.x_;
+				int scrY = scrY0 - (int)current.h_ - current.GetAltitudeHeight();
 				current.draw_ = KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX-30,scrY-60,60,65);
 				if (!current.draw_) {
 					int z= -current.GetAltitudeHeight()-(int)current.z_;
@@ -38,8 +38,8 @@ namespace form
 
 			for (int i=0; i<pop_.elementCount; i++) {
 				Fighter current = (Fighter)pop_.elementData[i];
-				int scrX = (int)(scrX0 + (int)current.x_);
-				int scrY = (int)(scrY0 - (int)current.h_ - current.GetAltitudeHeight());
+				int scrX = scrX0 + (int)current.x_;
+				int scrY = scrY0 - (int)current.h_ - current.GetAltitudeHeight();
 				current.draw_ = KairoMath.CheckHitRect(viewX,viewY,viewWidth,viewHeight,scrX-30,scrY-60,60,65);
 				if (!current.draw_) continue;
 				current.UpdatePaintInfo(scrX0,scrY0);
@@ -106,20 +106,20 @@ namespace form
 				if (date<0) date+=1440;
 				date = (date+120)%1440;
 
-				float d = (float)date*360f/1440f;
+				float d = date*360f/1440f;
 				int c = 10;
-				int iconBaseX = (int)viewX - camX/c;
-				int iconBaseY = (int)viewY + viewHeight - BASELINE + camY/c;
+				int iconBaseX = viewX - camX/c;
+				int iconBaseY = viewY + viewHeight - BASELINE + camY/c;
 
 				float iconX = (float)iconBaseX + (stage_.distance_/2-250)/c + FastMath.Cos(d)*120f;
-				float iconY = (float)iconBaseY - FastMath.Sin(d)*90f-100f;
+				float iconY = iconBaseY - FastMath.Sin(d)*90f-100f;
 				apdat_.InsertGameObject(0,13,-1,shadowBaseY+2+5000,3,0,(int)iconX,(int)iconY);
 
 				drawCheckCount_++;
 
 				int nightAlpha = 255;
 				if (!isMorning_) {
-					nightAlpha = Graph.Easing(255,128,255,(int)nightRatio_,0);
+					nightAlpha = Graph.Easing(255,128,255,nightRatio_,0);
 				}
 				if (apdat_.save_.ints[2]==0) nightAlpha = 255;
 
@@ -164,7 +164,7 @@ namespace form
 
 					int frame = 0;
 					if (fdata.type_==1 || fdata.type_==5) {
-						frame = current.frame_%((int)apdat_.resFlight_.seb[fdata.sebL_].GetMaxFrame());
+						frame = current.frame_%apdat_.resFlight_.seb[fdata.sebL_].GetMaxFrame();
 					}
 
 					if (fdata.type_==4) {
@@ -215,7 +215,7 @@ namespace form
 
 					int shadowY = (int)-current.z_ - altH + scrY0;
 					apdat_.InsertGameObject(0,18,-1,((int)(-current.z_+1f-60f)*100)+zOff,Graphics.GetColorOfRGB(72,52,52),0,
-						BitUtil.Join((short)shadowX,(short)fx),BitUtil.Join((short)(shadowY-1),(short)1),
+						BitUtil.Join((short)shadowX,(short)fx),BitUtil.Join((short)(shadowY-1),1),
 						0,-1,1000+Graph.Easing(255,0,100,(int)(current.h_-altH),0)
 					);
 
@@ -267,7 +267,7 @@ namespace form
 							if (a1[6]==1) {
 								cIndex = 0x21;
 							}
-							scrY-= Graph.Easing(30,55,10,(int)a1[4],80);
+							scrY-= Graph.Easing(30,55,10,a1[4],80);
 							if (apdat_.save_.ints[2]==0) a = 255;
 							apdat_.InsertGameObject(0,14,-1,a1[3]+zOff,cIndex,a1[5],scrX,scrY,0,-1,a);
 						}

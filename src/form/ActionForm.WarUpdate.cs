@@ -6,6 +6,7 @@ using java.util;
 using main;
 using battle;
 using data;
+using bririlin.unity.ui;
 using bririlin.unity.util;
 using bririlin.unity.graph;
 using bririlin.unity.math;
@@ -215,7 +216,7 @@ namespace form
 							}
 						}
 					}
-					if (apdat_.IsPushSoftLabel(12, 0x100000))
+					if (apdat_.IsPushSoftLabel(12, Key.SELECT))
 					{
 						warReadySkip_ = true;
 						if (warStatementFlag_)

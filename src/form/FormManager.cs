@@ -118,7 +118,7 @@ namespace form {
 			long dt = java.lang.JSystem.CurrentTimeMillis() - this.oldTime_;
 			this.oldTime_ = java.lang.JSystem.CurrentTimeMillis();
 			if (dt < 0L) {
-				dt = (long)period;
+				dt = period;
 			}
 
 			if (java.lang.JSystem.CurrentTimeMillis() - this.fpsTime_ >= 1000L) {
@@ -139,7 +139,7 @@ namespace form {
 					this.vibeFlag_ = 2;
 					break;
 				case 2:
-					this.vibeTime_ = (int)((long)this.vibeTime_ - dt);
+					this.vibeTime_ = (int)(this.vibeTime_ - dt);
 					if (this.vibeTime_ <= 0) {
 						Canvas.Vibrator(false);
 						this.vibeFlag_ = 0;
@@ -148,7 +148,7 @@ namespace form {
 				break;
 			}
 			
-			this.loopCounter_ = (this.loopCounter_ + 1) % 2147483647;
+			this.loopCounter_ = (this.loopCounter_ + 1) % int.MaxValue;
 			base.Updated();
 		}
 

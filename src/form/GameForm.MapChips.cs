@@ -100,7 +100,7 @@ namespace form {
 					int drawModelId = id;
 					int drawType = cm.type_;
 					if (mc2.CheckSpace()) {
-						InsertGameObjectMapChip(x, y, depth - 1, flag, mc2, (int)mc2.groundModel_, (int)mc2.groundFrame_, frontClips, alpha, true);
+						InsertGameObjectMapChip(x, y, depth - 1, flag, mc2, mc2.groundModel_, mc2.groundFrame_, frontClips, alpha, true);
 					}
 					if (mc2.GetParent() != mc2) {
 						continue;
@@ -159,7 +159,7 @@ namespace form {
 								x = x + 4;
 							}
 						}
-						if (state_ == STATE_CASKET && casket_ == (object)mc2) {
+						if (state_ == STATE_CASKET && casket_ == mc2) {
 							ChipModel cm2 = casket_.GetModel();
 							ItemData item = null;
 							int iconId = 300;

@@ -286,7 +286,7 @@ namespace form {
 							&& curMapChip != null) {
 						var bkRect = game.Building.GetAroundRect(
 								this.apdat_.chipModels_[this.buildNo_],
-								(int)curMapChip.xi_, (int)curMapChip.yi_,
+								curMapChip.xi_, curMapChip.yi_,
 								this.buildFrame_, 2);
 						for (int yi = 0; yi < bkRect[3]; yi++) {
 							for (int xi = 0; xi < bkRect[2]; xi++) {
@@ -456,8 +456,8 @@ namespace form {
 										false,
 										this.buildFrame_,
 										false, // 動くかどうか
-										(data.Character)null, // キャラデータ
-										(game.Human)null, // 人ポインタ
+										null, // キャラデータ
+										null, // 人ポインタ
 										loopCounter_);
 							}
 						}
@@ -477,7 +477,7 @@ namespace form {
 						if (curMapChip != null && model.Check(128)) {
 							this.apdat_.DrawNumImage(g,
 									34,
-									":", (long)model.haveNum_, "",
+									":", model.haveNum_, "",
 									curMapChip.GetDrawX() + 60 + 11,
 									curMapChip.GetDrawY() - 12,
 									2, 4);

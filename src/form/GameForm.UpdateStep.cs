@@ -213,7 +213,7 @@ namespace form
 						data.ChipModel model = mapchip.GetModel();
                         if (mapchip.GetModelId() == 51)
                         {
-                            if (!this.apdat_.chipModels_[(int) mapchip.groundModel_].Check(16))
+                            if (!this.apdat_.chipModels_[mapchip.groundModel_].Check(16))
                                 this.apdat_.map_.Destruct(mapchip);
                         }
                         else if (mapchip.Check(4096))
@@ -378,7 +378,7 @@ namespace form
                     apdat_.resCom_.seb[10].Frame();
                     apdat_.resCom_.seb[11].Frame();
 
-                    if (Config.DEBUG_MONEYUP && canvas_.CheckKeyRepeat(2048))
+                    if (Config.DEBUG_MONEYUP && canvas_.CheckKeyRepeat(bririlin.unity.ui.Key.POUND))
                     {
                         apdat_.save_.lngs[0] += 100000;
                     }
@@ -785,7 +785,7 @@ namespace form
 
                             this.apdat_.ExecEvent(126, this.openLord_.fname_);
 
-                            this.apdat_.ExecEvent(153, YEN((long) rewardMoney), new int[] { rewardMoney });
+                            this.apdat_.ExecEvent(153, YEN(rewardMoney), new int[] { rewardMoney });
 
                             this.ChangeState(7);
 
@@ -890,7 +890,7 @@ namespace form
                         {
 							int lostMoney = 50000;
 		                    // 防衛失敗
-		                    this.apdat_.ExecEvent(178, YEN((long) lostMoney), new int[] { lostMoney });
+		                    this.apdat_.ExecEvent(178, YEN(lostMoney), new int[] { lostMoney });
                         }
 						this.ChangeState(7);
                     }

@@ -67,7 +67,7 @@ namespace form {
 						apdat_.DrawNumImage(g,44,b.GetSpec(1),ret[WNDRET_BOX_RIGHT]-10,y,0,4);
 					} else {
 						g.SetColor(30,30,30);
-						g.DrawString(LF("10,,+1"),LT("<0>人",(long)b.GetVisitorNum()),ret[WNDRET_BOX_RIGHT]-90,y,4);
+						g.DrawString(LF("10,,+1"),LT("<0>人", b.GetVisitorNum()),ret[WNDRET_BOX_RIGHT]-90,y,4);
 						if(b.lastMonthProfit_<0) {
 							g.SetColor(200,0,0);
 						}

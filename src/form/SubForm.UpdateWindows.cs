@@ -439,7 +439,7 @@ namespace form
 				}
 				if (canvas_.CheckKeyPulse (Key.SELECT)) {
 					Building building = (Building)ary1_.ElementAt (select_);
-					apdat_.frmGame_.StartCatch (apdat_.map_.mapchips_ [(int)building.mapchip_.yi_] [(int)building.mapchip_.xi_]);
+					apdat_.frmGame_.StartCatch (apdat_.map_.mapchips_ [building.mapchip_.yi_] [building.mapchip_.xi_]);
 					result_ = 1;
 					return Pop ();
 				}

@@ -33,7 +33,7 @@ public partial class SubForm : MyFormBase {
 				}
 				int touchX = left + 20;
 				GameView.AddTouch(g, 11, touchX - 1, y - 1, sr[WNDRET_BOX_RIGHT] - 10 - touchX + 2, 14, 131072 | row, TouchOption.Create(16));
-				apdat_.resCom_.DrawSeb(g, (float)left, (float)(y - 1), 20, item.GetIcon());
+				apdat_.resCom_.DrawSeb(g, left, y - 1, 20, item.GetIcon());
 				g.SetColor(30, 30, 30);
 				if(this.select_ == row) {
 					g.SetColor(this.apdat_.COLOR_SELECT_TEXT);
@@ -42,13 +42,13 @@ public partial class SubForm : MyFormBase {
 				if(!this.apdat_.CheckMoney(item.labCost_)) {
 					g.SetColor(200, 0, 0);
 				}
-				g.DrawString(LF("10,,+1"), YEN((long)item.labCost_), sr[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+				g.DrawString(LF("10,,+1"), YEN(item.labCost_), sr[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 				if(item.new_) {
-					this.apdat_.resCom_.DrawSeb(g, (float)(left - 6), (float)(y - 2), 28);
+					this.apdat_.resCom_.DrawSeb(g, left - 6, y - 2, 28);
 					list2_[item.id_]++;
 				}
 				if(this.select_ == row) {
-					this.apdat_.resCom_.seb[11].Draw(g, (float)(left - 10), (float)(y + 6), this.apdat_.resCom_.img, -1);
+					this.apdat_.resCom_.seb[11].Draw(g, left - 10, y + 6, this.apdat_.resCom_.img, -1);
 				}
 				y += 16;
 			}
@@ -69,12 +69,12 @@ public partial class SubForm : MyFormBase {
 						g.SetColor(60, 100, 200);
 						g.DrawString(this.apdat_.itemData_[material[0]].name_, area[0], y);
 						g.SetColor(30, 30, 30);
-						g.DrawString(LT("<0>個", (long)material[1]), area[1], y, Graphics.HALIGN_RIGHT);
+						g.DrawString(LT("<0>個", material[1]), area[1], y, Graphics.HALIGN_RIGHT);
 					}
 					g.SetColor(60, 100, 200);
 					g.DrawString("売価", sr[WNDRET_BOX_RIGHT] - 50, y, Graphics.HALIGN_RIGHT);
 					g.SetColor(30, 30, 30);
-					g.DrawString(YEN((long)selected.price_), sr[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(YEN(selected.price_), sr[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 				} else if(selected.CheckEquip()) {
 					this.DrawEquipItemSpeck(g, sr, y, selected);
 				} else {
@@ -106,7 +106,7 @@ public partial class SubForm : MyFormBase {
 			y = this.GetBoxHeaderY(rect[WNDRET_BOX_TOP]);
 			y = rect[WNDRET_BOX_TOP] + 10;
 			int portraitHeight = 72;
-			this.apdat_.resGame_.DrawSeb(g, (float)(rect[WNDRET_BOX_LEFT] + 5 + 2), (float)(rect[WNDRET_BOX_TOP] + 5 + 2), 24, 1);
+			this.apdat_.resGame_.DrawSeb(g, rect[WNDRET_BOX_LEFT] + 5 + 2, rect[WNDRET_BOX_TOP] + 5 + 2, 24, 1);
 			g.SetClip(rect[WNDRET_BOX_LEFT] + 5 + 2, rect[WNDRET_BOX_TOP] + 5 + 2, 50, portraitHeight);
 			int humanX = rect[WNDRET_BOX_LEFT] + 5 + 20;
 			int humanY = rect[WNDRET_BOX_TOP] + 5 + portraitHeight - 5;
@@ -156,7 +156,7 @@ public partial class SubForm : MyFormBase {
 							if(!this.apdat_.CheckMoney(cost)) {
 								g.SetColor(200, 0, 0);
 							}
-							g.DrawString(LF("10,,+1"), YEN((long)cost), rect[WNDRET_BOX_RIGHT] - 10, rowY, Graphics.HALIGN_RIGHT);
+							g.DrawString(LF("10,,+1"), YEN(cost), rect[WNDRET_BOX_RIGHT] - 10, rowY, Graphics.HALIGN_RIGHT);
 						}
 					}
 					else {
@@ -164,15 +164,15 @@ public partial class SubForm : MyFormBase {
 						g.DrawString(LF("10,,+1"), "運用不可", rect[WNDRET_BOX_RIGHT] - 10, rowY, Graphics.HALIGN_RIGHT);
 					}
 					if(this.mode_ == 0 && this.select_ == row) {
-						this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10 + 10), (float)(rowY + 5), 10);
+						this.apdat_.resCom_.DrawSeb(g, rect[WNDRET_BOX_RIGHT] - 10 + 10, rowY + 5, 10);
 					}
 					if(this.apdat_.save_.ints[42 + row] == 1) {
-						this.apdat_.resCom_.DrawSeb(g, (float)(listX - 6), (float)(rowY - 6), 28);
+						this.apdat_.resCom_.DrawSeb(g, listX - 6, rowY - 6, 28);
 					}
 				}
 				if(this.mode_ == 2 && this.value1_ <= 0) {
 					this.apdat_.resCom_.seb[48].Frame();
-					this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10), (float)(rect[WNDRET_BOX_BOTTOM] - 8), 48);
+					this.apdat_.resCom_.DrawSeb(g, rect[WNDRET_BOX_RIGHT] - 10, rect[WNDRET_BOX_BOTTOM] - 8, 48);
 				}
 			}
 			else if(this.mode_ == 1) {
@@ -182,7 +182,7 @@ public partial class SubForm : MyFormBase {
 				if(this.frame_ >= 50) {
 					g.SetClip(0, y + 40, 240, 12);
 					g.SetColor(30, 30, 30);
-					g.DrawString(LF("11,,+1"), "完了", centerX, (float)(y + 40 + 12 - AppData.ClampMax(this.frame_ - 50, 12)), Graphics.HALIGN_CENTER);
+					g.DrawString(LF("11,,+1"), "完了", centerX, y + 40 + 12 - AppData.ClampMax(this.frame_ - 50, 12), Graphics.HALIGN_CENTER);
 					g.ClearClip();
 				}
 				else {
@@ -217,12 +217,12 @@ public partial class SubForm : MyFormBase {
 			int listX = rect[WNDRET_BOX_LEFT] + 85;
 			y = this.GetBoxHeaderY(rect[WNDRET_BOX_TOP]);
 			g.SetColor(30, 30, 30);
-			g.DrawString(LF((string)null, g, this.chara_.name_, 72), this.chara_.name_, rect[WNDRET_BOX_LEFT] + 42, y, Graphics.HALIGN_CENTER);
-			this.apdat_.resCom_.DrawSeb(g, (float)(listX + 30), (float)y, 23);
-			this.apdat_.DrawNumImage(g, 32, (long)this.chara_.level_, listX + 75, y, Graphics.HALIGN_LEFT, Graphics.HALIGN_RIGHT);
+			g.DrawString(LF(null, g, this.chara_.name_, 72), this.chara_.name_, rect[WNDRET_BOX_LEFT] + 42, y, Graphics.HALIGN_CENTER);
+			this.apdat_.resCom_.DrawSeb(g, listX + 30, y, 23);
+			this.apdat_.DrawNumImage(g, 32, this.chara_.level_, listX + 75, y, Graphics.HALIGN_LEFT, Graphics.HALIGN_RIGHT);
 			y = rect[WNDRET_BOX_TOP] + 10;
 			int portraitHeight = 72;
-			this.apdat_.resGame_.DrawSeb(g, (float)(rect[WNDRET_BOX_LEFT] + 5 + 2), (float)(rect[WNDRET_BOX_TOP] + 5 + 2), 24, 2);
+			this.apdat_.resGame_.DrawSeb(g, rect[WNDRET_BOX_LEFT] + 5 + 2, rect[WNDRET_BOX_TOP] + 5 + 2, 24, 2);
 			g.SetClip(rect[WNDRET_BOX_LEFT] + 5 + 2, rect[WNDRET_BOX_TOP] + 5 + 2, 70, portraitHeight);
 			int humanX = rect[WNDRET_BOX_LEFT] + 5 + 20 + 5;
 			int humanY = rect[WNDRET_BOX_TOP] + 5 + portraitHeight - 5;
@@ -252,9 +252,9 @@ public partial class SubForm : MyFormBase {
 						g.SetColor(30, 30, 30);
 					}
 					g.DrawString(Character.STATUSNAME[status], listX, rowY);
-					this.apdat_.DrawForceNum(g, (long)this.qlist1_[row][0], listX + 75, rowY, Graphics.HALIGN_RIGHT);
+					this.apdat_.DrawForceNum(g, this.qlist1_[row][0], listX + 75, rowY, Graphics.HALIGN_RIGHT);
 					if(this.mode_ == 2 && this.qlist1_[row][1] > 0 && this.frame_ >= 4) {
-						this.apdat_.DrawNumImage(g, 44, ";", (long)this.qlist1_[row][1], "", listX + 75 + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), rowY + 1, Graphics.HALIGN_LEFT);
+						this.apdat_.DrawNumImage(g, 44, ";", this.qlist1_[row][1], "", listX + 75 + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), rowY + 1, Graphics.HALIGN_LEFT);
 					}
 				}
 				if(this.mode_ == 2 && this.value1_ >= 1) {
@@ -274,7 +274,7 @@ public partial class SubForm : MyFormBase {
 				}
 				if(this.mode_ == 2 && this.value1_ == 2) {
 					this.apdat_.resCom_.seb[48].Frame();
-					this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_RIGHT] - 10), (float)(rect[WNDRET_BOX_BOTTOM] - 8), 48);
+					this.apdat_.resCom_.DrawSeb(g, rect[WNDRET_BOX_RIGHT] - 10, rect[WNDRET_BOX_BOTTOM] - 8, 48);
 				}
 			}
 			else if(this.mode_ == 1) {
@@ -284,7 +284,7 @@ public partial class SubForm : MyFormBase {
 				if(this.frame_ >= 50) {
 					g.SetClip(0, y + 40, 240, 12);
 					g.SetColor(30, 30, 30);
-					g.DrawString("完了", centerX, (float)(y + 40 + 12 - AppData.ClampMax(this.frame_ - 50, 12)), Graphics.HALIGN_CENTER);
+					g.DrawString("完了", centerX, y + 40 + 12 - AppData.ClampMax(this.frame_ - 50, 12), Graphics.HALIGN_CENTER);
 					g.ClearClip();
 				}
 				else {
@@ -401,10 +401,10 @@ public partial class SubForm : MyFormBase {
 			for(int id = 0; id < 3; id++) {
 				data.ItemData item = apdat_.itemData_[id];
 				if(item.state_ == 3) {
-					this.apdat_.resCom_.DrawSeb(g, (float)left, (float)(y - 1), 20, item.icon_);
+					this.apdat_.resCom_.DrawSeb(g, left, y - 1, 20, item.icon_);
 					g.SetColor(30, 30, 30);
 					g.DrawString(item.name_, nameX, y);
-					g.DrawString(LT("<0>個", (long)this.list2_[id]), stockX, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(LT("<0>個", this.list2_[id]), stockX, y, Graphics.HALIGN_RIGHT);
 					if(selectedItem == id) {
 						g.SetColor(this.apdat_.COLOR_SELECT_BG);
 						g.FillRect(permitX - 23, y - 1, 46, 14);
@@ -439,7 +439,7 @@ public partial class SubForm : MyFormBase {
 				131072
 			}));
 			y = this.GetBoxHeaderY(rect[WNDRET_BOX_TOP]);
-			this.apdat_.resCom_.DrawSebAnchor(g, (float)(left + 35), (float)y, 23, 4);
+			this.apdat_.resCom_.DrawSebAnchor(g, left + 35, y, 23, 4);
 			g.SetColor(60, 100, 200);
 			g.DrawString("配置箇所", rect[WNDRET_BOX_RIGHT] - 10 - 3, y, Graphics.HALIGN_RIGHT);
 			y = rect[WNDRET_BOX_TOP] + 9;
@@ -451,8 +451,8 @@ public partial class SubForm : MyFormBase {
 					int unitType = this.list1_[row] - 1000;
 					g.SetColor(200, 240, 255);
 					g.FillRect(rect[WNDRET_BOX_LEFT] + 5, y - 1, rect[WNDRET_BOX_WIDTH] - 10, 14);
-					this.apdat_.resBattle_.DrawSeb(g, 85, (float)(y + 12 + 2), 15, unitType * 2);
-					this.apdat_.resBattle_.DrawSeb(g, 155, (float)(y + 12 + 2), 15, unitType * 2);
+					this.apdat_.resBattle_.DrawSeb(g, 85, y + 12 + 2, 15, unitType * 2);
+					this.apdat_.resBattle_.DrawSeb(g, 155, y + 12 + 2, 15, unitType * 2);
 					g.SetColor(0, 0, 0);
 					g.DrawString(LordData.SOLDIERTYPENAMES_LONG[unitType], 120, y, Graphics.HALIGN_CENTER);
 				}
@@ -466,7 +466,7 @@ public partial class SubForm : MyFormBase {
 					this.apdat_.DrawHuman(g, left + 7, y + 13, 1, 1, member.id_, 0, -1, -1);
 					g.ClearClip();
 					GameView.AddTouch(g, 11, left, y - 1, 64, 14, 131072 | row);
-					this.apdat_.DrawNumImage(g, 62, (long)member.level_, left + 35, y + 2, 0, 4);
+					this.apdat_.DrawNumImage(g, 62, member.level_, left + 35, y + 2, 0, 4);
 					g.SetColor((this.select_ != row) ? this.apdat_.COLOR_FONT_BLACK : this.apdat_.COLOR_SELECT_TEXT);
 					g.DrawString(LF("10,,+1"), member.omit_, left + 40, y);
 					int areaLeft = rect[WNDRET_BOX_RIGHT] - 65 - 35;
@@ -502,16 +502,16 @@ public partial class SubForm : MyFormBase {
 				int x = rect[WNDRET_BOX_LEFT];
 				g.SetColor(60, 100, 200);
 				g.DrawString("体力", x, y);
-				this.apdat_.DrawNumImage(g, 38, (long)selected.GetStatus(0), x + 50, y + 1, 0, 4);
+				this.apdat_.DrawNumImage(g, 38, selected.GetStatus(0), x + 50, y + 1, 0, 4);
 				x += 56;
 				g.SetColor(60, 100, 200);
 				g.DrawString("攻撃", x, y);
-				this.apdat_.DrawNumImage(g, 38, (long)selected.GetStatus(4), x + 50, y + 1, 0, 4);
+				this.apdat_.DrawNumImage(g, 38, selected.GetStatus(4), x + 50, y + 1, 0, 4);
 				x += 56;
 				x += 5;
 				if(skillData != null) {
 					g.SetColor(30, 30, 30);
-					this.apdat_.resCom_.DrawSeb(g, (float)x, (float)(y - 1), 20, skillData.icon_);
+					this.apdat_.resCom_.DrawSeb(g, x, y - 1, 20, skillData.icon_);
 					g.DrawString(LF("10,,+1"), skillData.name_, x + 20, y);
 					return;
 				}
@@ -579,13 +579,13 @@ public partial class SubForm : MyFormBase {
 				}
 				g.SetColor(color);
 				g.DrawString(LF("10,,+1"), item.name_, left + 30, y);
-				g.DrawString(LF("10,,+1"), LT("<0>個", (long)item.stock_), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+				g.DrawString(LF("10,,+1"), LT("<0>個", item.stock_), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 				if(this.page_ == 0) {
-					g.DrawString(LF("10,+10,+1"), (long)item.equipStatus_[4], rect[WNDRET_BOX_RIGHT] - 60, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(LF("10,+10,+1"), item.equipStatus_[4], rect[WNDRET_BOX_RIGHT] - 60, y, Graphics.HALIGN_RIGHT);
 				}
 				else if(this.page_ == 2) {
 					if(item.equipStatus_[5] != 0) {
-						g.DrawString(LF("10,,+1"), (long)item.equipStatus_[5], rect[WNDRET_BOX_RIGHT] - 60, y, Graphics.HALIGN_RIGHT);
+						g.DrawString(LF("10,,+1"), item.equipStatus_[5], rect[WNDRET_BOX_RIGHT] - 60, y, Graphics.HALIGN_RIGHT);
 					}
 				}
 				else if(this.page_ == 1) {
@@ -600,7 +600,7 @@ public partial class SubForm : MyFormBase {
 					}
 				}
 				if(this.select_ == row) {
-					this.apdat_.resCom_.seb[11].Draw(g, (float)(left - 10), (float)(y + 6), this.apdat_.resCom_.img, -1);
+					this.apdat_.resCom_.seb[11].Draw(g, left - 10, y + 6, this.apdat_.resCom_.img, -1);
 				}
 				y += 16;
 			}
@@ -617,7 +617,7 @@ public partial class SubForm : MyFormBase {
 			left = rect[WNDRET_BOX_LEFT] + 5;
 			y = this.GetBoxFooterY(rect[WNDRET_BOX_BOTTOM]);
 			if(selected != null && selected.stock_ <= 0 && selected.id_ != this.chara_.equip_[this.page_]) {
-				this.apdat_.resCom_.DrawSeb(g, (float)(rect[WNDRET_BOX_LEFT] + 16), (float)(y - 3), 53);
+				this.apdat_.resCom_.DrawSeb(g, rect[WNDRET_BOX_LEFT] + 16, y - 3, 53);
 				this.apdat_.DrawResident(g, rect[WNDRET_BOX_LEFT] + 4, y + 15, 1, 1, this.apdat_.characters_[4].talk_);
 				if(selected.state_ == 3 && selected.Check(8) && (selected.saleNum_ > 0 || selected.infinitySale_)) {
 					g.SetColor(60, 100, 200);
@@ -626,7 +626,7 @@ public partial class SubForm : MyFormBase {
 					if(!this.apdat_.CheckMoney(selected.price_)) {
 						g.SetColor(200, 0, 0);
 					}
-					g.DrawString(YEN((long)selected.price_), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(YEN(selected.price_), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 				}
 				else {
 					g.SetColor(200, 0, 0);
@@ -653,13 +653,13 @@ public partial class SubForm : MyFormBase {
 			g.SetColor(60, 100, 200);
 			g.DrawString("維持費", left, y);
 			g.SetColor(30, 30, 30);
-			int[] area = this.DrawCommand(g, LT("<0>/月", YEN((long)this.apdat_.GetUpkeep())), 100, y, rect[WNDRET_BOX_RIGHT] - 10 - 100, Graphics.HALIGN_CENTER, this.select_ == 0, this.select_ == 0);
+			int[] area = this.DrawCommand(g, LT("<0>/月", YEN(this.apdat_.GetUpkeep())), 100, y, rect[WNDRET_BOX_RIGHT] - 10 - 100, Graphics.HALIGN_CENTER, this.select_ == 0, this.select_ == 0);
 			GameView.AddTouch(g, 2, area[0], area[1], area[2], area[3]);
 			y += 18;
 			g.SetColor(60, 100, 200);
 			g.DrawString("幕府領", left, y);
 			g.SetColor(30, 30, 30);
-			g.DrawString(LT("<0>国", (long)this.apdat_.GetConquestTotal()), 115, y, Graphics.HALIGN_RIGHT);
+			g.DrawString(LT("<0>国", this.apdat_.GetConquestTotal()), 115, y, Graphics.HALIGN_RIGHT);
 			g.SetColor(60, 100, 200);
 			g.DrawString("村人", 125, y);
 			int villagers = 0;
@@ -669,7 +669,7 @@ public partial class SubForm : MyFormBase {
 				}
 			}
 			g.SetColor(30, 30, 30);
-			g.DrawString(LT("<0>人", (long)villagers), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+			g.DrawString(LT("<0>人", villagers), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 			y += 16;
 			y += 5;
 			g.SetColor(60, 100, 200);
@@ -697,10 +697,10 @@ public partial class SubForm : MyFormBase {
 				int iconX = column[1] - 15 * iconCount;
 				for(int level = 0; level < this.apdat_.technologyMax_[tech]; level++) {
 					if(level < this.apdat_.technology_[tech]) {
-						this.apdat_.resCom_.DrawSebAnchor(g, (float)iconX, (float)(rowY - 1), 20, this.apdat_.technologyIcon_[tech], 4);
+						this.apdat_.resCom_.DrawSebAnchor(g, iconX, rowY - 1, 20, this.apdat_.technologyIcon_[tech], 4);
 					}
 					else {
-						this.apdat_.resCom_.DrawSebAnchor(g, (float)iconX, (float)(rowY - 1), 76, 0, 4);
+						this.apdat_.resCom_.DrawSebAnchor(g, iconX, rowY - 1, 76, 0, 4);
 					}
 					iconX += 15;
 				}
@@ -813,16 +813,16 @@ public partial class SubForm : MyFormBase {
 						profit = model.lastMonthProfit_;
 					}
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(LF("10,,+1"), LT("<0>軒", (long)buildCount), rect[WNDRET_BOX_RIGHT] - 90, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(LF("10,,+1"), LT("<0>軒", buildCount), rect[WNDRET_BOX_RIGHT] - 90, y, Graphics.HALIGN_RIGHT);
 					if(profit < 0) {
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					}
 					else {
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					}
-					g.DrawString(LF("10,,+1"), YEN((long)profit), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+					g.DrawString(LF("10,,+1"), YEN(profit), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 					if(this.select_ == index) {
-						this.apdat_.resCom_.seb[11].Draw(g, (float)(left - 10), (float)(y + 6), this.apdat_.resCom_.img, -1);
+						this.apdat_.resCom_.seb[11].Draw(g, left - 10, y + 6, this.apdat_.resCom_.img, -1);
 					}
 					y += 16;
 				}
@@ -840,14 +840,14 @@ public partial class SubForm : MyFormBase {
 				}
 			}
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(LT("<0>種類", (long)AppData.ClampMin(this.list1_.Length - 1, 0)), left + 65, y, Graphics.HALIGN_RIGHT);
+			g.DrawString(LT("<0>種類", AppData.ClampMin(this.list1_.Length - 1, 0)), left + 65, y, Graphics.HALIGN_RIGHT);
 			if(total < 0) {
 				g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 			}
 			else {
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			}
-			g.DrawString(YEN((long)total), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
+			g.DrawString(YEN(total), rect[WNDRET_BOX_RIGHT] - 10, y, Graphics.HALIGN_RIGHT);
 			return;
 		}
 		else {
