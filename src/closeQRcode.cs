@@ -14,14 +14,14 @@ public class closeQRcode : MonoBehaviour, IPointerClickHandler
         if (GameDefines.nowScreen != GameDefines.SceneType.ST_TITLE)
         {
             IApplication app = IApplication.GetCurrentApp();
-            AppData appdata_ = AppData.GetInstance();
-            FormManager fmanager_ = FormManager.GetInstance();
+            AppData appData = AppData.GetInstance();
+            FormManager formManager = FormManager.GetInstance();
             bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
 
             app.SetOrientation(IApplication.ORIENTATION_UNSET);
 
-            appdata_.frmGame_.ResetOffscreen();
-            fmanager_.DrawAllForms();
+            appData.frmGame_.ResetOffscreen();
+            formManager.DrawAllForms();
 
             if (canvas.GetSurfaceManager() != null) canvas.GetSurfaceManager().CheckScreenRotation(true);
         }

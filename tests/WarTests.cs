@@ -41,7 +41,7 @@ namespace tests
 		{
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
-			for (int i = 0; i < 400 && War().state_ != 2; i++) Step(game);
+			for (int i = 0; i < 400 && War().state_ != form.ActionForm.STATE_WAR; i++) Step(game);
 			battle.Fighter hanzo = (battle.Fighter)War().players_.elementData[0];
 			battle.Fighter enemy = (battle.Fighter)War().enemies_.elementData[0];
 			enemy.x_ = hanzo.x_ + 15;
@@ -60,12 +60,12 @@ namespace tests
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
 			int turns = 0;
-			for (int i = 0; i < 400 && War().state_ != 3; i++) {
+			for (int i = 0; i < 400 && War().state_ != form.ActionForm.STATE_WAR_RESULT; i++) {
 				Step(game);
-				if (War().state_ == 1 && War().frame_ == 1) turns++;
+				if (War().state_ == form.ActionForm.STATE_WAR_TURN && War().frame_ == 1) turns++;
 			}
 			Assert.True(turns >= 1);
-			Assert.Equal(3, War().state_);
+			Assert.Equal(form.ActionForm.STATE_WAR_RESULT, War().state_);
 			// 半蔵's troop of 1 stands while he does, though hit
 			Assert.Equal(0, War().warWinner_);
 			Assert.Contains("(114,229) 1\n", Screen(game, output));
@@ -88,7 +88,7 @@ namespace tests
 			Commands(game, TO_BANDITS + "key SELECT\nwait 1\nkey SELECT\nkey DOWN\nkey SELECT\nkey SOFT2\nwait 2\n" + MARCH);
 			bool flew = false;
 			int enemyPower = App().lordData_[2].GetSoldierPowerMax(0);
-			for (int i = 0; i < 400 && War().state_ != 3; i++) {
+			for (int i = 0; i < 400 && War().state_ != form.ActionForm.STATE_WAR_RESULT; i++) {
 				Step(game);
 				if (War().flights_.elementCount > 0) flew = true;
 			}
@@ -102,7 +102,7 @@ namespace tests
 		{
 			StringWriter output = new StringWriter();
 			host.Host game = Game(output, TO_BANDITS + PARTY + MARCH);
-			for (int i = 0; i < 600 && War().state_ != 3; i++) Step(game);
+			for (int i = 0; i < 600 && War().state_ != form.ActionForm.STATE_WAR_RESULT; i++) Step(game);
 			Assert.Equal(0, War().warWinner_);
 			for (int i = 0; i < 200 && form.FormManager.GetInstance().GetTopForm() == War(); i++) Step(game);
 			Assert.Equal(form.GameForm.STATE_WORLD_ANIMAL, App().frmGame_.state_);

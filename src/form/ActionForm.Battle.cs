@@ -65,9 +65,9 @@ namespace form
 			apdat_.offGameScreen_.Draw(g);
 			apdat_.offScreenBottomBar_.Draw(g);
 			g.SetColor(255, 255, 255);
-			if (state_ == 1) {
+			if (state_ == STATE_WAR_TURN) {
 				g.DrawStringBold(LF("11,,+1"), LT("第<0>合戦", warTurn_ + 1), VIEW_W / 2, VIEW_H / 2, 0, Graphics.HALIGN_CENTER);
-			} else if (state_ == 3) {
+			} else if (state_ == STATE_WAR_RESULT) {
 				string result = warWinner_ == -99 ? "退却" : (warWinner_ == -1 ? "引き分け" : RESULT_TEXT[warWinner_]);
 				g.DrawStringBold(LF("11,,+1"), result, VIEW_W / 2, VIEW_H / 2, 0, Graphics.HALIGN_CENTER);
 			}
@@ -117,7 +117,7 @@ namespace form
 			apdat_.warResultLord_ = apdat_.warLord_;
 			apdat_.warLord_ = -1;
 			apdat_.frmGame_.initState_ = GameForm.STATE_WORLD;
-			ChangeState(3);
+			ChangeState(STATE_WAR_RESULT);
 			fadeType_ = FADE_OUT;
 			fadeFrame_ = 0;
 		}

@@ -711,7 +711,7 @@ namespace form
 		//****************************************************************
 		private bool CheckWarMode()
 		{
-			return (state_==0 || state_==1 || state_==2 || state_==3);
+			return (state_==STATE_WAR_READY || state_==STATE_WAR_TURN || state_==STATE_WAR || state_==STATE_WAR_RESULT);
 		}
 
 		////////////////////////////////////////////////////////////////////////////

@@ -29,7 +29,7 @@ namespace form
 			{
 				apdat_.PlayBgm(8);
 			}
-			if ((Config.DEBUG && !Config.PTW && state_ == 2) && canvas_.CheckKeyPulse(1))
+			if ((Config.DEBUG && !Config.PTW && state_ == STATE_WAR) && canvas_.CheckKeyPulse(1))
 			{
 				for (int i = allFighters_.elementCount - 1; i >= 0; i--)
 				{
@@ -116,7 +116,7 @@ namespace form
 					}
 				}
 			}
-			if (state_ == 0)
+			if (state_ == STATE_WAR_READY)
 			{
 				int scrollSpeed = 1;
 				fpsTotal_ += formMan_.GetFps();
@@ -127,7 +127,7 @@ namespace form
 					{
 						frameSkip_ = true;
 					}
-					ChangeState(1);
+					ChangeState(STATE_WAR_TURN);
 				}
 				else
 				{
@@ -190,7 +190,7 @@ namespace form
 						camX_ = AppData.ClampMin(camX_ - (40 * scrollSpeed), centerX);
 						if (camX_ <= centerX)
 						{
-							ChangeState(1);
+							ChangeState(STATE_WAR_TURN);
 						}
 					}
 					for (int i = 0; i < allFighters_.elementCount; i++)
@@ -237,15 +237,15 @@ namespace form
 					}
 				}
 			}
-			else if (state_ == 1)
+			else if (state_ == STATE_WAR_TURN)
 			{
 				frame_++;
 				if (frame_ >= 20)
 				{
-					ChangeState(2);
+					ChangeState(STATE_WAR);
 				}
 			}
-			else if (state_ == 2)
+			else if (state_ == STATE_WAR)
 			{
 				if (currentFighter_ != -1)
 				{
@@ -287,7 +287,7 @@ namespace form
 								{
 									warTurn_++;
 									SetWarTime(warTurn_);
-									ChangeState(1);
+									ChangeState(STATE_WAR_TURN);
 									return true;
 								}
 								SetWarTime(3);
@@ -367,7 +367,7 @@ namespace form
 						doubleCameraMode_ = true;
 						if (currentFighter_ >= WARACTION_ORDER.Length)
 						{
-							ChangeState(2);
+							ChangeState(STATE_WAR);
 						}
 					}
 				}
@@ -1364,7 +1364,7 @@ namespace form
 							apdat_.save_.ints[0x35] = 0x2a300;
 						}
 						ErasePet();
-						ChangeState(3);
+						ChangeState(STATE_WAR_RESULT);
 						return true;
 					}
 				}
@@ -1394,7 +1394,7 @@ namespace form
 					return Push(new SubForm(6));
 				}
 			}
-			else if (state_ == 3)
+			else if (state_ == STATE_WAR_RESULT)
 			{
 				if (dialog_ != null)
 				{
@@ -1550,7 +1550,7 @@ namespace form
 					removed.AddElement(fighter);
 				}
 			}
-			if ((state_ == 2) && (warMode_ == 2) && (WARACTION_ORDER[currentFighter_] == 3) && (frame_ >= 5))
+			if ((state_ == STATE_WAR) && (warMode_ == 2) && (WARACTION_ORDER[currentFighter_] == 3) && (frame_ >= 5))
 			{
 				FastVector[] chargers = new FastVector[] { new FastVector(), new FastVector() };
 				for (int i = 0; i < allFighters_.elementCount; i++)

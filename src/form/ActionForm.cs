@@ -589,7 +589,7 @@ namespace form
 				AppData.ArrayInit(this.soldierPowerShow_, 0);
 				this.warWinner_ = -1;
 				this.SetWarTime(0);
-				this.ChangeState(0);
+				this.ChangeState(STATE_WAR_READY);
 				if (this.lord_.CheckCorpsBattle())
 				{
 					this.apdat_.PlaySe(12);
