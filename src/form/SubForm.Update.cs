@@ -345,14 +345,12 @@ namespace form
                             if (talkArg_ != null) talk = apdat_.Replace(talk, talkArg_);
                             string[] tarr = bririlin.unity.util.StringUtil.Split(talk, "\t");
                             int humanCharaIndex = java.lang.JInteger.ParseInt(tarr[0]);
-                            int humanCharaColor = 0;
 
                             if (humanCharaIndex == -1) {
                                 humanCharaIndex = apdat_.save_.ints[13];
                             }
                             if (humanCharaIndex == -1) {
                                 humanCharaIndex = 0;
-                                humanCharaColor = 0;
                             }
 
                             humanCharaIndex_ = humanCharaIndex;

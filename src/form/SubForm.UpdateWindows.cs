@@ -142,36 +142,36 @@ namespace form
 					}
 					dialog_ = null;
 				}
-				int rowVillage = 0;
-				int rowFamily = 1;
-				int rowStart = 2;
-				int rowName = -1;
-				int rowChara = -1;
-				int rowCount = 3;
+				int villageNameIndex = 0;
+				int familyNameIndex = 1;
+				int startIndex = 2;
+				int residentNameIndex = -1;
+				int copySourceIndex = -1;
+				int itemCount = 3;
 				if (list1_.Length > 0) {
-					rowName = 2;
-					rowChara = 3;
-					rowStart = 4;
-					rowCount = 5;
+					residentNameIndex = 2;
+					copySourceIndex = 3;
+					startIndex = 4;
+					itemCount = 5;
 				}
 				if (canvas_.CheckKeyRepeat (Key.UP)) {
-					select_ = (select_ - 1 + rowCount) % rowCount;
+					select_ = (select_ - 1 + itemCount) % itemCount;
 				}
 				else if (canvas_.CheckKeyRepeat (Key.DOWN)) {
-					select_ = (select_ + 1 + rowCount) % rowCount;
+					select_ = (select_ + 1 + itemCount) % itemCount;
 				}
 				if (canvas_.CheckKeyPulse (Key.SELECT)) {
-					if (select_ == rowVillage || select_ == rowFamily || select_ == rowName) {
+					if (select_ == villageNameIndex || select_ == familyNameIndex || select_ == residentNameIndex) {
 						SetSoftLabel ("", "", null, null);
 						canvas_.UpdateSoftLabel ();
 						int initialCharNum = 14;
 						int textIndex = 0;
 						string s = "里の名前";
-						if (select_ == rowFamily) {
+						if (select_ == familyNameIndex) {
 							textIndex = 1;
 							s = "家の苗字";
 						}
-						if (select_ == rowName) {
+						if (select_ == residentNameIndex) {
 							textIndex = 2;
 							s = "村人の名前";
 							initialCharNum = 12;
@@ -194,13 +194,13 @@ namespace form
 						}
 						return true;
 					}
-					if (select_ == rowChara) {
+					if (select_ == copySourceIndex) {
 						dialog_ = new SubForm (TYPE_TAKECHARA);
 						dialog_.list1_ = list1_;
 						dialog_.select_ = value1_;
 						return Push (dialog_);
 					}
-					if (select_ == rowStart) {
+					if (select_ == startIndex) {
 						return Pop (1);
 					}
 				}

@@ -59,7 +59,7 @@ namespace main
 		public bool[] takeCharas_;						//	引継ぎできるキャラ
 		public FastVector viewFighters2_;				//	タイトルの行進
 
-		private readonly List<int>[] seQueue_ = { new List<int>() };
+		private readonly List<int> seQueue_ = new List<int>();
 		private readonly List<int[]>[] zsort_ = { new List<int[]>(), new List<int[]>(), new List<int[]>(), new List<int[]>() };
 
 		public static AppData GetInstance()
@@ -161,15 +161,15 @@ namespace main
 		// Queued, and played once a frame by PlaySeFinal.
 		public void PlaySe(int id)
 		{
-			if (!seQueue_[0].Contains(id)) seQueue_[0].Add(id);
+			if (!seQueue_.Contains(id)) seQueue_.Add(id);
 		}
 
 		public void PlaySeFinal()
 		{
-			foreach (int id in seQueue_[0]) {
+			foreach (int id in seQueue_) {
 				SoundPlayer.GetInstance().Play(1, id);
 			}
-			seQueue_[0].Clear();
+			seQueue_.Clear();
 		}
 
 		public void PlayJingle(int id)
