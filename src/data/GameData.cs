@@ -102,7 +102,6 @@ namespace data
 			return winScript_;
 		}
 
-		// Whether the win item i is given (not yet had).
 		// Whether the win item i is had already (or there is none, only money).
 		public bool CheckGetWinItem(int i)
 		{

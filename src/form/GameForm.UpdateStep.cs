@@ -501,7 +501,7 @@ namespace form
 				// 国統一報酬
 				if (!this.apdat_.CheckAlreadyEvent(176))
 				{
-                    bool lag = true;
+                    bool allConquered = true;
                     for (int i = 0; i < this.apdat_.lordData_.Length; i++)
                     {
                         if (this.apdat_.lordData_[i].type_ != 1 || this.apdat_.lordData_[i] == this.apdat_.lordGeneral_)
@@ -511,12 +511,12 @@ namespace form
 
                         if (this.apdat_.lordData_[i].state_ != 2)
                         {
-                            lag = false;
+                            allConquered = false;
                             break;
                         }
                     }
 
-                    if (lag)
+                    if (allConquered)
                     {
                         this.apdat_.save_.ints[56] = this.apdat_.save_.ints[5] * 12 * 4
                                                    + this.apdat_.save_.ints[6] * 4 + this.apdat_.save_.ints[7];
@@ -794,10 +794,10 @@ namespace form
                             {
                                 if (openLord_.winItems_[i][0] == -1) this.apdat_.AddPopupScriptBuffer(new int[] { AppData.SCRIPT_MONEY, openLord_.winItems_[i][1] }, -1, null);	// 財宝
                                 // 入手状態取得
-                                bool lag = openLord_.CheckGetWinItem(i);
-                                if (!lag)
+                                bool got = openLord_.CheckGetWinItem(i);
+                                if (!got)
                                 {
-                                    this.apdat_.AddPopupScriptBuffer(new int[] { 9, openLord_.winItems_[i][0] }, -1, null);
+                                    this.apdat_.AddPopupScriptBuffer(new int[] { AppData.SCRIPT_ITEM, openLord_.winItems_[i][0] }, -1, null);
                                 }
                             }
 
@@ -807,7 +807,7 @@ namespace form
                                 Character chara = apdat_.characters_[this.openLord_.lordlessChara_[i]];
                                 if (chara.state_ == 0)
                                 {
-                                    this.apdat_.AddPopupScriptBuffer(new int[] { 10, chara.id_ }, -1, null);
+                                    this.apdat_.AddPopupScriptBuffer(new int[] { AppData.SCRIPT_CHARA, chara.id_ }, -1, null);
                                 }
                             }
 
@@ -835,10 +835,10 @@ namespace form
 						for (int i = 0; i < this.openLord_.winItems_.Length; i++)
 						{
 							// 入手状態取得
-							bool lag = this.openLord_.CheckGetWinItem(i);
-							if (!lag)
+							bool got = this.openLord_.CheckGetWinItem(i);
+							if (!got)
 							{
-								this.apdat_.AddPopupScriptBuffer(new int[]{9, openLord_.winItems_[i][0]}, - 1, null);
+								this.apdat_.AddPopupScriptBuffer(new int[]{AppData.SCRIPT_ITEM, openLord_.winItems_[i][0]}, - 1, null);
 							}
 						}
 						
@@ -848,7 +848,7 @@ namespace form
 							Character chara = this.apdat_.characters_[openLord_.lordlessChara_[i]];
 							if (chara.state_ == 0)
 							{
-								this.apdat_.AddPopupScriptBuffer(new int[]{10, chara.id_}, - 1, null);
+								this.apdat_.AddPopupScriptBuffer(new int[]{AppData.SCRIPT_CHARA, chara.id_}, - 1, null);
 							}
 						}
 						
@@ -1028,15 +1028,12 @@ namespace form
 
 			try
 			{
-				int delc = 0;
-
 				for (int i = apdat_.map_.invalidBuildings_.Size() - 1; i >= 0; i--)
 				{
 					Building building = (Building) apdat_.map_.invalidBuildings_.ElementAt(i);
 					if (building.invalidAroundInfluence_)
 					{
 						building.UpdateAroundInfluence(true);
-						delc++;
 					}
 				}
 			}

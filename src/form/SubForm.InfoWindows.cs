@@ -20,7 +20,7 @@ public partial class SubForm : MyFormBase {
 			int x = wnd[WNDRET_BOX_LEFT] + 10;
 			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
 
-			var charatr = apdat_.characters_[territoryData_.ruler_];
+			var ruler = apdat_.characters_[territoryData_.ruler_];
 
 			y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
 			g.SetColor(60, 100, 200);
@@ -55,11 +55,11 @@ public partial class SubForm : MyFormBase {
 			// 領地の領主
 			int x3 = x + 20;
 			int y3 = y2 + 10;
-			if (charatr.talk_ != -1) {
-				apdat_.DrawResident(g, x3, y3, 2, loopCounter_ % apdat_.resResident_.seb[2].GetMaxFrame(), charatr.talk_);
+			if (ruler.talk_ != -1) {
+				apdat_.DrawResident(g, x3, y3, 2, loopCounter_ % apdat_.resResident_.seb[2].GetMaxFrame(), ruler.talk_);
 			} else {
-				int body = apdat_.GetEquipSeb(charatr, 26);
-				apdat_.DrawHuman(g, x3, y3, body, apdat_.GetBodyFrame(charatr, 3, loopCounter_, true, 0), charatr.id_);
+				int body = apdat_.GetEquipSeb(ruler, 26);
+				apdat_.DrawHuman(g, x3, y3, body, apdat_.GetBodyFrame(ruler, 3, loopCounter_, true, 0), ruler.id_);
 			}
 
 			y2 = wnd[WNDRET_BOX_BOTTOM] - 21;
@@ -115,7 +115,7 @@ public partial class SubForm : MyFormBase {
 			// 0:情報・所持
 			// 1:交渉
 			// 2:修行
-			int tabi = tabs_[tab_];
+			int tab = tabs_[tab_];
 
 			DrawScroll(g, wnd, tabs_.Length, 1, 0, 1048576);
 
@@ -129,7 +129,7 @@ public partial class SubForm : MyFormBase {
 
 			int x2 = x;
 			int y2 = y;
-			if (tabi == 0 || tabi == 2) {
+			if (tab == 0 || tab == 2) {
 				int lineW = 125;
 				if (!Jp()) {
 					lineW += 5;
@@ -178,7 +178,7 @@ public partial class SubForm : MyFormBase {
 					g.SetColor(60, 100, 200);
 					g.DrawString(LF("10,,+1"), labelName, x2 + ((centerX - x2) / 2) + 1, y2, 2);
 
-					bool selecting = select_ == n && tabi == 0;
+					bool selecting = select_ == n && tab == 0;
 					if (selecting) {
 						g.SetColor(apdat_.COLOR_SELECT_BG);
 						g.FillRect(centerX + 1 + 1, (y2 - 2) + 1, (x2 + v) - (centerX + 1) - 2, 16 - 2);
@@ -186,7 +186,7 @@ public partial class SubForm : MyFormBase {
 						pointerY = y2 + 6;
 					}
 
-					if (tabi == 0) {
+					if (tab == 0) {
 						surface.GameView.AddTouch(g, 3, centerX + 1 + 1, (y2 - 2) + 1, (x2 + v) - (centerX + 1) - 2, 14, 131072 | n, TouchOption.Create().Margin(16, 26, 8, 8));
 					}
 
@@ -201,10 +201,10 @@ public partial class SubForm : MyFormBase {
 						if (chara.skill_ == -1) {
 							g.DrawString(LF("8,,+2"), "-", (centerX + ((x2 + v) - centerX) / 2) + 1, y2, 2);
 						} else {
-							var skdat = chara.GetSkill();
+							var skill = chara.GetSkill();
 
-							apdat_.resCom_.DrawSeb(g, centerX + 2, y2 - 1, 20, skdat.icon_);
-							g.DrawString(LF("8,,+2"), skdat.name_, centerX + 18, y2);
+							apdat_.resCom_.DrawSeb(g, centerX + 2, y2 - 1, 20, skill.icon_);
+							g.DrawString(LF("8,,+2"), skill.name_, centerX + 18, y2);
 						}
 					}
 
@@ -238,7 +238,7 @@ public partial class SubForm : MyFormBase {
 				y2 += 7;
 
 				int ln = 16;
-				if (tabi == 0) {
+				if (tab == 0) {
 					ln = 20;
 					y2 += 2;
 				}
@@ -260,7 +260,7 @@ public partial class SubForm : MyFormBase {
 					y2 += ln;
 				}
 
-				if (tabi == 2) {
+				if (tab == 2) {
 					y2 -= 1;
 					g.SetColor(apdat_.COLOR_RULED_LINE);
 					g.DrawLine(x2, y2, x2 + v, y2);
@@ -285,7 +285,7 @@ public partial class SubForm : MyFormBase {
 				apdat_.resCom_.DrawSeb(g, pointerX, pointerY, 11);
 
 				y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
-				if (tabi == 2) {
+				if (tab == 2) {
 					if (chara.CheckMaxLevel()) {
 						g.SetColor(60, 100, 200);
 						g.DrawString("最大レベルに達しています", 120, y, 2);
@@ -299,24 +299,24 @@ public partial class SubForm : MyFormBase {
 						g.SetColor(60, 100, 200);
 						g.DrawString("タッチで装備を変更します", 120, y, 2);
 					} else {
-						var skllDt = chara.GetSkill();
-						if (skllDt == null) {
+						var skill = chara.GetSkill();
+						if (skill == null) {
 							g.SetColor(60, 100, 200);
 							g.DrawString("技能を習得していません", 120, y, 2);
 						} else {
 							g.SetColor(60, 100, 200);
-							g.DrawString(LF("10,,+1"), (!skllDt.Check(2)) ? "個人" : "部隊", wnd[WNDRET_BOX_LEFT], y);
+							g.DrawString(LF("10,,+1"), (!skill.Check(2)) ? "個人" : "部隊", wnd[WNDRET_BOX_LEFT], y);
 							g.SetColor(30, 30, 30);
-							g.DrawString2(LF("10,-5,+1"), skllDt.explain_, 144, y, 2);
+							g.DrawString2(LF("10,-5,+1"), skill.explain_, 144, y, 2);
 						}
 					}
 				}
-			} else if (tabi == 1) {
+			} else if (tab == 1) {
 				y2 = y - 4;
 				x2 = x + (105 - x) / 2;
 				y2 = y + 15;
-				int[] sprtatr = apdat_.resGame_.seb[24].GetSprite(0, 0);
-				apdat_.resGame_.DrawSeb(g, x2 - sprtatr[4] / 2, y2, 24, 0);
+				int[] sprite = apdat_.resGame_.seb[24].GetSprite(0, 0);
+				apdat_.resGame_.DrawSeb(g, x2 - sprite[4] / 2, y2, 24, 0);
 				y2 += 55;
 				int body = apdat_.GetEquipSeb(chara, 26);
 				apdat_.DrawHuman(g, x2, y2, body, apdat_.GetBodyFrame(chara, 0, loopCounter_, false, 0), chara.id_);
@@ -378,11 +378,11 @@ public partial class SubForm : MyFormBase {
 				chara = apdat_.characters_[list1_[select_]];
 			}
 			if (tabs_[page_] == 3 && chara != null && chara.skill_ != -1) {
-				var skllDt = chara.GetSkill();
+				var skill = chara.GetSkill();
 				g.SetColor(60, 100, 200);
-				g.DrawString(LF("10,,+1"), (!skllDt.Check(2)) ? "個人" : "部隊", wnd[WNDRET_BOX_LEFT], y);
+				g.DrawString(LF("10,,+1"), (!skill.Check(2)) ? "個人" : "部隊", wnd[WNDRET_BOX_LEFT], y);
 				g.SetColor(30, 30, 30);
-				g.DrawString2(LF("10,-5,+1"), skllDt.explain_, 144, y, 2);
+				g.DrawString2(LF("10,-5,+1"), skill.explain_, 144, y, 2);
 			} else if (tabs_[page_] == 8 && chara != null) {
 				g.SetColor(30, 30, 30);
 				g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, wnd[WNDRET_BOX_LEFT] + 5 + (105 - (wnd[WNDRET_BOX_LEFT] + 5)) / 2, y, 2);
@@ -414,15 +414,15 @@ public partial class SubForm : MyFormBase {
 			int x = wnd[WNDRET_BOX_LEFT] + 10;
 			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
 
-			int tabi = tabs_[page_];
-			DrawCharaList(g, wnd, tabi, list1_, 6, selectList_);
+			int tab = tabs_[page_];
+			DrawCharaList(g, wnd, tab, list1_, 6, selectList_);
 
-			int annualupkeep = apdat_.GetBattleForceMax(lordData_);
+			int forceMax = apdat_.GetBattleForceMax(lordData_);
 
 			x = wnd[WNDRET_BOX_LEFT] + 5;
 			y = wnd[WNDRET_BOX_BOTTOM] - 19;
 
-			int gensen_pay = 0;
+			int totalCost = 0;
 			int selected_count = 0;
 			bririlin.unity.util.FastVector list = new bririlin.unity.util.FastVector();
 			for (int n = 0; n < selectList_.Length; n++) {
@@ -431,9 +431,9 @@ public partial class SubForm : MyFormBase {
 				}
 				list.AddElement(new java.lang.JInteger(list1_[n]));
 				if (type_ == 31) {
-					gensen_pay += (apdat_.characters_[list1_[n]].GetMarchCost(lordData_));
+					totalCost += (apdat_.characters_[list1_[n]].GetMarchCost(lordData_));
 				} else {
-					gensen_pay += (apdat_.characters_[list1_[n]].GetCost());
+					totalCost += (apdat_.characters_[list1_[n]].GetCost());
 				}
 				selected_count++;
 			}
@@ -456,7 +456,7 @@ public partial class SubForm : MyFormBase {
 			}
 
 			g.SetColor(30, 30, 30);
-			if (selected_count > annualupkeep) {
+			if (selected_count > forceMax) {
 				g.SetColor(200, 0, 0);
 			}
 
@@ -464,15 +464,15 @@ public partial class SubForm : MyFormBase {
 			g.DrawString(LF("10,,+1"), selected_count, x + 85 - 3 - 42 + (!Jp() ? 20 : 0) + tx, y + ((Jp()) ? (0) : (1)), 4);
 			BackFontSize(g);
 			g.SetColor(30, 30, 30);
-			g.DrawString(LF("10,,+1"), LT("/<0>人", annualupkeep), x + 85 - 3 + ax, y, 4);
+			g.DrawString(LF("10,,+1"), LT("/<0>人", forceMax), x + 85 - 3 + ax, y, 4);
 
-			gensen_pay += lordData_.GetMarchCost();
+			totalCost += lordData_.GetMarchCost();
 
 			g.SetColor(30, 30, 30);
-			if (!apdat_.CheckMoney(gensen_pay)) {
+			if (!apdat_.CheckMoney(totalCost)) {
 				g.SetColor(200, 0, 0);
 			}
-			g.DrawString(LF("10,,+1"), YEN(gensen_pay), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
+			g.DrawString(LF("10,,+1"), YEN(totalCost), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
 
 			y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
 			g.SetColor(60, 100, 200);
@@ -643,7 +643,7 @@ public partial class SubForm : MyFormBase {
 
 				int[] xw = apdat_.GetEvenlyDivisionArea(wnd[WNDRET_BOX_LEFT] + 5, wnd[WNDRET_BOX_RIGHT] - 5, 1, i, 4);
 				int power = lordDt.GetSoldierPowerMax(i);
-				int tatp = xw[0];
+				int fieldX = xw[0];
 				int side = xw[1] - xw[0];
 
 				int max = 60;
@@ -651,7 +651,7 @@ public partial class SubForm : MyFormBase {
 					max = 40;
 				}
 
-				MakeZStageObject(apdat_.stageData_[lordDt.field_], tatp, z, side, zlen, max, 0);
+				MakeZStageObject(apdat_.stageData_[lordDt.field_], fieldX, z, side, zlen, max, 0);
 
 				if (power > 0) {
 					if (!capture) {
@@ -660,7 +660,7 @@ public partial class SubForm : MyFormBase {
 							if (lordDt.type_ == 1 || lordDt.type_ == 5) {
 								f.flagNo_ = lordDt.flagNo_;
 							}
-							f.UpdatePaintInfo(tatp + side / 3, z + zlen - 2);
+							f.UpdatePaintInfo(fieldX + side / 3, z + zlen - 2);
 							for (int n = 0; n < f.paintNum_; n++) {
 								int[] paint = f.paintInfo_[n];
 								if (paint[1] == -1) {
@@ -673,23 +673,23 @@ public partial class SubForm : MyFormBase {
 				}
 
 				apdat_.Zsort(0);
-				g.SetClip(tatp, z, side, zlen);
+				g.SetClip(fieldX, z, side, zlen);
 				apdat_.DrawZSortObjects(g, 0);
 				g.ClearClip();
 
 				g.SetColor(30, 30, 30);
-				g.DrawRect2(tatp, z, side, zlen);
+				g.DrawRect2(fieldX, z, side, zlen);
 
 				if (!capture) {
 					if (power == 0) {
 						g.SetColor(0, 0, 0);
 						g.SetRenderMode(1, 28, 128);
-						g.FillRect(tatp + 1, z + 1, side - 2, zlen - 2);
+						g.FillRect(fieldX + 1, z + 1, side - 2, zlen - 2);
 						g.SetRenderMode();
 					} else {
 						g.SetColor(255, 255, 255);
-						g.DrawStringBold(LF("10,,+1"), LordData.SOLDIERTYPENAMES_LONG[i], tatp + side / 2, z + 3, Graphics.GetColorOfRGB(30, 30, 30), 2);
-						apdat_.DrawForceNum(g, lordDt.GetSoldierPowerMax(i), tatp + side - 2, z + zlen - 2, 68);
+						g.DrawStringBold(LF("10,,+1"), LordData.SOLDIERTYPENAMES_LONG[i], fieldX + side / 2, z + 3, Graphics.GetColorOfRGB(30, 30, 30), 2);
+						apdat_.DrawForceNum(g, lordDt.GetSoldierPowerMax(i), fieldX + side - 2, z + zlen - 2, 68);
 					}
 				}
 			}
@@ -861,7 +861,7 @@ public partial class SubForm : MyFormBase {
 			int x = wnd[WNDRET_BOX_LEFT] + 10;
 			int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
 
-			int tabi = tabs_[page_];
+			int tab = tabs_[page_];
 			var list = qary1_[page_];
 
 			DrawScroll(g, wnd, list.Size(), 6, 0, 131072);
@@ -894,7 +894,7 @@ public partial class SubForm : MyFormBase {
 					break;
 				}
 				int itemId = ((java.lang.JInteger)list.ElementAt(n)).IntValue();
-				var dat1 = apdat_.itemData_[itemId];
+				var item = apdat_.itemData_[itemId];
 
 				int color = (select_ != n) ? (Graphics.GetColorOfRGB(30, 30, 30)) : (apdat_.COLOR_SELECT_TEXT);
 				if (select_ == n) {
@@ -906,36 +906,36 @@ public partial class SubForm : MyFormBase {
 				int x3 = x + 20;
 				surface.GameView.AddTouch(g, 11, x3 - 1, y - 1, wnd[WNDRET_BOX_RIGHT] - 10 - x3 + 2, 14, 131072 | n, TouchOption.Create(16));
 				g.SetColor(color);
-				g.DrawString(LF("10,,+1"), dat1.name_, x + 20, y, 17);
-				g.SetColor(!apdat_.CheckMoney(dat1.price_) ? (Graphics.GetColorOfRGB(200, 0, 0)) : (color));
-				g.DrawString(LF("10,,+1"), YEN(dat1.price_), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
-				apdat_.DrawIcon(g, x, y - 3, dat1.icon_);
-				if (dat1.new_) {
+				g.DrawString(LF("10,,+1"), item.name_, x + 20, y, 17);
+				g.SetColor(!apdat_.CheckMoney(item.price_) ? (Graphics.GetColorOfRGB(200, 0, 0)) : (color));
+				g.DrawString(LF("10,,+1"), YEN(item.price_), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
+				apdat_.DrawIcon(g, x, y - 3, item.icon_);
+				if (item.new_) {
 					apdat_.resCom_.DrawSeb(g, x - 6, y - 2, 28);
 				}
 				if (mode_ == 1) {
-					if (dat1.CheckEquip()) {
-						if (dat1.equipStatus_[4] != 0) {
-							if (dat1.equipStatus_[4] < 0) {
+					if (item.CheckEquip()) {
+						if (item.equipStatus_[4] != 0) {
+							if (item.equipStatus_[4] < 0) {
 								g.SetColor(200, 0, 0);
 							} else {
 								g.SetColor(30, 30, 30);
 							}
-							g.DrawString(LF("10,,+1"), dat1.equipStatus_[4], tx, y, 2);
+							g.DrawString(LF("10,,+1"), item.equipStatus_[4], tx, y, 2);
 						}
-						if (dat1.equipStatus_[5] != 0) {
-							if (dat1.equipStatus_[5] < 0) {
+						if (item.equipStatus_[5] != 0) {
+							if (item.equipStatus_[5] < 0) {
 								g.SetColor(200, 0, 0);
 							} else {
 								g.SetColor(30, 30, 30);
 							}
-							g.DrawString(LF("10,,+1"), dat1.equipStatus_[5], ax, y, 2);
+							g.DrawString(LF("10,,+1"), item.equipStatus_[5], ax, y, 2);
 						}
 					}
 				} else if (mode_ == 0) {
-					int total = dat1.stock_;
-					if (dat1.CheckEquip()) {
-						int equippos = dat1.GetEquipPosition();
+					int total = item.stock_;
+					if (item.CheckEquip()) {
+						int equippos = item.GetEquipPosition();
 						for (int i = 0; i < apdat_.characters_.Length; ++i) {
 							var chara = apdat_.characters_[i];
 							if (chara == null) {
@@ -944,7 +944,7 @@ public partial class SubForm : MyFormBase {
 							if (!(chara.CheckVillage())) {
 								continue;
 							}
-							if (chara.equip_[equippos] != dat1.id_) {
+							if (chara.equip_[equippos] != item.id_) {
 								continue;
 							}
 							total++;
@@ -960,8 +960,8 @@ public partial class SubForm : MyFormBase {
 
 				y += 16;
 
-				if (dat1.new_) {
-					list2_[dat1.id_]++;
+				if (item.new_) {
+					list2_[item.id_]++;
 				}
 			}
 			if (list.Size() == 0) {
@@ -1059,14 +1059,14 @@ public partial class SubForm : MyFormBase {
 			y = y + zlen + 5;
 
 			for (int n = 0; n < 4; n++) {
-				var wwww = apdat_.GetEvenlyDivisionArea(wnd[WNDRET_BOX_LEFT] + 10, wnd[WNDRET_BOX_RIGHT] - 10, 0, n, 4);
-				int xx = wwww[0] + (wwww[1] - wwww[0]) / 2;
+				var area = apdat_.GetEvenlyDivisionArea(wnd[WNDRET_BOX_LEFT] + 10, wnd[WNDRET_BOX_RIGHT] - 10, 0, n, 4);
+				int xx = area[0] + (area[1] - area[0]) / 2;
 
 				// 兵種ごとの人数
 				int sum = 0;
 				for (int nn = 0; nn < apdat_.viewFighters_.elementCount; nn++) {
-					Fighter ff = (Fighter)apdat_.viewFighters_.elementData[nn];
-					if (ff.GetCharacter().GetSoldierType() == n) {
+					Fighter fighter = (Fighter)apdat_.viewFighters_.elementData[nn];
+					if (fighter.GetCharacter().GetSoldierType() == n) {
 						sum++;
 					}
 				}

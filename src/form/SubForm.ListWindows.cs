@@ -210,30 +210,30 @@ namespace form {
 				x=ret[WNDRET_BOX_LEFT]+10;
 				int hw=ret[WNDRET_BOX_RIGHT]-10-x;
 				y=ret[WNDRET_BOX_TOP]+9+4+40;
-				int x72=x+17;
+				int labelRight=x+17;
 				if(Jp()) {
 					g.SetColor(apdat_.COLOR_RULED_LINE);
 					g.DrawRect2(x-1,y-3,hw+2,35);
-					g.DrawLine(x72,y-3,x72,y-2+(12+6-2)+17,1);
+					g.DrawLine(labelRight,y-3,labelRight,y-2+(12+6-2)+17,1);
 
 					g.SetColor(255,255,255);
-					g.FillRect(x,y-2,x72-x,33);
+					g.FillRect(x,y-2,labelRight-x,33);
 					g.SetColor(apdat_.COLOR_RULED_LINE);
-					g.DrawLine(x72,y-3+17,x+hw-1,y-3+17,1);
+					g.DrawLine(labelRight,y-3+17,x+hw-1,y-3+17,1);
 
 					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
-					g.DrawString(LT("技 ").Trim(),x+(x72-x)/2+1,y+1,2);
-					g.DrawString(LT("能 ").Trim(),x+(x72-x)/2+1,y+17-1,2);
+					g.DrawString(LT("技 ").Trim(),x+(labelRight-x)/2+1,y+1,2);
+					g.DrawString(LT("能 ").Trim(),x+(labelRight-x)/2+1,y+17-1,2);
 
 					g.SetColor(Graphics.GetColorOfRGB(30,30,30));
 					if(ch.skill_==-1) {
-						g.DrawString("-",x72+(x+hw-x72)/2+1,y,2);
+						g.DrawString("-",labelRight+(x+hw-labelRight)/2+1,y,2);
 					} else {
 						var sk=ch.GetSkill();
-						apdat_.resCom_.DrawSeb(g,x72+2,y-1,20,sk.icon_);
-						g.DrawString(sk.name_,x72+18,y);
+						apdat_.resCom_.DrawSeb(g,labelRight+2,y-1,20,sk.icon_);
+						g.DrawString(sk.name_,labelRight+18,y);
 						g.SetColor(30,30,30);
-						g.DrawString2(LF("10,,+1"),sk.explain_,x72+2+(x+hw-(x72+2))/2,y+17,2);
+						g.DrawString2(LF("10,,+1"),sk.explain_,labelRight+2+(x+hw-(labelRight+2))/2,y+17,2);
 					}
 				} else {
 					g.SetColor(apdat_.COLOR_RULED_LINE);
@@ -242,16 +242,16 @@ namespace form {
 					g.DrawLine(x,y-3+17,x+hw-1,y-3+17,1);
 
 					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
-					g.DrawString(LT("技 ").Trim(),x+(x72-x)/2+1+5,y+1,2);
-					x72+=15;
+					g.DrawString(LT("技 ").Trim(),x+(labelRight-x)/2+1+5,y+1,2);
+					labelRight+=15;
 
 					g.SetColor(Graphics.GetColorOfRGB(30,30,30));
 					if(ch.skill_==-1) {
-						g.DrawString("-",x72+(x+hw-x72)/2+1,y,2);
+						g.DrawString("-",labelRight+(x+hw-labelRight)/2+1,y,2);
 					} else {
 						var sk=ch.GetSkill();
-						apdat_.resCom_.DrawSeb(g,x72+2,y-1,20,sk.icon_);
-						g.DrawString(sk.name_,x72+20,y);
+						apdat_.resCom_.DrawSeb(g,labelRight+2,y-1,20,sk.icon_);
+						g.DrawString(sk.name_,labelRight+20,y);
 						g.SetColor(30,30,30);
 						g.DrawString2(LF("10,,+1"),sk.explain_,x+hw/2+1,y+17,2);
 					}
@@ -301,16 +301,16 @@ namespace form {
 					y1+=17;
 
 					// 累積費用
-					var pr=0;
+					var spent=0;
 					for(var i=0;i<human_.buyLog_.Size();i++) {
-						var bl=human_.buyLog_.ElementAt(i);
-						pr+=bl[2];
+						var log=human_.buyLog_.ElementAt(i);
+						spent+=log[2];
 					}
 					int x2a=x1;
 					g.SetColor(60,100,200);
 					g.DrawString(LF("10,,+1"),"使った金額",x2a,y1);
 					g.SetColor(30,30,30);
-					g.DrawString(LF("10,,+1"),YEN(pr),ret[WNDRET_BOX_RIGHT]-10,y1,4);
+					g.DrawString(LF("10,,+1"),YEN(spent),ret[WNDRET_BOX_RIGHT]-10,y1,4);
 					y1+=17;
 				}
 
