@@ -24,7 +24,7 @@ namespace host
 		private readonly List<GameObject> images_ = new List<GameObject>();	//	UIの画像（screenに出る）
 		private readonly Dictionary<GameObject, GameObject> shownBy_ = new Dictionary<GameObject, GameObject>();	//	an object and the image that shows it
 		private readonly Queue<string> input_;
-		private readonly Queue<int> answers_queued_ = new Queue<int>();
+		private readonly Queue<int> queuedAnswers_ = new Queue<int>();
 		private readonly System.IO.TextWriter out_;
 
 		public Host(IEnumerable<string> input, System.IO.TextWriter output)
@@ -121,7 +121,7 @@ namespace host
 				kfw.panel.MainPanel.answers_.Enqueue(arg);
 				break;
 			case "answer":
-				answers_queued_.Enqueue(answers_.ContainsKey(arg) ? answers_[arg] : Dialog.BUTTON_CANCEL);
+				queuedAnswers_.Enqueue(answers_.ContainsKey(arg) ? answers_[arg] : Dialog.BUTTON_CANCEL);
 				break;
 			case "click":
 				GameObject target = GameObject.FindAny(arg);
@@ -163,7 +163,7 @@ namespace host
 		private int Answer(Dialog dialog)
 		{
 			out_.WriteLine("[dialog] " + dialog.title_ + ": " + dialog.text_ + (dialog.buttons_ == null ? "" : " [" + string.Join("/", dialog.buttons_) + "]"));
-			if (answers_queued_.Count > 0) return answers_queued_.Dequeue();
+			if (queuedAnswers_.Count > 0) return queuedAnswers_.Dequeue();
 			List<string> later = new List<string>();
 			int result = Dialog.BUTTON_CANCEL;
 			while (input_.Count > 0) {
