@@ -263,9 +263,9 @@ namespace form
 							if (a1[4]>=15) {
 								a = Graph.Easing(255,0,5,a1[4]-15,0);
 							}
-							int cIndex = 0x25;
+							int cIndex = 37;
 							if (a1[6]==1) {
-								cIndex = 0x21;
+								cIndex = 33;
 							}
 							scrY-= Graph.Easing(30,55,10,a1[4],80);
 							if (apdat_.save_.ints[2]==0) a = 255;
@@ -355,7 +355,7 @@ namespace form
 									alpha = 1000+Graph.Easing(255,0,3,a1[4]-7,0);
 								}
 								if (apdat_.save_.ints[2]==0) alpha = 255;
-								apdat_.InsertGameObject(0,13,-1,(-tz+3)*100+0x32-a1[4]+zOff,32,a1[3],tx+scrX0,-tz-th+scrY0-30-a1[4]/2,0,-1,alpha);
+								apdat_.InsertGameObject(0,13,-1,(-tz+3)*100+50-a1[4]+zOff,32,a1[3],tx+scrX0,-tz-th+scrY0-30-a1[4]/2,0,-1,alpha);
 							}
 						}
 					}

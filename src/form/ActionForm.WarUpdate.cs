@@ -257,7 +257,7 @@ namespace form
 					damageExplainFrame_--;
 					if ((damageExplainFrame_ <= 0) && (warDamage_[1] > 0))
 					{
-						apdat_.ExecEvent(0xb8, JString.ValueOf(warDamage_[1]), null);
+						apdat_.ExecEvent(184, JString.ValueOf(warDamage_[1]), null);
 					}
 				}
 				if (warMode_ == 0)
@@ -543,7 +543,7 @@ namespace form
 								{
 									fighter.AddCommandChant(20);
 								}
-								AddEffectPowerUp(fighter.id_, 0x1f, -2);
+								AddEffectPowerUp(fighter.id_, 31, -2);
 								for (int s = 0; s < tacticsPowerUpEffect_[side].Length; s++)
 								{
 									AddEffectSkillIcon(fighter.id_, -8 - (s * 3), apdat_.skillData_[tacticsPowerUpEffect_[side][s]].icon_);
@@ -554,7 +554,7 @@ namespace form
 					if ((frame_ >= 10) && (effects_.elementCount == 0))
 					{
 						warMode_ = 2;
-						if (!apdat_.CheckAlreadyEvent(0xad))
+						if (!apdat_.CheckAlreadyEvent(173))
 						{
 							int soldierType = WARACTION_ORDER[currentFighter_];
 							SkillData bestSkill = null;
@@ -586,7 +586,7 @@ namespace form
 										break;
 									}
 								}
-								apdat_.ExecEvent(0xad, user.GetCharacter().name_ + "\t" + bestSkill.name_, null);
+								apdat_.ExecEvent(173, user.GetCharacter().name_ + "\t" + bestSkill.name_, null);
 							}
 						}
 					}
@@ -1324,7 +1324,7 @@ namespace form
 							if ((warWinner_ == 1) || (warWinner_ == -1))
 							{
 								int elapsed = (apdat_.save_.ints[5] * 12 * 4) + (apdat_.save_.ints[6] * 4) + apdat_.save_.ints[7];
-								int sinceLast = elapsed - apdat_.save_.ints[0x2f];
+								int sinceLast = elapsed - apdat_.save_.ints[47];
 								int rate = Graph.Easing(100, 500, 8, sinceLast, 0);
 								int gain = rate / 100;
 								if (AppData.Random(100) < (rate % 100))
@@ -1345,23 +1345,23 @@ namespace form
 								if (chosen != -1)
 								{
 									int first = 0;
-									if (apdat_.save_.ints[0x36] == 0)
+									if (apdat_.save_.ints[54] == 0)
 									{
 										first = 1;
 									}
 									gain = AppData.ClampMax(gain, apdat_.lordGeneral_.GetSoldierPowerMaxLimit() - apdat_.lordGeneral_.GetSoldierPowerMax(chosen));
 									if (gain > 0)
 									{
-										apdat_.AddPopupScriptBuffer(new int[] { 0x17, chosen, gain, first }, -1, null);
+										apdat_.AddPopupScriptBuffer(new int[] { AppData.SCRIPT_REINFORCE, chosen, gain, first }, -1, null);
 									}
-									apdat_.save_.ints[0x36]++;
+									apdat_.save_.ints[54]++;
 								}
-								apdat_.save_.ints[0x2f] = elapsed;
+								apdat_.save_.ints[47] = elapsed;
 							}
 						}
 						if (lord_.type_ == 3)
 						{
-							apdat_.save_.ints[0x35] = 0x2a300;
+							apdat_.save_.ints[53] = 172800;
 						}
 						ErasePet();
 						ChangeState(STATE_WAR_RESULT);
@@ -1513,7 +1513,7 @@ namespace form
 					{
 						if (lord_.CheckCorpsBattle())
 						{
-							apdat_.ExecEvent(0x7f);
+							apdat_.ExecEvent(127);
 						}
 						apdat_.save_.ints[13] = lord_.talker_;
 						apdat_.ExecuteScript(lord_.loseScript_, true, null, null, 0);
@@ -1525,13 +1525,13 @@ namespace form
 					{
 						if (lord_.CheckCorpsBattle())
 						{
-							if (!apdat_.CheckAlreadyEvent(0xab))
+							if (!apdat_.CheckAlreadyEvent(171))
 							{
-								apdat_.ExecEvent(0xab);
+								apdat_.ExecEvent(171);
 							}
-							else if (!apdat_.CheckAlreadyEvent(0xac))
+							else if (!apdat_.CheckAlreadyEvent(172))
 							{
-								apdat_.ExecEvent(0xac);
+								apdat_.ExecEvent(172);
 							}
 						}
 					}
@@ -1762,7 +1762,7 @@ namespace form
 									}
 									else
 									{
-										otherScript[5] = Graph.Easing(800, 0x640, other.warOffenseMax_, other.warOffense_, 0);
+										otherScript[5] = Graph.Easing(800, 1600, other.warOffenseMax_, other.warOffense_, 0);
 									}
 								}
 							}
@@ -1775,7 +1775,7 @@ namespace form
 								}
 								else
 								{
-									chargerScript[5] = Graph.Easing(800, 0x640, charger.warOffenseMax_, charger.warOffense_, 0);
+									chargerScript[5] = Graph.Easing(800, 1600, charger.warOffenseMax_, charger.warOffense_, 0);
 								}
 							}
 						}
@@ -1896,16 +1896,16 @@ namespace form
 				ItemData shield = hit.GetEquip(2);
 				if ((skillType == 6) || ((shield != null) && shield.Check(0x100)) || ((skillType == 4) && (flightData.type_ == 0)) || ((skillType == 5) && flightData.Check(1)))
 				{
-					apdat_.PlaySe(0x12);
+					apdat_.PlaySe(18);
 					bool guard = true;
 					if ((shield != null) && shield.Check(0x100))
 					{
 						guard = false;
 					}
 					int groundHeight = 0;
-					if (flight.h_ < (groundHeight + 0x16))
+					if (flight.h_ < (groundHeight + 22))
 					{
-						flight.h_ = groundHeight + 0x16;
+						flight.h_ = groundHeight + 22;
 					}
 					if (flightData.type_ == 0)
 					{

@@ -490,8 +490,8 @@ public partial class SubForm : MyFormBase {
 						g.DrawString(LF("8,,+2"), data.Character.FORMATIONNAME[formation], centerX, y, Graphics.HALIGN_CENTER);
 					}
 					int arrowOffset = 0 + this.loopCounter_ / 5 % 4;
-					GameView.AddTouch(g, 0x1C, areaLeft - arrowOffset - 5 - 1, y + 6, this.apdat_.resCom_.seb[1], 3, 131072 | row, TouchOption.Create().Margin(30, 10, 5, 5).ExtendValues(1376256 | BitUtil.Join((sbyte)member.id_, (sbyte)((member.formation_ - 1 + 3) % 3))).Flag(2));
-					GameView.AddTouch(g, 0x1D, areaRight + arrowOffset + 1 + 1, y + 6, this.apdat_.resCom_.seb[1], 1, 131072 | row, TouchOption.Create().Margin(10, 30, 5, 5).ExtendValues(1376256 | BitUtil.Join((sbyte)member.id_, (sbyte)((member.formation_ + 1 + 3) % 3))).Flag(2));
+					GameView.AddTouch(g, 28, areaLeft - arrowOffset - 5 - 1, y + 6, this.apdat_.resCom_.seb[1], 3, 131072 | row, TouchOption.Create().Margin(30, 10, 5, 5).ExtendValues(1376256 | BitUtil.Join((sbyte)member.id_, (sbyte)((member.formation_ - 1 + 3) % 3))).Flag(2));
+					GameView.AddTouch(g, 29, areaRight + arrowOffset + 1 + 1, y + 6, this.apdat_.resCom_.seb[1], 1, 131072 | row, TouchOption.Create().Margin(10, 30, 5, 5).ExtendValues(1376256 | BitUtil.Join((sbyte)member.id_, (sbyte)((member.formation_ + 1 + 3) % 3))).Flag(2));
 				}
 				y += 20;
 			}
