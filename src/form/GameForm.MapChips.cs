@@ -534,7 +534,7 @@ namespace form {
 								b3.drawFukidashiNo_ = -1;
 							}
 						}
-						else if (b3.fukidashiNo_ != -1 && this.state_ == 0) {
+						else if (b3.fukidashiNo_ != -1 && this.state_ == STATE_NORMAL) {
 							apdat_.InsertGameObject(0, 0, -1, depthFukidashi, 14, b3.fukidashiNo_, buildX2, buildY2, 0, b3.fukidashiTime_);
 						}
 					}

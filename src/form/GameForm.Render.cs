@@ -41,17 +41,17 @@ namespace form {
 			offX = VIEW_X - camX_;
 			offY = VIEW_Y - camY_;
 
-			if (state_ == 0 ||
-					state_ == 1 ||
-					state_ == 3 ||
-					state_ == 2 ||
-					state_ == 5 ||
+			if (state_ == STATE_NORMAL ||
+					state_ == STATE_BUILD ||
+					state_ == STATE_DESTRUCT ||
+					state_ == STATE_ROAD ||
+					state_ == STATE_CATCH ||
 					state_ == STATE_CAPTURE ||
 					state_ == STATE_TERRITORY_ENABLE ||
 					state_ == STATE_JOIN ||
 					state_ == STATE_CASKET ||
-					state_ == 6 ||
-					state_ == 4) {
+					state_ == STATE_TERRITORY ||
+					state_ == STATE_REPLACE) {
 
 				//----------------------------------
 				// ゲーム画面
@@ -124,19 +124,19 @@ namespace form {
 
 					bool captureEnable = curMapChip != null;
 					if (captureEnable) {
-						if (this.state_ == 0 || this.state_ == 5) {
+						if (this.state_ == STATE_NORMAL || this.state_ == STATE_CATCH) {
 							if (curMapChip.CheckSelect() == false) {
 								captureEnable = false;
 							}
 							if (this.trackingFocus_ || this.focus_ != null) {
 								captureEnable = false;
 							}
-						} else if (this.state_ == 1 || this.state_ == 2) {
+						} else if (this.state_ == STATE_BUILD || this.state_ == STATE_ROAD) {
 							this.constructBlinkWait_ = (this.constructBlinkWait_ + 1) % 20;
 							this.buildTouchFrame_ = (this.buildTouchFrame_ + 1) % 20;
-						} else if (this.state_ == 3) {
+						} else if (this.state_ == STATE_DESTRUCT) {
 							this.buildTouchFrame_ = (this.buildTouchFrame_ + 1) % 20;
-						} else if (this.state_ == 4) {
+						} else if (this.state_ == STATE_REPLACE) {
 							this.constructBlinkWait_ = (this.constructBlinkWait_ + 1) % 20;
 							this.buildTouchFrame_ = (this.buildTouchFrame_ + 1) % 20;
 						}
@@ -146,7 +146,7 @@ namespace form {
 					// 建設できるマスを表示
 					//----------------------
 					this.errLine_ = 16;
-					if (this.state_ == 1 && this.apdat_.chipModels_[this.buildNo_].type_ == 1) {
+					if (this.state_ == STATE_BUILD && this.apdat_.chipModels_[this.buildNo_].type_ == 1) {
 						for (int yi = 0; yi < this.buildAreaPermissions_.Length; yi++) {
 							for (int xi = 0; xi < this.buildAreaPermissions_[yi].Length; xi++) {
 								if (this.buildAreaPermissions_[yi][xi] == false) {
@@ -239,16 +239,16 @@ namespace form {
 					//---------------
 					if (selectTerritory != null && selectTerritory.state_ == 2) {
 						if (captureEnable) {
-							if (this.cursorHideWait_ > 0 && drawParamBar != false || state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4) {
+							if (this.cursorHideWait_ > 0 && drawParamBar != false || state_ == STATE_DESTRUCT || state_ == STATE_BUILD || state_ == STATE_ROAD || state_ == STATE_REPLACE) {
 								if (curMapChip != null) {
-									if (this.state_ != 1 || constructBlinkWait_ >= 10) {
+									if (this.state_ != STATE_BUILD || constructBlinkWait_ >= 10) {
 										int frame = 0;
 										int yj = curMapChip.GetDrawY();
 										if (!curMapChip.IsConstructing()) {
 											yj -= curMapChip.GetModel().height_;
 										}
 										var parent = curMapChip.GetParent();
-										if (this.state_ == 3) {
+										if (this.state_ == STATE_DESTRUCT) {
 											int imgId = 11;
 											int depth = parent.GetDepth(240) + 1;
 											frame = loopCounter_ / 4 % this.apdat_.resGame_.seb[imgId].GetMaxFrame();
@@ -265,7 +265,7 @@ namespace form {
 													depth, 27, frame,
 													curMapChip.GetDrawX(), yj);
 
-											if (this.state_ == 4 && this.buildNo_ == -1) {
+											if (this.state_ == STATE_REPLACE && this.buildNo_ == -1) {
 												apdat_.InsertGameObject(0, 3,
 														curMapChip.yi_ * 100 + curMapChip.xi_,
 														curMapChip.GetDepth(30) - 1, 2, 1,
@@ -281,7 +281,7 @@ namespace form {
 					//-----------------
 					// 建設候補を引く
 					//-----------------
-					if (this.state_ == 1
+					if (this.state_ == STATE_BUILD
 							&& apdat_.chipModels_[this.buildNo_].type_ == 7
 							&& curMapChip != null) {
 						var bkRect = game.Building.GetAroundRect(
@@ -399,15 +399,15 @@ namespace form {
 					//--------------
 					// 地形作成動き
 					//--------------
-					if (this.state_ == 1
-							|| (this.state_ == 2 && this.apdat_.map_.CheckLot(curCell[0], curCell[1]))
-							|| (this.state_ == 4 && replaceFromX_ != -1)
-							|| (this.state_ == 3 && buildRoadStartX_ != -1)) {
+					if (this.state_ == STATE_BUILD
+							|| (this.state_ == STATE_ROAD && this.apdat_.map_.CheckLot(curCell[0], curCell[1]))
+							|| (this.state_ == STATE_REPLACE && replaceFromX_ != -1)
+							|| (this.state_ == STATE_DESTRUCT && buildRoadStartX_ != -1)) {
 						if (this.apdat_.map_.CheckDataRange(curCell[0], curCell[1])) {
 							int frame = (this.buildTouchFrame_ + 12) % 20;
 							int imgId = 13;
 							int imgFrame = 0;
-							if (this.state_ == 3) {
+							if (this.state_ == STATE_DESTRUCT) {
 								imgId = 11;
 								imgFrame = 1;
 								if (imgFrame >= apdat_.resGame_.seb[imgId].GetMaxFrame()) {
@@ -421,7 +421,7 @@ namespace form {
 							if (apdat_.map_.CheckDataRange(curCell[0], curCell[1])) {
 								g.SetRenderMode(1, alpha);
 								game.MapChip buildChip = apdat_.map_.mapchips_[curCell[1]][curCell[0]];
-								if (this.state_ == 2 || (this.state_ == 3 && buildRoadStartX_ != -1)) {
+								if (this.state_ == STATE_ROAD || (this.state_ == STATE_DESTRUCT && buildRoadStartX_ != -1)) {
 									buildChip = GetBuildRoadLast();
 								}
 								apdat_.DrawSebScale(g, buildChip.GetDrawX() + (apdat_.resGame_.seb[imgId].GetSprite(imgFrame, 0)[4] - width) / 2,
@@ -446,7 +446,7 @@ namespace form {
 					// 建物を表示
 					//--------------
 					if (captureEnable && buildNo_ != -1) {
-						if (state_ == 1 || (state_ == 4 && buildNo_ != -1)) {
+						if (state_ == STATE_BUILD || (state_ == STATE_REPLACE && buildNo_ != -1)) {
 							if (this.constructBlinkWait_ < 10 && curMapChip != null) {
 								var pModel = this.apdat_.chipModels_[this.buildNo_];
 								// 描画
@@ -472,7 +472,7 @@ namespace form {
 					//---------------------------
 					// 建設中に建物の必要個数を表示
 					//---------------------------
-					if (state_ == 1) {
+					if (state_ == STATE_BUILD) {
 						var model = this.apdat_.chipModels_[this.buildNo_];
 						if (curMapChip != null && model.Check(128)) {
 							this.apdat_.DrawNumImage(g,
@@ -489,7 +489,7 @@ namespace form {
 					//----------------------
 					// 道路を表示
 					//----------------------
-					if (state_ == 2 || (state_ == 3 && buildRoadStartX_ != -1)) {
+					if (state_ == STATE_ROAD || (state_ == STATE_DESTRUCT && buildRoadStartX_ != -1)) {
 						var list = GetBuildRoadList();
 						for (int ri = 0; ri < list.Size(); ri++) {
 							int[] point = (int[])list.ElementAt(ri);
@@ -522,7 +522,7 @@ namespace form {
 						}
 					}
 
-					if (state_ == 0) {
+					if (state_ == STATE_NORMAL) {
 						apdat_.DrawEffect(g, 0, 0);
 					}
 					errLine_ = 31;
@@ -539,12 +539,12 @@ namespace form {
 						if (drawParamBar) {
 							if (state_ != STATE_JOIN) {
 								int imgFrame = 0;
-								if (state_ == 1 || state_ == 3 || state_ == 4) {
+								if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE) {
 									if (curMapChip == null || this.buildPermissions_[curMapChip.yi_][curMapChip.xi_] == false) {
 										imgFrame = 1;
 									}
 								}
-								if (state_ == 1 && buildEffectWait_ > 0) {
+								if (state_ == STATE_BUILD && buildEffectWait_ > 0) {
 									imgFrame = 0;
 								}
 								apdat_.resCom_.DrawSeb(g, this.apdat_.save_.ints[9], this.apdat_.save_.ints[10], 4, imgFrame);
@@ -668,7 +668,7 @@ namespace form {
 								}
 							}
 
-							if (this.state_ == 7
+							if (this.state_ == STATE_WORLD
 									&& this.apdat_.worldMapLord_[yi][xi] != -1
 									&& this.apdat_.worldMapLord_[yi][xi] == this.worldFocusId_) {
 								this.apdat_.InsertGameObject(0, 20, -1,
@@ -819,7 +819,7 @@ namespace form {
 					//---------------
 					// 宝箱を開くアニメーション
 					//---------------
-					if (this.state_ == 8) {
+					if (this.state_ == STATE_WORLD_CONQUEST) {
 						for (int i = 0; i < worldOpenCasket_.Length; i++) {
 							if (worldOpenCasket_[i][1] == 0) {
 								continue;
@@ -884,7 +884,7 @@ namespace form {
 					//------------------
 					// カーソルを表示
 					//------------------
-					if (this.state_ == 7 && this.apdat_.IsTopForm(this)) {
+					if (this.state_ == STATE_WORLD && this.apdat_.IsTopForm(this)) {
 						if (drawParamBar
 								&& this.view_.CheckTouch(18) == false
 								&& this.touchCameraSpeed_.GetX() == 0f

@@ -56,7 +56,7 @@ namespace form
 			}
 			
 			int x, y;
-			if (state_ == 5 || isBuildTrack_)
+			if (state_ == STATE_CATCH || isBuildTrack_)
 			{
 				if (catchHuman_ != null)
 				{
@@ -74,9 +74,9 @@ namespace form
 				cursorHideWait_ = 40;
 				if (++catchFrame_ >= 6)
 				{
-					if (state_ == 5)
+					if (state_ == STATE_CATCH)
 					{
-						ChangeState(0);
+						ChangeState(STATE_NORMAL);
                     }
 					else
 						isBuildTrack_ = false;
@@ -105,7 +105,7 @@ namespace form
 				{
 					territory.capture_ = true;
 					apdat_.ExecEvent(133, territory.name_, null);
-					this.ChangeState(0);
+					this.ChangeState(STATE_NORMAL);
 				}
             }
 
@@ -134,7 +134,7 @@ namespace form
                 if (frame_ >= 40)
                 {
                     apdat_.ExecEvent(168, null, null);
-                    this.ChangeState(0);
+                    this.ChangeState(STATE_NORMAL);
                 }
             }
             if (GameForm.STATE_JOIN == this.state_)
@@ -153,7 +153,7 @@ namespace form
 				
 				if (b)
 				{
-                    this.ChangeState(0);
+                    this.ChangeState(STATE_NORMAL);
 				}
 			}
 			if (this.state_ == GameForm.STATE_CASKET)
@@ -183,7 +183,7 @@ namespace form
 					if (this.frame_ >= 20)
 					{
 						apdat_.map_.Destruct(casket_);
-						this.ChangeState(0);
+						this.ChangeState(STATE_NORMAL);
 						apdat_.map_.ClearAroundBuildingsCache();
 					}
 				}
@@ -193,7 +193,7 @@ namespace form
 
 #region territory construction
 			// 資源地の開発
-			if (state_ == 6)
+			if (state_ == STATE_TERRITORY)
 			{
 				// 領地ハイライト
                 if (this.frame_ == 4)
@@ -274,7 +274,7 @@ namespace form
                     }
 
                     this.apdat_.ExecuteScript(this.territory_.execsScript_, true, null, null, 0);
-					ChangeState(0);
+					ChangeState(STATE_NORMAL);
 					apdat_.map_.UpdateEntrance();
 				}
 			}
@@ -787,7 +787,7 @@ namespace form
 
                             this.apdat_.ExecEvent(153, YEN(rewardMoney), new int[] { rewardMoney });
 
-                            this.ChangeState(7);
+                            this.ChangeState(STATE_WORLD);
 
                             // 未入手アイテムを得る
                             for (int i = 0; i < openLord_.winItems_.Length; i++)
@@ -830,7 +830,7 @@ namespace form
                     }
                     if (this.openLord_.type_ == 4)
 					{
-						ChangeState(7);
+						ChangeState(STATE_WORLD);
 						// 未入手アイテムを得る
 						for (int i = 0; i < this.openLord_.winItems_.Length; i++)
 						{
@@ -892,7 +892,7 @@ namespace form
 		                    // 防衛失敗
 		                    this.apdat_.ExecEvent(178, YEN(lostMoney), new int[] { lostMoney });
                         }
-						this.ChangeState(7);
+						this.ChangeState(STATE_WORLD);
                     }
 
                 }
@@ -1013,7 +1013,7 @@ namespace form
                         form.list1_ = new int[] { goal.id_ };
                         this.Push(form);
                     }
-                    this.ChangeState(7);
+                    this.ChangeState(STATE_WORLD);
                 }
             }
 #endregion
