@@ -151,7 +151,7 @@ namespace form {
 							continue;
 						}
 						int frame = mc2.GetFrame();
-						if (cm.type_ == 8) {
+						if (cm.type_ == ChipModel.TYPE_FIELD) {
 							if (mc2.yi_ % 2 == 0) {
 								x = x - 4;
 							}
@@ -521,7 +521,7 @@ namespace form {
 						int buildY = mc3.GetDrawY() + 15 - (width2 - 1) * 15 / 2 - (height2 - 1) * 15 / 2;
 						int depthFukidashi = (buildY * 100) + 20000;
 						int heightShift = -30 - b3.GetHeight();
-						if (cm3.Check(2) || b3.model_.type_ == 10) {
+						if (cm3.Check(2) || b3.model_.type_ == ChipModel.TYPE_LANDMARK) {
 							heightShift = -15;
 						}
 						int buildX2 = buildX;

@@ -146,7 +146,7 @@ namespace form {
 					// 建設できるマスを表示
 					//----------------------
 					this.errLine_ = 16;
-					if (this.state_ == STATE_BUILD && this.apdat_.chipModels_[this.buildNo_].type_ == 1) {
+					if (this.state_ == STATE_BUILD && this.apdat_.chipModels_[this.buildNo_].type_ == data.ChipModel.TYPE_HOUSE) {
 						for (int yi = 0; yi < this.buildAreaPermissions_.Length; yi++) {
 							for (int xi = 0; xi < this.buildAreaPermissions_[yi].Length; xi++) {
 								if (this.buildAreaPermissions_[yi][xi] == false) {
@@ -156,7 +156,7 @@ namespace form {
 								if (chip == null) {
 									continue;
 								}
-								if (chip.GetModelType() != 1) {
+								if (chip.GetModelType() != data.ChipModel.TYPE_HOUSE) {
 									continue;
 								}
 								var rect = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[10], chip.GetDrawX(), chip.GetDrawY(), 0);
@@ -282,7 +282,7 @@ namespace form {
 					// 建設候補を引く
 					//-----------------
 					if (this.state_ == STATE_BUILD
-							&& apdat_.chipModels_[this.buildNo_].type_ == 7
+							&& apdat_.chipModels_[this.buildNo_].type_ == data.ChipModel.TYPE_ATTRACTION
 							&& curMapChip != null) {
 						var bkRect = game.Building.GetAroundRect(
 								this.apdat_.chipModels_[this.buildNo_],
@@ -322,7 +322,7 @@ namespace form {
 					// 建物内の人が出る口
 					//-----------------------
 					if (curMapChip != null) {
-						if (curMapChip.GetModelType() == 1) {
+						if (curMapChip.GetModelType() == data.ChipModel.TYPE_HOUSE) {
 							var building = curMapChip.GetBuilding();
 							if (building.human_ != null && building.human_.state_ == 5) {
 								this.apdat_.InsertGameObject(0,

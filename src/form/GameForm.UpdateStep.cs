@@ -230,7 +230,7 @@ namespace form
 	                            Building building = mapchip.GetBuilding();
 	                            this.apdat_.map_.modelTable_[building.model_.id_].AddElement(building);
 	                            this.apdat_.map_.modelTypeTable_[building.model_.type_].AddElement(building);
-	                            if (building != null && building.model_.type_ == 10)
+	                            if (building != null && building.model_.type_ == ChipModel.TYPE_LANDMARK)
 	                            {
 	                                this.apdat_.save_.ints[49]++;
 	                                if (this.apdat_.save_.ints[49] == 1)
@@ -241,7 +241,7 @@ namespace form
 	                                model.ChangeState(1);
 	                                if (model.new_)
 	                                    model.new_ = false;
-		                            if (model.type_ == 8 && !apdat_.CheckAlreadyEvent(148))
+		                            if (model.type_ == ChipModel.TYPE_FIELD && !apdat_.CheckAlreadyEvent(148))
 									{
 										apdat_.ExecEvent(148, model.name_ + "\t" + apdat_.itemData_[model.data_[0]].name_);
 									}

@@ -23,7 +23,7 @@ namespace form {
 				g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 				if(page_==0) {
 					g.DrawString("名前",ret[WNDRET_BOX_LEFT]+10,y);
-					if(chipModel_==null||chipModel_.type_==3) {
+					if(chipModel_==null||chipModel_.type_==data.ChipModel.TYPE_SHOP) {
 						g.DrawString("商品",ret[WNDRET_BOX_RIGHT]-124,y);
 					}
 					if(chipModel_!=null) {
@@ -55,7 +55,7 @@ namespace form {
 					g.DrawString(LF("10,,+1"),name,x,y);
 					if(page_==0) {
 						g.SetColor(30,30,30);
-						if(b.model_.type_==3) {
+						if(b.model_.type_==data.ChipModel.TYPE_SHOP) {
 							if(b.saleItem_==-1) {
 								g.DrawString(LF("10,,+1"),"------",ret[WNDRET_BOX_RIGHT]-124+20,y);
 							} else {

@@ -529,7 +529,7 @@ namespace form
                         for (int i = 0; i < apdat_.chipModels_.Length; i++) {
                             data.ChipModel model = apdat_.chipModels_[i];
 
-                            if (model != null && model.type_ == 7 && model.state_ == 1) {
+                            if (model != null && model.type_ == data.ChipModel.TYPE_ATTRACTION && model.state_ == 1) {
                                 apdat_.takeChips_[i] = true;
                             }
                         }
@@ -742,14 +742,14 @@ namespace form
                 else {
                     if (tab == 0) // 情報
                     {
-                        if (building_ != null && chipModel_.type_ == 3 && canvas_.CheckKeyPulse(Key._A))
+                        if (building_ != null && chipModel_.type_ == data.ChipModel.TYPE_SHOP && canvas_.CheckKeyPulse(Key._A))
                         {
                             dialog_ = new SubForm(19);
                             dialog_.chipModel_ = chipModel_;
                             dialog_.mapchip_ = mapchip_;
                             return Push(dialog_);
                         }
-                        else if (building_ != null && chipModel_.type_ == 1 && building_.human_ != null && canvas_.CheckKeyPulse(Key._A))
+                        else if (building_ != null && chipModel_.type_ == data.ChipModel.TYPE_HOUSE && building_.human_ != null && canvas_.CheckKeyPulse(Key._A))
                         {
                             dialog_ = new SubForm(21);
                             dialog_.human_ = building_.human_;
